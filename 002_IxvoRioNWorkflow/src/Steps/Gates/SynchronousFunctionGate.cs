@@ -1,0 +1,29 @@
+using System;
+
+namespace IxvoRio.NWorkflow.Steps.Gates
+{
+    public class SynchronousFunctionGate<TResult, TStepResult>
+    {
+        private readonly Func<TStepResult> _func;
+
+        public SynchronousFunctionGate(Func<TStepResult> func)
+        {
+            _func = func;
+        }
+
+        public void Invoke(IWorkflowRunner<TResult> workflowRules)
+        {
+            // The step is captured before calling the function, so a transition during the call
+            // discards the result.
+            var step = workflowRules.CurrentStep;
+            var result = _func();
+            lock (workflowRules.SyncRoot)
+            {
+                if (ReferenceEquals(step, workflowRules.CurrentStep))
+                {
+                    step.SetResult(result);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,43 @@
+namespace Zalnemex.Protocols.Kf.KFPackets
+{
+	/// <summary>
+	/// File ID for target file
+	/// 4 bytes
+	/// 
+	/// Sequence Number of next segment, incremented for each send
+	/// 2 bytes
+	/// 
+	/// Time in secs since epoch that the file was last modified
+	/// 4 bytes
+	/// NOT CURRENTLY IMPLEMENTED
+	/// </summary>
+	public class AckSendDataToFileArgs : KFResponseEventArgs
+	{
+		public uint FileId = 0;
+		public ushort SequenceNumber = 0;
+
+		public override void FromBytes(byte[] b)
+		{
+			// Needs four bytes, yet HasEnoughBytes accepts from two, so a two or three byte
+			// payload throws here.
+			FileId = ToLittleEndUInt32(b, 0);
+			// The sequence number is read only when all six bytes are present; otherwise it keeps
+			// its previous value.
+			if (b.Length >= 2 + 4)
+			{
+				SequenceNumber = ToLittleEndUInt16(b, 4);
+			}
+		}
+
+		public override bool HasEnoughBytes(byte[] b)
+		{
+			bool rtn = (b.Length > 1);
+			return rtn;
+		}
+
+		public override byte[] ToBytes()
+		{			
+			return base.ToBytes();
+		}
+	}
+}

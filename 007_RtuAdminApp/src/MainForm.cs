@@ -1,0 +1,749 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Drawing2D;
+using System.Linq;
+using System.Security.Principal;
+using System.Threading;
+using System.Windows.Forms;
+using NDependencyInjection.interfaces;
+using IxvoRio.NWorkflow;
+using RtuAdmin.App.Capture;
+using RtuAdmin.App.Commands;
+using RtuAdmin.App.Controllers;
+using RtuAdmin.App.DevicePorts;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Annotations;
+using RtuAdmin.App.Framework.Binding;
+using RtuAdmin.App.Framework.ConfigurationData;
+using RtuAdmin.App.Framework.Context;
+using RtuAdmin.App.Framework.DotNetInterop;
+using RtuAdmin.App.Framework.DownloadingData;
+using RtuAdmin.App.Framework.Messaging;
+using RtuAdmin.App.Framework.ModelLayer;
+using RtuAdmin.App.Framework.ModelLayer.Base;
+using RtuAdmin.App.Framework.ModelLayer.Db;
+using RtuAdmin.App.Framework.ModelLayer.Help;
+using RtuAdmin.App.Framework.ModelLayer.IdentityBasedSecurity;
+using RtuAdmin.App.Framework.ModelLayer.Navigation;
+using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
+using RtuAdmin.App.Framework.ModelLayer.Repositories.TabularData;
+using RtuAdmin.App.Framework.ProjectCloning;
+using RtuAdmin.App.Framework.Security;
+using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Workflows;
+using RtuAdmin.App.Isagraf.Views;
+using RtuAdmin.App.IsaGrafCs;
+using RtuAdmin.App.IsaGrafCs.Controllers;
+using RtuAdmin.App.Maps;
+using RtuAdmin.App.Presenters;
+using RtuAdmin.App.ProjectTree;
+using RtuAdmin.App.Utilities;
+using RtuAdmin.App.Utilities.Backups;
+using RtuAdmin.App.Workspaces;
+using RtuAdmin.Framework.DataChannels;
+using Zalnemex.Protocols.Kf.Events;
+using Zalnemex.Protocols.Kf.Kingfisher;
+using Zalnemex.Utilities;
+using Zalnemex.Utilities.Logging;
+using RtuAdmin.App.Framework.ProtocolDrivers;
+using RtuAdmin.Users;
+
+// ReSharper disable UseObjectOrCollectionInitializer
+// ReSharper disable UseNullPropagation
+
+namespace RtuAdmin.App
+{
+    public partial class MainForm : Form, IMainView, IOwningWindow, IRtuLoader, IProjectStateListener, IChangeListener<IProject, LoadState>, IChangeListener<IProject, BusyStateId>,
+        IDisplayer, IChangeListener<IAccessControl>, IChangeListener<IProject>, IChangeListener<ICurrentProjectService>
+    {
+        private const string BLUE_THEME = "NormalColor";
+        private const string GREEN_THEME = "HomeStead";
+        private const string SILVER_THEME = "Metallic";
+        private static ToolStripLabel ErrorLabel;
+        private readonly CaptureCache CapturePackets;
+        private readonly IClock _clock;
+        private readonly CommsAnalyzerWorkspace _commsAnalyzerWorkspace;
+        private readonly IKeyHandler _defaultKeyHandler;
+        private readonly GMapWorkspace _gmapWorkspace = new GMapWorkspace();
+        private readonly ISaGRAFAccessController _isagrafAccessController;
+        private readonly IChangedBroadcaster<ILifecycleScope> _lifecycle;
+        private readonly ILogger _logger;
+        private readonly bool _testMode;
+        public MainFormMode MainFormMode = MainFormMode.ProjectView;
+        private BackupsPane _backupsPane;
+        private bool _communicatingToRTU;
+        private TBTreeNode _copyCutNode;
+        private OpenProjectDelegate _delegateOpenProj;
+        private DictionaryWorkspace _dictionaryWorkspace = null;
+        private string _errorStr = null;
+        private KfInitialiser _kfInit;
+        private CommState _rtucommstate = CommState.Disconnected;
+        private bool _showProgress = false;
+        private string _statusStr = null;
+        private bool _treeDragIsCopy = false;
+        private Thread _treeDropThread = null;
+        private UserControl _workspace;
+        private bool _updateMenusQueued;
+        private readonly object _syncRoot = new object();
+        private ShowConnectionSettingsController _showConnectionSettingsController;
+
+        private Panel MainFormModeName;
+        private System.Windows.Forms.Timer ProgressBarTimer;
+        private ToolStripLabel TBStatusLabel;
+        private ToolStripProgressBar TBStatusProgress;
+        private ToolStripSeparator TBStatusSplitter1;
+        private ToolStripSeparator TBStatusSplitter2;
+        private ToolStripMenuItem aboutMenuItem;
+        private ToolStripMenuItem advancedMenuItem;
+        private ToolStripMenuItem buildMenuItem;
+        private ToolStripButton buildToolbarButton;
+        private ToolStripMenuItem closeMenuItem;
+        private System.ComponentModel.IContainer components;
+        private ToolStripMenuItem configDownloadMenuItem;
+        private ToolStripMenuItem configDownloadToolbarItem;
+        private ToolStripMenuItem configLogicAndProjectMenuItem;
+        private ToolStripMenuItem configLogicAndProjectToolbarItem;
+        private ToolStripMenuItem configLogicDownloadMenuItem;
+        private ToolStripMenuItem configLogicDownloadToolbarItem;
+        private ToolStripMenuItem configurationToolStripMenuItem;
+        private ToolStripMenuItem connectionMenuItem;
+        private ToolStripMenuItem contentsMenuItem;
+        private ToolStripMenuItem copyMenuItem;
+        private ToolStripMenuItem cutMenuItem;
+        private ToolStripMenuItem deleteMenuItem;
+        private ToolStripMenuItem discoveryMenuItem;
+        private ToolStripButton discoveryToolStripButton;
+        private ToolStripMenuItem downloadMC30FirmwareToolStripMenuItem;
+        private ToolStripMenuItem downloadMenuItem;
+        private ToolStripDropDownButton downloadToolbarButton;
+        private ToolStripButton duplicateToolbarButton;
+        private ToolStripMenuItem editToolStripMenuItem;
+        internal ToolStripMenuItem exitMenuItem;
+        private ToolStripMenuItem exportMenuItem;
+        internal ToolStripMenuItem fileToolStripMenuItem;
+        private ToolStripMenuItem firmwareDownloadMenuItem;
+        private ToolStripMenuItem firmwareDownloadToolbarItem;
+        private ToolStripMenuItem fromExcelMenuItem;
+        private ToolStripMenuItem groupToolbarItem;
+        public HelpProvider helpProvider;
+        private ToolStripMenuItem helpStripMenuItem;
+        private ToolStripButton helpToolbarButton;
+        private ToolStripMenuItem importMenuItem;
+        private ToolStripButton isagrafToolbarButton;
+        private ToolStripMenuItem isagraphMenuItem;
+        private ToolStripMenuItem logicDownloadMenuItem;
+        private ToolStripMenuItem logicDownloadToolbarItem;
+        private MenuStrip menuStrip1;
+        private ToolStripMenuItem mirrorMenuItem;
+        private ToolStripButton mirrortoolStripButton;
+        private ToolStripMenuItem moduleToolbarItem;
+        private ToolStripMenuItem newGroupMenuItem;
+        private ToolStripMenuItem newMenuItem;
+        private ToolStripMenuItem newModuleMenuItem;
+        private ToolStripMenuItem newProjectMenuItem;
+        private ToolStripMenuItem newRoleToolStripMenuItem;
+        private ToolStripMenuItem newRtuMenuItem;
+        private ToolStripDropDownButton newToolbarButton;
+        private ToolStripMenuItem newUserToolStripMenuItem;
+        private ToolStripMenuItem newVariableMenuItem;
+        private ToolStripMenuItem newVariablesToolbarItem;
+        private ToolStripLabel onlineLabel;
+        private ToolStripMenuItem openMenuItem;
+        private ToolStripButton openToolbarButton;
+        private ToolStripMenuItem pasteMenuItem;
+        private ToolStripMenuItem projectToolbarItem;
+        private ToolStripMenuItem propertiesMenuItem;
+        private ToolStripMenuItem propertiesMenuItem2;
+        private ToolStripMenuItem recentProjectsMenuItem;
+        private ToolStripLabel redundStripLabel;
+        private ToolStripSeparator redundStripSeparator;
+        private ToolStripSeparator redundancySeparator;
+        private ToolStripButton redundancyToolbarButton;
+        private ToolStripMenuItem renameMenuItem;
+        private ToolStripMenuItem restartMenuItem;
+        private ToolStripMenuItem rtuToolbarItem;
+        private ToolStripMenuItem saveAsMenuItem;
+        private ToolStripMenuItem saveMenuItem;
+        private ToolStripButton saveToolbarButton;
+        private ToolStripMenuItem serviceReportToolStripMenuItem;
+        private ToolStripMenuItem showLogFilesToolStripMenuItem;
+        private SplitContainer splitContainer1;
+        private ToolStrip statusBarToolStrip;
+        private ToolStripMenuItem statusMenuItem;
+        private ToolStripButton statusToolbarButton;
+        private ToolStripMenuItem switchMenuItem;
+        private Label titleLabel;
+        private ToolStripMenuItem toEmailMenuItem;
+        private ToolStripMenuItem toExcelMenuItem;
+        private ToolStripMenuItem toFileMenuItem;
+        private ToolStripMenuItem toggleDevMenuItem;
+        private ToolStripMenuItem toggleMaintenanceMenuItem;
+        private ToolStrip toolStrip1;
+        private ToolStripSeparator toolStripSeparator10;
+        private ToolStripSeparator toolStripSeparator11;
+        private ToolStripSeparator toolStripSeparator12;
+        private ToolStripSeparator toolStripSeparator13;
+        private ToolStripSeparator toolStripSeparator14;
+        private ToolStripSeparator toolStripSeparator15;
+        private ToolStripSeparator toolStripSeparator16;
+        private ToolStripSeparator toolStripSeparator17;
+        private ToolStripSeparator toolStripSeparator2;
+        private ToolStripSeparator toolStripSeparator20;
+        private ToolStripSeparator toolStripSeparator3;
+        private ToolStripSeparator toolStripSeparator4;
+        private ToolStripSeparator toolStripSeparator5;
+        private ToolStripSeparator toolStripSeparator6;
+        private ToolStripSeparator toolStripSeparator7;
+        private ToolStripSeparator toolStripSeparator8;
+        private ToolStripSeparator toolStripSeparator9;
+        private ToolStripMenuItem toolsMenuItem;
+        private ImageList treeNodeImageList;
+        private TreeView treeView1;
+        private ToolStripMenuItem uploadMenuItem;
+        private WunderButton wunderCapture;
+        private WunderButton wunderDictionary;
+        private WunderButton wunderEventLog;
+        private WunderButton wunderMap;
+        private WunderButton wunderProjects;
+        private ToolStripMenuItem fTAToolStripMenuItem;
+        private ToolStripMenuItem addFTAToolBarItem;
+        private ToolStripSplitButton connectionToolbarSplitButton;
+        private ToolStripButton connectionToolbarButton;
+        private ErrorProvider errorProvider;
+        private ToolStripMenuItem buildAndExportToolStripMenuItem;
+
+        public MainForm(bool testMode, ICurrentContextService contextService, IChangedBroadcaster<ILifecycleScope> lifecycle, IClock clock)
+        {
+            _testMode = testMode;
+            _lifecycle = lifecycle;
+            _clock = clock;
+            _logger = ZenmezoLogger.GetRootLogger("App");
+            CapturePackets = new CaptureCache(_logger);
+            Dispatcher = new WinFormDispatcher(this);
+
+            if (_testMode)
+            {
+                _logger.Info("Starting application in test mode.");
+                
+            }
+
+            // InitializeComponent creates the controls, so the setup of the mode buttons and split
+            // panel below must come after it.
+            InitializeComponent();
+
+            splitContainer1.Panel2.RightToLeft = RightToLeft.No;
+
+            wunderProjects.Mode = MainFormMode.ProjectView;
+            wunderDictionary.Mode = MainFormMode.DictionaryView;
+            wunderEventLog.Mode = MainFormMode.EventlogView;
+            wunderCapture.Mode = MainFormMode.CommsAnalyzer;
+            wunderMap.Mode = MainFormMode.MapView;
+
+            AutoScaleMode = AutoScaleMode.Font;
+
+            SizeGripStyle = SizeGripStyle.Show;
+            // The presenter has to exist before the comms workspace, key handlers and ISaGRAF
+            // controller, since they use its services and methods.
+            Presenter = new MainFormPresenter(this, contextService, OpenProject, _clock, errorProvider, _logger);
+            _commsAnalyzerWorkspace = new CommsAnalyzerWorkspace(this, CapturePackets, Presenter.CurrentProjectAccessControlService, _logger);
+            Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath);
+
+            // Delete, Ctrl+C, Ctrl+V, Ctrl+X and Shift+F9 are the default shortcuts; Shift+F9
+            // writes a tag to the log through the presenter.
+            _defaultKeyHandler = new KeyHandlerService(new IKeyHandler[]{
+                new DelegatingKeyHandler(Keys.Delete, Keys.None, Delete),
+                new DelegatingKeyHandler(Keys.C, Keys.Control, CopyToClipboard),
+                new DelegatingKeyHandler(Keys.V, Keys.Control, Paste),
+                new DelegatingKeyHandler(Keys.X, Keys.Control, CutToClipboard),
+                new DelegatingKeyHandler(Keys.F9, Keys.Shift, Presenter.LogTag)});
+
+            _isagrafAccessController = new ISaGRAFAccessController(Presenter.OpenISaGRAF, Build, BuildAndExport, _logger);
+            CustomInitialize();
+
+            ((IChangedBroadcaster<ICurrentProjectService>)Presenter.CurrentProjectService.Broadcaster).AddListener(this);
+        }
+
+        public MainFormPresenter Presenter { get; private set; }
+
+        public TBTreeNode CurrentNode
+        {
+            get { return Presenter.ProjectTreeView.CurrentNode; }
+            set { Presenter.ProjectTreeView.CurrentNode = value; }
+        }
+
+        public bool CommunicatingToRTU
+        {
+            get { return _communicatingToRTU; }
+            set
+            {
+                // The setter may be called from any thread; the field, menus, event and connection
+                // state are all updated later on the UI thread, so a read straight after a set can
+                // still return the old value.
+                Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    _communicatingToRTU = value;
+                    SetMenus();
+
+                    var eventArgs = new CommunicatingToRTUEventArgs {CommunicatingToRTU = _communicatingToRTU};
+                    OnCommToRTUChanged(eventArgs);
+
+                    // Setting RtuCommState here queues a second dispatch, so the label changes
+                    // after this callback has finished: true shows Connecting, false shows
+                    // Disconnected.
+                    RtuCommState = value ? CommState.Connecting : CommState.Disconnected;
+                }));
+            }
+        }
+
+        public MainFormMode FormMode { get { return MainFormMode; } }
+
+        /// <summary>
+        ///     Returns pointer to DictionaryControl if it exists, else null
+        ///     This abstracts the actual object from the Dictionary UI
+        ///     so this control doesn't need to have its own reference
+        /// </summary>
+        public DictionaryWorkspace DictionaryCtrl
+        {
+            get { return _dictionaryWorkspace; }
+        }
+
+        [UsedImplicitly]
+        public bool UiIsBusy
+        {
+            get { return Presenter.UiIsBusy; }
+            set { Presenter.UiIsBusy = value; }
+        }
+
+        /// <summary>
+        ///     The RTU connection state.
+        /// </summary>
+        public CommState RtuCommState
+        {
+            get { return _rtucommstate; }
+            set
+            {
+                // Like CommunicatingToRTU, the new state is stored only when the queued callback
+                // runs on the UI thread, so the getter can lag behind the last set.
+                Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    AssertRunningInUiThread();
+                    if (value == CommState.Connected)
+                    {
+                        ConnectionSetupParams connectionParams = null;
+                        // Connection details are shown only when both a project and an RTU are
+                        // selected; otherwise the label falls back to plain "Connected".
+                        if (Presenter.CurrentProject != null && Presenter.CurrentRtu != null)
+                        {
+                            connectionParams = new ConnectionSetupParams(Presenter.CurrentProject.Database.TblProjectParam);
+                        }
+
+                        if (connectionParams == null)
+                        {
+                            onlineLabel.Text = "Connected";
+                        }
+                        else
+                        {
+                            onlineLabel.Text = connectionParams.GetShortDescription(Presenter.CurrentRtu);
+                        }
+
+                        onlineLabel.Image = Properties.Resources.on16_16;
+                    }
+                    else if (value == CommState.Error)
+                    {
+                        onlineLabel.Text = "Connection Error";
+                        onlineLabel.Image = Properties.Resources.DigitalOn;
+                    }
+                    else if (_rtucommstate == CommState.Connected)
+                    {
+                        onlineLabel.Text = "Not Connected";
+                        onlineLabel.Image = Properties.Resources.off16_16;
+                    }
+
+                    // The field is written last because the branch above compares the new value
+                    // with the previous state.
+                    _rtucommstate = value;
+                }));
+            }
+        }
+
+        public string RedundToolTip
+        {
+            get
+            {
+                AssertRunningInUiThread();
+                string redundToolTipStr = null;
+
+                // This reads the current project without a null check, so it may only be used
+                // while a project is open.
+                var currentLevel = ToolboxProject.RedundString(Presenter.CurrentProject.RedundLevel);
+                string altLevel;
+
+                if (Presenter.CurrentProject.RedundLevel == RedundancyLevel.Primary)
+                    altLevel = ToolboxProject.RedundString(RedundancyLevel.Secondary);
+                else
+                    altLevel = ToolboxProject.RedundString(RedundancyLevel.Primary);
+
+                // The tooltip shows the processor now being edited and the other one that clicking
+                // will switch to; any level other than Primary is treated as having Primary as its
+                // alternative.
+                redundToolTipStr = "Currently editing " + currentLevel + " processor\r\n" + "Click to select " + altLevel + " processor";
+
+                return redundToolTipStr;
+            }
+        }
+
+        public IDispatcher Dispatcher { get; private set; }
+
+        public bool Capturing
+        {
+            set
+            {
+                AssertRunningInUiThread();
+                if (_commsAnalyzerWorkspace != null)
+                {
+                    _commsAnalyzerWorkspace.StartStopCapture(value);
+                }
+            }
+        }
+
+        public TreeView ProjectsTree
+        {
+            get { return treeView1; }
+        }
+
+        private bool IsaGrafInstalled
+        {
+            get { return Presenter.IsaGrafInstalled; }
+            // The setter stores the flag on ToolboxApplication while the getter reads it from the
+            // presenter; menus and title are refreshed so they match the new value.
+            set
+            {
+                ToolboxApplication.IsaGrafInstalled = value;
+                SetMenus();
+                Text = Presenter.GetTitle();
+            }
+        }
+
+        private ProjectTreeNode CurrentProjectNode
+        {
+            get { return GetProjectNode(Presenter.CurrentProject); }
+        }
+
+
+        public void OnChange(IProject state)
+        {
+            Dispatcher.BeginInvoke((Action)SetMenus);
+        }
+
+        /// <summary>
+        /// Status and error text are kept in fields and shown here, when the application is idle,
+        /// so the status bar is updated once on the UI thread instead of on every set.
+        /// </summary>
+        public void ApplicationIdle(object sender, EventArgs e)
+        {
+            try
+            {
+                // Only update certain controls when the form is visible
+                if (Visible)
+                {
+                    if (_statusStr != null)
+                    {
+                        if (_showProgress)
+                        {
+                            SetStatusTextWithProgress(_statusStr);
+                        }
+                        else
+                        {
+                            SetStatusText(_statusStr);
+                        }
+                        // Both fields are reset together so the progress flag cannot carry over to
+                        // the next status message.
+                        _statusStr = null;
+                        _showProgress = false;
+                    }
+                    if (_errorStr != null)
+                    {
+                        DisplayError(_errorStr);
+                        _errorStr = null;
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger.ErrorException("Exception during application idle processing.", ex);
+            }
+        }
+
+        public void Build()
+        {
+            Build(new NullCompletedListener<BuildResult>());
+        }
+
+        public void Build(ICompletedListener<BuildResult> buildCompletedListener)
+        {
+            _logger.Info("Building project");
+            Presenter.Build(buildCompletedListener);
+        }
+
+        public void BuildAndExport()
+        {
+            _logger.Info("Build and Export");
+            
+            var buildAndExportCommand = new BuildAndExportCommand(this, _logger);
+            buildAndExportCommand.Execute(null);
+        }
+
+        /// <summary>
+        /// The whitelist scope is entered inside the queued command, so it is held while
+        /// InvokeLoadRtu runs on the command thread, not on the calling thread.
+        /// </summary>
+        public void LoadRtu(string path, IReentrantScope whitelistScope)
+        {
+            Presenter.CommandInvoke((Action)(()=>
+            {
+                whitelistScope.Enter();
+                InvokeLoadRtu(path, whitelistScope);
+            }));
+        }
+
+        public void NewModule()
+        {
+            if (!Presenter.UserHasPermission(PermissionID.EditProject))
+            {
+                return;
+            }
+
+            var rtu = Presenter.CurrentRtu;
+            // A module is added only to an RTU that has finished loading; in any other case the
+            // call does nothing.
+            if ((rtu != null) && (rtu.LoadState == LoadState.Loaded))
+            {
+                // The presenter check above returns silently, while this check through the
+                // access-control service is the one named as notifying the user when the operation
+                // is not allowed.
+                if (((IAccessControl)Presenter.CurrentProjectAccessControlService).NotifyIfUserMayPerformOperation(PermissionID.EditProject))
+                {
+                    rtu.Project.AddDevice(rtu.Id);
+                    SetupMirroring(rtu);
+                }
+            }
+        }
+
+        public void NewProject()
+        {
+            // A new project uses the application-level permission check because a project-level
+            // check has no project to act on yet.
+            if (!ApplicationUserHasPermission(PermissionID.EditProject))
+            {
+                return;
+            }
+
+            _logger.Info("Creating new project.");
+
+            ClearStatusText();
+
+            var project = ProjectCollection.CreateNewTempProject(Presenter.PortConfigDialogFactory, Presenter.ContextService, Presenter.BackupService,
+                this, Presenter.Navigation, Presenter.GetSystemDefinition, Presenter.SelectByDiscoveryController, this, (IChangeListener<IProject>) this,
+                (IProjectStateListener) this);
+            // A null result means creation failed; the error box is raised through the dispatcher
+            // so it is shown on the UI thread.
+            if (project != null)
+            {
+                Presenter.OpenProject(project);
+            }
+            else
+            {
+                Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    ShowMessageBox("Error while creating a new project.", ToolboxApplication.PROGRAMNAME, MessageBoxButtons.OK,
+                        MessageBoxIcon.Exclamation);
+                }));
+            }
+        }
+
+        /// <summary>
+        /// Because of the Conditional attribute, calls to this method are compiled in only when the
+        /// FOX symbol is defined in the calling code; elsewhere they are removed.
+        /// </summary>
+        [Conditional("FOX")]
+        public void NewFTA()
+        {
+            _logger.Info("Adding a new FTA to the current project");
+                    if (!Presenter.UserHasPermission(PermissionID.EditProject))
+            {
+                return;
+            }
+
+            AssertRunningInUiThread();
+            var currentProjectNode = CurrentProjectNode;
+            var currentProject = Presenter.CurrentProject;
+            treeView1.LabelEdit = false;
+
+            // The load-state check runs inside the project's queued work, so it sees the state at
+            // the time of execution, not at the time of the click.
+            currentProject.Invoke((Action)(() =>
+            {
+                if ((currentProject.LoadState != LoadState.Loaded) && (currentProject.SavingState != SavingState.Saving))
+                {
+                    return;
+                }
+
+                if (currentProjectNode != null)
+                {
+                    currentProject.Repositories.SeFTAs.InsertNew(null);
+
+                    Dispatcher.BeginInvoke((Action)(() => {}));
+
+                    SetStatusText("FTA created");
+                }
+            }), CommandQueuePriority.UserAction);
+        }
+
+        public void NewRtu()
+        {
+            _logger.Info("Adding a new RTU to the current project");
+            if (!Presenter.UserHasPermission(PermissionID.EditProject))
+            {
+                return;
+            }
+
+            var currentProjectNode = CurrentProjectNode;
+            var currentProject = Presenter.CurrentProject;
+            var currentNode = CurrentNode;
+            treeView1.LabelEdit = false;
+
+            // The work runs on the project's command queue, but tree-node inspection needs the UI
+            // thread, so the parent is worked out through a blocking Dispatcher.Invoke and the RTU
+            // is added through a later BeginInvoke.
+            currentProject.Enqueue(() =>
+                {
+                    // int.MinValue marks "no parent found"; it stays that value when the current
+                    // node is not a group and there is no project or project node.
+                    int parentNodeId = int.MinValue;
+                    Dispatcher.Invoke((Action) (() =>
+                        {
+                            AssertRunningInUiThread();
+                            // Any node other than a project, group or RTU is replaced by the
+                            // project node, so the new RTU goes into the project's default group.
+                            if ((currentNode.Data.NodeType != NavTreeNodeType.Project) && (currentNode.Data.NodeType != NavTreeNodeType.Group) &&
+                                (currentNode.Data.NodeType != NavTreeNodeType.RTU))
+                            {
+                                currentNode = currentProjectNode;
+                            }
+                            if (currentNode.Data.NodeType == NavTreeNodeType.Group)
+                            {
+                                // This reads the CurrentNode property again instead of the local
+                                // currentNode captured before queuing, so it uses whatever node is
+                                // selected when the queued work runs.
+                                parentNodeId = CurrentNode.Id;
+                            }
+                            else
+                            {
+                                if ((currentProject != null) && (currentProjectNode != null))
+                                {
+                                    parentNodeId = currentProject.DefaultGroupId;
+                                }
+                            }
+                        }));
+
+                    // The add goes ahead when the project is fully loaded or is being saved; any
+                    // other load state stops it.
+                    if ((currentProject.LoadState != LoadState.Loaded) && (currentProject.SavingState != SavingState.Saving))
+                    {
+                        _logger.Warn("Project is loading, can not add new RTU.");
+                        return;
+                    }
+                    if (parentNodeId == int.MinValue)
+                    {
+                        _logger.Warn("Unable to determine parent. RTU not added.");
+                        SetStatusText("");
+                        return;
+                    }
+
+                    Dispatcher.BeginInvoke((Action) (() =>
+                        {
+                            var rtu = (Rtu) currentProject.Rtus.AddDefaultDevice(parentNodeId, Presenter.CurrentProjectAccessControlService, Presenter);
+                            if (rtu != null)
+                            {
+                                Presenter.ProjectTreeView.AddRtu(currentNode, rtu);
+                                SetStatusText("RTU created");
+                            }
+                            else
+                            {
+                                SetStatusText("Canceled");
+                            }
+                        }));
+                }, CommandQueuePriority.UserAction);
+        }
+
+        /// <summary>
+        /// This is static and runs through the root form's dispatcher, so it can be called from
+        /// logging on any thread; it only shows the error marker and never clears it.
+        /// </summary>
+        [UsedImplicitly]
+        public static void NotifyErrorLogged(string level, string message)
+        {
+            ToolboxApplication.RootForm.Dispatcher.BeginInvoke((Action)(() => {
+                ErrorLabel.Text = "!";
+                ErrorLabel.ToolTipText = "There has been an error recorded.\r\nThe log files can be viewed from the help menu.";
+                ErrorLabel.Visible = true;
+            }));
+        }
+
+        public void OpenHelp()
+        {
+            (new ContextHelp(new UserGuide(this, "User Guide.chm"))).Show();
+        }
+
+        public void OpenHelp(string keyword)
+        {
+            (new UserGuide(this, "User Guide.chm")).Show(keyword);
+        }
+
+        public void ClearStatusText()
+        {
+            SetStatusText(string.Empty);
+        }
+
+        public void OpenProperties()
+        {
+            OpenPropertiesBy(DoOpenProperties);
+        }
+
+        public void OpenPropertiesForCurrentRtu()
+        {
+            OpenPropertiesBy(DoOpenPropertiesForCurrentRtu);
+        }
+
+        private void OpenPropertiesBy(Action action)
+        {
+            // Nodes marked NoPropertiesDialog never open properties; the cast fails if the
+            // selected node is not a TBTreeNode, and there is no guard for when no node is
+            // selected.
+            if (((TBTreeNode) treeView1.SelectedNode).NoPropertiesDialog)
+            {
+                return;
+            }
+
+            var rtu = Presenter.CurrentRtu;
+            // With a loaded or loading RTU data set, the dialog waits for loading to finish; an
+            // RTU with a data set in any other load state opens nothing.
+            if ((rtu != null) && (rtu.CurrentIsaDataSet != null))
+            {
+                if (rtu.LoadState == LoadState.Loaded || rtu.LoadState == LoadState.Loading)
+                {
+                    rtu.CurrentIsaDataSet.WaitWhileLoading(this, new MethodInvoker(action.Invoke));
+                }
+            }
+            else
+            {
+                // Without RTU data the action goes through the command queue first, so it runs
+                // after earlier queued work and then on the UI thread.
+                Presenter.CommandEnqueue((() => Dispatcher.BeginInvoke(action)), CommandQueuePriority.UserAction);
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+namespace RtuAdmin.App
+{
+    /// <summary>
+    /// Selects which view the main form is showing.
+    /// </summary>
+    public enum MainFormMode
+    {
+        ProjectView,
+        DictionaryView,
+        EventlogView,
+        MapView,
+        CommsAnalyzer
+    }
+}

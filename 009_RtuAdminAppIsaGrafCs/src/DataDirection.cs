@@ -1,0 +1,12 @@
+namespace RtuAdmin.App.IsaGrafCs
+{
+    /// <summary>
+    /// Values match the RefDirection column; 0 means no direction.
+    /// </summary>
+    public enum DataDirection
+    {
+        INPUTDIRECTION = 1,
+        OUTPUTDIRECTION = 2,
+        INTERNALDIRECTION = 3,
+    }
+}

@@ -1,0 +1,15 @@
+using System.Configuration;
+
+namespace RtuAdmin.App.Framework.Config
+{
+    /// <summary>
+    /// GetSection requires a ConfigurationSection with a parameterless constructor; changes persist
+    /// only after Save.
+    /// </summary>
+    public interface IUserConfiguration
+    {
+        string Path { get; }
+        T GetSection<T>(string name) where T : ConfigurationSection, new();
+        void Save();
+    }
+}

@@ -1,0 +1,12 @@
+namespace RtuAdmin.App.Framework
+{
+    /// <summary>
+    /// Unknown, the default, means no test has been run yet.
+    /// </summary>
+    public enum ConnectTestResult
+    {
+        Unknown,
+        Passed,
+        Failed
+    }
+}

@@ -1,0 +1,27 @@
+using System.CodeDom.Compiler;
+using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
+using Zalnemex.Utilities.Logging;
+
+
+namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories
+{
+    [GeneratedCode("T4", "VS2012")]
+    public class PortEntityRepository : DatabaseEntityRepositoryBase<PortEntity, PortEntity.SerializableImage>
+    {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public PortEntityRepository(IChangedBroadcaster<IRepository<PortEntity>> broadcaster, IEntityFactory<PortEntity> entityFactory, ILogger logger)
+            : base(broadcaster, entityFactory, logger.GetChild("Ports"))
+        {
+        }
+
+        /// <summary>
+        /// Returns true if the ID is valid, false otherwise.
+        /// </summary>
+        protected override bool IsValidPersistenceId(int persistenceId)
+        {
+            return persistenceId >= 1 || persistenceId < 0;
+        }
+    }
+}

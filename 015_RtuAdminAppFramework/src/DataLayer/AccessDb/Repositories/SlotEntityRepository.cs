@@ -1,0 +1,27 @@
+using System.CodeDom.Compiler;
+using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
+using Zalnemex.Utilities.Logging;
+
+
+namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories
+{
+    [GeneratedCode("T4", "VS2012")]
+    public class SlotEntityRepository : DatabaseEntityRepositoryBase<SlotEntity, SlotEntity.SerializableImage>
+    {
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public SlotEntityRepository(IChangedBroadcaster<IRepository<SlotEntity>> broadcaster, IEntityFactory<SlotEntity> entityFactory, ILogger logger)
+            : base(broadcaster, entityFactory, logger.GetChild("Slots"))
+        {
+        }
+
+        /// <summary>
+        /// Returns true if the ID is valid, false otherwise.
+        /// </summary>
+        protected override bool IsValidPersistenceId(int persistenceId)
+        {
+            return persistenceId >= 1 || persistenceId < 0;
+        }
+    }
+}
