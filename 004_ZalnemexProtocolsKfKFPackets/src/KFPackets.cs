@@ -60,7 +60,94 @@ namespace Zalnemex.Protocols.Kf.KFPackets
         ActivateConfig = 242, // 0x000000F2
         GetEventLogIndex = 243, // 0x000000F3
         SendEventLogIndex = 244, // 0x000000F4
-        ReqRTUStatusDiscovery = 245
+        ReqRTUStatusDiscovery = 245,
+
+        // Names that carry their code.
+        KF_FUNC_CODE_POSITIVE_ACK_0X80 = 128, // 0x00000080
+        KF_FUNC_CODE_NEGATIVE_ACK_0X81 = 129, // 0x00000081
+        KF_FUNC_CODE_LIVE_TX_MULTI_DATA_0X10 = 16, // 0x00000010
+        KF_FUNC_CODE_LIVE_RX_MULTI_DATA_0X11 = 17, // 0x00000011
+        KF_FUNC_CODE_PROGRAM_CONTROL_0X21 = 33, // 0x00000021
+        KF_FUNC_CODE_RIO_STATUS_0X22 = 34, // 0x00000022
+        KF_FUNC_CODE_RIO_STATUS_ANS_0X23 = 35, // 0x00000023
+        KF_FUNC_CODE_SEND_FILE_0X46 = 70, // 0x00000046
+        KF_FUNC_CODE_REQ_FILE_0X47 = 71, // 0x00000047
+        KF_FUNC_CODE_EVENT_LOG_GET_0X50 = 80, // 0x00000050
+        KF_FUNC_CODE_EVENT_LOG_SEND_0X51 = 81, // 0x00000051
+        KF_FUNC_CODE_MODULE_INFO_0X87 = 135, // 0x00000087
+        KF_FUNC_CODE_MODULE_INFO_ANS_0X88 = 136, // 0x00000088
+        KF_FUNC_CODE_REQ_CURRENT_IO_0X89 = 137, // 0x00000089
+        KF_FUNC_CODE_REQ_CURRENT_IO_ANS_0X8A = 138, // 0x0000008A
+        KF_FUNC_CODE_SEND_CURRENT_IO_0X8A = 138, // 0x0000008A
+        KF_FUNC_CODE_RESTART_RTU_0X9E = 158, // 0x0000009E
+        KF_FUNC_CODE_RESTART_RTU_WARM_0X9F = 159, // 0x0000009F
+        KF_FUNC_CODE_RIO_STATUS_0XA2 = 162, // 0x000000A2
+        KF_FUNC_CODE_RIO_STATUS_ANS_0XA3 = 163, // 0x000000A3
+        KF_FUNC_CODE_SET_RTU_CLOCK_0XA4 = 164, // 0x000000A4
+        KF_FUNC_CODE_EVENT_LOG_CLEAR_0XD2 = 210, // 0x000000D2
+        KF_FUNC_CODE_EVENT_COUNT_GET_0XD3 = 211, // 0x000000D3
+        KF_FUNC_CODE_EVENT_COUNT_SEND_0XD4 = 212, // 0x000000D4
+        KF_FUNC_CODE_EVENT_LOG_GET_0XD5 = 213, // 0x000000D5
+        KF_FUNC_CODE_EVENT_LOG_GET_MORE_0XD6 = 214, // 0x000000D6
+        KF_FUNC_CODE_EVENT_LOG_SEND_0XD7 = 215, // 0x000000D7
+        KF_FUNC_CODE_REQ_STATISTICS_0XDC = 220, // 0x000000DC
+        KF_FUNC_CODE_REQ_STATISTICS_ANS_0XDD = 221, // 0x000000DD
+        KF_FUNC_CODE_SEND_FILE_START_0XE0 = 224, // 0x000000E0
+        KF_FUNC_CODE_SEND_FILE_START_ANS_0XE1 = 225, // 0x000000E1
+        KF_FUNC_CODE_SEND_FILE_BLOCK_0XE2 = 226, // 0x000000E2
+        KF_FUNC_CODE_SEND_FILE_BLOCK_ANS_0XE3 = 227, // 0x000000E3
+        KF_FUNC_CODE_REQ_FILE_START_0XE6 = 230, // 0x000000E6
+        KF_FUNC_CODE_REQ_FILE_START_ANS_0XE7 = 231, // 0x000000E7
+        KF_FUNC_CODE_REQ_FILE_BLOCK_0XE8 = 232, // 0x000000E8
+        KF_FUNC_CODE_REQ_FILE_BLOCK_ANS_0XE9 = 233, // 0x000000E9
+        KF_FUNC_CODE_REQ_COMMIF_STATUS_GET_0XEA = 234, // 0x000000EA
+        KF_FUNC_CODE_REQ_COMMIF_STATUS_SEND_0XEB = 235, // 0x000000EB
+        KF_FUNC_CODE_REQ_COMMS_ANLYSER_SEND_0XEC = 236, // 0x000000EC
+        KF_FUNC_CODE_EVENT_LOG_NEW_0XF0 = 240, // 0x000000F0
+        KF_FUNC_CODE_EVENT_LOG_NEW_RESPONSE_0XF1 = 241, // 0x000000F1
+        KF_FUNC_CODE_EVENT_LOG_INDEX_GET_0XF3 = 243, // 0x000000F3
+        KF_FUNC_CODE_EVENT_LOG_INDEX_SEND_0XF4 = 244, // 0x000000F4
+        KF_FUNC_CODE_RTU_DISCOVERY_0XF5 = 245, // 0x000000F5
+
+        // Synonyms of the codes above, taken from the code that sends, routes and compares them.
+        KF_FUNC_CODE_POSITIVE_ACK = 0, // KF2 form of 0x80; a switch holds both
+        KF_FUNC_CODE_NEGATIVE_ACK = 1, // KF2 form of 0x81
+        FC_ACKNOW = 128, // 0x00000080
+        NAK = 129, // 0x00000081
+        NoCommands = 255, // 0x000000FF
+        FC_NULL = 255, // 0x000000FF
+        KFGetEventLog = 80, // 0x00000050
+        KFEventLo_Resp = 81, // 0x00000051
+        COMMS_ANALYSER = 188, // 0x000000BC, "CommsAnalyser" in KfFuncNames
+        SendDataToFileWithSubDir = 224, // 0x000000E0
+        SendDataToFileExtended = 226, // 0x000000E2
+        AckSendDataToFileExtended = 227, // 0x000000E3
+        FC_ZENBERO_REQ_FILE_START = 230, // 0x000000E6
+        FC_ZENBERO_ACK_REQ_FILE_START = 231, // 0x000000E7
+        FC_ZENBERO_REQ_FILE_DATA = 232, // 0x000000E8
+        FC_ZENBERO_ACK_REQ_FILE_DATA = 233, // 0x000000E9
+        FC_ZENBERO_REQ_RTU_COMM_STATS = 234, // 0x000000EA
+        FC_ZENBERO_COMMS_STATUS_PORT = 235, // 0x000000EB
+        FC_ZENBERO_SET_COMMS_ANALYSER = 236, // 0x000000EC
+        FC_ZENBERO_COMMS_ANALYSER_PORT = 237, // 0x000000ED
+        COMMS_ANALYSER_DATA = 237, // 0x000000ED
+        KFAnalRK237_Resp = 237, // 0x000000ED
+
+        /// <summary>
+        /// Boundary of the KF2 codes: codes below it have the high bit clear and travel in the
+        /// longer KF2 header.
+        /// </summary>
+        KF2 = 128, // 0x00000080
+
+        // No code is known for these; each takes the next free value.
+        Error = 246, // 0x000000F6
+        GeneralAck = 247, // 0x000000F7
+        GeneralNackNotSupported = 248, // 0x000000F8
+        GeneralAckNotComplete = 249, // 0x000000F9
+        GeneralNackNotComplete = 250, // 0x000000FA
+        KFUnpromptedMessage = 251, // 0x000000FB
+        FC_ZENBERO_REQ_FILE_FILE_NOT_FOUND = 252, // 0x000000FC
+        alllParam = 253 // 0x000000FD
     }
 
     /// <summary>
@@ -73,7 +160,34 @@ namespace Zalnemex.Protocols.Kf.KFPackets
         RX_MSG_NUMBER_ERROR,
         RX_CRC_ERROR,
         RX_UNKNOWN_DATA_ERROR,
-        RX_ACK
+        RX_ACK,
+        Nak,
+        NORX,
+        NoAccess,
+        CommsError,
+        KF_RX_NO_PLEASE_REPEAT,
+
+        // Synonyms. A reply that passed its checks:
+        Success = RX_OK,
+        KF_RX_ANSWER_RECEIVED = RX_OK,
+        OnTime = RX_OK,
+        Okay = RX_OK,
+        OK = RX_OK,
+        Ok = RX_OK,
+        NoError = RX_OK,
+        g_RXGOOD = RX_OK,
+        Valid_Response = RX_OK,
+        RESPONSE_VALID = RX_OK,
+        // No reply before the retries ran out (KfComm reports it as InvalidLength):
+        Timeout = RX_TIMEOUT_ERROR,
+        TIMEOUT = RX_TIMEOUT_ERROR,
+        InvalidLength = RX_TIMEOUT_ERROR,
+        InvalidMsgNumber = RX_MSG_NUMBER_ERROR,
+        InvalidCrc = RX_CRC_ERROR,
+        InvalidMessage = RX_UNKNOWN_DATA_ERROR,
+        PROTOCOL_ERROR = RX_UNKNOWN_DATA_ERROR,
+        ACK = RX_ACK,
+        NAK = Nak
     }
 
     /// <summary>
@@ -88,7 +202,33 @@ namespace Zalnemex.Protocols.Kf.KFPackets
         KF_FUNCTION_CODE_ERROR,
         KF_RACK_NUMBER_ERROR,
         KF_SLOT_NUMBER_ERROR,
-        KF_FINISHED
+        KF_FINISHED,
+        TIMEOUT,
+        KF_RESULT_NEGATIVE_ACK,
+        KF_RESULT_NO,
+        KF_RESPONSE_LAST,
+        ERROR,
+        NOT_FOUND,
+
+        // Synonyms.
+        UNKNOWN = KF_UNKNOWN,
+        OK = KF_OK,
+        KF_RESULT_OK = KF_OK,
+        KF_RESPONSE_OK = KF_OK,
+        Response = KF_OK,
+        // Too few bytes in the reply:
+        KF_RESULT_FORMAT_ERROR = KF_DATA_LENGTH_ERROR,
+        ErrorSize = KF_DATA_LENGTH_ERROR,
+        // A reply with another function code than the one expected:
+        KF_RESULT_REMOTE_ERROR = KF_FUNCTION_CODE_ERROR,
+        ErrorBadResponse = KF_FUNCTION_CODE_ERROR,
+        FINISHED = KF_FINISHED,
+        // The exchange itself failed (no good reply):
+        KF_RESULT_RI_TX_FAIL = TIMEOUT,
+        ErrorCommunications = TIMEOUT,
+        ErrorNak = KF_RESULT_NEGATIVE_ACK,
+        // A plain ack instead of more events:
+        KF_RESPONSE_NOMORE = KF_RESULT_NO
     }
 
     public class ModuleInfoData

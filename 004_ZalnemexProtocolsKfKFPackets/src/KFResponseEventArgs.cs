@@ -1,6 +1,4 @@
 using System;
-using Zalnemex.DAP.System.Comms;
-using Zalnemex.Devices;
 using System.Net;
 using System.Text;
 

@@ -42,7 +42,11 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 			RX_ERROR = 0x04,
 			TX_ERROR = 0x05,
 			INFO = 0x06,
-			NONE = 0x07
+			NONE = 0x07,
+			Error = 0x08,
+			Corrected = 0x09,
+			UserAction = 0x0A,
+			Invalid = 0x0B
 		}
 
 		private const byte ExtendedFormatMask = 0x10;

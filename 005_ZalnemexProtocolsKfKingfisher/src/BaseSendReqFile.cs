@@ -82,7 +82,12 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
       OKAY,
       ERROR,
       CANCELED,
-      FINISHED
+      FINISHED,
+      ReadInProgress = OKAY,
+      ReadError = ERROR,
+      // A transfer its caller stopped (Stop sets the cancel flag).
+      ReadTimedOut = CANCELED,
+      ReadCompleted = FINISHED
     }
   }
 }

@@ -188,6 +188,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
           if (IsProcessing)
           {
             var txBuf = KfUtil.ComposeKfMessage(data, _systemID, _targetRTU, _initRTU, _viaRTU, msgNumber, funcCode);
+            KfUtil.AppendCRC(txBuf);
 
             var responseBuffer = new byte[256];
             bool success = true;

@@ -143,6 +143,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
           byte[] data = _msgToProcess.MsgData;
 
           ret = KfUtil.ComposeKfMessage(data, _systemID, _targetRTU, _initRTU, _viaRTU, msgNumber, funcCode);
+          KfUtil.AppendCRC(ret);
         }
       }
       return ret;

@@ -1,4 +1,3 @@
-using Zalnemex.Protocols.Kf.Kingfisher.KFPackets;
 using Zalnemex.Protocols.Kf.Kingfisher.Modems;
 using Zalnemex.Protocols.Kf.Kingfisher.Tcp;
 using Zalnemex.Protocols.Kf.Kingfisher.Udp;

@@ -4,6 +4,7 @@ using System.IO.Ports;
 using System.Threading;
 
 
+using Zalnemex.Protocols.Kf.Kingfisher.Modems;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 
@@ -64,7 +65,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
             _serPort.WriteTimeout = _timeout;
             try
             {
-                _serPort.Open();
+                ((ModemPort) _serPort).Open();
             }
             catch (Exception)
             {

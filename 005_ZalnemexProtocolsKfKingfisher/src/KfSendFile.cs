@@ -68,11 +68,11 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                 switch (ex.FuncCode)
                 {
                     // next determine the expected return message function codes
-                    case KFFuncCodes.AckSendDataToFile:
+                    case KFFuncCodes.AckSendDataToFileStart:
                     case KFFuncCodes.AckSendDataToFileExtended:
                         // The plain acknowledgement needs at least 4 bytes and the extended one at
                         // least 6. Both are checked before the args' own size check.
-                        if ((reply.Length < 4 && ex.FuncCode == KFFuncCodes.AckSendDataToFile) ||
+                        if ((reply.Length < 4 && ex.FuncCode == KFFuncCodes.AckSendDataToFileStart) ||
                             (reply.Length < 6 && ex.FuncCode == KFFuncCodes.AckSendDataToFileExtended))
                         {
                             ack.KFProtocolResult = KFResult.ErrorSize;

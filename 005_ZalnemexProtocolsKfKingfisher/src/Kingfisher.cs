@@ -99,9 +99,9 @@ namespace Zalnemex.Protocols.Kf.Kingfisher {
         public static byte[] ComposeKfMessage(byte[] msgData, int sysID, int targRTU, int initRTU, int viaRTU,
                                               int msgNumber, KFFuncCodes funcCode) {
             byte[] msg;
-            // Function codes at or above KF2 use a header three bytes longer, which holds the
-            // second byte of each RTU number.
-            bool extended = funcCode >= KFFuncCodes.KF2;
+            // KF2 function codes (below KF2, high bit clear) use a header three bytes longer, which
+            // holds the second byte of each RTU number; KfComm reads replies by the same rule.
+            bool extended = funcCode < KFFuncCodes.KF2;
             if (msgData != null) {
                 if (extended) {
                     // 10 header bytes plus 2 CRC bytes. The short form has 7 header bytes plus 2

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using System.IO;
 using RtuAdmin.App.Framework.Annotations;
 using RtuAdmin.App.IsaGrafCs;
-using RtuAdmin.App.Resources;
 using RtuAdmin.App.Utilities.Backups;
 
 namespace RtuAdmin.App

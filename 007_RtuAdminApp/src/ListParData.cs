@@ -40,6 +40,11 @@ namespace RtuAdmin.App
             _dictVal = dictVal;
         }
 
+        public ListParData(Int32 ParNumber, ListParType ParType, String Name, Int32 InitValue, Dictionary<Int32, String> dictVal, Int32 ParValLow, Int32 ParValHigh)
+            : this(ParNumber, ParType, Name, InitValue, dictVal, ParValLow, ParValHigh, null)
+        {
+        }
+
         public ListParData(Int32 ParNumber, ListParType ParType, String Name, Int32 InitValue, Dictionary<Int32, String> dictVal, Int32 ParValLow, Int32 ParValHigh, String[] dropDownVal)
         {
             _ParNumber = ParNumber;

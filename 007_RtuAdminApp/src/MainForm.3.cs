@@ -10,97 +10,53 @@ using System.Runtime.CompilerServices;
 
 using CG.Animation;
 using GMap.NET;
-using Kuijpers.OutlookGrid;
-using Meridian.IsaGraf;
-using Meridian.IsaGraf.SystemDefinition;
-using Meridian.Common.Assertions;
-using Meridian.VersionControl;
+using OutlookStyleControls;
 using Microsoft.Win32;
 using NDependencyInjection.interfaces;
-using Zalnemex.Instruments.MC30.Firmware;
 using Zalnemex.Protocols.Kf;
 using Zalnemex.Protocols.Kf.Kingfisher;
 using Zalnemex.Protocols.Kf.Kingfisher.Udp;
 using Zalnemex.Protocols.Kf.KFPackets;
-using Zalnemex.Security.RBAC;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
-using Toolbox.PasswordProtection;
 
 using BackupOperations = RtuAdmin.App.Utilities.Backups.BackupOperations;
 
 using ZalnemexColours = Zalnemex.Utilities.Colours;
-using RtuAdmin.App.Backups.Repositories;
-using RtuAdmin.App.Backups;
 using RtuAdmin.App.Capture;
 using RtuAdmin.App.Controllers;
-using RtuAdmin.App.Dnp3;
-using RtuAdmin.App.Doctors;
-using RtuAdmin.App.Downloading.MessageModel;
-using RtuAdmin.App.Dragging;
 using RtuAdmin.App.Excel;
-using RtuAdmin.App.Framework.Events;
 using RtuAdmin.App.Framework.ModelLayer.Help;
 using RtuAdmin.App.Framework.ModelLayer.Models;
-using RtuAdmin.App.Framework.ModelLayer.Models.Factories;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.ProtocolDrivers;
-using RtuAdmin.App.Framework.ProtocolDrivers.Kf.Kingfisher;
 using RtuAdmin.App.Framework.Security;
-using RtuAdmin.App.Framework.UI;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Isagraf;
-using RtuAdmin.App.Isagraf.Modbus;
 using RtuAdmin.App.Isagraf.Views;
-using RtuAdmin.App.IsaGrafCs.Views;
-using RtuAdmin.App.Logging;
-using RtuAdmin.App.Migration.Factory;
 using RtuAdmin.App.Modules;
 using RtuAdmin.App.Properties;
-using RtuAdmin.App.Protocols.Controller;
-using RtuAdmin.App.Protocols.Kingfisher;
 using RtuAdmin.App.ProjectTree;
-using RtuAdmin.App.Revision;
+using RtuAdmin.Revision;
 using RtuAdmin.App.RtuManagement;
 using RtuAdmin.App.Security;
-using RtuAdmin.App.Transfer;
-using RtuAdmin.App.Uploading.Comparing.Equipment;
-using RtuAdmin.App.Uploading.Strategies;
-using RtuAdmin.App.UserMessages;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Utilities.Backups;
 using RtuAdmin.App.Views;
 using RtuAdmin.App.Workspaces;
-using RtuAdmin.Dictionary.Dictionaries;
 using RtuAdmin.Framework;
-using RtuAdmin.Framework.DataChannels;
-using RtuAdmin.Framework.Isagraf;
-using RtuAdmin.Framework.Protocols.Client.Checksums;
+using RtuAdmin.App.Framework.DataChannels;
 using RtuAdmin.Framework.Protocols.SSH;
-using RtuAdmin.Framework.Protocols.Stationmaster;
-using RtuAdmin.Framework.ProtocolDrivers.Kf.Kingfisher.Messages;
-using RtuAdmin.Migration.FileTypes;
 using RtuAdmin.Users;
-using RtuAdmin.Hardcopies;
 
 using SeFTA = RtuAdmin.App.SeFTA;
-using PasswordManager = Toolbox.PasswordProtection.PasswordManager;
 using Point = System.Drawing.Point;
 using SslStreamManager = RtuAdmin.Framework.Protocols.SSH.SslStreamManager;
-using RtuAdmin.App.Protocols.Uploading;
 using RtuAdmin.PortPassThrus;
-using ToolboxProject = RtuAdmin.App.Projects.ToolboxProject;
 using RtuAdmin.App.Framework;
-using RtuAdmin.App.ProtocolDrivers;
 using RtuAdmin.App.Framework.ProtocolDrivers;
-using RtuAdmin.App.PortManagement;
 using RtuAdmin.Dictionary;
 using RtuAdmin.Users.Factories;
-using RtuAdmin.App.Controls;
-using RtuAdmin.App.Protocols.Kingfisher.MC300Sv69;
-using RtuAdmin.Framework.ProtocolDrivers.Kf.Kfm2;
-using RtuAdmin.App.Projects.Views;
-using RtuAdmin.App.Security.Controllers;
 using Navigation = RtuAdmin.App.Views.Navigation;
 
 namespace RtuAdmin.App
@@ -114,11 +70,11 @@ namespace RtuAdmin.App
             UiIsBusy = false;
 
             // Load saved window size and location
-            Size winSize = Settings.Default.WindowSize;
-            Point winLoc = Settings.Default.WindowLocation;
+            Size winSize = Properties.Settings.Default.WindowSize;
+            Point winLoc = Properties.Settings.Default.WindowLocation;
             // The window state is applied whether or not the saved location turns out to be
             // usable.
-            WindowState = Settings.Default.WindowsState;
+            WindowState = Properties.Settings.Default.WindowsState;
 
             // Add EventHandlers to Menu items
 
@@ -423,8 +379,8 @@ namespace RtuAdmin.App
                 return;
 
             // Get defaults
-            var folderName = Settings.Default.MC30FirmwarePath;
-            var serialPort = Settings.Default.MC30SerialPort;
+            var folderName = Properties.Settings.Default.MC30FirmwarePath;
+            var serialPort = Properties.Settings.Default.MC30SerialPort;
             if (string.IsNullOrEmpty(folderName))
             {
                 // With no saved firmware folder, the dialog starts in the user's documents folder.
@@ -439,8 +395,8 @@ namespace RtuAdmin.App
             if (result == DialogResult.OK)
             {
                 // Update the settings
-                Settings.Default.MC30FirmwarePath = form.FirmwareFile;
-                Settings.Default.MC30SerialPort = form.SerialPort;
+                Properties.Settings.Default.MC30FirmwarePath = form.FirmwareFile;
+                Properties.Settings.Default.MC30SerialPort = form.SerialPort;
 
                 //display the simple file transfer dialog
                 const CGAVIFileType flags = CGAVIFileType.CGAI_SLOW_AVI | CGAVIFileType.CGAI_FAST_AVI | CGAVIFileType.CGAI_GIF;

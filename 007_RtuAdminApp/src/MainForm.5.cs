@@ -6,42 +6,30 @@ using System.Reflection;
 using System.Windows.Forms;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
-using RtuAdmin.App.ControlPanel;
-using RtuAdmin.App.EventLogs;
+using RtuAdmin.App.EventLog;
 using RtuAdmin.App.IsaGrafCs;
-using RtuAdmin.App.MapDisplay;
 using RtuAdmin.App.Properties;
-using RtuAdmin.App.ProtocolDriverCtrlLib;
 using RtuAdmin.App.RtuManagement;
-using RtuAdmin.App.RtuManagement.RtuSpecific;
-using RtuAdmin.App.Services;
 using RtuAdmin.App.Uploading;
-using RtuAdmin.App.Users;
-using RtuAdmin.App.Users.Forms;
+using RtuAdmin.Users;
 using RtuAdmin.App.Utilities;
-using RtuAdmin.App.Revision;
-using RtuAdmin.App.Users;
+using RtuAdmin.Revision;
+using RtuAdmin.Users;
 using RtuAdmin.App.Framework.Security.RBAC;
 using System.Linq;
 using System.IO;
 using System.Windows.Forms;
-using Kuijpers.OutlookGrid;
+using OutlookStyleControls;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security.RBAC;
 using Zalnemex.Utilities.Logging;
-using RtuAdmin.App.AuthenticationCtrl;
-using RtuAdmin.App.ControlPanel;
 using RtuAdmin.App.Downloading;
-using RtuAdmin.App.EventLogs;
+using RtuAdmin.App.EventLog;
 using RtuAdmin.App.IsaGrafCs;
-using RtuAdmin.App.MapDisplay;
 using RtuAdmin.App.ProjectTree;
-using RtuAdmin.App.ProtocolDriverCtrlLib;
 using RtuAdmin.App.RtuManagement;
-using RtuAdmin.App.RtuManagement.RtuSpecific;
-using RtuAdmin.App.Services;
 using RtuAdmin.App.Uploading;
-using RtuAdmin.App.Users;
+using RtuAdmin.Users;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.Dictionary;
 
@@ -53,9 +41,6 @@ namespace RtuAdmin.App
 	public partial class MainForm : Form, IMainView, IOwningWindow, IRtuLoader, IProjectStateListener, IChangeListener<IProject, LoadState>, IChangeListener<IProject, BusyStateId>,
 		IDisplayer, IChangeListener<IAccessControl>, IChangeListener<IProject>, IChangeListener<ICurrentProjectService>
 	{
-		/// <summary>delegate for the open project.</summary>
-		private delegate void OpenProjectDelegate(string path, bool isProjectBasedRun, bool isStarting);
-
 		/// <summary>Event fires when current RTU is communicating.</summary>
 		public event EventHandler<CommunicatingToRTUEventArgs> CommToRTUChanged
 		{
@@ -396,7 +381,7 @@ namespace RtuAdmin.App
 					_delegateOpenProj = Presenter.OpenProject;
 					// BeginInvoke queues the open so it runs after the drop handler returns, and
 					// the drag source is not held for the whole load.
-					BeginInvoke(_delegateOpenProj, path, false, false);
+					BeginInvoke(_delegateOpenProj, path, null, false);
 					Activate();
 				}
 			}

@@ -12,24 +12,14 @@ using IxvoRio.NWorkflow;
 using RtuAdmin.App.Capture;
 using RtuAdmin.App.Commands;
 using RtuAdmin.App.Controllers;
-using RtuAdmin.App.DevicePorts;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Annotations;
 using RtuAdmin.App.Framework.Binding;
-using RtuAdmin.App.Framework.ConfigurationData;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.DotNetInterop;
-using RtuAdmin.App.Framework.DownloadingData;
-using RtuAdmin.App.Framework.Messaging;
 using RtuAdmin.App.Framework.ModelLayer;
-using RtuAdmin.App.Framework.ModelLayer.Base;
-using RtuAdmin.App.Framework.ModelLayer.Db;
 using RtuAdmin.App.Framework.ModelLayer.Help;
-using RtuAdmin.App.Framework.ModelLayer.IdentityBasedSecurity;
-using RtuAdmin.App.Framework.ModelLayer.Navigation;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
-using RtuAdmin.App.Framework.ModelLayer.Repositories.TabularData;
-using RtuAdmin.App.Framework.ProjectCloning;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Synchronisation;
@@ -43,8 +33,7 @@ using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Utilities.Backups;
 using RtuAdmin.App.Workspaces;
-using RtuAdmin.Framework.DataChannels;
-using Zalnemex.Protocols.Kf.Events;
+using RtuAdmin.App.Framework.DataChannels;
 using Zalnemex.Protocols.Kf.Kingfisher;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
@@ -88,132 +77,11 @@ namespace RtuAdmin.App
         private UserControl _workspace;
         private bool _updateMenusQueued;
         private readonly object _syncRoot = new object();
+        private EventHandler<CommunicatingToRTUEventArgs> jb;
         private ShowConnectionSettingsController _showConnectionSettingsController;
 
-        private Panel MainFormModeName;
-        private System.Windows.Forms.Timer ProgressBarTimer;
-        private ToolStripLabel TBStatusLabel;
-        private ToolStripProgressBar TBStatusProgress;
-        private ToolStripSeparator TBStatusSplitter1;
-        private ToolStripSeparator TBStatusSplitter2;
-        private ToolStripMenuItem aboutMenuItem;
-        private ToolStripMenuItem advancedMenuItem;
-        private ToolStripMenuItem buildMenuItem;
-        private ToolStripButton buildToolbarButton;
-        private ToolStripMenuItem closeMenuItem;
         private System.ComponentModel.IContainer components;
-        private ToolStripMenuItem configDownloadMenuItem;
-        private ToolStripMenuItem configDownloadToolbarItem;
-        private ToolStripMenuItem configLogicAndProjectMenuItem;
-        private ToolStripMenuItem configLogicAndProjectToolbarItem;
-        private ToolStripMenuItem configLogicDownloadMenuItem;
-        private ToolStripMenuItem configLogicDownloadToolbarItem;
-        private ToolStripMenuItem configurationToolStripMenuItem;
-        private ToolStripMenuItem connectionMenuItem;
-        private ToolStripMenuItem contentsMenuItem;
-        private ToolStripMenuItem copyMenuItem;
-        private ToolStripMenuItem cutMenuItem;
-        private ToolStripMenuItem deleteMenuItem;
-        private ToolStripMenuItem discoveryMenuItem;
-        private ToolStripButton discoveryToolStripButton;
-        private ToolStripMenuItem downloadMC30FirmwareToolStripMenuItem;
-        private ToolStripMenuItem downloadMenuItem;
-        private ToolStripDropDownButton downloadToolbarButton;
-        private ToolStripButton duplicateToolbarButton;
-        private ToolStripMenuItem editToolStripMenuItem;
-        internal ToolStripMenuItem exitMenuItem;
-        private ToolStripMenuItem exportMenuItem;
-        internal ToolStripMenuItem fileToolStripMenuItem;
-        private ToolStripMenuItem firmwareDownloadMenuItem;
-        private ToolStripMenuItem firmwareDownloadToolbarItem;
-        private ToolStripMenuItem fromExcelMenuItem;
-        private ToolStripMenuItem groupToolbarItem;
         public HelpProvider helpProvider;
-        private ToolStripMenuItem helpStripMenuItem;
-        private ToolStripButton helpToolbarButton;
-        private ToolStripMenuItem importMenuItem;
-        private ToolStripButton isagrafToolbarButton;
-        private ToolStripMenuItem isagraphMenuItem;
-        private ToolStripMenuItem logicDownloadMenuItem;
-        private ToolStripMenuItem logicDownloadToolbarItem;
-        private MenuStrip menuStrip1;
-        private ToolStripMenuItem mirrorMenuItem;
-        private ToolStripButton mirrortoolStripButton;
-        private ToolStripMenuItem moduleToolbarItem;
-        private ToolStripMenuItem newGroupMenuItem;
-        private ToolStripMenuItem newMenuItem;
-        private ToolStripMenuItem newModuleMenuItem;
-        private ToolStripMenuItem newProjectMenuItem;
-        private ToolStripMenuItem newRoleToolStripMenuItem;
-        private ToolStripMenuItem newRtuMenuItem;
-        private ToolStripDropDownButton newToolbarButton;
-        private ToolStripMenuItem newUserToolStripMenuItem;
-        private ToolStripMenuItem newVariableMenuItem;
-        private ToolStripMenuItem newVariablesToolbarItem;
-        private ToolStripLabel onlineLabel;
-        private ToolStripMenuItem openMenuItem;
-        private ToolStripButton openToolbarButton;
-        private ToolStripMenuItem pasteMenuItem;
-        private ToolStripMenuItem projectToolbarItem;
-        private ToolStripMenuItem propertiesMenuItem;
-        private ToolStripMenuItem propertiesMenuItem2;
-        private ToolStripMenuItem recentProjectsMenuItem;
-        private ToolStripLabel redundStripLabel;
-        private ToolStripSeparator redundStripSeparator;
-        private ToolStripSeparator redundancySeparator;
-        private ToolStripButton redundancyToolbarButton;
-        private ToolStripMenuItem renameMenuItem;
-        private ToolStripMenuItem restartMenuItem;
-        private ToolStripMenuItem rtuToolbarItem;
-        private ToolStripMenuItem saveAsMenuItem;
-        private ToolStripMenuItem saveMenuItem;
-        private ToolStripButton saveToolbarButton;
-        private ToolStripMenuItem serviceReportToolStripMenuItem;
-        private ToolStripMenuItem showLogFilesToolStripMenuItem;
-        private SplitContainer splitContainer1;
-        private ToolStrip statusBarToolStrip;
-        private ToolStripMenuItem statusMenuItem;
-        private ToolStripButton statusToolbarButton;
-        private ToolStripMenuItem switchMenuItem;
-        private Label titleLabel;
-        private ToolStripMenuItem toEmailMenuItem;
-        private ToolStripMenuItem toExcelMenuItem;
-        private ToolStripMenuItem toFileMenuItem;
-        private ToolStripMenuItem toggleDevMenuItem;
-        private ToolStripMenuItem toggleMaintenanceMenuItem;
-        private ToolStrip toolStrip1;
-        private ToolStripSeparator toolStripSeparator10;
-        private ToolStripSeparator toolStripSeparator11;
-        private ToolStripSeparator toolStripSeparator12;
-        private ToolStripSeparator toolStripSeparator13;
-        private ToolStripSeparator toolStripSeparator14;
-        private ToolStripSeparator toolStripSeparator15;
-        private ToolStripSeparator toolStripSeparator16;
-        private ToolStripSeparator toolStripSeparator17;
-        private ToolStripSeparator toolStripSeparator2;
-        private ToolStripSeparator toolStripSeparator20;
-        private ToolStripSeparator toolStripSeparator3;
-        private ToolStripSeparator toolStripSeparator4;
-        private ToolStripSeparator toolStripSeparator5;
-        private ToolStripSeparator toolStripSeparator6;
-        private ToolStripSeparator toolStripSeparator7;
-        private ToolStripSeparator toolStripSeparator8;
-        private ToolStripSeparator toolStripSeparator9;
-        private ToolStripMenuItem toolsMenuItem;
-        private ImageList treeNodeImageList;
-        private TreeView treeView1;
-        private ToolStripMenuItem uploadMenuItem;
-        private WunderButton wunderCapture;
-        private WunderButton wunderDictionary;
-        private WunderButton wunderEventLog;
-        private WunderButton wunderMap;
-        private WunderButton wunderProjects;
-        private ToolStripMenuItem fTAToolStripMenuItem;
-        private ToolStripMenuItem addFTAToolBarItem;
-        private ToolStripSplitButton connectionToolbarSplitButton;
-        private ToolStripButton connectionToolbarButton;
-        private ErrorProvider errorProvider;
-        private ToolStripMenuItem buildAndExportToolStripMenuItem;
 
         public MainForm(bool testMode, ICurrentContextService contextService, IChangedBroadcaster<ILifecycleScope> lifecycle, IClock clock)
         {
@@ -267,6 +135,99 @@ namespace RtuAdmin.App
         }
 
         public MainFormPresenter Presenter { get; private set; }
+
+        /// <summary>
+        /// Enables the menus and toolbar buttons for the selected node, the open project and the
+        /// current RTU. Runs on the UI thread, queued by SetMenus.
+        /// </summary>
+        private void UpdateMenus()
+        {
+            lock (_syncRoot)
+            {
+                _updateMenusQueued = false;
+            }
+
+            ToolboxProject project = Presenter.CurrentProject;
+            Rtu rtu = Presenter.CurrentRtu;
+            TBTreeNode node = CurrentNode;
+            var states = GetMenuStates(node == null ? (NavTreeNodeType?) null : node.Data.NodeType, project != null,
+                rtu != null && rtu.LoadState == LoadState.Loaded, ToolboxApplication.ReadOnly, CommunicatingToRTU,
+                Presenter.CopyCutItem != null, node != null && !node.NoPropertiesDialog);
+            bool mayEdit = project != null && Presenter.CurrentProjectAccessControlService.HasPermission(PermissionID.EditConfiguration);
+
+            newGroupMenuItem.Enabled = groupToolbarItem.Enabled = states.NewGroup && mayEdit;
+            newRtuMenuItem.Enabled = rtuToolbarItem.Enabled = states.NewRtu && mayEdit;
+            newModuleMenuItem.Enabled = moduleToolbarItem.Enabled = states.NewModule && mayEdit && !rtu.IsFull();
+            newVariableMenuItem.Enabled = newVariablesToolbarItem.Enabled = states.NewVariable && mayEdit;
+            closeMenuItem.Enabled = states.Close;
+            UpdateSaveMenuItems();
+            copyMenuItem.Enabled = cutMenuItem.Enabled = states.CopyCut;
+            pasteMenuItem.Enabled = states.Paste && mayEdit;
+            deleteMenuItem.Enabled = states.Delete && mayEdit;
+            renameMenuItem.Enabled = states.Rename && mayEdit;
+            propertiesMenuItem.Enabled = propertiesMenuItem2.Enabled = states.Properties;
+            toFileMenuItem.Enabled = toEmailMenuItem.Enabled = states.Export;
+            toExcelMenuItem.Enabled = states.RtuTools;
+            fromExcelMenuItem.Enabled = states.RtuTools && mayEdit;
+            statusMenuItem.Enabled = statusToolbarButton.Enabled = states.RtuComms;
+            restartMenuItem.Enabled = states.RtuComms;
+            uploadMenuItem.Enabled = states.RtuComms;
+            bool redundant = states.RtuTools && rtu.HasRedundancy;
+            switchMenuItem.Enabled = redundancyToolbarButton.Enabled = redundant;
+            mirrorMenuItem.Enabled = mirrortoolStripButton.Enabled = redundant && mayEdit;
+            duplicateToolbarButton.Enabled = redundant && mayEdit && !rtu.IsMirrored;
+        }
+
+        /// <summary>
+        /// The menu rules: which groups of menu items apply to the selected node. A read-only
+        /// application (maintenance mode, or busy) creates, pastes, deletes and renames nothing, and
+        /// nothing talks to an RTU while another exchange is running.
+        /// </summary>
+        public static MenuStates GetMenuStates(NavTreeNodeType? nodeType, bool projectOpen, bool rtuLoaded, bool readOnly,
+            bool communicating, bool haveCopiedItem, bool nodeHasProperties)
+        {
+            bool inProject = projectOpen && nodeType.HasValue && nodeType != NavTreeNodeType.Root && nodeType != NavTreeNodeType.Backups;
+            bool projectOrGroup = inProject && (nodeType == NavTreeNodeType.Project || nodeType == NavTreeNodeType.Group);
+            bool rtuNode = inProject && nodeType == NavTreeNodeType.RTU && rtuLoaded;
+            var states = new MenuStates
+            {
+                NewGroup = !readOnly && inProject && nodeType == NavTreeNodeType.Project,
+                NewRtu = !readOnly && projectOrGroup,
+                NewModule = !readOnly && rtuNode,
+                NewVariable = !readOnly && rtuNode,
+                Close = projectOpen,
+                CopyCut = rtuNode,
+                Paste = !readOnly && projectOrGroup && haveCopiedItem,
+                Delete = !readOnly && inProject && (nodeType == NavTreeNodeType.Group || rtuNode || nodeType == NavTreeNodeType.User ||
+                                                    nodeType == NavTreeNodeType.Role || nodeType == NavTreeNodeType.SeFTA),
+                Rename = !readOnly && (projectOrGroup || rtuNode),
+                Properties = inProject && nodeHasProperties,
+                Export = inProject,
+                RtuTools = rtuNode,
+                RtuComms = rtuNode && !communicating
+            };
+            return states;
+        }
+
+        /// <summary>
+        /// Which groups of menu items are enabled.
+        /// </summary>
+        public struct MenuStates
+        {
+            public bool NewGroup;
+            public bool NewRtu;
+            public bool NewModule;
+            public bool NewVariable;
+            public bool Close;
+            public bool CopyCut;
+            public bool Paste;
+            public bool Delete;
+            public bool Rename;
+            public bool Properties;
+            public bool Export;
+            public bool RtuTools;
+            public bool RtuComms;
+        }
 
         public TBTreeNode CurrentNode
         {

@@ -8,7 +8,6 @@ using System.Drawing.Drawing2D;
 
 using RtuAdmin.App.IoScaling;
 using RtuAdmin.App.Utilities;
-using RtuAdmin.Framework.Utilities;
 using RtuAdmin.App.Properties;
 
 namespace RtuAdmin.App
@@ -940,6 +939,37 @@ namespace RtuAdmin.App
         public string Output;
         public string Unit;
         public int DecimalPlaces = 2;
+
+        public ChartSettings(string name, string unit, double initValue, int lowVal, int highVal, ParAlgorithm algorithm, bool isOutput, int decimals)
+        {
+            Name = name;
+            Unit = unit;
+            InitValue = initValue;
+            LowVal = lowVal;
+            HighVal = highVal;
+            Algorithm = algorithm;
+            IsOutput = isOutput;
+            NumDecimals = decimals;
+            DecimalPlaces = decimals;
+        }
+
+        public ChartSettings(string name, string unit, double initValue, int lowVal, int highVal, ParAlgorithm algorithm, bool isOutput, int decimals, double changeThreshold)
+            : this(name, unit, initValue, lowVal, highVal, algorithm, isOutput, decimals)
+        {
+            ChangeThreshold = changeThreshold;
+        }
+
+        /// <summary>
+        /// The extra range (for example 4 to 20 mA) is shown beside the percentage.
+        /// </summary>
+        public ChartSettings(string name, string unit, double initValue, int lowVal, int highVal, ParAlgorithm algorithm, bool isOutput, int decimals, double extraLow, double extraHigh, string extraUnit)
+            : this(name, unit, initValue, lowVal, highVal, algorithm, isOutput, decimals)
+        {
+            HasExtra = true;
+            ExtraLow = extraLow;
+            ExtraHigh = extraHigh;
+            Output = extraUnit;
+        }
     }
 
     #endregion

@@ -15,7 +15,6 @@ using Zalnemex.Protocols.Kf.KFPackets;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 using RtuAdmin.App.Commands;
-using RtuAdmin.App.Delegates;
 using RtuAdmin.App.Download;
 using RtuAdmin.App.Downloading;
 using RtuAdmin.App.EventLog;
@@ -32,11 +31,9 @@ using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Framework.Synchronisation;
 using RtuAdmin.App.Framework.Views;
-using RtuAdmin.App.IPAddressControlLib;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Modules;
-using RtuAdmin.App.Modules.MxIo;
 using RtuAdmin.App.Ports;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.ProjectTree;
@@ -1459,7 +1456,7 @@ namespace RtuAdmin.App
             return ok;
         }
 
-        void IListener<LoadState>.OnChange(LoadState state)
+        void IChangeListener<LoadState>.OnChange(LoadState state)
         {
             ((IListener<LoadState>) Project).OnChange(state);
         }

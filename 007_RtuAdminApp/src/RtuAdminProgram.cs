@@ -3,6 +3,7 @@ using System.Threading;
 using System.Windows.Forms;
 using NLog;
 using Zalnemex.Utilities.Logging;
+using ILogger = Zalnemex.Utilities.Logging.ILogger;
 using RtuAdmin.App.Framework.Exceptions;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.Revision;

@@ -7,7 +7,6 @@ using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Models;
-using RtuAdmin.App.Framework.Properties;
 using RtuAdmin.App.Framework.ProtocolDrivers;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Framework.Views;

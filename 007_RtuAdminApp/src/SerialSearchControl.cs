@@ -3,8 +3,6 @@ using Zalnemex.Utilities.Logging;
 using RtuAdmin.Framework.Protocols.KfZalnemex;
 using Zalnemex.Protocols.Kf.KFPackets;
 using Zalnemex.Protocols.Kf.Kingfisher;
-using RtuAdmin.App.Protocols.Kingfisher;
-using RtuAdmin.App.Utilities.Modem;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

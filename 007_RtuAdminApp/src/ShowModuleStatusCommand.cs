@@ -13,7 +13,6 @@ using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Workflows;
 using RtuAdmin.App.Modules;
-using RtuAdmin.App.Protocols.ProtocolDrivers.CP30.Workflows.DependencyInjection.DisplayingModuleInfo;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Views;
 

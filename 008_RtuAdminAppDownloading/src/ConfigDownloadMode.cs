@@ -9,6 +9,18 @@ namespace RtuAdmin.App.Downloading
         Logic,
         Configandlogic,
         Configlogicproject,
-        Files
+        Files,
+
+        // Other names for the modes above. The value indexes the mode names written to info.txt,
+        // so each stays one of the five.
+        ConfigMinimum = Config,
+        ConfigOnly = Config,
+        LogicOnly = Logic,
+        ISaGRAF = Logic,
+        ConfigMinimumLogic = Configandlogic,
+        All = Configandlogic,
+        CpSecurityConfig = Configandlogic,
+        ConfigMinimumLogicProject = Configlogicproject,
+        Project = Configlogicproject
     }
 }

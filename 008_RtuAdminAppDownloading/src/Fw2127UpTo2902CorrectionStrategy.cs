@@ -96,7 +96,7 @@ namespace RtuAdmin.App.Downloading
             // The resource name depends on the assembly default namespace and the Assets folder;
             // renaming either breaks the lookup.
             var assemblyResource = string.Format("RtuAdmin.App.Downloading.Assets.{0}", replacementFilename);
-            var file = new EmbeddedResourceFile(GetType().Assembly, assemblyResource);
+            var file = new EmbeddedResourceFile(GetType().Assembly, assemblyResource, replacementFilename);
             return new ReplaceTarFileStrategy(targetFilename, file.ReadAllBytes());
         }
     }

@@ -1,5 +1,5 @@
 using IxvoRio.NWorkflow;
-using IxvoRio.NWorkflow.Interfaces;
+using NDependencyInjection.interfaces;
 using Zalnemex.Utilities.Logging;
 using RtuAdmin.App.Downloading.Workflows;
 using RtuAdmin.App.Downloading.Workflows.Updater;

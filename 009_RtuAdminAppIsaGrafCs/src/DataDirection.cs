@@ -8,5 +8,9 @@ namespace RtuAdmin.App.IsaGrafCs
         INPUTDIRECTION = 1,
         OUTPUTDIRECTION = 2,
         INTERNALDIRECTION = 3,
+        Unspecified = 0,
+        Input = INPUTDIRECTION,
+        Output = OUTPUTDIRECTION,
+        Both = INTERNALDIRECTION,
     }
 }

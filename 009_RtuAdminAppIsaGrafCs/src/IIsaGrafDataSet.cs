@@ -80,7 +80,7 @@ namespace RtuAdmin.App.IsaGrafCs
         int IoPoint_D { get; }
         int IoPoint_R { get; }
         IsaGrafDimension Dimensions { get; }
-        Zalnemex.Utilities.IDisplayer Displayer { get; set; }
+        global::Zalnemex.Utilities.IDisplayer Displayer { get; set; }
         RtuAdmin.App.Framework.Security.IReentrantScope WhitelistScope { get; }
         System.Collections.Generic.Dictionary<int, int> RefInstanceChanges { get; set; }
 

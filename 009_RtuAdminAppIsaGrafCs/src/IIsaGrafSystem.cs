@@ -38,6 +38,14 @@ namespace RtuAdmin.App.IsaGrafCs
         RTU,
         ISAPROJECT,
         CONFIG,
-        RES
+        RES,
+        RootFolder = TBPROJECT,
+        ProjectPath = TBPROJECT,
+        RtuTempPath = ISAGRAF,
+        RtuFiles = RTU,
+        RtuProject = RTU,
+        RtuPath = ISAPROJECT,
+        PdxFiles = ISAPROJECT,
+        ProjectFolder = ISAPROJECT
     }
 }

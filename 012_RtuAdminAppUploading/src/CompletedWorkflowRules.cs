@@ -2,7 +2,6 @@ using System;
 using NDependencyInjection.interfaces;
 using IxvoRio.NWorkflow;
 using IxvoRio.NWorkflow.Steps;
-using IxvoRio.NWorkflow.WorkflowRules;
 using RtuAdmin.App.Framework;
 
 namespace RtuAdmin.App.Uploading

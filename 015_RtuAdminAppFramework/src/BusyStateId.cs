@@ -9,6 +9,8 @@ namespace RtuAdmin.App.Framework
     {
         Unknown,
         Idle,
-        Busy
+        Busy,
+        Downloading,
+        Saving
     }
 }

@@ -7,6 +7,8 @@ namespace RtuAdmin.App.Framework
     {
         Unknown,
         TCP,
-        UDP
+        UDP,
+        Tcp = TCP,
+        Udp = UDP
     }
 }

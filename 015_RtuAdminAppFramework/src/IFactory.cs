@@ -3,7 +3,7 @@ namespace RtuAdmin.App.Framework
     /// <summary>
     /// Creates an instance, with an optional parameter that defaults to null.
     /// </summary>
-    public interface IFactory<T>
+    public interface IFactory<out T>
     {
         T Create(object param = null);
     }

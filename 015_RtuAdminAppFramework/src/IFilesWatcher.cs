@@ -1,6 +1,5 @@
 using NWorkflow = IxvoRio.NWorkflow;
 using RtuAdmin.App.Framework.ModelLayer;
-using RtuAdmin.App.Framework.Repositories.FromXml;
 using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.App.Framework

@@ -3,10 +3,9 @@ using NWorkflow = IxvoRio.NWorkflow;
 namespace RtuAdmin.App.Framework
 {
     /// <summary>
-    /// Receives each new state value.
+    /// Receives each new state value; the same listener as IChangeListener.
     /// </summary>
-    public interface IListener<in T>
+    public interface IListener<in T> : RtuAdmin.App.Utilities.IChangeListener<T>
     {
-        void OnChange(T state);
     }
 }

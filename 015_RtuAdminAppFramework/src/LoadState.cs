@@ -8,6 +8,21 @@ namespace RtuAdmin.App.Framework
         NotLoaded,
         Loading,
         Loaded,
-        LoadFailed
+        LoadFailed,
+        Unloaded = NotLoaded,
+        neverInitialised = NotLoaded,
+        Closed = NotLoaded,
+        beganLoading = Loading,
+        LoadSucceeded = Loaded,
+        fullyLoaded = Loaded,
+        Open = Loaded,
+        Failed = LoadFailed,
+        fillError = LoadFailed,
+        Error = LoadFailed,
+        Queued = 4,
+        Offline = 5,
+        Online = 6,
+        Warning = 7,
+        Green = 8
     }
 }

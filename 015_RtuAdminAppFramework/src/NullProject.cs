@@ -140,7 +140,7 @@ namespace RtuAdmin.App.Framework
         /// <summary>
         /// Load state changes are ignored.
         /// </summary>
-        void IListener<LoadState>.OnChange(LoadState state)
+        void RtuAdmin.App.Utilities.IChangeListener<LoadState>.OnChange(LoadState state)
         {
         }
     }

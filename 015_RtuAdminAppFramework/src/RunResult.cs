@@ -7,6 +7,9 @@ namespace RtuAdmin.App.Framework
     {
         Unknown = 0,
         Cancelled = 1,
-        Succeeded = 2
+        Succeeded = 2,
+        Apply = Succeeded,
+        Close = Cancelled,
+        Invalid = 3
     }
 }

@@ -7,6 +7,8 @@ namespace RtuAdmin.App.Framework
     {
         Unknown = 0,
         Running = 1,
-        Closed = 2
+        Closed = 2,
+        Stopped = Closed,
+        Starting = 3
     }
 }

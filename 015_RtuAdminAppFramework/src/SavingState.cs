@@ -8,6 +8,10 @@ namespace RtuAdmin.App.Framework
         Unknown = 0,
         Idle = 1,
         Saving = 2,
-        CancelledOrError = 3
+        CancelledOrError = 3,
+        NotSaving = Idle,
+        Cancelled = CancelledOrError,
+        Error = CancelledOrError,
+        InSequence = 4
     }
 }

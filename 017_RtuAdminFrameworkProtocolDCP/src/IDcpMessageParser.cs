@@ -1,4 +1,4 @@
-namespace RtuAdmin.Framework.Protocol.Dcp
+namespace RtuAdmin.Framework.Protocol.DCP
 {
     /// <summary>
     /// Parses a DCP reply from text or bytes and reads its fields in order through Get.

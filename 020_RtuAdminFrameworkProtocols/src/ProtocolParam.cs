@@ -11,7 +11,7 @@ namespace RtuAdmin.Framework.Protocols
         /// <param name="paramName">Param name string</param>
         /// <param name="defaultValue">Param default value</param>
         /// <param name="description">Param description string</param>
-        public ProtocolParam(string paramName, object defaultValue, string description)
+        public ProtocolParam(string paramName, object defaultValue, string description = "")
         {
             ParamName = paramName;
             DefaultValue = defaultValue;

@@ -7,7 +7,7 @@ namespace RtuAdmin.Framework.Protocols.SSH
     using App.Framework.DataChannels.TransactionChannels.DataLink;
     using App.Framework.Transactions;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// Connection transactions for the SSH driver; connect and test are queued on the transactions

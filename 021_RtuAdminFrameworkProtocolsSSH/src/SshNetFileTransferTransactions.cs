@@ -9,7 +9,8 @@ namespace RtuAdmin.Framework.Protocols.SSH
     using App.Framework.Transactions;
     using NLog;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
+    using ILogger = global::Zalnemex.Utilities.Logging.ILogger;
 
     /// <summary>
     /// File transfers for the SSH driver; each read or send becomes one queued transaction on the

@@ -7,7 +7,7 @@ namespace RtuAdmin.Framework.Protocols.SSH
     using App.Framework.DataChannels.TransactionChannels.SystemOperations;
     using App.Framework.ModelLayer;
     using NDependencyInjection.interfaces;
-    using Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
 
     /// <summary>
     /// Registers the SSH transaction channels with a one-at-a-time queue, so commands and transfers

@@ -5,8 +5,8 @@ namespace RtuAdmin.Framework.Protocols.SSH
     using App.Framework.DataChannels.TransactionChannels.SystemOperations;
     using App.Framework.ModelLayer;
     using NDependencyInjection.interfaces;
-    using Zalnemex.Protocols.Kf.Kingfisher;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// Creates an SSH driver channel for one device; each Create builds a fresh component tree

@@ -7,7 +7,7 @@ namespace RtuAdmin.Framework.Protocols.SSH
     using App.Framework.ModelLayer;
     using App.Framework.Security;
     using App.Framework.Security.Policy;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Renci.SshNet;
 
     public class SshNetSessionManager : ISshNetSessionManager

@@ -7,7 +7,7 @@ namespace RtuAdmin.Framework.Protocols.SSH
     using App.Framework.DataChannels.TransactionChannels.SystemOperations;
     using App.Framework.ModelLayer;
     using App.Framework.Transactions;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// Decorator for system operations: commands, lockdown and updater start run over SSH, device

@@ -58,7 +58,7 @@ namespace IxvoRio.NWorkflow.Steps
             // Must come after StepRuleProgress is set, because the monitor is built around that
             // object.
             Progress = new StepProgressMonitor(StepRuleProgress, workflowRunner, this, StepRuleProgress.ProgressAvailable, _logger);
-            _timer = new IxvoRio.NWorkflow.DotNetInterop.Timer(new Timer());
+            _timer = workflowRunner.TimerFactory.Create(name);
             _timer.AutoReset = false;
             _timer.Elapsed += OnStepTimeout;
             // Non-repeating on purpose: each tick restarts it under the lock, so ticks never

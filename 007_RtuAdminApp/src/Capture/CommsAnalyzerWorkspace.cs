@@ -7,6 +7,7 @@ using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Ports;
 using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.Properties;
+using Settings = RtuAdmin.App.Properties.Settings;
 using RtuAdmin.App.Utilities;
 using Zalnemex.Protocols.Kf.Kingfisher;
 using Zalnemex.Protocols.Kf.KFPackets;

@@ -23,8 +23,6 @@ using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Workflows;
 using RtuAdmin.App.Protocols;
-using RtuAdmin.App.Protocols.ProtocolDrivers.CP30.Workflows.DependencyInjection;
-using RtuAdmin.App.Protocols.ProtocolDrivers.CP30.Workflows.DependencyInjection.MergePolicyRtu;
 using RtuAdmin.App.Uploading;
 
 

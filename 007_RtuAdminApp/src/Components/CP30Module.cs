@@ -10,12 +10,12 @@ namespace RtuAdmin.App.Components
 	public class Cp30Module : ProcessorModule
 	{
         #region Fields
-        private readonly Zalnemex.Utilities.Logging.ILogger _logger;
+        private readonly global::Zalnemex.Utilities.Logging.ILogger _logger;
         #endregion
 	
 	    #region Constructor
         public Cp30Module(ToolboxProject project, DataRow devRow, Modules.ModuleCollection modules,
-            Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
+            global::Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
             RtuAdmin.App.Framework.LegacyInterop.ILegacyEntitiesInterop legacyInterop)
             : base(project, devRow, modules, logger, model, legacyInterop)
 		{
@@ -23,7 +23,7 @@ namespace RtuAdmin.App.Components
 		}
 
         public Cp30Module(ToolboxProject project, DataRow devRow, Modules.ModuleCollection modules, int rtuid,
-            Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
+            global::Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
             RtuAdmin.App.Framework.LegacyInterop.ILegacyEntitiesInterop legacyInterop)
             : base(project, devRow, modules, rtuid, logger, model, legacyInterop)
 		{

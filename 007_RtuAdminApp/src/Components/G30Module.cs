@@ -9,7 +9,7 @@ namespace RtuAdmin.App.Components
     public class G30Module : ProcessorModule
 	{
 	    #region Fields
-        private readonly Zalnemex.Utilities.Logging.ILogger _logger;
+        private readonly global::Zalnemex.Utilities.Logging.ILogger _logger;
         #endregion
 
 
@@ -18,7 +18,7 @@ namespace RtuAdmin.App.Components
         /// The logger is kept here as well as being handed to the base, so this class can log
         /// through its own field.
         /// </summary>
-        public G30Module(ToolboxProject project, DataRow devRow, Modules.ModuleCollection modules, Zalnemex.Utilities.Logging.ILogger logger,
+        public G30Module(ToolboxProject project, DataRow devRow, Modules.ModuleCollection modules, global::Zalnemex.Utilities.Logging.ILogger logger,
             RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
             RtuAdmin.App.Framework.LegacyInterop.ILegacyEntitiesInterop legacyInterop)
             : base(project, devRow, modules, logger, model, legacyInterop)
@@ -27,7 +27,7 @@ namespace RtuAdmin.App.Components
 		}
 
         public G30Module(ToolboxProject project, DataRow devRow, Modules.ModuleCollection modules, int rtuid,
-            Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
+            global::Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
             RtuAdmin.App.Framework.LegacyInterop.ILegacyEntitiesInterop legacyInterop)
             : base(project, devRow, modules, rtuid, logger, model, legacyInterop)
 		{

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.ComponentModel;
-using System.Diagnostics.NetworkInformation;
 using System.Drawing;
 using System.Net.Sockets;
 using System.Windows.Forms;

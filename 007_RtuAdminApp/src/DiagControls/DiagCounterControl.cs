@@ -4,8 +4,8 @@ namespace RtuAdmin.App.DiagControls
 	using System.ComponentModel;
 	using System.Drawing;
 	using System.Windows.Forms;
-	using Zalnemex.Protocols.Kf.Kingfisher;
-	using Zalnemex.Protocols.Kf.KFPackets;
+	using global::Zalnemex.Protocols.Kf.Kingfisher;
+	using global::Zalnemex.Protocols.Kf.KFPackets;
 
         public class DiagCounterControl : UserControl
         {

@@ -7,8 +7,8 @@ namespace RtuAdmin.App.DiagControls
     using Framework;
     using Framework.ModelLayer;
     using Modules;
-    using Zalnemex.Protocols.Kf.Kingfisher;
-    using Zalnemex.Protocols.Kf.KFPackets;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Protocols.Kf.KFPackets;
 
     #endregion
 

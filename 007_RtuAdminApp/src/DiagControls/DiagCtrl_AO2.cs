@@ -207,7 +207,7 @@ namespace RtuAdmin.App.DiagControls
       this.groupBox2 = new System.Windows.Forms.GroupBox();
       this.label1 = new System.Windows.Forms.Label();
       this.groupBox3 = new System.Windows.Forms.GroupBox();
-      this.paramChart1 = new RtuAdmin.App.DiagControls.ParamChart();
+      this.paramChart1 = new RtuAdmin.App.ParamChart();
       this.commTimer = new System.Windows.Forms.Timer(this.components);
       this.screenTimer = new System.Windows.Forms.Timer(this.components);
       this.tabControl1 = new System.Windows.Forms.TabControl();

@@ -227,8 +227,8 @@ namespace RtuAdmin.App.DiagControls
     {
       this.components = new System.ComponentModel.Container();
       this.groupBox4 = new System.Windows.Forms.GroupBox();
-      this.parListDI1_8 = new RtuAdmin.App.DiagControls.ParamList();
-      this.parListDI9_16 = new RtuAdmin.App.DiagControls.ParamList();
+      this.parListDI1_8 = new RtuAdmin.App.ParamList();
+      this.parListDI9_16 = new RtuAdmin.App.ParamList();
       this.label1 = new System.Windows.Forms.Label();
       this.groupBox3 = new System.Windows.Forms.GroupBox();
       this.commTimer = new System.Windows.Forms.Timer(this.components);

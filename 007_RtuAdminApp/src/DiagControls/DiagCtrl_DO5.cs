@@ -42,7 +42,7 @@ namespace RtuAdmin.App.DiagControls
             parListDO9_16.SetParConfig(parConfig1);
             parListDO9_16.ListParValueChanged += new EventHandler<ListParEventArgs>(parListDO9_16_ListParValueChanged);
 
-            _ioPoints = new List<Zalnemex.Protocols.Kf.KFPackets.IOPoint>(32);
+            _ioPoints = new List<global::Zalnemex.Protocols.Kf.KFPackets.IOPoint>(32);
             _ioPointsTemp = new List<IOValueTemp>(32);
             // Point slots are indexed as DoIdx + channel, so DoIdx + 15 must stay below 32.
             for (int index = 0; index < 32; index++)
@@ -55,7 +55,7 @@ namespace RtuAdmin.App.DiagControls
             // the panel stays static.
             if (_KFInit.KFInitialized)
             {
-                _KFInit.KFProt.KFReqIOValuesResponse += new EventHandler<Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
+                _KFInit.KFProt.KFReqIOValuesResponse += new EventHandler<global::Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
                 commTimer.Start();
                 screenTimer.Start();
             }
@@ -80,13 +80,13 @@ namespace RtuAdmin.App.DiagControls
                     {
                         if (_ioPointsTemp[_modPointTypes.DoIdx + index] != null && _ioPointsTemp[_modPointTypes.DoIdx + index].ValueChanged == true)
                         {
-                            Zalnemex.Protocols.Kf.KFPackets.IOPoint ioPntSend = new Zalnemex.Protocols.Kf.KFPackets.IOPoint();
+                            global::Zalnemex.Protocols.Kf.KFPackets.IOPoint ioPntSend = new global::Zalnemex.Protocols.Kf.KFPackets.IOPoint();
                             ioPntSend.Value = _ioPointsTemp[_modPointTypes.DoIdx + index].Value;
                             ioPntSend.sec = 0;
                             ioPntSend.msec = 0;
                             ioPntSend.flags = 0;
                             ioPntSend.type = 19;
-                            List<Zalnemex.Protocols.Kf.KFPackets.IOPoint> ioPointList = new List<Zalnemex.Protocols.Kf.KFPackets.IOPoint>();
+                            List<global::Zalnemex.Protocols.Kf.KFPackets.IOPoint> ioPointList = new List<global::Zalnemex.Protocols.Kf.KFPackets.IOPoint>();
                             ioPointList.Add(ioPntSend);
 
                             // Slot 37 splits into 2 and 5. The point address is CardStartIndex +
@@ -197,7 +197,7 @@ namespace RtuAdmin.App.DiagControls
                 // control.
                 if (_KFInit.KFInitialized)
                 {
-                    _KFInit.KFProt.KFReqIOValuesResponse -= new EventHandler<Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
+                    _KFInit.KFProt.KFReqIOValuesResponse -= new EventHandler<global::Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
                 }
             }
 

@@ -38,7 +38,7 @@ namespace RtuAdmin.App.DiagControls
             parListDO.SetParConfig(parConfig1);
             parListDO.ListParValueChanged += new EventHandler<ListParEventArgs>(parListDO_ListParValueChanged);
 
-            _ioPoints = new List<Zalnemex.Protocols.Kf.KFPackets.IOPoint>(32);
+            _ioPoints = new List<global::Zalnemex.Protocols.Kf.KFPackets.IOPoint>(32);
             _ioPointsTemp = new List<IOValueTemp>(32);
             // Slots are indexed as DiIdx + channel and DoIdx + channel, so both DiIdx + 7 and
             // DoIdx + 7 must stay below 32.
@@ -50,7 +50,7 @@ namespace RtuAdmin.App.DiagControls
 
             if (_KFInit.KFInitialized)
             {
-                _KFInit.KFProt.KFReqIOValuesResponse += new EventHandler<Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
+                _KFInit.KFProt.KFReqIOValuesResponse += new EventHandler<global::Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
                 commTimer.Start();
                 screenTimer.Start();
             }
@@ -75,13 +75,13 @@ namespace RtuAdmin.App.DiagControls
                     {
                         if (_ioPointsTemp[_modPointTypes.DoIdx + index] != null && _ioPointsTemp[_modPointTypes.DoIdx + index].ValueChanged == true)
                         {
-                            Zalnemex.Protocols.Kf.KFPackets.IOPoint ioPntSend = new Zalnemex.Protocols.Kf.KFPackets.IOPoint();
+                            global::Zalnemex.Protocols.Kf.KFPackets.IOPoint ioPntSend = new global::Zalnemex.Protocols.Kf.KFPackets.IOPoint();
                             ioPntSend.Value = _ioPointsTemp[_modPointTypes.DoIdx + index].Value;
                             ioPntSend.sec = 0;
                             ioPntSend.msec = 0;
                             ioPntSend.flags = 0;
                             ioPntSend.type = 19;
-                            List<Zalnemex.Protocols.Kf.KFPackets.IOPoint> ioPointList = new List<Zalnemex.Protocols.Kf.KFPackets.IOPoint>();
+                            List<global::Zalnemex.Protocols.Kf.KFPackets.IOPoint> ioPointList = new List<global::Zalnemex.Protocols.Kf.KFPackets.IOPoint>();
                             ioPointList.Add(ioPntSend);
 
                             // Slot 37 splits into 2 and 5. The address is CardStartIndex + DoIdx +
@@ -172,7 +172,7 @@ namespace RtuAdmin.App.DiagControls
                 {
                     // Mirrors the subscribe condition, so the protocol object no longer calls into
                     // this control.
-                    _KFInit.KFProt.KFReqIOValuesResponse -= new EventHandler<Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
+                    _KFInit.KFProt.KFReqIOValuesResponse -= new EventHandler<global::Zalnemex.Protocols.Kf.KFPackets.KFReqIOValuesEventArgs>(this.SendIOValuesProc);
                 }
             }
 

@@ -42,13 +42,13 @@ namespace RtuAdmin.App.DiagControls
         {
             components = new System.ComponentModel.Container();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.paramChart1 = new RtuAdmin.App.DiagControls.ParamChart();
+            this.paramChart1 = new RtuAdmin.App.ParamChart();
             this.groupBox4 = new System.Windows.Forms.GroupBox();
-            this.parListDI = new RtuAdmin.App.DiagControls.ParamList();
+            this.parListDI = new RtuAdmin.App.ParamList();
             this.groupBox3 = new System.Windows.Forms.GroupBox();
             this.label1 = new System.Windows.Forms.Label();
             this.groupBox2 = new System.Windows.Forms.GroupBox();
-            this.parListDO = new RtuAdmin.App.DiagControls.ParamList();
+            this.parListDO = new RtuAdmin.App.ParamList();
             this.commTimer = new System.Windows.Forms.Timer(this.components);
             this.screenTimer = new System.Windows.Forms.Timer(this.components);
             this.tabControl1 = new System.Windows.Forms.TabControl();

@@ -150,7 +150,7 @@ namespace RtuAdmin.App.DiagControls
             // Set logical points.
             _ioPoints = new List<IOPoint>(32);
 
-            _ioPointsTemp = new List<Zalnemex.Protocols.Kf.Kingfisher.IOValueTemp>(32);
+            _ioPointsTemp = new List<global::Zalnemex.Protocols.Kf.Kingfisher.IOValueTemp>(32);
             // Fills 32 null slots so that points can be set and read by index. Null means no value
             // has been received for that slot yet.
             for (int i = 0; i < 32; i++)
@@ -366,13 +366,13 @@ namespace RtuAdmin.App.DiagControls
         {
             this.components = new System.ComponentModel.Container();
             this.groupBox1 = new System.Windows.Forms.GroupBox();
-            this.parListPower = new RtuAdmin.App.DiagControls.ParamList();
+            this.parListPower = new RtuAdmin.App.ParamList();
             this.groupBox2 = new System.Windows.Forms.GroupBox();
-            this.parListManual = new RtuAdmin.App.DiagControls.ParamList();
+            this.parListManual = new RtuAdmin.App.ParamList();
             this.groupBox4 = new System.Windows.Forms.GroupBox();
-            this.parListBat = new RtuAdmin.App.DiagControls.ParamList();
+            this.parListBat = new RtuAdmin.App.ParamList();
             this.groupBox5 = new System.Windows.Forms.GroupBox();
-            this.paramChart1 = new RtuAdmin.App.DiagControls.ParamChart();
+            this.paramChart1 = new RtuAdmin.App.ParamChart();
             this.groupBox6 = new System.Windows.Forms.GroupBox();
             this.label1 = new System.Windows.Forms.Label();
             this.commTimer = new System.Windows.Forms.Timer(this.components);

@@ -8,7 +8,6 @@ using RtuAdmin.App.Framework.DataChannels.Workflows;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.Models;
 using RtuAdmin.App.Framework.ProtocolDrivers.Framework;
-using RtuAdmin.App.Framework.Protocols.ConfigurationServices;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Framework.Workflows.Activities;

@@ -14,7 +14,7 @@ using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.Properties;
-using RtuAdmin.App.Revision;
+using Settings = RtuAdmin.App.Properties.Settings;
 using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.App.EventLog

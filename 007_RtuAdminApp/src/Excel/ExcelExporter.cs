@@ -5,6 +5,7 @@ using RtuAdmin.App.RtuManagement;
 using RtuAdmin.App.Utilities;
 using Zalnemex.Utilities.Logging;
 using RtuAdmin.App.Properties;
+using Settings = RtuAdmin.App.Properties.Settings;
 
 namespace RtuAdmin.App.Excel
 {
@@ -30,7 +31,7 @@ namespace RtuAdmin.App.Excel
                 {
                     var path = saver.FileName;
                     // Remembers the chosen folder so the next save or open dialog starts there.
-                    Settings.Default.PreviousExcelPath = Zalnemex.Utilities.FileUtil.GetParent(saver.FileName);
+                    Settings.Default.PreviousExcelPath = global::Zalnemex.Utilities.FileUtil.GetParent(saver.FileName);
                     var xls = new ToolboxExcelDatabase(path, rtu, dlog, dlog, null, _staticLogger);
                     dlog.Text = "Export " + rtu.Name + " to Excel spreadsheet";
                     dlog.Show(ToolboxApplication.RootForm);

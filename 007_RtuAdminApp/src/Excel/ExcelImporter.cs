@@ -7,6 +7,7 @@ using RtuAdmin.App.Utilities;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 using RtuAdmin.App.Properties;
+using Settings = RtuAdmin.App.Properties.Settings;
 
 namespace RtuAdmin.App.Excel
 {

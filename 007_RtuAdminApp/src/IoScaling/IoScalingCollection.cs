@@ -11,7 +11,7 @@ namespace RtuAdmin.App.IoScaling
     using RtuAdmin.App.Modules;
     using RtuAdmin.App.Utilities;
 
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// Reads and writes per-channel scaling rows keyed by component id and offset, locking on the

@@ -1,6 +1,7 @@
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.IsaGrafCs;
+using RtuAdmin.App.Migration;
 using RtuAdmin.App.Migration.Migrators;
 using RtuAdmin.App.Utilities;
 

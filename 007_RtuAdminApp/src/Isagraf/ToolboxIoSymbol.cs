@@ -383,7 +383,7 @@ namespace RtuAdmin.App.Isagraf
 
             try
             {
-                IsaDevice dev = IsaDevice;
+                IsaGrafDevice dev = IsaDevice;
                 // The slot is stored as an OEM parameter of this instance, found by instance and
                 // the device's OEM parameter reference; only the first matching row is used.
                 filter = "RefInstance = " + RefInstance + " AND RefOemParameter = " + IsaDevice.RefOemParam;

@@ -11,7 +11,6 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.DataLayer.AccessDb;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
 using RtuAdmin.App.Framework.ModelLayer;
-using RtuAdmin.App.Framework.Protocols;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Models;
 using RtuAdmin.App.Modules;

@@ -9,7 +9,6 @@ using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using RtuAdmin.App.Downloading.Controllers;
-using RtuAdmin.App.IPAddressControlLib;
 using RtuAdmin.App.Properties;
 using Win32Mapi;
 using FileUtil = Zalnemex.Utilities.FileUtil;
@@ -34,7 +33,7 @@ using RtuAdmin.App.Framework.Workflows;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Modules;
 using RtuAdmin.App.ProjectTree;
-using RtuAdmin.App.Revision;
+using RtuAdmin.Revision;
 using RtuAdmin.App.Download;
 using RtuAdmin.App.Upload;
 using RtuAdmin.App.Utilities;
@@ -294,7 +293,7 @@ namespace RtuAdmin.App.Presenters
             };
 
             // Falls back to the Documents folder when no previous path has been stored.
-            string startPath = Settings.Default.PreviousProjectPath;
+            string startPath = Properties.Settings.Default.PreviousProjectPath;
             if (string.IsNullOrEmpty(startPath))
             {
                 startPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
@@ -332,12 +331,12 @@ namespace RtuAdmin.App.Presenters
                 // minimized window does not overwrite the restore bounds.
                 if (_view.WindowState == FormWindowState.Normal)
                 {
-                    Settings.Default.WindowLocation = _view.Location;
-                    Settings.Default.WindowSize = _view.Size;
+                    Properties.Settings.Default.WindowLocation = _view.Location;
+                    Properties.Settings.Default.WindowSize = _view.Size;
                 }
 
-                Settings.Default.WindowsState = _view.WindowState;
-                Settings.Default.Save();
+                Properties.Settings.Default.WindowsState = _view.WindowState;
+                Properties.Settings.Default.Save();
             }
             catch (Exception exception)
             {
@@ -1930,7 +1929,7 @@ namespace RtuAdmin.App.Presenters
                 // none.
                 if (initialPath.StartsWith(ProjectCollection.Tempfolder) || initialPath.StartsWith(ProjectCollection.Defaultproject))
                 {
-                    initialPath = Settings.Default.PreviousProjectPath;
+                    initialPath = Properties.Settings.Default.PreviousProjectPath;
                     if (string.IsNullOrEmpty(initialPath))
                     {
                         initialPath = Environment.GetFolderPath(Environment.SpecialFolder.Personal);

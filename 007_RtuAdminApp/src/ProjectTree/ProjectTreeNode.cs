@@ -14,7 +14,6 @@ namespace RtuAdmin.App.ProjectTree
     using RtuAdmin.App.Utilities;
     using RtuAdmin.App.Properties;
 
-    using RtuAdminCs;
 
     using Zalnemex.Utilities.Logging;
 

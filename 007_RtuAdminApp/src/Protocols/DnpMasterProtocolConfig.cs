@@ -5,9 +5,6 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.Framework.Protocols;
-using RtuAdmin.Framework.Protocols.FunctionMaps;
-using RtuAdmin.Framework.Protocols.Mobus;
-using RtuAdmin.RtuConfigFiles.UnsignedCode;
 
 #pragma warning disable 1591
 

@@ -21,6 +21,18 @@ namespace RtuAdmin.App.Protocols
 	public class DnpSlaveProtocolConfig : ProtocolConfig
 	{
 		/// <summary>
+		/// Indexes into ProtParams, as Init assigns them.
+		/// </summary>
+		public enum ParamNumber
+		{
+			TimePoll = 5,
+			AppLayerTimeout = 24,
+			SelectTimeout = 25,
+			IncludeUnsolicitedSupport = 26,
+			LimitEventQueuing = 43
+		}
+
+		/// <summary>
 		/// Receives the logger from the constructor and passes it on to every DnpVariables and
 		/// ToolboxSymbol built here.
 		/// </summary>

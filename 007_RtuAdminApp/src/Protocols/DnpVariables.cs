@@ -8,10 +8,9 @@ namespace RtuAdmin.App.Protocols
    using Framework;
    using Framework.ModelLayer;
    using RtuAdmin.Framework.Protocols;
-   using RtuAdmin.Framework.ProtocolDrivers;
    using IsaGrafCs;
    using Isagraf;
-   using Zalnemex.Utilities.Logging;
+   using global::Zalnemex.Utilities.Logging;
 
    #endregion
 

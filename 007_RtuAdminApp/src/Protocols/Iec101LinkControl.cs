@@ -237,7 +237,7 @@ namespace RtuAdmin.App.Protocols
             // 
             this.asduAddress.ErrorColor = System.Drawing.Color.Red;
             this.asduAddress.ErrorPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.ErrorPositionEnum.Right;
-            this.asduAddress.Increment = new decimal(new int[] {
+            this.asduAddress.Increment = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -246,12 +246,12 @@ namespace RtuAdmin.App.Protocols
             this.asduAddress.LabelPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.LabelPositionEnum.Top;
             this.asduAddress.LabelWidth = 83;
             this.asduAddress.Location = new System.Drawing.Point(20, 84);
-            this.asduAddress.Maximum = new decimal(new int[] {
+            this.asduAddress.Maximum = (double)new decimal(new int[] {
             65535,
             0,
             0,
             0});
-            this.asduAddress.Minimum = new decimal(new int[] {
+            this.asduAddress.Minimum = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -260,7 +260,7 @@ namespace RtuAdmin.App.Protocols
             this.asduAddress.Size = new System.Drawing.Size(153, 36);
             this.asduAddress.TabIndex = 62;
             this.asduAddress.UpDownWidth = 90;
-            this.asduAddress.Value = new decimal(new int[] {
+            this.asduAddress.Value = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -270,7 +270,7 @@ namespace RtuAdmin.App.Protocols
             // 
             this.masterAddress.ErrorColor = System.Drawing.Color.Red;
             this.masterAddress.ErrorPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.ErrorPositionEnum.Right;
-            this.masterAddress.Increment = new decimal(new int[] {
+            this.masterAddress.Increment = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -279,12 +279,12 @@ namespace RtuAdmin.App.Protocols
             this.masterAddress.LabelPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.LabelPositionEnum.Top;
             this.masterAddress.LabelWidth = 83;
             this.masterAddress.Location = new System.Drawing.Point(20, 38);
-            this.masterAddress.Maximum = new decimal(new int[] {
+            this.masterAddress.Maximum = (double)new decimal(new int[] {
             65535,
             0,
             0,
             0});
-            this.masterAddress.Minimum = new decimal(new int[] {
+            this.masterAddress.Minimum = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -293,7 +293,7 @@ namespace RtuAdmin.App.Protocols
             this.masterAddress.Size = new System.Drawing.Size(153, 36);
             this.masterAddress.TabIndex = 59;
             this.masterAddress.UpDownWidth = 90;
-            this.masterAddress.Value = new decimal(new int[] {
+            this.masterAddress.Value = (double)new decimal(new int[] {
             1,
             0,
             0,

@@ -6,7 +6,6 @@ using Zalnemex.Utilities.Logging;
 
 using RtuAdmin.Dictionary;
 using RtuAdmin.Framework.Protocols;
-using RtuAdmin.Framework.ProtocolDrivers;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.RtuManagement;

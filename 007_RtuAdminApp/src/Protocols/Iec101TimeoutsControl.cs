@@ -126,7 +126,7 @@ namespace RtuAdmin.App.Protocols
             // 
             this.linkTimeoutUpDown.ErrorColor = System.Drawing.Color.Red;
             this.linkTimeoutUpDown.ErrorPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.ErrorPositionEnum.Right;
-            this.linkTimeoutUpDown.Increment = new decimal(new int[] {
+            this.linkTimeoutUpDown.Increment = (double)new decimal(new int[] {
             100,
             0,
             0,
@@ -135,12 +135,12 @@ namespace RtuAdmin.App.Protocols
             this.linkTimeoutUpDown.LabelPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.LabelPositionEnum.Top;
             this.linkTimeoutUpDown.LabelWidth = 83;
             this.linkTimeoutUpDown.Location = new System.Drawing.Point(20, 38);
-            this.linkTimeoutUpDown.Maximum = new decimal(new int[] {
+            this.linkTimeoutUpDown.Maximum = (double)new decimal(new int[] {
             -1,
             0,
             0,
             0});
-            this.linkTimeoutUpDown.Minimum = new decimal(new int[] {
+            this.linkTimeoutUpDown.Minimum = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -149,7 +149,7 @@ namespace RtuAdmin.App.Protocols
             this.linkTimeoutUpDown.Size = new System.Drawing.Size(104, 36);
             this.linkTimeoutUpDown.TabIndex = 6;
             this.linkTimeoutUpDown.UpDownWidth = 90;
-            this.linkTimeoutUpDown.Value = new decimal(new int[] {
+            this.linkTimeoutUpDown.Value = (double)new decimal(new int[] {
             2000,
             0,
             0,
@@ -159,7 +159,7 @@ namespace RtuAdmin.App.Protocols
             // 
             this.retriesUpDown.ErrorColor = System.Drawing.Color.Red;
             this.retriesUpDown.ErrorPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.ErrorPositionEnum.Right;
-            this.retriesUpDown.Increment = new decimal(new int[] {
+            this.retriesUpDown.Increment = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -168,12 +168,12 @@ namespace RtuAdmin.App.Protocols
             this.retriesUpDown.LabelPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.LabelPositionEnum.Top;
             this.retriesUpDown.LabelWidth = 83;
             this.retriesUpDown.Location = new System.Drawing.Point(20, 84);
-            this.retriesUpDown.Maximum = new decimal(new int[] {
+            this.retriesUpDown.Maximum = (double)new decimal(new int[] {
             65535,
             0,
             0,
             0});
-            this.retriesUpDown.Minimum = new decimal(new int[] {
+            this.retriesUpDown.Minimum = (double)new decimal(new int[] {
             0,
             0,
             0,
@@ -182,7 +182,7 @@ namespace RtuAdmin.App.Protocols
             this.retriesUpDown.Size = new System.Drawing.Size(104, 36);
             this.retriesUpDown.TabIndex = 7;
             this.retriesUpDown.UpDownWidth = 90;
-            this.retriesUpDown.Value = new decimal(new int[] {
+            this.retriesUpDown.Value = (double)new decimal(new int[] {
             3,
             0,
             0,
@@ -192,7 +192,7 @@ namespace RtuAdmin.App.Protocols
             // 
             this.receiveTimeoutUpDown.ErrorColor = System.Drawing.Color.Red;
             this.receiveTimeoutUpDown.ErrorPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.ErrorPositionEnum.Right;
-            this.receiveTimeoutUpDown.Increment = new decimal(new int[] {
+            this.receiveTimeoutUpDown.Increment = (double)new decimal(new int[] {
             100,
             0,
             0,
@@ -201,12 +201,12 @@ namespace RtuAdmin.App.Protocols
             this.receiveTimeoutUpDown.LabelPosition = RtuAdmin.App.Common.Controls.CustomNumericUpDown.LabelPositionEnum.Top;
             this.receiveTimeoutUpDown.LabelWidth = 113;
             this.receiveTimeoutUpDown.Location = new System.Drawing.Point(20, 130);
-            this.receiveTimeoutUpDown.Maximum = new decimal(new int[] {
+            this.receiveTimeoutUpDown.Maximum = (double)new decimal(new int[] {
             -1,
             0,
             0,
             0});
-            this.receiveTimeoutUpDown.Minimum = new decimal(new int[] {
+            this.receiveTimeoutUpDown.Minimum = (double)new decimal(new int[] {
             1,
             0,
             0,
@@ -215,7 +215,7 @@ namespace RtuAdmin.App.Protocols
             this.receiveTimeoutUpDown.Size = new System.Drawing.Size(116, 36);
             this.receiveTimeoutUpDown.TabIndex = 70;
             this.receiveTimeoutUpDown.UpDownWidth = 90;
-            this.receiveTimeoutUpDown.Value = new decimal(new int[] {
+            this.receiveTimeoutUpDown.Value = (double)new decimal(new int[] {
             15000,
             0,
             0,

@@ -9,7 +9,6 @@ using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.RtuManagement;
 using RtuAdmin.Framework.Protocols;
-using RtuAdmin.Framework.ProtocolDrivers;
 
 
 using RtuAdmin.Users;

@@ -5,6 +5,7 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Exceptions;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Models;
+using RtuAdmin.Framework.Protocols;
 
 namespace RtuAdmin.App.Protocols
 {

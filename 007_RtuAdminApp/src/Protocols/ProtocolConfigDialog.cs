@@ -1,4 +1,3 @@
-using RtuAdmin.App.Framework.Dialogs;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Help;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;

@@ -2,7 +2,6 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.DataChannels.ProtocolDrivers;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Models;
-using RtuAdmin.App.Framework.ProtocolDrivers.Ftx;
 using RtuAdmin.App.Framework.ProtocolDrivers.Kf;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.Framework.Protocols.SSH;
@@ -27,7 +26,7 @@ namespace RtuAdmin.App.Protocols
             _logger = logger;
         }
 
-        public IProtocolDriverChannelFactory GetProtocolDriverChannelFactory(Rtu rtu, Zalnemex.Protocols.Kf.Kingfisher.KfInitialiser kfInitialiser)
+        public IProtocolDriverChannelFactory GetProtocolDriverChannelFactory(Rtu rtu, global::Zalnemex.Protocols.Kf.Kingfisher.KfInitialiser kfInitialiser)
         {
             bool useKf = false;
             ConnectionSetupParams setup;

@@ -7,6 +7,7 @@ using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Upload;
+using RtuAdmin.App.Migration;
 using RtuAdmin.App.Migration.Migrators;
 using RtuAdmin.Dictionary;
 using RtuAdmin.Framework.Protocols;

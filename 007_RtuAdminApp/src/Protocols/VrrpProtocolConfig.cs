@@ -1,3 +1,5 @@
+using RtuAdmin.Framework.Protocols;
+
 namespace RtuAdmin.App.Protocols
 {
     /// <summary>

@@ -11,8 +11,6 @@ using Zalnemex.Protocols.Kf.KFPackets;
 using RtuAdmin.App.DiagControls;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Modules;
-using RtuAdmin.App.Resources;
-using LoggerManager = RtuAdmin.Framework.LoggerManager;
 
 namespace RtuAdmin.App.Views
 {

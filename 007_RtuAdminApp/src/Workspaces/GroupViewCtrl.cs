@@ -10,7 +10,6 @@ using OutlookStyleControls;
 using Zalnemex.Utilities;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security.RBAC;
-using RtuAdmin.App.Framework.Security.RBAC.Permissions;
 using RtuAdmin.App.Properties;
 
 namespace RtuAdmin.App.Workspaces

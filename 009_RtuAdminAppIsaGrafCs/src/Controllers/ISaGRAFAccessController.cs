@@ -22,7 +22,7 @@ namespace RtuAdmin.App.IsaGrafCs.Controllers
         private bool _hasLoadedRtu;
         private bool _isGrafInstalled;
 
-        public ISaGRAFAccessController(Action<object> openISaGRAF, Action build, Action buildAndExport, Zalnemex.Utilities.Logging.ILogger logger)
+        public ISaGRAFAccessController(Action<object> openISaGRAF, Action build, Action buildAndExport, global::Zalnemex.Utilities.Logging.ILogger logger)
         {
             // Each command is disabled before its action runs, so a second click cannot start it
             // again while it is still executing.

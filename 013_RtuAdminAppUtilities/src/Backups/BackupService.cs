@@ -95,6 +95,36 @@ namespace RtuAdmin.App.Utilities.Backups
             return true;
         }
 
+        /// <summary>
+        /// Copies each requested directory into its own A.n folder and each file beside them, in a
+        /// new B.nnn folder of the category, then records the point and prunes old ones.
+        /// </summary>
+        public IFileRestorePoint Backup(BackupRequest request)
+        {
+            _logger.Debug("Backup {0}", request);
+            var categoryFolder = CategoryBackupFolder(request.Category);
+            var backupFolder = GetNextBackupFolder(categoryFolder);
+            var restorePoint = new RestorePointCollection(this, backupFolder, _clock.UtcNow, request.Category);
+            foreach (var directory in request.Directories)
+            {
+                var artifactFolder = GetArtifactFolder(backupFolder);
+                Copy(new Delimon.Win32.IO.DirectoryInfo(directory.FullName), artifactFolder);
+                restorePoint.Add(directory, new DirectoryInfo(artifactFolder.FullName));
+            }
+
+            foreach (var file in request.Files)
+            {
+                var backupFile = file.CopyTo(Path.Combine(backupFolder.FullName, file.Name));
+                restorePoint.Add(file, backupFile);
+            }
+
+            _restorePoints.Add(restorePoint);
+            AddToManifest(categoryFolder, backupFolder, request);
+            CleanUp(request.Category, GetManifest(request.Category));
+            NotifyChanged(request.Category);
+            return restorePoint;
+        }
+
         public void AddListener(string category, IChangeListener<IBackupService> listener)
         {
             if (!_listeners.ContainsKey(category))

@@ -20,7 +20,7 @@ namespace RtuAdmin.App.Framework.DataLayer
             Token = token;
             _subscriptionService = subscriptionService;
             // The cast requires every subclass to also be T, or the constructor throws.
-            Subscription = _subscriptionService.GetSubscription((T) (IEntity) this);
+            Subscription = _subscriptionService.GetSubscription<T>((T) (IEntity) this);
         }
 
         /// <summary>

@@ -2,7 +2,7 @@ using RtuAdmin.App.Framework.LegacyInterop;
 
 namespace RtuAdmin.App.Framework.DataLayer
 {
-    public abstract class EntityFactoryBase<T>
+    public abstract class EntityFactoryBase<T> : IEntityFactory<T>
     {
         public T Create(object param = null)
         {

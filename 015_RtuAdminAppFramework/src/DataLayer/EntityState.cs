@@ -8,6 +8,11 @@ namespace RtuAdmin.App.Framework.DataLayer
         Placeholder = 0,
         Dirty = 1,
         Clean = 2,
-        Deleted = 3
+        Deleted = 3,
+        PlaceHolder = Placeholder,
+        Modified = Dirty,
+        Removed = Deleted,
+        New = 4,
+        Inserted = New
     }
 }

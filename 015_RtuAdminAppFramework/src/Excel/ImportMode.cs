@@ -8,6 +8,8 @@ namespace RtuAdmin.App.Framework.Excel
     {
         Replace,
 
-        Merge
+        Merge,
+        Append,
+        Update
     }
 }

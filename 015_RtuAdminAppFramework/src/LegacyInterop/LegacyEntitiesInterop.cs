@@ -133,7 +133,7 @@ namespace RtuAdmin.App.Framework.LegacyInterop
 		{
 			// Placeholder entities are skipped so a pending slot is not taken for an existing
 			// protocol.
-			return _entityRepositories.Protocols.SingleOrDefault(x => x.EntityState != EntityState.PlaceHolder && x.Rtu.PersistenceId == rtu.PersistenceId && x.Type == (int)protocol);
+			return _entityRepositories.Protocols.SingleOrDefault(x => x.EntityState != EntityState.PlaceHolder && x.Rtu.PersistenceId == rtu.PersistenceId && x.Type == protocol);
 		}
 	}
 }

@@ -1,7 +1,6 @@
 using System.Linq;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
-using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities.Values;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Models;

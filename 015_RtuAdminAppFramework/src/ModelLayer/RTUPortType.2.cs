@@ -36,6 +36,45 @@ namespace RtuAdmin.App.Framework.ModelLayer
         /// 69 and 70 fall outside the option sequence. A new value must not reuse them.
         /// </summary>
         OPT_LINE = 69, //Option Card E with direct line (192)
-        OPT_HART = 70 //Option Card H with hart modem
+        OPT_HART = 70, //Option Card H with hart modem
+        ETHERNET = ONBOARD_ETHERNET,
+        Ethernet = ONBOARD_ETHERNET,
+        Serial = ONBOARD_SERIAL,
+        Empty = NOT_SPECIFIED,
+        I2_Port_Type = OPTION_I2,
+        SRFPORT = 19,
+        RTUExpansion = 20,
+        MPBCHANNEL = 21,
+        IOPORT = 22,
+        IECUSER1 = 23,
+        IECUSER2 = 24,
+        IECUSER3 = 25,
+        IECUSER4 = 26,
+        ARMSRF = 27,
+        ARMLINK = 28,
+        USmallRadio = 29,
+        ASmallRadio = 30,
+        IntermediateRadio = 31,
+        Radio900 = 32,
+        UHF = 33,
+        RADIO = 34,
+        SECONDARY = 35,
+        RemoteIO = 36,
+        MASS_STORAGE = 37,
+        MODBUSTCPPORT = 38,
+        MODBUSTCPMASTERPORT = 39,
+        TCPMaster = 40,
+        IEC101SLAVEPORT = 41,
+        IEC104SLAVEPORT = 42,
+        IEC104MASTERPORT = 43,
+        DNP3SLAVEPORT = 44,
+        DNP3MASTERPORT = 45,
+        DNP3PORTCFG = 46,
+        Kingfisher_Kingfisher = 47,
+        Kingfisher_Landline = 48,
+        Kingfisher_Cellular = 49,
+        I2C_Port_0_Type = 50,
+        I2C_Port_2_Type = 51,
+        EthernetPrimaryRS485 = 52
     }
 }

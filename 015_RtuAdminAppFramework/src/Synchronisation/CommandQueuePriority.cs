@@ -12,6 +12,13 @@ namespace RtuAdmin.App.Framework.Synchronisation
         Low = -1,
         Normal = 0,
         High = 1,
-        VeryHigh = 2
+        VeryHigh = 2,
+        Lowest = VeryLow,
+        Background = Low,
+        Backup = Low,
+        UserAction = High,
+        UserCommand = High,
+        Highest = VeryHigh,
+        Immediate = 3
     }
 }

@@ -7,6 +7,9 @@ namespace RtuAdmin.App.Framework.Transactions
         /// </summary>
         Unknown,
         Running,
-        Completed
+        Completed,
+        Executing = Running,
+        InProgress = Running,
+        Transferring = Running
     }
 }

@@ -3,7 +3,6 @@ using RtuAdmin.App.Framework.DataChannels.States;
 using RtuAdmin.App.Framework.DataChannels.TransactionChannels.DataLink;
 using RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers;
 using RtuAdmin.App.Framework.DataChannels.TransactionChannels.SystemOperations;
-using RtuAdmin.App.Framework.Devices.Channels;
 using RtuAdmin.App.Framework.StateControl;
 using Zalnemex.Utilities.Logging;
 using RtuAdmin.App.Framework.DataChannels;

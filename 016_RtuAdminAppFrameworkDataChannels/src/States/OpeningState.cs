@@ -2,7 +2,7 @@ namespace RtuAdmin.App.Framework.DataChannels.States
 {
     using System;
     using System.Collections.Generic;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers;
 
 

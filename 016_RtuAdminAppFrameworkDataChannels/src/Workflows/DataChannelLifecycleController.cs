@@ -14,12 +14,12 @@ namespace RtuAdmin.App.Framework.DataChannels.Workflows
     {
         private readonly IDataChannel _dataChannel;
         private readonly IBroadcaster<IStateListener<ChannelState>> _stateBroadcaster;
-        private readonly Zalnemex.Utilities.Logging.ILogger _logger;
+        private readonly global::Zalnemex.Utilities.Logging.ILogger _logger;
         private readonly IWorkflow<WorkflowResult> _workflow;
         private bool _running;
 
         public DataChannelLifecycleController(IDataChannel dataChannel, IWorkflow<WorkflowResult> workflow,
-            IBroadcaster<IStateListener<ChannelState>> stateBroadcaster, Zalnemex.Utilities.Logging.ILogger logger)
+            IBroadcaster<IStateListener<ChannelState>> stateBroadcaster, global::Zalnemex.Utilities.Logging.ILogger logger)
         {
             _dataChannel = dataChannel;
             _workflow = workflow;

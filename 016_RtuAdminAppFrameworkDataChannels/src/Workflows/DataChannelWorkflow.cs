@@ -2,7 +2,7 @@ namespace RtuAdmin.App.Framework.DataChannels.Workflows
 {
     using System;
     using NDependencyInjection.interfaces;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.DataChannels.States;
 
     using RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers;
@@ -121,7 +121,7 @@ namespace RtuAdmin.App.Framework.DataChannels.Workflows
                 mainStep.OnEvent(ChannelState.Closing).TransitionTo("Closing");
             }
 
-            using (Progress.AlternativeFlows())
+            using (Progress.AlternativeFlows)
             {
                 using (var succeededStep = AddStep<Outcome>(_completionText.Succeeded))
                 {

@@ -4,7 +4,7 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Transactions;
 
 
-namespace RtuAdmin.Framework.Protocol.Dcp.Transactions
+namespace RtuAdmin.Framework.Protocol.DCP.Transactions
 {
     public class DcpTestConnectionTransaction : TransactionReturningValueBase<VoidType>
     {

@@ -8,7 +8,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework
     using ModelLayer;
     using ModelLayer.Models;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Utilities;
 
     /// <summary>

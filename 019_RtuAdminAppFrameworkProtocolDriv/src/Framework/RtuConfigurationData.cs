@@ -1,6 +1,5 @@
 using RtuAdmin.App.Framework.Files;
 using RtuAdmin.App.Framework.ProtocolDrivers.Framework.Capabilities;
-using File = RtuAdmin.App.Framework.Files.File;
 
 namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework
 {

@@ -5,7 +5,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework
     using App.Framework.DataChannels.Workflows;
     using IxvoRio.NWorkflow;
     using IxvoRio.NWorkflow.ProgressMonitoring;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
 
     /// <summary>

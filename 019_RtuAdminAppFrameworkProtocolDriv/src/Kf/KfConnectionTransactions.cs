@@ -4,8 +4,8 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf
     using DataChannels.TransactionChannels.DataLink;
     using IxvoRio.NWorkflow;
     using ProtocolDrivers.Kf.Transactions;
-    using Zalnemex.Protocols.Kf.Kingfisher;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.Transactions;
     using DataChannels.ProtocolDrivers;
 

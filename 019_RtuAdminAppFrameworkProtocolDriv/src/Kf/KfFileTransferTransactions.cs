@@ -6,8 +6,9 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf
     using NLog;
     using IxvoRio.NWorkflow;
     using ProtocolDrivers.Kf.Transactions;
-    using Zalnemex.Protocols.Kf.Kingfisher;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Utilities.Logging;
+    using ILogger = global::Zalnemex.Utilities.Logging.ILogger;
     using RtuAdmin.App.Framework.Transactions;
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf
     using DataChannels.TransactionChannels.FileTransfers;
     using DataChannels.TransactionChannels.SystemOperations;
     using NDependencyInjection.interfaces;
-    using Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
 
     /// <summary>
     /// Builds the KF driver. It registers the same components as KfProtocolDriverComponentsBuilder

@@ -3,9 +3,9 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf
     using DataChannels.ProtocolDrivers;
     using DataChannels.TransactionChannels.SystemOperations;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Protocols.Kf.Kingfisher;
-    using Zalnemex.Protocols.Kf.KFPackets;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Protocols.Kf.KFPackets;
+    using global::Zalnemex.Utilities.Logging;
     using ProtocolDrivers.Kf.Transactions;
     using RtuAdmin.App.Framework.Transactions;
     using DataChannels.Exceptions;

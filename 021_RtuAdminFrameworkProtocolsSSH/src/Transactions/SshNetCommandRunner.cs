@@ -7,7 +7,7 @@ namespace RtuAdmin.Framework.Protocols.SSH.Transactions
     using App.Framework.DataChannels.TransactionChannels.SystemOperations;
     using App.Framework.Transactions;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Renci.SshNet;
     using Renci.SshNet.Common;
 

@@ -4,7 +4,7 @@ namespace RtuAdmin.Framework.Protocols.SSH.Transactions
     using App.Framework;
     using App.Framework.Transactions;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Renci.SshNet.Common;
 
     /// <summary>

@@ -3,7 +3,7 @@ namespace RtuAdmin.Framework.Protocols.SSH.Transactions
     using System.Net.Sockets;
     using App.Framework;
     using App.Framework.Transactions;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// Disconnects the given session; a SocketException is logged and ignored because the unit has

@@ -10,6 +10,7 @@ using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.Transactions;
 using IxvoRio.NWorkflow;
 using Zalnemex.Utilities.Logging;
+using ILogger = Zalnemex.Utilities.Logging.ILogger;
 
 namespace RtuAdmin.Framework.Protocols.SSH.Transactions
 {

@@ -1,3 +1,6 @@
+using System;
+using RtuAdmin.Dictionary;
+
 namespace RtuAdmin.App.Migration.Migrators
 {
     internal class Dnp3InsertRefDefTypeMigratorBase
@@ -7,6 +10,19 @@ namespace RtuAdmin.App.Migration.Migrators
         public Dnp3InsertRefDefTypeMigratorBase(string[] values)
         {
             _values = values;
+        }
+
+        /// <summary>
+        /// Writes the data type code into the field at index, first padding a shorter list with
+        /// empty fields so that the field exists.
+        /// </summary>
+        protected void FixDataType(int index, DataType dataType)
+        {
+            if (_values.Length <= index)
+            {
+                Array.Resize(ref _values, index + 1);
+            }
+            _values[index] = ((int) dataType).ToString();
         }
 
         /// <summary>

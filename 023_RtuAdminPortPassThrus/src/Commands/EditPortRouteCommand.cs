@@ -3,7 +3,6 @@ using RtuAdmin.App.Utilities;
 using RtuAdmin.PortPassThrus.Runners;
 using RtuAdmin.PortPassThrus.SelectionConditions;
 using RtuAdmin.PortPassThrus.ViewModels;
-using RtuAdmin.TerminalServers.SelectionConditions;
 using System.Windows.Input;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
@@ -68,7 +67,7 @@ namespace RtuAdmin.PortPassThrus.Commands
         }
 
 
-        void IListener<RunStatus>.OnChange(RunStatus state)
+        void IChangeListener<RunStatus>.OnChange(RunStatus state)
         {
             // Acts only on the change from Running to not running, so repeated Stopped statuses do
             // not discard or restore twice.

@@ -99,7 +99,7 @@ namespace RtuAdmin.PortPassThrus.Runners
         }
 
 
-        void IListener<RunStatus>.OnChange(RunStatus state)
+        void RtuAdmin.App.Utilities.IChangeListener<RunStatus>.OnChange(RunStatus state)
         {
             if (state.State == RunningState.Stopped)
             {

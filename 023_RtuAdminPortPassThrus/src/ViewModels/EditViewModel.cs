@@ -7,7 +7,6 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Runners;
 using RtuAdmin.App.Framework.ModelLayer.Models;
 using RtuAdmin.PortPassThrus.Views;
-using RtuAdmin.TerminalServers.ViewModels;
 
 namespace RtuAdmin.PortPassThrus.ViewModels
 {

@@ -5,7 +5,7 @@ using System.Windows.Input;
 
 namespace RtuAdmin.PortPassThrus.Views
 {
-    public partial class PortRouteEditPanelView
+    public partial class PortRouteEditPanelView : UserControl
     {
         private readonly PortPassThruEditViewModel _viewModel;
 

@@ -6,7 +6,7 @@ using System.Windows.Controls;
 
 namespace RtuAdmin.PortPassThrus.Views
 {
-    public partial class PortPassThruListView
+    public partial class PortPassThruListView : UserControl
     {
         private readonly PortPassThruListViewModel _viewModel;
         private bool _hasFocus;

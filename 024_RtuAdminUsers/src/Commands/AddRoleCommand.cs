@@ -23,7 +23,7 @@ namespace RtuAdmin.Users.Commands
     /// is offered only when the project is secured and the current user has the CreateTordevikUser
     /// permission.
     /// </summary>
-    public class AddRoleCommand : CommandBase, IChangeListener<SelectedContextChangedEvent>
+    public class AddRoleCommand : CommandBase, ICommand, IChangeListener<SelectedContextChangedEvent>
     {
         private readonly IAuthenticationService _authenticationService;
         private readonly INavigationController _navigation;

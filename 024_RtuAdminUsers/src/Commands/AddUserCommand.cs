@@ -23,7 +23,7 @@ namespace RtuAdmin.Users.Commands
     /// to both context changes and access-control changes, so a change of login or permissions also
     /// refreshes CanExecute.
     /// </summary>
-    public class AddUserCommand : CommandBase, IChangeListener<SelectedContextChangedEvent>, IChangeListener<IAccessControl>
+    public class AddUserCommand : CommandBase, ICommand, IChangeListener<SelectedContextChangedEvent>, IChangeListener<IAccessControl>
     {
         private readonly ILogger _logger;
         private readonly INavigationController _navigation;

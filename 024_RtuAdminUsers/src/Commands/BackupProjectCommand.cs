@@ -19,7 +19,7 @@ namespace RtuAdmin.Users.Commands
     /// Command that backs up the project directory on this computer with an optional description.
     /// It saves the project first when there are unsaved changes.
     /// </summary>
-    public sealed class BackupProjectCommand : CommandBase, IChangeListener<SelectedContextChangedEvent>
+    public sealed class BackupProjectCommand : CommandBase, ICommand, IChangeListener<SelectedContextChangedEvent>
     {
         private readonly IBackupService _backupService;
         private readonly ICurrentContextService _contextService;

@@ -7,7 +7,6 @@ using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.Users.ViewModels;
 using RtuAdmin.App.Framework.Controllers;
-using RtuAdmin.App.Framework.Helpers;
 using RtuAdmin.Users.Views;
 using RtuAdmin.Users.ViewModels.Dialogs;
 using RtuAdmin.App.Framework.Security.RBAC;

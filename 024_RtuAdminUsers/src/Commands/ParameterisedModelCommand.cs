@@ -5,7 +5,6 @@ using System.Linq;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.Framework.Context;
-using RtuAdmin.App.Framework.ModelLayer.Common;
 using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.Users.Commands

@@ -1,4 +1,4 @@
-using System.Diagnostics.CodeAnalysis;
+using RtuAdmin.App.Framework.Annotations;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.DataLayer;

@@ -10,8 +10,8 @@ namespace RtuAdmin.Users.Converters
         /// <summary>
         /// Both images are loaded once and shared by every converter instance.
         /// </summary>
-        private static readonly BitmapImage SelectedImage = new BitmapImage(new Uri(@"pack://application:,,,/RtuAdmin.Users;component/Images/Tick_green_2_16x16.png", UriKind.Absolute));
-        private static readonly BitmapImage NotSelectedImage = new BitmapImage(new Uri(@"pack://application:,,,/RtuAdmin.Users;component/Images/Cross-icon_10x11.gif", UriKind.Absolute));
+        private static readonly BitmapImage SelectedImage = new BitmapImage(new Uri(@"pack://application:,,,/RtuAdmin;component/Images/Tick_green_2_16x16.png", UriKind.Absolute));
+        private static readonly BitmapImage NotSelectedImage = new BitmapImage(new Uri(@"pack://application:,,,/RtuAdmin;component/Images/Cross-icon_10x11.gif", UriKind.Absolute));
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Xml.Serialization;
 using System.Threading;
 
-using RtuAdmin.App.Forms;
 using RtuAdmin.App.DiagControls;
 
 using Zalnemex.Protocols.Kf.KFPackets;
@@ -385,11 +384,11 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
             this.groupBox7 = new System.Windows.Forms.GroupBox();
             this.commTimer = new System.Windows.Forms.Timer(this.components);
             this.screenTimer = new System.Windows.Forms.Timer(this.components);
-            this.paramChart1 = new RtuAdmin.App.G30SA.DiagControlsG30.ParamChart();
-            this.parListPower = new RtuAdmin.App.G30SA.DiagControlsG30.ParamList();
-            this.parListManual = new RtuAdmin.App.G30SA.DiagControlsG30.ParamList();
-            this.parListCharging = new RtuAdmin.App.G30SA.DiagControlsG30.ParamList();
-            this.parChartCharging = new RtuAdmin.App.G30SA.DiagControlsG30.ParamChart();
+            this.paramChart1 = new RtuAdmin.App.ParamChart();
+            this.parListPower = new RtuAdmin.App.ParamList();
+            this.parListManual = new RtuAdmin.App.ParamList();
+            this.parListCharging = new RtuAdmin.App.ParamList();
+            this.parChartCharging = new RtuAdmin.App.ParamChart();
             this.tabControl1.SuspendLayout();
             this.tabPage2.SuspendLayout();
             this.groupBox1.SuspendLayout();

@@ -23,7 +23,7 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
         List<int> DI_values8_14;
         List<int> DO_values1_8;
 
-        public DiagCtrl_MX2(Zalnemex.Protocols.Kf.Kingfisher.KfInitialiser kfInit,
+        public DiagCtrl_MX2(global::Zalnemex.Protocols.Kf.Kingfisher.KfInitialiser kfInit,
             int slotNumber, App.Framework.ModulePoints modPointTypes, Views.MXConfigData confData, App.Modules.Module mod)
             : base(kfInit, slotNumber, modPointTypes, confData, mod)
         {
@@ -150,7 +150,7 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
 
             //init ioPoint list
             _ioPoints = new List<IOPoint>(32);
-            _ioPointsTemp = new List<Zalnemex.Protocols.Kf.Kingfisher.IOValueTemp>(32);
+            _ioPointsTemp = new List<global::Zalnemex.Protocols.Kf.Kingfisher.IOValueTemp>(32);
             for (int i = 0; i < 32; i++)
             {
                 _ioPoints.Add(null);
@@ -267,7 +267,7 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
             {
                 //Parameter changed so set flag,
                 //which causes values to be sent to module
-                _ioPointsTemp[_modPointTypes.DoIdx + e.ParNumber] = new Zalnemex.Protocols.Kf.Kingfisher.IOValueTemp(e.ParValue, true);
+                _ioPointsTemp[_modPointTypes.DoIdx + e.ParNumber] = new global::Zalnemex.Protocols.Kf.Kingfisher.IOValueTemp(e.ParValue, true);
             }
         }
 
@@ -397,10 +397,10 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
             this.groupBox6 = new System.Windows.Forms.GroupBox();
             this.commTimer = new System.Windows.Forms.Timer(this.components);
             this.screenTimer = new System.Windows.Forms.Timer(this.components);
-            this.parListDI1_8 = new RtuAdmin.App.G30SA.DiagControlsG30.ParamList();
-            this.parListDI9_16 = new RtuAdmin.App.G30SA.DiagControlsG30.ParamList();
-            this.parListDO1_8 = new RtuAdmin.App.G30SA.DiagControlsG30.ParamList();
-            this.paramChart1 = new RtuAdmin.App.G30SA.DiagControlsG30.ParamChart();
+            this.parListDI1_8 = new RtuAdmin.App.ParamList();
+            this.parListDI9_16 = new RtuAdmin.App.ParamList();
+            this.parListDO1_8 = new RtuAdmin.App.ParamList();
+            this.paramChart1 = new RtuAdmin.App.ParamChart();
             this.tabControl1.SuspendLayout();
             this.tabPage1.SuspendLayout();
             this.groupBox4.SuspendLayout();
@@ -621,10 +621,10 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label label2;
         private System.Windows.Forms.Label label3;
-        private RtuAdmin.App.G30SA.DiagControlsG30.ParamList parListDI1_8;
-        private RtuAdmin.App.G30SA.DiagControlsG30.ParamList parListDI9_16;
-        private RtuAdmin.App.G30SA.DiagControlsG30.ParamList parListDO1_8;
-        private RtuAdmin.App.G30SA.DiagControlsG30.ParamChart paramChart1;
+        private RtuAdmin.App.ParamList parListDI1_8;
+        private RtuAdmin.App.ParamList parListDI9_16;
+        private RtuAdmin.App.ParamList parListDO1_8;
+        private RtuAdmin.App.ParamChart paramChart1;
         private System.Windows.Forms.Timer screenTimer;
         private System.Windows.Forms.TabControl tabControl1;
         private System.Windows.Forms.TabPage tabPage1;

@@ -4,8 +4,8 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
     using System.Collections.Generic;
     using System.Windows.Forms;
 
-    using Zalnemex.Protocols.Kf.Kingfisher;
-    using Zalnemex.Protocols.Kf.KFPackets;
+    using global::Zalnemex.Protocols.Kf.Kingfisher;
+    using global::Zalnemex.Protocols.Kf.KFPackets;
 
     using RtuAdmin.App.Framework;
     using RtuAdmin.App.IoScaling;

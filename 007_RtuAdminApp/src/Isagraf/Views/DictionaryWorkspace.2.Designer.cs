@@ -4,7 +4,7 @@ namespace RtuAdmin.App.Isagraf.Views
     using RtuAdmin.App.Framework;
     using RtuAdmin.App.Framework.Security.RBAC;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Isagraf.Views.Dictionary.ProtocolsTable;
 
     partial class DictionaryWorkspace

@@ -8,7 +8,7 @@ namespace RtuAdmin.App.Isagraf.Views
     using RtuAdmin.App.IsaGrafCs;
     using RtuAdmin.App.Utilities;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     public partial class DictionaryWorkspace : UserControl, IChangeListener<object>
     {

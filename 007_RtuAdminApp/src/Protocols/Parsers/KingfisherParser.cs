@@ -193,7 +193,7 @@ namespace RtuAdmin.App.Protocols.Parsers
                 // Partial captures fail the CRC, so only the 0xAE start byte is tested for them.
                 isThisProtocol = incomplete
                                    ? _packet[0] == 0xAE       // if packet is not complete, the CRC will not match
-                                   : Zalnemex.Protocols.Kf.Kingfisher.KfUtil.CheckCRC(_packet);
+                                   : global::Zalnemex.Protocols.Kf.Kingfisher.KfUtil.CheckCRC(_packet);
             }
 
             return isThisProtocol;

@@ -1,4 +1,4 @@
-namespace RtuAdmin.App.Resources.Security
+namespace RtuAdmin.App.Security
 {
     /// <summary>
     /// Values start at 1, so zero is not a defined level.

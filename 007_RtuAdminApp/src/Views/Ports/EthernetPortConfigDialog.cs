@@ -6,7 +6,6 @@ using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Modules;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Utilities;
-using RtuAdmin.Framework.ModelLayer;
 using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.App.Views.Ports

@@ -15,7 +15,7 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater
     /// The step names double as user-facing progress text, and InconclusiveWaitStep contains a line
     /// break so it shows on two lines.
     /// </summary>
-    public class MonitorUpdaterWithFeedbackWorkFlow : WorkflowRules<Outcome>
+    public partial class MonitorUpdaterWithFeedbackWorkFlow : WorkflowRules<Outcome>
     {
         private const string ConfirmRTURebootedStep = "Checking that the RTU rebooted";
         private const string InconclusiveWaitStep = "Waiting for the RTU to finish with the file\nThe RTU should reboot during this time";

@@ -4,7 +4,6 @@ using RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers;
 using RtuAdmin.App.Framework.DataChannels.TransactionChannels.SystemOperations;
 using RtuAdmin.App.Framework.Files;
 using RtuAdmin.App.Framework.Transactions;
-using RtuAdmin.Framework.ProtocolDrivers;
 
 namespace RtuAdmin.App.Uploading.ServiceReport.Workflow
 {

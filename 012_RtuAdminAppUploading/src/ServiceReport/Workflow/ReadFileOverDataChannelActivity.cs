@@ -3,8 +3,6 @@ using RtuAdmin.App.Framework.DataChannels;
 using RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers;
 using RtuAdmin.App.Framework.Files;
 using RtuAdmin.App.Framework.Transactions;
-using RtuAdmin.Framework.DataChannels.FileTransfers;
-using RtuAdmin.Framework.ProtocolDrivers;
 
 namespace RtuAdmin.App.Uploading.ServiceReport.Workflow
 {

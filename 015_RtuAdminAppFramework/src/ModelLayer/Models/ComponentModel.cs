@@ -4,7 +4,6 @@ using RtuAdmin.App.Framework.Annotations;
 using RtuAdmin.App.Framework.DataLayer;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
-using RtuAdmin.App.Framework.ExtensionMethods.LinqPredicateExtensions;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Repositories;
 using RtuAdmin.App.Framework.Subscriptions;

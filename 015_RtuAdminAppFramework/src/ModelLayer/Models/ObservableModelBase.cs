@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Threading;
 using RtuAdmin.App.Framework.Annotations;
-using RtuAdmin.App.Framework.ModelLayer.ViewModels;
 
 namespace RtuAdmin.App.Framework.ModelLayer.Models
 {

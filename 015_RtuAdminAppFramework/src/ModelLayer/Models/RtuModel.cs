@@ -560,6 +560,18 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
       }
     }
 
+    private void UpdateProtocols()
+    {
+      if (EntityState == EntityState.Deleted)
+      {
+        return;
+      }
+      if (SelectedProtocols.Synchronise(_repositories.Protocols.SearchFor(x => x.Rtu != null && x.Rtu.Token == Token)))
+      {
+        NotifyChanged();
+      }
+    }
+
     /// <summary>
     /// Keeps ports on the active processor plus shared ports with ProcessorId 0; when no processor
     /// is found only shared ports remain.

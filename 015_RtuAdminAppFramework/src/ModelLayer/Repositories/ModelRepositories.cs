@@ -7,7 +7,6 @@ using RtuAdmin.App.Framework.DataLayer;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
 using RtuAdmin.App.Framework.LegacyInterop;
-using RtuAdmin.App.Framework.ModelLayer.Configuration;
 using RtuAdmin.App.Framework.ModelLayer.Factories;
 using RtuAdmin.App.Framework.ModelLayer.Models;
 using RtuAdmin.App.Framework.ModelLayer.Models.Security;

@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using RtuAdmin.App.Framework.DataLayer;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Models;
-using RtuAdmin.App.Framework.Validation;
 using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.App.Framework.ModelLayer.Repositories

@@ -8,7 +8,6 @@ using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Models;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.Security;
-using RtuAdmin.App.Framework.Validation;
 using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.App.Framework.ModelLayer.Repositories

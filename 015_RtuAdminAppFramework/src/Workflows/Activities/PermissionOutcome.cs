@@ -7,6 +7,8 @@ namespace RtuAdmin.App.Framework.Workflows.Activities
         /// </summary>
         Unknown,
         Granted,
-        Denied
+        Denied,
+        Allowed = Granted,
+        PermissionGranted = Granted
     }
 }

@@ -7,6 +7,15 @@ namespace RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers
     {
         Unknown,
         FailsOnLinkFailure,
-        IgnoreLinkFailure
+        IgnoreLinkFailure,
+
+        Fail = FailsOnLinkFailure,
+        None = FailsOnLinkFailure,
+        Tolerant = IgnoreLinkFailure,
+        Unexpected,
+        Forbidden,
+        RepeatTransaction,
+        SupportForResume,
+        SupportInTransactionOnly
     }
 }

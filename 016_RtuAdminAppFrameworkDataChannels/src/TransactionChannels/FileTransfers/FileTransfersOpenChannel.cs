@@ -1,6 +1,5 @@
 using IxvoRio.NWorkflow;
 using RtuAdmin.App.Framework.DataChannels.TransactionChannels.DataLink;
-using RtuAdmin.App.Framework.Devices.Channels;
 using RtuAdmin.App.Framework.Files;
 using RtuAdmin.App.Framework.Transactions;
 using NLog;

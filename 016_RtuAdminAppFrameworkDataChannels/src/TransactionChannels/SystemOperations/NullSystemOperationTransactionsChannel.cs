@@ -2,7 +2,7 @@ namespace RtuAdmin.App.Framework.DataChannels.TransactionChannels.SystemOperatio
 {
     using Exceptions;
     using Framework.Transactions;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
 
     /// <summary>

@@ -1,7 +1,7 @@
 namespace RtuAdmin.App.Framework.DataChannels.TransactionChannels.SystemOperations
 {
     using Framework.Transactions;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using StateControl;
 
 

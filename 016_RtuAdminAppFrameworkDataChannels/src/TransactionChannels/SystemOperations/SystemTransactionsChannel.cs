@@ -2,7 +2,7 @@ namespace RtuAdmin.App.Framework.DataChannels.TransactionChannels.SystemOperatio
 {
     using Framework.Transactions;
     using FileTransfers;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
 
     /// <summary>

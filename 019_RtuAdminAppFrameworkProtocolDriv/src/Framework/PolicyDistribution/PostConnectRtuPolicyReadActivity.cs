@@ -10,7 +10,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
     using App.Framework.Transactions;
     using IxvoRio.NWorkflow;
     using IxvoRio.NWorkflow.ProgressMonitoring;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
 
     /// <summary>

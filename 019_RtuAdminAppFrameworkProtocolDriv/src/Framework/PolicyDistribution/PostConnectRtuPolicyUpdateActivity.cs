@@ -6,7 +6,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
     using App.Utilities;
     using IxvoRio.NWorkflow;
     using IxvoRio.NWorkflow.ProgressMonitoring;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
 
     /// <summary>

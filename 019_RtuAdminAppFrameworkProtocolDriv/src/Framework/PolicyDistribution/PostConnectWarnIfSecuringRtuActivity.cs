@@ -6,7 +6,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
     using System.Windows.Forms;
     using DataChannels.Workflows;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.Security;
     using RtuAdmin.App.Framework.Security.Persistence;
     using RtuAdmin.App.Framework.Security.Policy;

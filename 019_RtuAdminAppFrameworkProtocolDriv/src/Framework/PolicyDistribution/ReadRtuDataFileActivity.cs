@@ -8,7 +8,8 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
     using App.Framework.Transactions;
     using NLog;
     using IxvoRio.NWorkflow;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
+    using ILogger = global::Zalnemex.Utilities.Logging.ILogger;
 
 
     /// <summary>

@@ -2,6 +2,7 @@ using NLog;
 using IxvoRio.NWorkflow;
 using Zalnemex.Protocols.Kf.Kingfisher;
 using Zalnemex.Utilities.Logging;
+using ILogger = Zalnemex.Utilities.Logging.ILogger;
 using RtuAdmin.App.Framework.Transactions;
 
 

@@ -4,6 +4,7 @@ using NLog;
 using IxvoRio.NWorkflow;
 using Zalnemex.Protocols.Kf.Kingfisher;
 using Zalnemex.Utilities.Logging;
+using ILogger = Zalnemex.Utilities.Logging.ILogger;
 using RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers;
 using RtuAdmin.App.Framework.Files;
 using RtuAdmin.App.Framework.Transactions;

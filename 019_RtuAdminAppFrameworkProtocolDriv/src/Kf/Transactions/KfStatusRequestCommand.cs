@@ -34,7 +34,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf.Transactions
                     ReturnValue = new Cp30DeviceInfo()
                 };
 
-            var request = new Zalnemex.Protocols.Kf.Kingfisher.Requests.KfStatusRequest(_initialiser.KFProt, _logger);
+            var request = new global::Zalnemex.Protocols.Kf.Kingfisher.Requests.KfStatusRequest(_initialiser.KFProt, _logger);
             KFStatusEventArgs statusResult = request.GetArgs();
             // A null result or any comm result other than g_RXGOOD gives Failed with a
             // NullDeviceInfo.

@@ -50,7 +50,7 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater.Activities
             {
                 // Capability is tested on _cp30Updater, while the file is sent to the path from
                 // _cp30UpdaterInfo.
-                if ((_cp30Updater.Capability & SoftwareCapabilities.Md5) == 0)
+                if ((_cp30Updater.Capability & UpdaterCapability.RequiresChecksumFile) == 0)
                 {
                     content = " ";
                 }

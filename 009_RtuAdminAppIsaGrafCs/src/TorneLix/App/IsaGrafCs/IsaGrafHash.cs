@@ -1,10 +1,10 @@
 using System.Collections.Generic;
-using TorneLix.App.Framework;
-using TorneLix.App.Framework.Security;
-using TorneLix.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Security;
+using RtuAdmin.App.Framework.Synchronisation;
 using Zalnemex.Utilities.Logging;
 
-namespace TorneLix.App.IsaGrafCs
+namespace RtuAdmin.App.IsaGrafCs
 {
     /// <summary>
     /// Keyed by processor id. Find and NewIsaDataSet lock on this instance, but Remove and the

@@ -1,7 +1,7 @@
 using System.Data;
 using Zalnemex.Utilities.Logging;
 
-namespace TorneLix.App.IsaGrafCs
+namespace RtuAdmin.App.IsaGrafCs
 {
     /// <summary>
     /// Wraps one row of TblIOSymbols and, when it exists, the symbol that row refers to through

@@ -3,7 +3,7 @@ using System;
 using System.Data;
 using Zalnemex.Utilities.Logging;
 
-namespace TorneLix.App.IsaGrafCs
+namespace RtuAdmin.App.IsaGrafCs
 {
     /// <summary>
     /// Operates on the IO symbol rows of one device instance, selected by RefInstance.

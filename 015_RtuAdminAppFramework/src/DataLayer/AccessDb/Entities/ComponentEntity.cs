@@ -91,7 +91,7 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Entities
 		{
 			// Placeholder components are labelled as such instead of showing a name that is not
 			// loaded yet.
-			if (EntityState == PersistentState.PlaceHolder)
+			if (EntityState == EntityState.Placeholder)
 			{
 				return string.Format("Component ({0}) - PLACEHOLDER", base.ToString());
 			}

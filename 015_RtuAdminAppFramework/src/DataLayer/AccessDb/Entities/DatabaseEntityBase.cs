@@ -16,7 +16,7 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Entities
     [Serializable]
     public abstract class DatabaseEntityBase<T, TImage> : EntityBase<T, TImage>, IDatabaseEntity<T>
         where T : IEntity, IRestorable<TImage>, IDatabaseEntity<T>
-        where TImage : SerializableImageBase
+        where TImage : EntityBase<T, TImage>.SerializableImageBase
     {
         protected readonly ILogger Logger;
         private readonly Dictionary<string, EntityParameter<T>> _params = new Dictionary<string, EntityParameter<T>>();

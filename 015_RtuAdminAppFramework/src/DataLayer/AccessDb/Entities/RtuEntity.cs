@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
+using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.Exceptions;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Utilities;

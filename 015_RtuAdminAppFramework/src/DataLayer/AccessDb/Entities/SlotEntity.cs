@@ -1,5 +1,6 @@
 using System.Data;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
+using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.Subscriptions;
 using Zalnemex.Utilities.Logging;
 

@@ -13,8 +13,8 @@ using RtuAdmin.App.Framework.ModelLayer.Repositories;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Utilities;
 using Zalnemex.Utilities.Logging;
-using IChangedBroadcaster = RtuAdmin.App.Utilities.IChangedBroadcaster<RtuAdmin.App.Framework.ModelLayer.Repositories.IEntityRepositories>;
-using IChangeListener = RtuAdmin.App.Utilities.IChangeListener<RtuAdmin.App.Framework.ModelLayer.Repositories.IEntityRepositories>;
+using IChangedBroadcaster = RtuAdmin.App.Framework.IChangedBroadcaster<RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories.IEntityRepositories>;
+using IChangeListener = RtuAdmin.App.Utilities.IChangeListener<RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories.IEntityRepositories>;
 
 namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories
 {
@@ -24,6 +24,9 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories
     /// per repository edit whatever the entity type.
     /// </summary>
     public class DatabaseEntityRepositories : RestorableEntityRepositoriesBase, IEntityRepositories,
+                                              IChangedBroadcaster<IEntityRepositories>,
+                                              IChangeListener<IRepository<EntityParameter<PortEntity>>>,
+                                              IChangeListener<IRepository<UserEntity>>,
                                               IChangeListener<IRepository<PortClassEntity>>,
                                               IChangeListener<IRepository<RtuEntity>>,
                                               IChangeListener<IRepository<ProtocolEntity>>,

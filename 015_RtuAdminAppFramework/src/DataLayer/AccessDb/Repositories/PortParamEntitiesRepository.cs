@@ -1,7 +1,7 @@
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
 using RtuAdmin.App.Framework.ModelLayer.Repositories;
 using Zalnemex.Utilities.Logging;
-using IChangedBroadcaster = RtuAdmin.App.Utilities.IChangedBroadcaster<RtuAdmin.App.Framework.ModelLayer.Repositories.IRepository<RtuAdmin.App.Framework.DataLayer.AccessDb.Entities.EntityParameter<RtuAdmin.App.Framework.DataLayer.AccessDb.Entities.PortEntity>>>;
+using IChangedBroadcaster = RtuAdmin.App.Framework.IChangedBroadcaster<RtuAdmin.App.Framework.IRepository<RtuAdmin.App.Framework.DataLayer.AccessDb.Entities.EntityParameter<RtuAdmin.App.Framework.DataLayer.AccessDb.Entities.PortEntity>>>;
 
 namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories
 {

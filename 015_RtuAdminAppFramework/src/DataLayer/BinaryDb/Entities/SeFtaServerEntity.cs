@@ -3,7 +3,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Runtime.Serialization;
 using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
-using RtuAdmin.App.Framework.DataLayer.EntityChanges;
 using RtuAdmin.App.Framework.Exceptions;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.Subscriptions;

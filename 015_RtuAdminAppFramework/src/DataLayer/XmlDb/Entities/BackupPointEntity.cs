@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.Serialization;
-using RtuAdmin.App.Framework.DataLayer.EntityChanges;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Utilities;

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using RtuAdmin.App.Framework.DataLayer;
-using RtuAdmin.App.Framework.DataLayer.Helpers;
 using RtuAdmin.App.Framework.DataLayer.XmlDb.Entities;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;

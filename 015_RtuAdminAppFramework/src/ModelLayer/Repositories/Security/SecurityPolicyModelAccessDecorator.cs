@@ -6,7 +6,7 @@ using RtuAdmin.App.Framework.ModelLayer.Models;
 using RtuAdmin.App.Framework.ModelLayer.Models.Security;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Security.Policy;
-using RtuAdmin.App.Framework.Validation;
+using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.App.Framework.ModelLayer.Repositories.Security

@@ -1,0 +1,6 @@
+namespace RtuAdmin.App.Controllers
+{
+    public class SelectByDiscoveryController
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RtuAdmin.App
+{
+    public class PortConfigDialogFactory
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RtuAdmin.App.Presenters
+{
+    public class ViewOptionsController
+    {
+    }
+}

@@ -1,0 +1,512 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using ICSharpCode.SharpZipLib.Zip;
+using NDependencyInjection.interfaces;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Binding;
+using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.Context;
+using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
+using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
+using RtuAdmin.App.Framework.LegacyInterop;
+using RtuAdmin.App.Framework.ModelLayer;
+using RtuAdmin.App.Framework.ModelLayer.Repositories;
+using RtuAdmin.App.Framework.Security;
+using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Subscriptions;
+using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Views;
+using RtuAdmin.App.IoScaling;
+using RtuAdmin.App.IsaGrafCs;
+using RtuAdmin.App.Modules;
+using RtuAdmin.App.Ports;
+using RtuAdmin.App.Protocols;
+using RtuAdmin.App.Utilities;
+using RtuAdmin.App.Utilities.Backups;
+using Zalnemex.Utilities;
+using ILogger = Zalnemex.Utilities.Logging.ILogger;
+
+namespace RtuAdmin.App
+{
+    /// <summary>
+    /// An open project: a folder holding the project database (the branding's project file) with
+    /// its RTUs, modules, ports and protocols. Work on a project runs on the shared command queue,
+    /// with the project as the token.
+    /// </summary>
+    public class ToolboxProject : IProject, IFileSecurityWhitelist, IListener<LoadState>
+    {
+        private readonly IChangeListener<object> _dictionaryChangedListener;
+        private readonly PortConfigDialogFactory _portConfigDialogFactory;
+        private readonly ICurrentContextService _contextService;
+        private readonly IBackupService _backupService;
+        private readonly IOwningWindow _parent;
+        private readonly Func<ISystemDefinition> _getSystem;
+        private readonly ISelectByDiscoveryController _selectByDiscoveryController;
+        private readonly IRtuLoader _rtuLoader;
+        private readonly IChangeListener<IProject> _dirtyChangedListener;
+        private readonly IProjectStateListener _stateListener;
+        private readonly IClock _clock;
+        private readonly ILogger _logger;
+        private readonly ProjectSaveOperation _saveOperation;
+        private LegacyEntitiesInterop _legacyInterop;
+        private LoadState _loadState = LoadState.NotLoaded;
+        private BusyStateId _busyState = BusyStateId.Idle;
+        private int _updateScopes;
+
+        public ToolboxProject(string projectPath, bool isTemp, IChangeListener<object> dictionaryChangedListener,
+            PortConfigDialogFactory portConfigDialogFactory, ICurrentContextService contextService, IBackupService backupService,
+            IOwningWindow parent, INavigationController navigation, Func<ISystemDefinition> getSystem,
+            ISelectByDiscoveryController selectByDiscoveryController, IRtuLoader rtuLoader, IChangeListener<IProject> dirtyChangedListener,
+            IProjectStateListener stateListener, ICommandQueue commandQueue, IClock clock, ILogger logger)
+        {
+            _dictionaryChangedListener = dictionaryChangedListener;
+            _portConfigDialogFactory = portConfigDialogFactory;
+            _contextService = contextService;
+            _backupService = backupService;
+            _parent = parent;
+            _getSystem = getSystem;
+            _selectByDiscoveryController = selectByDiscoveryController;
+            _rtuLoader = rtuLoader;
+            _dirtyChangedListener = dirtyChangedListener;
+            _stateListener = stateListener;
+            _clock = clock;
+            _logger = logger.GetChild("Project");
+            Navigation = navigation;
+            CommandQueue = commandQueue;
+            IsTemp = isTemp;
+            SetProjectFolderPath(projectPath);
+            ProjectDisplayName = new DirectoryInfo(ProjectPath).Name;
+            Dispatcher = new CommandDispatcher(this, commandQueue);
+            FileWatcher = new FilesWatcher(commandQueue, _logger);
+            LifecycleBroadcaster = new ChangeBroadcaster<ILifecycleScope>();
+            SubscriptionService = new SubscriptionService(_logger);
+            Authentication = new ApplicationAuthenticationAndAccessController(clock, _logger);
+            IsaHash = new IsaGrafHash(this, rtuLoader, commandQueue, _logger);
+            _saveOperation = new ProjectSaveOperation(this, SaveDatabase, BuildSecurityManifest, _logger);
+        }
+
+        public static ChangeBroadcaster<PreSaveNotificationEvent> PreSaveBroadcaster
+        {
+            get { return ProjectCollection.PreSaveBroadcaster; }
+        }
+
+        public string ProjectDisplayName { get; set; }
+
+        public string Name => ProjectDisplayName;
+
+        public string ProjectPath { get; private set; }
+
+        /// <summary>
+        /// The last part of the project folder's path.
+        /// </summary>
+        public string ProjectFolderName => new DirectoryInfo(ProjectPath).Name;
+
+        public string DbPath => Path.Combine(ProjectPath, ToolboxApplication.Brand.ProjectFile);
+
+        public bool IsTemp { get; private set; }
+
+        public bool Deleted { get; set; }
+
+        public bool IsSecured => Authentication.ProjectIsSecured;
+
+        public string ProjectVersion { get; private set; }
+
+        /// <summary>
+        /// Shown after the project name in the window title.
+        /// </summary>
+        public string VersionText => string.IsNullOrEmpty(ProjectVersion) ? "" : " (" + ProjectVersion + ")";
+
+        public IProjectDatabase Database { get; private set; }
+
+        public RtuCollection Rtus { get; private set; }
+
+        public ModuleCollection Modules { get; private set; }
+
+        public PortCollection Ports { get; private set; }
+
+        IPortCollection IProject.Ports => Ports;
+
+        public ProtocolCollection Protocols { get; private set; }
+
+        public IoScalingCollection IoScalings { get; private set; }
+
+        public ComponentClass CompClass { get; private set; }
+
+        IComponentClass IProject.CompClass => CompClass;
+
+        public PortClass PortClass { get; private set; }
+
+        public ProtocolClass ProtocolClass { get; private set; }
+
+        public IsaGrafHash IsaHash { get; private set; }
+
+        public IModelRepositories Repositories { get; private set; }
+
+        public ISubscriptionService SubscriptionService { get; private set; }
+
+        public INavigationController Navigation { get; private set; }
+
+        public IAccessControl Authentication { get; private set; }
+
+        public IProjectOperationsService Operations { get; private set; }
+
+        public IFilesWatcher FileWatcher { get; private set; }
+
+        public IChangedBroadcaster<ILifecycleScope> LifecycleBroadcaster { get; private set; }
+
+        public ICommandQueue CommandQueue { get; private set; }
+
+        public ICommandDispatcher Dispatcher { get; private set; }
+
+        public RedundancyLevel RedundLevel { get; set; }
+
+        public LoadState LoadState => _loadState;
+
+        public BusyStateId BusyState => _busyState;
+
+        public SavingState SavingState
+        {
+            get { return _saveOperation.SavingState; }
+            set { _saveOperation.SavingState = value; }
+        }
+
+        public bool IsDirty => Rtus != null && Rtus.Changed;
+
+        public int DefaultGroupId
+        {
+            get
+            {
+                DataRow row = Database.TblGroup.Select("", "GroupId").FirstOrDefault();
+                return row == null ? 0 : Convert.ToInt32(row["GroupId"]);
+            }
+        }
+
+        public int NumberOfRtus => Rtus == null ? 0 : Rtus.Count;
+
+        public static string RedundString(RedundancyLevel level)
+        {
+            return level == RedundancyLevel.RTU_REDUNDANT_2 ? "Secondary" : "Primary";
+        }
+
+        public void SetProjectFolderPath(string projectFolder)
+        {
+            ProjectPath = Path.GetFullPath(projectFolder).TrimEnd(Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>
+        /// Reads the project database and builds the collections over its tables.
+        /// </summary>
+        public void Load()
+        {
+            SetLoadState(LoadState.Loading);
+            try
+            {
+                var dataSet = new DataSet("Project");
+                var entities = new DatabaseEntityRespositoriesFactory(_logger).Create(ProjectPath, dataSet, SubscriptionService);
+                var database = new ProjectDatabase(null, dataSet, entities, _logger);
+                database.Load(DbPath);
+                Database = database;
+
+                CompClass = new ComponentClass(Database.TblComponentClass, _logger);
+                PortClass = new PortClass(Database.TblPortClass, ToolboxApplication.Brand);
+                ProtocolClass = new ProtocolClass(Database.TblProtocolClass);
+                _legacyInterop = new LegacyEntitiesInterop(_contextService, Repositories, entities, SubscriptionService, _logger);
+                Operations = new ProjectOperationsService(Navigation, Authentication, _contextService, _backupService, _parent, null, this, _logger);
+                Modules = new ModuleCollection(Database.TblComponent, Database.TblComponentParam, this, _portConfigDialogFactory, _legacyInterop,
+                    _getSystem, _parent, LifecycleBroadcaster, _logger);
+                Ports = new PortCollection(Database.TblPort, Database.TblPortParam, this, _legacyInterop, _logger);
+                Protocols = new ProtocolCollection(Database.TblProtocol, Database.TblProtocolParam, this, _dictionaryChangedListener, _legacyInterop, _logger);
+                IoScalings = new IoScalingCollection(this, new NullChangeListener<IoScalingItem>(), _logger);
+                Rtus = new RtuCollection(Database.TblRtu, Database.TblBpParam, this, _dictionaryChangedListener, _portConfigDialogFactory,
+                    _contextService, _legacyInterop, _logger, SubscriptionService, Modules, _parent, _getSystem, _selectByDiscoveryController,
+                    _rtuLoader, CommandQueue.SynchronizingObject);
+                ProjectVersion = DBParams.Get(Database.TblProjectParam, "version", 0, "");
+                SetLoadState(LoadState.Loaded);
+            }
+            catch (Exception e)
+            {
+                _logger.ErrorException("Failed to load project " + ProjectPath, e);
+                SetLoadState(LoadState.Failed);
+                throw;
+            }
+        }
+
+        void IChangeListener<LoadState>.OnChange(LoadState state)
+        {
+            SetLoadState(state);
+        }
+
+        private void SetLoadState(LoadState state)
+        {
+            _loadState = state;
+            _stateListener.OnChange(this, state);
+        }
+
+        public void SetBusyState(BusyStateId state)
+        {
+            _busyState = state;
+            _stateListener.OnChange(this, state);
+        }
+
+        public IQueuedOperation Invoke(Action action, CommandQueuePriority priority = CommandQueuePriority.Normal)
+        {
+            return CommandQueue.Invoke(this, action, priority);
+        }
+
+        public IQueuedOperation Enqueue(Action action, CommandQueuePriority priority = CommandQueuePriority.Normal)
+        {
+            return CommandQueue.Enqueue(this, action, priority);
+        }
+
+        public void AssertRunningFromCommandQueue()
+        {
+            if (CommandQueue.InvokeRequired)
+            {
+                throw new InvalidOperationException("Project operations must run on the command queue.");
+            }
+        }
+
+        /// <summary>
+        /// While an update scope is open the project's tables are being changed as one step.
+        /// </summary>
+        public IDisposable GetUpdateScope()
+        {
+            _updateScopes++;
+            return new DelegateDisposable(() => _updateScopes--);
+        }
+
+        public IReentrantScope GetWhitelistScope(params string[] paths)
+        {
+            return new ReentrantScopeProxy();
+        }
+
+        public void PreSaveNotification(PreSaveNotificationEvent notification)
+        {
+            PreSaveBroadcaster?.OnChange(notification);
+        }
+
+        public void SaveAndReopen(ICompletedListener<ProjectSaveResult> listener)
+        {
+            Enqueue(() =>
+            {
+                bool saved = SynchronousSave();
+                listener.OnCompleted(saved ? ProjectSaveResult.Succeeded : ProjectSaveResult.Failed);
+            });
+        }
+
+        /// <summary>
+        /// Saves on the calling thread; false when saving failed.
+        /// </summary>
+        public bool SynchronousSave()
+        {
+            try
+            {
+                _saveOperation.SynchronousSave(false);
+                return SavingState != SavingState.Error;
+            }
+            catch (Exception e)
+            {
+                _logger.ErrorException("Saving project failed.", e);
+                return false;
+            }
+        }
+
+        public bool SynchronousSaveAndClose()
+        {
+            bool saved = SynchronousSave();
+            if (saved)
+            {
+                Close();
+            }
+            return saved;
+        }
+
+        private void SaveDatabase()
+        {
+            CheckDatabaseFileNotLocked();
+            Database.Save(DbPath);
+            _dirtyChangedListener.OnChange(this);
+        }
+
+        private void BuildSecurityManifest(string projectFolder)
+        {
+            SavePolicy();
+        }
+
+        public void SavePolicy()
+        {
+        }
+
+        public void SaveSecurityPolicy()
+        {
+            SavePolicy();
+        }
+
+        /// <summary>
+        /// Throws an IOException when another program holds the database file open.
+        /// </summary>
+        public void CheckDatabaseFileNotLocked()
+        {
+            if (!File.Exists(DbPath))
+            {
+                return;
+            }
+            using (File.Open(DbPath, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
+        }
+
+        public void Close()
+        {
+            FileWatcher.Close();
+            CommandQueue.Remove(this);
+            SetLoadState(LoadState.Unloaded);
+        }
+
+        /// <summary>
+        /// Packs the project folder into a zip file.
+        /// </summary>
+        public void ZipProject(string zipFileName)
+        {
+            new FastZip {CreateEmptyDirectories = true}.CreateZip(zipFileName, ProjectPath, true, null);
+        }
+
+        public void MoveProject(string newPath)
+        {
+            Directory.Move(ProjectPath, newPath);
+            SetProjectFolderPath(newPath);
+            IsTemp = false;
+        }
+
+        public void CopyProject(string newPath, IWin32Window owner)
+        {
+            FileUtil.CopyDirectory(ProjectPath, newPath);
+            SetProjectFolderPath(newPath);
+            IsTemp = false;
+        }
+
+        public Rtu Copy(Rtu rtu, int groupId, bool forceIsaGrafLoad)
+        {
+            return new RtuDuplicator(_logger, _legacyInterop, forceIsaGrafLoad).Duplicate(rtu, this, groupId);
+        }
+
+        public DialogResult OpenProperties(IAccessControl accessControl)
+        {
+            using (var form = new Views.ProjectInfoForm(accessControl))
+            {
+                return form.ShowDialog(_parent);
+            }
+        }
+
+        public DataTable SelectGroups()
+        {
+            DataTable table = Database.TblGroup.Clone();
+            foreach (DataRow row in Database.TblGroup.Select("", "GroupName"))
+            {
+                table.ImportRow(row);
+            }
+            return table;
+        }
+
+        public DataTable SelectRTUsForGroup(int groupId)
+        {
+            DataTable table = Database.TblRtu.Clone();
+            foreach (DataRow row in Database.TblRtu.Select("GroupId=" + groupId, "RTUAddress"))
+            {
+                table.ImportRow(row);
+            }
+            return table;
+        }
+
+        public DataTable SelectRTUModules(int rtuId)
+        {
+            DataTable table = Database.TblComponent.Clone();
+            foreach (DataRow row in Database.TblComponent.Select("RTUID=" + rtuId))
+            {
+                table.ImportRow(row);
+            }
+            return table;
+        }
+
+        public DataRow GetRowForSlot(int rtuId, int slotNumber)
+        {
+            return Database.TblSlot.Select(string.Format("RTUID={0} AND SlotNumber={1}", rtuId, slotNumber)).FirstOrDefault();
+        }
+
+        public DataTable GetRtuPorts(int rtuId, int processorId)
+        {
+            DataTable table = Database.TblPort.Clone();
+            foreach (DataRow row in Database.TblPort.Select(string.Format("RTUID={0} AND ProcessorID={1}", rtuId, processorId)))
+            {
+                table.ImportRow(row);
+            }
+            return table;
+        }
+
+        public int ComponentIdToRtuId(int componentId)
+        {
+            DataRow row = Database.TblComponent.Select("ComponentID=" + componentId).FirstOrDefault();
+            return row == null ? 0 : Convert.ToInt32(row["RTUID"]);
+        }
+
+        public IEnumerable<IRtu> GetRtus()
+        {
+            return Rtus == null ? new IRtu[0] : Rtus.GetAll();
+        }
+
+        public void AddDevice(int rtuId)
+        {
+            Modules.AddDevice(rtuId, Authentication);
+        }
+
+        /// <summary>
+        /// The names of the other RTUs of the project, for the rename check.
+        /// </summary>
+        public List<string> GetUsedRtuNames(Rtu except)
+        {
+            var names = new List<string>();
+            foreach (Rtu rtu in Rtus)
+            {
+                if (rtu != except)
+                {
+                    names.Add(rtu.Name);
+                }
+            }
+            return names;
+        }
+
+        /// <summary>
+        /// The project folder names beside this one, for the rename check.
+        /// </summary>
+        public List<string> GetUsedProjectNames()
+        {
+            string parent = Path.GetDirectoryName(ProjectPath);
+            if (parent == null || !Directory.Exists(parent))
+            {
+                return new List<string>();
+            }
+            return Directory.GetDirectories(parent).Select(Path.GetFileName)
+                .Where(x => !string.Equals(x, ProjectFolderName, StringComparison.OrdinalIgnoreCase)).ToList();
+        }
+
+        private sealed class DelegateDisposable : IDisposable
+        {
+            private Action _onDispose;
+
+            public DelegateDisposable(Action onDispose)
+            {
+                _onDispose = onDispose;
+            }
+
+            public void Dispose()
+            {
+                _onDispose?.Invoke();
+                _onDispose = null;
+            }
+        }
+    }
+}

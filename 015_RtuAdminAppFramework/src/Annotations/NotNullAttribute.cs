@@ -1,0 +1,13 @@
+using System;
+
+namespace RtuAdmin.App.Framework.Annotations
+{
+    /// <summary>
+    ///     Indicates that the value of the marked element could never be <c>null</c>.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property |
+                    AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Event)]
+    public sealed class NotNullAttribute : Attribute
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace Zalnemex.Utilities.Collections
+{
+    // The program imports this namespace but uses none of its types.
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the NDependencyInjection library (not served by any package registry). The
+// program imports this namespace but uses none of its types.
+namespace NDependencyInjection.Conventions
+{
+    internal static class NamespaceDoc
+    {
+    }
+}

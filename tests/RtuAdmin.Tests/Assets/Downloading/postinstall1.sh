@@ -1,0 +1,2 @@
+#!/bin/sh
+# test replacement for postinstall1.sh

@@ -1,0 +1,2 @@
+#!/bin/sh
+# test replacement for preinstall1.sh
