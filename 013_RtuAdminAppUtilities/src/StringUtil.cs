@@ -1,13 +1,16 @@
 using System;
 using System.Drawing;
-using System.Text;
+using System.Linq;
 
 namespace RtuAdmin.App.Utilities
 {
+    /// <summary>
+    /// Text helpers for symbol and parameter names, packet display and fitted labels.
+    /// </summary>
     public static class StringUtil
     {
         /// <summary>
-        /// Two upper-case hex digits, e.g. "0F".
+        /// Two upper-case hex digits, e.g. 10 gives "0A".
         /// </summary>
         public static string ByteToHexString(byte value)
         {
@@ -15,33 +18,52 @@ namespace RtuAdmin.App.Utilities
         }
 
         /// <summary>
-        /// Reads the digits that start at startIndex. Returns their value (0 when there are none)
-        /// and gives the digits themselves in digits.
+        /// Reads the decimal number that starts at index start and gives the text after it in
+        /// varType, e.g. "KF12AI" from 2 gives 12 and "AI". Throws when no digit is there.
         /// </summary>
-        public static int GetNumber(string text, int startIndex, out string digits)
+        public static int GetNumber(string text, int start, out string varType)
         {
-            int end = startIndex;
+            int end = start;
             while (end < text.Length && char.IsDigit(text[end]))
+            {
                 end++;
-            digits = startIndex < end ? text.Substring(startIndex, end - startIndex) : "";
-            return digits.Length > 0 ? int.Parse(digits) : 0;
+            }
+
+            varType = text.Substring(end);
+            return int.Parse(text.Substring(start, end - start));
         }
 
         /// <summary>
-        /// The number the text ends with, a leading '-' included ("x.57" gives 57), or
-        /// Int32.MinValue when it ends with no digit.
+        /// Lists the values for a message, e.g. {1, 2, 5} with "or" gives "1, 2 or 5".
+        /// </summary>
+        public static string StringFromArray(int[] values, string conjunction)
+        {
+            if (values.Length < 2)
+            {
+                return string.Join("", values);
+            }
+
+            return string.Join(", ", values.Take(values.Length - 1)) + " " + conjunction + " " + values.Last();
+        }
+
+        /// <summary>
+        /// The signed number that ends the text, e.g. "x.57" gives 57 and "x.-3" gives -3;
+        /// Int32.MinValue when the text does not end in one.
         /// </summary>
         public static int GetEndNum(string text)
         {
-            int start = EndNumStart(text);
             int value;
-            if (start < text.Length && int.TryParse(text.Substring(start), out value))
-                return value;
-            return int.MinValue;
+            var start = EndNumStart(text);
+            if (start == text.Length || !int.TryParse(text.Substring(start), out value))
+            {
+                return Int32.MinValue;
+            }
+
+            return value;
         }
 
         /// <summary>
-        /// The text with the number it ends with replaced by value ("x.57", 3 gives "x.3").
+        /// Puts the value in place of the number that ends the text, e.g. "x.57" with 3 gives "x.3".
         /// </summary>
         public static string ReplaceEndNum(string text, int value)
         {
@@ -49,44 +71,42 @@ namespace RtuAdmin.App.Utilities
         }
 
         /// <summary>
-        /// The values joined by ", ", the last one by the given word, e.g. "1, 2 or 3".
-        /// </summary>
-        public static string StringFromArray(int[] values, string lastSeparator)
-        {
-            var text = new StringBuilder();
-            for (int i = 0; i < values.Length; i++)
-            {
-                if (i > 0)
-                    text.Append(i == values.Length - 1 ? " " + lastSeparator + " " : ", ");
-                text.Append(values[i]);
-            }
-            return text.ToString();
-        }
-
-        /// <summary>
-        /// The font in the largest size from maxSize down to minSize (in steps of half a point)
-        /// at which the text fits the area; minSize when none fits.
+        /// The largest font between minSize and maxSize, in half points, that fits the text into
+        /// the area; minSize when none does.
         /// </summary>
         public static Font AppropriateFont(Graphics g, float minSize, float maxSize, Size area, string text, Font font)
         {
-            for (float size = maxSize; size > minSize; size -= 0.5f)
+            var size = maxSize;
+            while (size > minSize)
             {
-                var candidate = new Font(font.FontFamily, size, font.Style);
-                SizeF needed = g.MeasureString(text, candidate);
-                if (needed.Width <= area.Width && needed.Height <= area.Height)
-                    return candidate;
-                candidate.Dispose();
+                using (var candidate = new Font(font.FontFamily, size, font.Style))
+                {
+                    var measured = g.MeasureString(text, candidate);
+                    if (measured.Width <= area.Width && measured.Height <= area.Height)
+                    {
+                        break;
+                    }
+                }
+
+                size -= 0.5f;
             }
-            return new Font(font.FontFamily, minSize, font.Style);
+
+            return new Font(font.FontFamily, Math.Max(size, minSize), font.Style);
         }
 
         private static int EndNumStart(string text)
         {
             int start = text.Length;
             while (start > 0 && char.IsDigit(text[start - 1]))
+            {
                 start--;
+            }
+
             if (start < text.Length && start > 0 && text[start - 1] == '-')
+            {
                 start--;
+            }
+
             return start;
         }
     }

@@ -182,12 +182,6 @@ namespace RtuAdmin.App.G30SA
                 case DOFREQ:
                     refDef = GetIsaDataSet(processorId).IoPoint_D;
                     break;
-
-                // No DO mode yields QUAD, so IoPoint_R is only returned when mode carries the
-                // value 2, which DOMode reports as DOFREQ and which the case above takes first.
-                case QUAD:
-                    refDef = GetIsaDataSet(processorId).IoPoint_R;
-                    break;
                 }
             return refDef;
             }
