@@ -7,7 +7,7 @@ namespace RtuAdmin.App
     using System.Collections.Generic;
     using System.Data;
     using Framework.ModelLayer;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework;
 
     #endregion

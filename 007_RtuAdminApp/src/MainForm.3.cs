@@ -4,13 +4,10 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.IO;
 using System.Windows.Forms;
-using System.Windows.Forms.Integration;
 using System.Linq;
 using System.Runtime.CompilerServices;
 
 using CG.Animation;
-using GMap.NET;
-using OutlookStyleControls;
 using Microsoft.Win32;
 using NDependencyInjection.interfaces;
 using Zalnemex.Protocols.Kf;
@@ -20,9 +17,7 @@ using Zalnemex.Protocols.Kf.KFPackets;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 
-using BackupOperations = RtuAdmin.App.Utilities.Backups.BackupOperations;
 
-using ZalnemexColours = Zalnemex.Utilities.Colours;
 using RtuAdmin.App.Capture;
 using RtuAdmin.App.Controllers;
 using RtuAdmin.App.Excel;
@@ -49,15 +44,12 @@ using RtuAdmin.App.Framework.DataChannels;
 using RtuAdmin.Framework.Protocols.SSH;
 using RtuAdmin.Users;
 
-using SeFTA = RtuAdmin.App.SeFTA;
 using Point = System.Drawing.Point;
-using SslStreamManager = RtuAdmin.Framework.Protocols.SSH.SslStreamManager;
 using RtuAdmin.PortPassThrus;
 using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Synchronisation;
 using RtuAdmin.App.Framework.ProtocolDrivers;
 using RtuAdmin.Dictionary;
-using RtuAdmin.Users.Factories;
-using Navigation = RtuAdmin.App.Views.Navigation;
 
 namespace RtuAdmin.App
 {

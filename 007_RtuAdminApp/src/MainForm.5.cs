@@ -19,7 +19,6 @@ using RtuAdmin.App.Framework.Security.RBAC;
 using System.Linq;
 using System.IO;
 using System.Windows.Forms;
-using OutlookStyleControls;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security.RBAC;
 using Zalnemex.Utilities.Logging;

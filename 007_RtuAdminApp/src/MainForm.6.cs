@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using OutlookStyleControls;
 using RtuAdmin.App.Downloading;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security.RBAC;

@@ -6,6 +6,7 @@ namespace RtuAdmin.App
     public enum MainFormMode
     {
         ProjectView,
+        Project = ProjectView,
         DictionaryView,
         EventlogView,
         MapView,

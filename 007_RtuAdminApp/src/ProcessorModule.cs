@@ -13,14 +13,14 @@ namespace RtuAdmin.App
         /// the RTU id.
         /// </summary>
         public ProcessorModule(ToolboxProject project, DataRow devRow, Modules.ModuleCollection modules,
-            Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
+            global::Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
             RtuAdmin.App.Framework.LegacyInterop.ILegacyEntitiesInterop legacyInterop)
             : base(project, devRow, modules, logger, model, legacyInterop)
 		{
 		}
 
         public ProcessorModule(ToolboxProject project, DataRow devRow, Modules.ModuleCollection modules, int rtuid,
-            Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
+            global::Zalnemex.Utilities.Logging.ILogger logger, RtuAdmin.App.Framework.ModelLayer.Models.IComponentModel model,
             RtuAdmin.App.Framework.LegacyInterop.ILegacyEntitiesInterop legacyInterop)
             : base(project, devRow, modules, rtuid, logger, model, legacyInterop)
 		{

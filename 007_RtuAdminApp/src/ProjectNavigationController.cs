@@ -15,7 +15,7 @@ namespace RtuAdmin.App
     /// <summary>
     /// Creates Project navigation and logic which coordinates the UI.
     /// </summary>
-    public class ProjectNavigationController : ApplicationNavigationController
+    public class ProjectNavigationController : ApplicationNavigationController, INavigationController
     {
         private readonly ICurrentContextService _contextManager;
         private readonly ICurrentProjectService _currentProjectService;

@@ -8,7 +8,6 @@ using System.Linq;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
-using GMap.NET;
 using NDependencyInjection.interfaces;
 using Zalnemex.Protocols.Kf.Kingfisher;
 using Zalnemex.Protocols.Kf.KFPackets;
@@ -1427,7 +1426,7 @@ namespace RtuAdmin.App
             get { return Project.Dispatcher; }
         }
 
-        public IQueuedOperation Invoke(Action action, CommandQueuePriority priority)
+        public IQueuedOperation Invoke(Action action, CommandQueuePriority priority = CommandQueuePriority.Normal)
         {
             return Project.Dispatcher.Invoke(action, priority);
         }
@@ -1564,6 +1563,34 @@ namespace RtuAdmin.App
                 return ex.Message;
             }
             return null;
+        }
+
+        /// <summary>
+        /// Removes the RTU from the project: its ISaGRAF data sets, protocols, backplanes with their
+        /// slots, modules and ports, its settings and its row.
+        /// </summary>
+        public void Delete()
+        {
+            if (Deleted)
+            {
+                return;
+            }
+            IsaGraf.Delete();
+            foreach (var row in Project.Database.TblProtocol.Select(string.Format("RTUID = {0}", Id)))
+            {
+                foreach (var param in Project.Database.TblProtocolParam.Select(string.Format("ID = {0}", (int) row["ProtocolID"])))
+                {
+                    param.Delete();
+                }
+                row.Delete();
+            }
+            DeleteBackplanes();
+            foreach (var row in ParamTable.Select(string.Format("ID = {0}", Id)))
+            {
+                row.Delete();
+            }
+            DeviceRow.Delete();
+            Model?.Delete();
         }
 
         private void DeleteBackplanes()

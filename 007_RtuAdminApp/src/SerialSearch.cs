@@ -246,7 +246,7 @@ namespace RtuAdmin.App
                     var args = _requester.GetArgs();
 
                     if (args != null &&
-                        args.CommResult == Zalnemex.Protocols.Kf.KFPackets.RxResult.Valid_Response)
+                        args.CommResult == global::Zalnemex.Protocols.Kf.KFPackets.RxResult.Valid_Response)
                     {
                         _foundRtuAddress = args.InitiatingRTU;
                         pass = true;

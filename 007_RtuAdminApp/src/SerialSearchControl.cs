@@ -106,11 +106,11 @@ namespace RtuAdmin.App
 			// opens.
 			if (x.IpAddress != null)
 			{
-				kinit.ConnType = Zalnemex.Utilities.ConnectionSetupType.TCPIP;
+				kinit.ConnType = global::Zalnemex.Utilities.ConnectionSetupType.TCPIP;
 			}
 			else if (x.Com != null)
 			{
-				kinit.ConnType = Zalnemex.Utilities.ConnectionSetupType.Serial;
+				kinit.ConnType = global::Zalnemex.Utilities.ConnectionSetupType.Serial;
 			}
 			else
 			{

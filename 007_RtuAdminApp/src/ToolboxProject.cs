@@ -370,9 +370,10 @@ namespace RtuAdmin.App
         /// <summary>
         /// Packs the project folder into a zip file.
         /// </summary>
-        public void ZipProject(string zipFileName)
+        public string ZipProject(string zipFileName)
         {
             new FastZip {CreateEmptyDirectories = true}.CreateZip(zipFileName, ProjectPath, true, null);
+            return zipFileName;
         }
 
         public void MoveProject(string newPath)
@@ -394,30 +395,83 @@ namespace RtuAdmin.App
             return new RtuDuplicator(_logger, _legacyInterop, forceIsaGrafLoad).Duplicate(rtu, this, groupId);
         }
 
+        /// <summary>
+        /// The project's properties: its display name.
+        /// </summary>
         public DialogResult OpenProperties(IAccessControl accessControl)
         {
-            using (var form = new Views.ProjectInfoForm(accessControl))
+            using (var form = new RenameForm(ProjectDisplayName, 64, GetUsedProjectNames()) {Text = "Project Properties"})
             {
-                return form.ShowDialog(_parent);
+                DialogResult result = form.ShowDialog(_parent);
+                if (result == DialogResult.OK)
+                {
+                    ProjectDisplayName = form.NewName;
+                }
+                return result;
             }
         }
 
         public DataTable SelectGroups()
         {
             DataTable table = Database.TblGroup.Clone();
-            foreach (DataRow row in Database.TblGroup.Select("", "GroupName"))
+            foreach (DataRow row in Database.TblGroup.Select("", "Name"))
             {
                 table.ImportRow(row);
             }
             return table;
         }
 
+        /// <summary>
+        /// The RTUs of the project for the RTU grid: id, image key, number, name, type, type text
+        /// and the name of their group.
+        /// </summary>
+        public DataTable SelectRTUs()
+        {
+            var table = new DataTable();
+            table.Columns.Add("Image", typeof(string));
+            table.Columns.Add("RTUID", typeof(int));
+            table.Columns.Add("RTUAddress", typeof(int));
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("RTUType", typeof(int));
+            table.Columns.Add("RTUTypeStr", typeof(string));
+            table.Columns.Add("GroupName", typeof(string));
+            foreach (DataRow rtu in Database.TblRtu.Select("", "RTUAddress", DataViewRowState.CurrentRows))
+            {
+                DataRow group = Database.TblGroup.Select("GroupId=" + Convert.ToInt32(rtu["GroupId"]), "", DataViewRowState.CurrentRows).FirstOrDefault();
+                table.Rows.Add("Image", rtu["RTUID"], rtu["RTUAddress"], rtu["Name"], rtu["RTUType"], "", group == null ? "" : group["Name"]);
+            }
+            return table;
+        }
+
+        /// <summary>
+        /// The RTU's row, or null.
+        /// </summary>
+        public DataRow SelectRTU(int rtuId)
+        {
+            return Database.TblRtu.Select("RTUID=" + rtuId, "", DataViewRowState.CurrentRows).FirstOrDefault();
+        }
+
+        public List<string> GetUsedGroupNames()
+        {
+            return Database.TblGroup.Select("", "", DataViewRowState.CurrentRows).Select(x => Convert.ToString(x["Name"])).ToList();
+        }
+
+        /// <summary>
+        /// Makes a backup of the project.
+        /// </summary>
+        public void Backup()
+        {
+            Operations.BackupProjectCommand.Execute(this);
+        }
+
         public DataTable SelectRTUsForGroup(int groupId)
         {
-            DataTable table = Database.TblRtu.Clone();
-            foreach (DataRow row in Database.TblRtu.Select("GroupId=" + groupId, "RTUAddress"))
+            DataTable all = SelectRTUs();
+            DataTable table = all.Clone();
+            table.Columns.Remove("GroupName");
+            foreach (DataRow row in Database.TblRtu.Select("GroupId=" + groupId, "RTUAddress", DataViewRowState.CurrentRows))
             {
-                table.ImportRow(row);
+                table.Rows.Add("Image", row["RTUID"], row["RTUAddress"], row["Name"], row["RTUType"], "");
             }
             return table;
         }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.OleDb;
 using System.Linq;
+using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.App.Utilities
 {
@@ -13,41 +14,11 @@ namespace RtuAdmin.App.Utilities
     {
         private const string ConnectionStringFormat = "Provider=Microsoft.Jet.OLEDB.4.0; OLE DB Services=-4; Data Source={0}";
 
-        private class DatabaseSession : IDatabaseSession
-        {
-            private readonly OleDbConnection _connection;
-
-            public DatabaseSession(string dbPath)
-            {
-                _connection = new OleDbConnection(string.Format(ConnectionStringFormat, dbPath));
-                _connection.Open();
-            }
-
-            public bool TableExists(string tableName)
-            {
-                return DbUtil.TableExists(_connection, tableName);
-            }
-
-            public int DoCommand(string sql)
-            {
-                return DbUtil.DoCommand(sql, _connection);
-            }
-
-            public DataRowCollection GetRows(string sql)
-            {
-                return DbUtil.GetRows(sql, _connection);
-            }
-
-            public void Dispose()
-            {
-                _connection.Close();
-                _connection.Dispose();
-            }
-        }
+        private static readonly ILogger Logger = ZenmezoLogger.GetRootLogger("RtuAdmin.Static.DbUtil");
 
         public static IDatabaseSession GetConnection(string dbPath)
         {
-            return new DatabaseSession(dbPath);
+            return new DatabaseSession(new OleDbConnection(string.Format(ConnectionStringFormat, dbPath)), Logger);
         }
 
         public static DataRowCollection GetRows(string sql, string dbPath)

@@ -127,5 +127,18 @@ namespace RtuAdmin.Dictionary
             /// For NtTextSelection variables.
             /// </summary>
         DataType = 60,
+            /// <summary>
+            /// Names the migrators give the I/O point types: digital points, and analog points
+            /// held as integers or as reals.
+            /// </summary>
+        DI = IOPointB,
+        UInt32 = IOPointB,
+        SINT = IOPointD,
+        Struct = IOPointD,
+        UINT = IOPointR,
+            /// <summary>
+            /// No data type stored yet.
+            /// </summary>
+        Uninitialized = Unknown,
     }
 }

@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using RtuAdmin.App.Framework.Properties;
-using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.App.Framework
 {

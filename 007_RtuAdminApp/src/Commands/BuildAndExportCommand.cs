@@ -95,8 +95,8 @@ namespace RtuAdmin.App.Commands
         {
             // Kept in application settings, so the folder is shared across all commands reading
             // this setting.
-            get { return Settings.Default.PreviousBuildAndExportPath; }
-            set { Settings.Default.PreviousBuildAndExportPath = value; }
+            get { return Properties.Settings.Default.PreviousBuildAndExportPath; }
+            set { Properties.Settings.Default.PreviousBuildAndExportPath = value; }
         }
     }
 }

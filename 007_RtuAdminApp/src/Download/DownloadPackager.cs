@@ -23,13 +23,13 @@ namespace RtuAdmin.App.Download
             // Pre/post install scripts are taken from a "downloading" folder beside the
             // executable.
             Downloadingdir = Application.StartupPath + "\\downloading";
-            StaticLogger = Zalnemex.Utilities.Logging.ZenmezoLogger.GetRootLogger("RtuAdmin.Static.DownloadPackager");
+            StaticLogger = global::Zalnemex.Utilities.Logging.ZenmezoLogger.GetRootLogger("RtuAdmin.Static.DownloadPackager");
                 // Indexed by the integer value of ConfigDownloadMode, so this order must match
                 // that enum.
                 Modestring = new[] { "Configuration", "Logic", "Configuration and logic", "Configuration, logic and project", "Download without build" };
         }
 
-        private static Zalnemex.Utilities.Logging.ILogger StaticLogger { get; set; }
+        private static global::Zalnemex.Utilities.Logging.ILogger StaticLogger { get; set; }
 
         /// <summary>
         /// Gets the list of ISaGRAF configuration files.

@@ -64,7 +64,7 @@ namespace RtuAdmin.App.Download
                 Files = null;
                 FileUtil.EmptyFolder(FirmwareFolder, true);
                 
-                var filePath = Settings.Default.PreviousFirmwarePath;
+                var filePath = Properties.Settings.Default.PreviousFirmwarePath;
                 // Falls back to the user's documents folder when there is no remembered folder or
                 // it no longer exists.
                 if (string.IsNullOrEmpty(filePath) || !Directory.Exists(filePath))
@@ -196,7 +196,7 @@ namespace RtuAdmin.App.Download
             // default folder.
             var lastIndex = firmwareFilePath.LastIndexOf('\\');
             var filePath = firmwareFilePath.Substring(0, lastIndex);
-            Settings.Default.PreviousFirmwarePath = filePath;
+            Properties.Settings.Default.PreviousFirmwarePath = filePath;
 
             if (TarGzip.DoUntarGZip(firmwareFilePath, FirmwareFolder))
             {

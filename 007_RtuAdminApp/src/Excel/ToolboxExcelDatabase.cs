@@ -1,20 +1,13 @@
 using System;
 using System.Collections.Generic;
-using Mapping.Framework;
-using Kingfisher.Database.Excel;
-using Kingfisher.RtuDatabase;
-using Kingfisher.SoftwareVersions;
-using Mapping.Framework.Dictionary;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.Framework;
 using RtuAdmin.Framework.Protocols;
-using RtuAdmin.Users.Configuration;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 using RtuAdmin.App.Framework.Excel;
 using RtuAdmin.App.Framework.Synchronisation;
-using RtuAdmin.Mapping.Framework;
 
 namespace RtuAdmin.App.Excel
 {

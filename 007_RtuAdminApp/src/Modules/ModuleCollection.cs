@@ -50,8 +50,8 @@ namespace RtuAdmin.App.Modules
             RTUModuleType.G30SA_Base_RTUBase_CPUBase
         };
 
-        private static readonly Zalnemex.Utilities.Logging.ILogger StaticLogger =
-            Zalnemex.Utilities.Logging.ZenmezoLogger.GetRootLogger("Static.Modules");
+        private static readonly global::Zalnemex.Utilities.Logging.ILogger StaticLogger =
+            global::Zalnemex.Utilities.Logging.ZenmezoLogger.GetRootLogger("Static.Modules");
 
         private readonly ModuleCache _cache = new ModuleCache();
 
@@ -61,7 +61,7 @@ namespace RtuAdmin.App.Modules
 
         private readonly IChangedBroadcaster<ILifecycleScope> _lifecycleScope;
 
-        private readonly Zalnemex.Utilities.Logging.ILogger _logger;
+        private readonly global::Zalnemex.Utilities.Logging.ILogger _logger;
 
         private readonly IOwningWindow _parent;
 
@@ -86,7 +86,7 @@ namespace RtuAdmin.App.Modules
             Func<NDependencyInjection.interfaces.ISystemDefinition> getSystem,
             IOwningWindow parent,
             IChangedBroadcaster<ILifecycleScope> lifecycleScope,
-            Zalnemex.Utilities.Logging.ILogger logger)
+            global::Zalnemex.Utilities.Logging.ILogger logger)
             : base(devTable, paramTable, tbproject)
         {
             _portConfigDialogFactory = portConfigDialogFactory;

@@ -14,6 +14,8 @@ using Win32Mapi;
 using FileUtil = Zalnemex.Utilities.FileUtil;
 using RtuAdmin.App.Framework;
 using NDependencyInjection;
+using NDependencyInjection.interfaces;
+using Zalnemex.Utilities.Logging;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.DataLayer;
@@ -766,7 +768,7 @@ namespace RtuAdmin.App.Presenters
             return Projects.CommandQueue.Enqueue(Projects, action, priority, "");
         }
 
-        public IQueuedOperation CommandInvoke(Action action, CommandQueuePriority priority)
+        public IQueuedOperation CommandInvoke(Action action, CommandQueuePriority priority = CommandQueuePriority.Normal)
         {
             return Projects.Invoke(action, priority);
         }
@@ -1043,8 +1045,8 @@ namespace RtuAdmin.App.Presenters
             }
         }
 
-        public void OpenProject(string path, string projectPassword,
-            bool saveAs)
+        public void OpenProject(string path, string projectPassword = null,
+            bool saveAs = false)
         {
             Status.ClearStatusText();
             OpenProject(path, saveAs, "");
@@ -1780,6 +1782,40 @@ namespace RtuAdmin.App.Presenters
             }, CommandQueuePriority.Normal);
         }
 
+        /// <summary>
+        /// Loads the project in the folder of the path (the folder or its project file), bringing
+        /// its database up to the current schema first. Null, with the user told, when it can't be
+        /// opened.
+        /// </summary>
+        private ToolboxProject OpenProjectFile(string path)
+        {
+            string directory = path.EndsWith("mdb", StringComparison.InvariantCultureIgnoreCase) ? Path.GetDirectoryName(path) : path;
+            _logger.Info("Opening project '{0}'.", directory);
+            try
+            {
+                string projectFile = ToolboxApplication.Brand.ProjectFile;
+                var migration = new Migration.DatabaseMigrationController(Path.Combine(directory, projectFile), ProjectCollection.Defaultproject,
+                    projectFile, new NullReport(), _logger);
+                if (migration.RequiresMigration())
+                {
+                    migration.Migrate();
+                }
+                var project = new ToolboxProject(directory, false, DictionaryChangeBroadcaster, PortConfigDialogFactory, ContextService,
+                    BackupService, _view, Navigation, GetSystemDefinition, SelectByDiscoveryController, _view, _view, _view,
+                    Projects.CommandQueue, _clock, _logger);
+                project.Load();
+                Properties.Settings.Default.PreviousProjectPath = FileUtil.GetParent(directory);
+                TBSettings.AddRecentProject(directory, DateTime.Now);
+                return project;
+            }
+            catch (Exception e)
+            {
+                _logger.ErrorException("Unable to open project '" + directory + "'.", e);
+                OnUnableToOpen(directory);
+                return null;
+            }
+        }
+
         private static bool AuthorisationReset(string path)
         {
             var applicationFolders = new ApplicationFolders();
@@ -1794,7 +1830,7 @@ namespace RtuAdmin.App.Presenters
                 string inString = File.ReadAllText(fullPath);
                 // Validity is checked against the current UTC time, so the result depends on when
                 // this runs.
-                var authenticationResetService = new Zalnemex.Security.AuthenticationResetService(DateTime.UtcNow);
+                var authenticationResetService = new global::Zalnemex.Security.AuthenticationResetService(DateTime.UtcNow);
                 if (authenticationResetService.IsValid(inString, directory))
                 {
                     validresetfound = true;
@@ -1900,7 +1936,7 @@ namespace RtuAdmin.App.Presenters
                     }
                 }
 
-                var userPasswordKeyAlgorithm = new Zalnemex.Security.UserPasswordKeyAlgorithm(new Zalnemex.Security.PasswordKeyAlgorithm());
+                var userPasswordKeyAlgorithm = new global::Zalnemex.Security.UserPasswordKeyAlgorithm(new global::Zalnemex.Security.PasswordKeyAlgorithm());
                 // The replacement policy file is seeded with the null hash from the password key
                 // algorithm. The project reopens with a default policy in place of the damaged
                 // one.

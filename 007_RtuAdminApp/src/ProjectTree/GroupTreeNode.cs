@@ -9,8 +9,8 @@ namespace RtuAdmin.App.ProjectTree
     using RtuAdmin.App.Framework.Security.RBAC;
     using RtuAdmin.App.Utilities;
     using RtuAdmin.App.Utilities.Views;
-    using Zalnemex.Utilities;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities;
+    using global::Zalnemex.Utilities.Logging;
     using Views;
 
     /// <summary>

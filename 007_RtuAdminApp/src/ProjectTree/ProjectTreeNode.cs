@@ -15,7 +15,7 @@ namespace RtuAdmin.App.ProjectTree
     using RtuAdmin.App.Properties;
 
 
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     public class ProjectTreeNode : TBTreeNode
     {

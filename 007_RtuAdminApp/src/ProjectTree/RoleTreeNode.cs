@@ -21,7 +21,7 @@ namespace RtuAdmin.App.ProjectTree
         /// The base name is built from PersistenceId, so it stays stable when the role is renamed;
         /// the visible Text is set to the role name below.
         /// </summary>
-        public RoleTreeNode(ToolboxProject project, IRoleModel role, IDispatcher dispatcher, IAccessControl accessControl, ICurrentContextService currentContextService, Zalnemex.Utilities.Logging.ILogger logger) : base(string.Format("Role{0}", role.PersistenceId), accessControl, currentContextService, dispatcher, logger.GetChild("Role"))
+        public RoleTreeNode(ToolboxProject project, IRoleModel role, IDispatcher dispatcher, IAccessControl accessControl, ICurrentContextService currentContextService, global::Zalnemex.Utilities.Logging.ILogger logger) : base(string.Format("Role{0}", role.PersistenceId), accessControl, currentContextService, dispatcher, logger.GetChild("Role"))
         {
             _project = project;
             Model = role;

@@ -10,8 +10,8 @@ namespace RtuAdmin.App.Workspaces
 
     using Properties;
 
-    using Zalnemex.Utilities;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities;
+    using global::Zalnemex.Utilities.Logging;
     using Framework;
     using Framework.Security.RBAC;
     using Utilities;

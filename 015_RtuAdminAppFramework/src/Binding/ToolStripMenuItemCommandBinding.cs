@@ -3,7 +3,7 @@ namespace RtuAdmin.App.Framework.Binding
     using System;
     using System.Windows.Forms;
     using DotNetInterop;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Utilities;
 
     /// <summary>

@@ -6,7 +6,7 @@ namespace RtuAdmin.App.Framework.Config
     using System.Configuration;
     using System.IO;
     using Exceptions;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Utilities;
 
     /// <remarks>

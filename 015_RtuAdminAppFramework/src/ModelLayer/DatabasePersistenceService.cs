@@ -4,7 +4,7 @@ namespace RtuAdmin.App.Framework.ModelLayer
     using System.Data;
     using System.Data.OleDb;
     using System.Linq;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.DataLayer;
     using RtuAdmin.App.Framework.DataLayer.AccessDb.Entities;
     using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;

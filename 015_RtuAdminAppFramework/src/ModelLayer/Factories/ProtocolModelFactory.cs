@@ -1,7 +1,7 @@
 namespace RtuAdmin.App.Framework.ModelLayer.Factories
 {
     using System.CodeDom.Compiler;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.DataLayer;
     using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
     using RtuAdmin.App.Framework.LegacyInterop;

@@ -1,6 +1,6 @@
 namespace RtuAdmin.App.Framework.ModelLayer.Factories
 {
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.DataLayer;
     using RtuAdmin.App.Framework.DataLayer.XmlDb.Entities;
     using RtuAdmin.App.Framework.LegacyInterop;

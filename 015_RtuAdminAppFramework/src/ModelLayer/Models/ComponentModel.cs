@@ -17,7 +17,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
    /// listens to the port repository so its Ports list holds only ports whose Module carries this
    /// model's token.
    /// </summary>
-   public class ComponentModel : ModelBase<IComponentModel, ComponentModel>, IChangeListener<IRepository<IPortModel>>
+   public class ComponentModel : ModelBase<IComponentModel, ComponentModel>, IComponentModel, IChangeListener<IRepository<IPortModel>>
    {
       private readonly ComponentEntity _entity;
       private readonly IEntityRepositories _entityRepositories;

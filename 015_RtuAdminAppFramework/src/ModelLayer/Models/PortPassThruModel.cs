@@ -10,6 +10,7 @@ using RtuAdmin.App.Framework.DataLayer.AccessDb.Repositories;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Repositories;
 using RtuAdmin.App.Framework.Subscriptions;
+using RtuAdmin.App.Framework.Validators;
 using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.App.Framework.ModelLayer.Models

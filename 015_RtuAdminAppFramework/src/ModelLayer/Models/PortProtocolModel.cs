@@ -2,7 +2,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
 {
     using DataLayer;
     using LegacyInterop;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Repositories;
     using Subscriptions;
 

@@ -12,7 +12,7 @@ using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.App.Framework.ModelLayer.Repositories
 {
-    public class BackupModelRepositories : RepositoryBase<IBackupPointModel>, IBackupModelRepositories
+    public class BackupModelRepositories : RepositoryBase<IBackupPointModel>, IBackupModelRepositories, IChangeListener<IRepository<BackupPointEntity>>
     {
         /// <summary>
         /// Category under which user backup points are stored by the backup service.

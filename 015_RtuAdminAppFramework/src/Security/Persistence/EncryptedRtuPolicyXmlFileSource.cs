@@ -1,7 +1,7 @@
 namespace RtuAdmin.App.Framework.Security.Persistence
 {
     using Files;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// The policy file read from or written to an RTU, held as cipher text in a file object. It is

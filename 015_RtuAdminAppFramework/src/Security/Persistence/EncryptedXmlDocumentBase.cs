@@ -6,7 +6,7 @@ namespace RtuAdmin.App.Framework.Security.Persistence
     using System.Xml.Linq;
     using System.Xml.Schema;
     using Exceptions;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// An XML document kept as AES cipher text. Subclasses say where the cipher text lives; this

@@ -5,7 +5,7 @@ namespace RtuAdmin.App.Framework.Security.Persistence
     using System.Linq;
     using System.Security.Cryptography;
     using Policy;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Utilities;
 
     /// <summary>

@@ -4,7 +4,7 @@ namespace RtuAdmin.App.Framework.Security.Policy
     using System.Xml.Linq;
     using Persistence;
     using Utilities;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// Writes the policy file of an unsecured project: the permanent Admin user, with the given

@@ -5,7 +5,7 @@ namespace RtuAdmin.App.Framework.Security.Policy
     using System.Linq;
     using System.Xml.Linq;
     using Utilities;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// Merges policy documents into one. Reset takes the document to merge into; each Merge then

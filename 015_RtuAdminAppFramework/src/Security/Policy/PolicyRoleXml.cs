@@ -5,7 +5,7 @@ namespace RtuAdmin.App.Framework.Security.Policy
     using System.Linq;
     using System.Xml.Linq;
     using Utilities;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// One role of a policy: a &lt;role&gt; element keyed by its id, holding the ids of its

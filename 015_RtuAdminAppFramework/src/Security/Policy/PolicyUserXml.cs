@@ -2,7 +2,7 @@ namespace RtuAdmin.App.Framework.Security.Policy
 {
     using System;
     using System.Xml.Linq;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// One user of a policy: a &lt;user&gt; element keyed by its name.

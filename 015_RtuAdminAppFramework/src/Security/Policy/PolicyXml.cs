@@ -4,7 +4,7 @@ namespace RtuAdmin.App.Framework.Security.Policy
     using System.Linq;
     using System.Xml.Linq;
     using Utilities;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
 
     /// <summary>
     /// One &lt;policy&gt; element: its id, schema, creation time, the next role id to hand out,

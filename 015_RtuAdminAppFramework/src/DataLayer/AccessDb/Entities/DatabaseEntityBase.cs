@@ -5,7 +5,7 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Entities
     using System.Data;
     using System.Linq;
     using LegacyInterop;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Subscriptions;
     using Utilities.Logging;
 

@@ -4,7 +4,7 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Entities
     using System.Data;
     using System.Runtime.Serialization;
     using LegacyInterop;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Repositories;
     using Subscriptions;
 

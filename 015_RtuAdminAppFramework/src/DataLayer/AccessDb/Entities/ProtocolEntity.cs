@@ -6,7 +6,7 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Entities
     using Exceptions;
     using LegacyInterop;
     using ModelLayer;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using Repositories;
     using Subscriptions;
 

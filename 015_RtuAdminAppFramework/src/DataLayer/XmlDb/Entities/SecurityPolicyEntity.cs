@@ -5,7 +5,7 @@ namespace RtuAdmin.App.Framework.DataLayer.XmlDb.Entities
     using System.Linq;
     using System.Runtime.Serialization;
     using System.Xml.Linq;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.DataLayer;
     using RtuAdmin.App.Framework.DataLayer.XmlDb.Factories;
     using RtuAdmin.App.Framework.DataLayer.XmlDb.Repositories;

@@ -1,7 +1,7 @@
 namespace RtuAdmin.App.Framework.DataLayer.XmlDb.Repositories
 {
     using System.Xml.Linq;
-    using Zalnemex.Utilities.Logging;
+    using global::Zalnemex.Utilities.Logging;
     using RtuAdmin.App.Framework.DataLayer;
     using RtuAdmin.App.Framework.DataLayer.XmlDb.Entities;
     using RtuAdmin.App.Framework.DataLayer.XmlDb.Factories;

@@ -14,7 +14,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
    /// Model for one backplane slot. It is linked to its backplane and is deleted when that
    /// backplane is deleted.
    /// </summary>
-   public class SlotModel : ModelBase<ISlotModel, SlotModel>
+   public class SlotModel : ModelBase<ISlotModel, SlotModel>, ISlotModel
    {
       private readonly SlotEntity _entity;
       private readonly IEntityRepositories _entityRepositories;

@@ -1,0 +1,230 @@
+using System;
+using System.Data;
+using System.Text;
+using System.Windows.Forms;
+using RtuAdmin.App.Components;
+using RtuAdmin.App.Protocols;
+using RtuAdmin.App.Protocols.Parsers;
+using RtuAdmin.App.RtuTimeZone;
+using RtuAdmin.App.Utilities;
+using RtuAdmin.Framework.Protocols;
+using Xunit;
+using Zalnemex.Protocols.Kf.Kingfisher;
+using Zalnemex.Protocols.Kf.KFPackets;
+using Zalnemex.Utilities.Logging;
+
+namespace RtuAdmin.Tests
+{
+    /// <summary>
+    /// 007's feature folders: the capture analyser's protocol parsers, protocol settings in the
+    /// parameter store and their configuration text, time zones, and the module parameter store.
+    /// </summary>
+    public class FeatureTests
+    {
+        private const int ParserKingfisher = 0;
+        private const int ParserDnp = 1;
+        private const int ParserModbusTcp = 2;
+        private const int ParserModbusRtu = 3;
+        private const int ParserUnknown = 4;
+
+        private static string Describe(byte[] packet, int expectedParser)
+        {
+            var index = ProtocolFinder.Find(packet, false);
+            Assert.Equal(expectedParser, index);
+            return ProtocolFinder.GetParser(index, packet).GetDescription();
+        }
+
+        [Fact]
+        public void KingfisherPacketIsDescribedByFunctionAndRelay()
+        {
+            var packet = new byte[] {0xAE, 5, 10, 7, 0, 0, 12, 0, 0, 0, 0, 0, 0, 0};
+            KfUtil.AppendCRC(packet);
+            Assert.Equal("GetDataBlocks", Describe(packet, ParserKingfisher));
+            var parser = ProtocolFinder.GetParser(ParserKingfisher, packet);
+            Assert.Equal(7, parser.SourceRtu);
+            Assert.Equal(5, parser.TargetRtu);
+
+            packet[4] = 9;
+            KfUtil.AppendCRC(packet);
+            Assert.Equal("Via9, GetDataBlocks", Describe(packet, ParserKingfisher));
+        }
+
+        [Fact]
+        public void DnpPacketIsDescribedByLinkAndApplicationLayers()
+        {
+            var packet = new byte[] {0x05, 0x64, 0x0B, 0xC4, 0x01, 0x00, 0x03, 0x00, 0x00, 0x00, 0xC0, 0xC1, 0x01, 0x3C, 0x02, 0x06, 0x00, 0x00};
+            Assert.Equal("Unconfirmed User Data (0xC4), Read (0x01), object: Class Scans (0x3C), variation: 0x02",
+                Describe(packet, ParserDnp));
+            var parser = ProtocolFinder.GetParser(ParserDnp, packet);
+            Assert.Equal(3, parser.SourceRtu);
+            Assert.Equal(1, parser.TargetRtu);
+        }
+
+        [Fact]
+        public void ModbusTcpPacketIsDescribedByUnitAndFunction()
+        {
+            var packet = new byte[] {0x00, 0x01, 0x00, 0x00, 0x00, 0x06, 0x11, 0x03, 0x00, 0x00, 0x00, 0x0A};
+            Assert.Equal("Unit Identifier: 17  Read multiple registers (0x03)", Describe(packet, ParserModbusTcp));
+        }
+
+        [Fact]
+        public void ModbusRtuPacketNeedsItsCrcAndAKnownFunction()
+        {
+            var packet = new byte[] {0x01, 0x03, 0x00, 0x00, 0x00, 0x0A, 0x00, 0x00};
+            var crc = new CRC_Modbus().crc16(packet, packet.Length - 2);
+            packet[6] = (byte) (crc >> 8);
+            packet[7] = (byte) (crc & 0xFF);
+            Assert.Equal("Slave Address: 1  Read multiple registers (0x03)", Describe(packet, ParserModbusRtu));
+
+            packet[7] ^= 0xFF;
+            Assert.Equal("Unknown", Describe(packet, ParserUnknown));
+        }
+
+        [Fact]
+        public void PacketOfNoKnownProtocolFallsToUnknown()
+        {
+            Assert.Equal("Unknown", Describe(new byte[] {0x10, 0x20, 0x30}, ParserUnknown));
+            Assert.Equal(-1, ProtocolFinder.Find(null, false));
+            Assert.Null(ProtocolFinder.GetParser(-1, null));
+        }
+
+        [Fact]
+        public void ProtocolSettingsGoThroughTheParameterStoreIntoTheConfigurationText()
+        {
+            var store = new ParamStoreDevice();
+            var settings = new P6008ProtocolConfig {CommunicationType = P6008CommunicationType.ASCII, ShortPulseTime = "0.5", LongPulseTime = "2"};
+            settings.Store(store);
+
+            var loaded = new P6008ProtocolConfig();
+            loaded.Load(store);
+            Assert.Equal(
+                "#Foxboro P6008 Configuration\nprotocol[24].type = 1\nprotocol[24].shortPulseTime = 500\nprotocol[24].longPulseTime = 2000\n\n",
+                loaded.GetConfigText(null, 0, null));
+        }
+
+        [Fact]
+        public void UnstoredProtocolSettingsLoadTheirDefaults()
+        {
+            var loaded = new VrrpProtocolConfig {VirtualRouterId = 9, Priority = 9, Interval = 9, VirtualIpAddress = "x"};
+            loaded.Load(new ParamStoreDevice());
+            Assert.Equal(
+                "#VRRP Configuration\nprotocol[26].id = 1\nprotocol[26].priority = 100\nprotocol[26].interval = 1\nprotocol[26].address = 192.168.0.254\n\n",
+                loaded.GetConfigText(null, 0, null));
+        }
+
+        [Fact]
+        public void ModuleParameterIsStoredPerProcessorAndFallsBackToTheSharedValue()
+        {
+            var device = new ParamStoreDevice();
+            device.SetIntParam("Gain", 7);
+            device.SetIntParam("Gain", 9, 2);
+
+            Assert.Equal(9, device.GetIntParam("Gain", 0, 2));
+            Assert.Equal(7, device.GetIntParam("Gain", 0, 3));
+            Assert.Equal("9", device.GetParam("Gain.2"));
+
+            device.SetBoolParam("Enabled", true, 0);
+            Assert.True(device.GetBoolParam("Enabled", false));
+
+            device.SetParam("H_CounterMask", "0x05", 2);
+            Assert.True(device.GetMaskProperty("H_CounterMask", 2, 2));
+            Assert.False(device.GetMaskProperty("H_CounterMask", 1, 2));
+        }
+
+        [Fact]
+        public void TimeZoneIsWrittenToRtuTxtAsTheShiftBackToUtc()
+        {
+            var text = new StringBuilder();
+            new TimeZoneConfigBrain(new TimeZoneStore {TimeZoneId = "AUS Eastern Standard Time", MinutesTimeZoneIsAfterUtc = 600})
+                .AppendRtuTxtInfoTo(text);
+            Assert.Equal("timezone = LST-10:00\n", text.ToString());
+
+            text.Clear();
+            new TimeZoneConfigBrain(new TimeZoneStore {TimeZoneId = TimeZoneIdioms.UnspecifiedTimeZoneId, MinutesTimeZoneIsAfterUtc = 600})
+                .AppendRtuTxtInfoTo(text);
+            Assert.Equal("", text.ToString());
+        }
+
+        [Fact]
+        public void EventTimestampsShiftByTheRtuZoneWithinFourteenHours()
+        {
+            var brain = new RtuLocalTimeBrain();
+            var rtuEvent = new RTUEvent {Timestamp = 86400, TimestampMsec = 500};
+
+            brain.SetTimeZone(new KFStatusEventArgs {TimeZoneEnabled = true, TimeZone = -330});
+            Assert.Equal(new DateTime(1970, 1, 1, 18, 30, 0, 500), brain.GetTimestamp(rtuEvent));
+            Assert.Equal("RTU Time (UTC-05:30)", brain.GetTimestampColumnHeading());
+
+            brain.SetTimeZone(new KFStatusEventArgs {TimeZoneEnabled = true, TimeZone = 15 * 60});
+            Assert.Equal(new DateTime(1970, 1, 2, 0, 0, 0, 500), brain.GetTimestamp(rtuEvent));
+            Assert.Equal("RTU Time", brain.GetTimestampColumnHeading());
+        }
+
+        [Fact]
+        public void StoredZoneUnknownToTheSystemIsOfferedAndStoredBack()
+        {
+            var store = new TimeZoneStore {TimeZoneId = "Nowhere Standard Time", MinutesTimeZoneIsAfterUtc = 345};
+            using (var combo = new ComboBox())
+            {
+                var brain = new TimeZoneSelectorBrain(combo, store);
+                brain.Load();
+                brain.SelectStored();
+                Assert.Equal("(UTC+05:45) Nowhere Standard Time", ((TimeZoneInfo) combo.SelectedItem).DisplayName);
+
+                store.TimeZoneId = null;
+                store.MinutesTimeZoneIsAfterUtc = 0;
+                brain.StoreSelected();
+                Assert.Equal("Nowhere Standard Time", store.TimeZoneId);
+                Assert.Equal(345, store.MinutesTimeZoneIsAfterUtc);
+            }
+        }
+
+        private class TimeZoneStore : ITimeZoneStore
+        {
+            public string TimeZoneId { get; set; }
+
+            public int MinutesTimeZoneIsAfterUtc { get; set; }
+        }
+
+        /// <summary>
+        /// One device row and its ID/Name/Val parameter table, as the project database holds them.
+        /// </summary>
+        private class ParamStoreDevice : Device, IProtocol
+        {
+            public ParamStoreDevice() : this(MakeDeviceTable())
+            {
+            }
+
+            private ParamStoreDevice(DataTable devices)
+                : base(devices, MakeParamTable(), devices.Rows[0], ZenmezoLogger.GetRootLogger("FeatureTests"))
+            {
+                IdName = "ID";
+            }
+
+            public override void UpdateModel()
+            {
+            }
+
+            protected override void OnParamSet(string paramName, object value)
+            {
+            }
+
+            private static DataTable MakeDeviceTable()
+            {
+                var table = new DataTable("Protocol");
+                table.Columns.Add("ID", typeof(int));
+                table.Rows.Add(4);
+                return table;
+            }
+
+            private static DataTable MakeParamTable()
+            {
+                var table = new DataTable("ProtocolParam");
+                table.Columns.Add("ID", typeof(int));
+                table.Columns.Add("Name", typeof(string));
+                table.Columns.Add("Val", typeof(string));
+                return table;
+            }
+        }
+    }
+}

@@ -1,0 +1,285 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.DataLayer.XmlDb.Entities;
+using RtuAdmin.App.Framework.LegacyInterop;
+using RtuAdmin.App.Framework.ModelLayer.Factories;
+using RtuAdmin.App.Framework.ModelLayer.Models.Security;
+using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
+using RtuAdmin.App.Framework.Security;
+using RtuAdmin.App.Framework.Security.Persistence;
+using RtuAdmin.App.Framework.Security.Policy;
+using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Subscriptions;
+using RtuAdmin.App.Utilities;
+using Xunit;
+using Zalnemex.Security;
+using Zalnemex.Utilities.Logging;
+
+namespace RtuAdmin.Tests
+{
+    public class FrameworkTests : IDisposable
+    {
+        private const string PolicyFileName = "data.1.1";
+        private const string PolicySchema = "RtuAdmin.App.Framework.Security.SecurityPolicySchema.xsd";
+
+        private static readonly ILogger Logger = new NLogLogger("FrameworkTests");
+        private readonly UserPasswordKeyAlgorithm _keyAlgorithm = new UserPasswordKeyAlgorithm(new PasswordKeyAlgorithm());
+        private readonly string _projectFolder;
+
+        public FrameworkTests()
+        {
+            _projectFolder = Path.Combine(Path.GetTempPath(), "FrameworkTests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(_projectFolder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_projectFolder, true);
+        }
+
+        // The project's policy file as the project reads and writes it.
+        private EncryptedXmlFilePersistenceService PolicyFile()
+        {
+            return new EncryptedXmlFilePersistenceService(_projectFolder, PolicyFileName, PolicySchema, new AesEncryption(), Logger);
+        }
+
+        // Joins policy entity, model and access controller the way the access controller factory does.
+        private PolicyAuthenticationAndAccessController OpenPolicy()
+        {
+            var clock = new Clock();
+            var subscriptionService = new SubscriptionService(Logger);
+            var policyEntity = new SecurityPolicyEntity(PolicyFile(), subscriptionService, new EntityToken(), clock, Logger);
+            var model = new PolicyModelFactory(subscriptionService, policyEntity, clock, Logger).Create(policyEntity.Token, null);
+            policyEntity.Load();
+            model.Initialise();
+            return new PolicyAuthenticationAndAccessController(model, _keyAlgorithm,
+                new StateBroadcaster<IAccessControl>(new ChangeBroadcaster<IAccessControl>()), Logger,
+                (user, accessControl, title) => false, null);
+        }
+
+        private void WriteDefaultPolicy(string adminPassword)
+        {
+            new DefaultPolicyFileWriter(_keyAlgorithm.GetKey(adminPassword)).Write(Path.Combine(_projectFolder, PolicyFileName));
+        }
+
+        [Fact]
+        public void AdministratorLogsInWithThePasswordOfTheDefaultPolicy()
+        {
+            WriteDefaultPolicy("s3cret");
+            var access = OpenPolicy();
+
+            Assert.True(access.Login("Admin", "s3cret"));
+            Assert.Equal("Admin", access.CurrentUser.UserName);
+        }
+
+        [Fact]
+        public void WrongPasswordOrUnknownUserIsRefused()
+        {
+            WriteDefaultPolicy("s3cret");
+            var access = OpenPolicy();
+            access.MakeSecure();
+
+            Assert.False(access.Login("Admin", "S3cret"));
+            Assert.False(access.Login("Nobody", "s3cret"));
+            Assert.Null(access.CurrentUser);
+            Assert.Null(access.IsValid("Admin", ""));
+        }
+
+        [Fact]
+        public void PermissionIsGrantedOnlyThroughTheUsersRoles()
+        {
+            WriteDefaultPolicy("s3cret");
+            var access = OpenPolicy();
+            var policy = access.Policy;
+            var operatorUser = access.AddUser("Operator", "op");
+            var role = policy.Roles.InsertNew();
+            role.Name = "Operators";
+            role.Id = policy.NextRoleId++;
+            role.Add(policy.Permissions.Single(x => x.Id == PermissionID.Download));
+            role.Add(operatorUser);
+            access.MakeSecure();
+
+            Assert.True(access.Login("Operator", "op"));
+            Assert.True(access.HasPermission(PermissionID.Download));
+            Assert.True(access.HasPermission(PermissionID.RtuWrite));
+            Assert.False(access.HasPermission(PermissionID.ManageUsers));
+            Assert.False(access.HasPermissionToSaveProject());
+
+            Assert.True(access.Login("Admin", "s3cret"));
+            Assert.True(access.HasPermission(PermissionID.ManageUsers));
+            Assert.True(access.HasPermissionToSaveProject());
+        }
+
+        [Fact]
+        public void UnsecuredProjectAllowsEverythingUntilSecured()
+        {
+            WriteDefaultPolicy("s3cret");
+            var access = OpenPolicy();
+            access.AddUser("Viewer", "v");
+
+            Assert.False(access.ProjectIsSecured);
+            Assert.True(access.HasPermission(PermissionID.Configure));
+
+            access.MakeSecure();
+            Assert.True(access.Login("Viewer", "v"));
+            Assert.False(access.HasPermission(PermissionID.Configure));
+        }
+
+        [Fact]
+        public void PolicyFileIsEncryptedAndSavedChangesReadBack()
+        {
+            WriteDefaultPolicy("s3cret");
+
+            var cipherText = File.ReadAllText(Path.Combine(_projectFolder, PolicyFileName));
+            Assert.DoesNotContain("Admin", cipherText);
+            var admin = PolicyFile().Read().Descendants("user").Single();
+            Assert.Equal("Admin", admin.Attribute("name").Value);
+
+            var access = OpenPolicy();
+            access.AddUser("Operator", "op");
+            access.Policy.Save();
+
+            var reopened = OpenPolicy();
+            reopened.MakeSecure();
+            Assert.True(reopened.Login("Operator", "op"));
+        }
+
+        [Fact]
+        public void PolicyFileReadWithAnotherKeyFails()
+        {
+            WriteDefaultPolicy("s3cret");
+            var otherKey = new PolicyStoreFile(Path.Combine(_projectFolder, PolicyFileName));
+
+            Assert.False(otherKey.IsValid());
+        }
+
+        // The policy file as a store with a key other than the project's.
+        private class PolicyStoreFile : EncryptedXmlDocumentBase
+        {
+            private readonly string _path;
+
+            public PolicyStoreFile(string path)
+                : base(PolicySchema, new AesEncryption(), "another key", Logger)
+            {
+                _path = path;
+            }
+
+            public override bool Exists
+            {
+                get { return File.Exists(_path); }
+            }
+
+            protected override string GetCipherText()
+            {
+                return File.ReadAllText(_path);
+            }
+
+            protected override void WriteCipherText(string contents)
+            {
+                File.WriteAllText(_path, contents);
+            }
+        }
+
+        // Runs every call at once, as on the project's command thread.
+        private class SameThreadDispatcher : ISynchronizeInvoke
+        {
+            public bool InvokeRequired
+            {
+                get { return false; }
+            }
+
+            public IAsyncResult BeginInvoke(Delegate method, object[] args)
+            {
+                throw new NotSupportedException();
+            }
+
+            public object EndInvoke(IAsyncResult result)
+            {
+                throw new NotSupportedException();
+            }
+
+            public object Invoke(Delegate method, object[] args)
+            {
+                return method.DynamicInvoke(args);
+            }
+        }
+
+        private IProjectManifest BuildManifest()
+        {
+            File.WriteAllBytes(Path.Combine(_projectFolder, "tb3.mdb"), new byte[] {1, 2, 3, 4});
+            Directory.CreateDirectory(Path.Combine(_projectFolder, "rtunet"));
+            File.WriteAllText(Path.Combine(_projectFolder, "rtunet", "appli.x"), "logic");
+            var manifest = new ProjectManifestFactory(Logger).Create(_projectFolder, new SameThreadDispatcher());
+            manifest.BuildAndWrite();
+            return manifest;
+        }
+
+        [Fact]
+        public void ManifestValidatesAnUnchangedProjectAndFailsAChangedFile()
+        {
+            var manifest = BuildManifest();
+
+            Assert.True(manifest.Validate());
+
+            File.WriteAllText(Path.Combine(_projectFolder, "rtunet", "appli.x"), "changed logic");
+            Assert.False(manifest.Validate());
+        }
+
+        [Fact]
+        public void ManifestFailsAMissingFileAndIgnoresExcludedExtensions()
+        {
+            var manifest = BuildManifest();
+            File.WriteAllText(Path.Combine(_projectFolder, "export.xls"), "not signed");
+            Assert.True(manifest.Validate());
+
+            File.Delete(Path.Combine(_projectFolder, "tb3.mdb"));
+            Assert.False(manifest.Validate());
+        }
+
+        [Fact]
+        public void ManifestIsOnlyCheckedFromSchemaVersionFive()
+        {
+            var manifest = BuildManifest();
+            File.WriteAllText(Path.Combine(_projectFolder, "tb3.mdb"), "changed");
+
+            Assert.True(manifest.Validate(new App.Migration.SchemaVersion(4, 9, 0)));
+            Assert.False(manifest.Validate(new App.Migration.SchemaVersion(5, 0, 0)));
+        }
+
+        [Fact]
+        public void StateBroadcasterHoldsChangesWhileSuspendedAndSendsTheLatestOnce()
+        {
+            var inner = new ChangeBroadcaster<string>();
+            var heard = new System.Collections.Generic.List<string>();
+            inner.AddListener(new Listener(heard));
+            var broadcaster = new StateBroadcaster<string>(inner);
+
+            broadcaster.Suspend();
+            broadcaster.OnChange("a");
+            broadcaster.OnChange("b");
+            Assert.Empty(heard);
+
+            broadcaster.Resume();
+            Assert.Equal(new[] {"b"}, heard);
+        }
+
+        private class Listener : IChangeListener<string>
+        {
+            private readonly System.Collections.Generic.List<string> _heard;
+
+            public Listener(System.Collections.Generic.List<string> heard)
+            {
+                _heard = heard;
+            }
+
+            public void OnChange(string state)
+            {
+                _heard.Add(state);
+            }
+        }
+    }
+}
