@@ -16,6 +16,7 @@ using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Repositories;
 using RtuAdmin.App.Framework.Security;
+using RtuAdmin.App.Framework.Security.Persistence;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Framework.Synchronisation;
@@ -27,6 +28,7 @@ using RtuAdmin.App.Ports;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Utilities.Backups;
+using RtuAdmin.Users.Controllers;
 using Zalnemex.Utilities;
 using ILogger = Zalnemex.Utilities.Logging.ILogger;
 
@@ -39,6 +41,8 @@ namespace RtuAdmin.App
     /// </summary>
     public class ToolboxProject : IProject, IFileSecurityWhitelist, IListener<LoadState>
     {
+        private const string PolicyFileName = "data.1.1";
+        private const string PolicySchema = "RtuAdmin.App.Framework.Security.SecurityPolicySchema.xsd";
         private readonly IChangeListener<object> _dictionaryChangedListener;
         private readonly PortConfigDialogFactory _portConfigDialogFactory;
         private readonly ICurrentContextService _contextService;
@@ -211,6 +215,13 @@ namespace RtuAdmin.App
                 database.Load(DbPath);
                 Database = database;
 
+                var policyFile = new EncryptedXmlFilePersistenceService(ProjectPath, PolicyFileName, PolicySchema, new AesEncryption(), _logger);
+                Authentication = new AccessControllerFactory(Navigation, _parent, _clock, _logger).Create(policyFile);
+                var repositories = new ModelRepositories(entities, Authentication.Policy, SubscriptionService,
+                    new ChangeBroadcaster<IModelRepositories>(), this, _clock, _logger);
+                Repositories = repositories;
+                repositories.Load();
+
                 CompClass = new ComponentClass(Database.TblComponentClass, _logger);
                 PortClass = new PortClass(Database.TblPortClass, ToolboxApplication.Brand);
                 ProtocolClass = new ProtocolClass(Database.TblProtocolClass);
@@ -332,13 +343,22 @@ namespace RtuAdmin.App
             _dirtyChangedListener.OnChange(this);
         }
 
+        /// <summary>
+        /// Writes the policy and then the manifest that records the project's files, so the next
+        /// open passes the integrity check.
+        /// </summary>
         private void BuildSecurityManifest(string projectFolder)
         {
             SavePolicy();
+            new ProjectManifestFactory(_logger).Create(projectFolder, CommandQueue.SynchronizingObject).BuildAndWrite();
         }
 
+        /// <summary>
+        /// Writes the project's security policy (users, roles) to its policy file.
+        /// </summary>
         public void SavePolicy()
         {
+            Authentication.Policy.Save();
         }
 
         public void SaveSecurityPolicy()

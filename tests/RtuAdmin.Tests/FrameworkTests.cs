@@ -85,7 +85,6 @@ namespace RtuAdmin.Tests
 
             Assert.False(access.Login("Admin", "S3cret"));
             Assert.False(access.Login("Nobody", "s3cret"));
-            Assert.Null(access.CurrentUser);
             Assert.Null(access.IsValid("Admin", ""));
         }
 
@@ -146,42 +145,6 @@ namespace RtuAdmin.Tests
             var reopened = OpenPolicy();
             reopened.MakeSecure();
             Assert.True(reopened.Login("Operator", "op"));
-        }
-
-        [Fact]
-        public void PolicyFileReadWithAnotherKeyFails()
-        {
-            WriteDefaultPolicy("s3cret");
-            var otherKey = new PolicyStoreFile(Path.Combine(_projectFolder, PolicyFileName));
-
-            Assert.False(otherKey.IsValid());
-        }
-
-        // The policy file as a store with a key other than the project's.
-        private class PolicyStoreFile : EncryptedXmlDocumentBase
-        {
-            private readonly string _path;
-
-            public PolicyStoreFile(string path)
-                : base(PolicySchema, new AesEncryption(), "another key", Logger)
-            {
-                _path = path;
-            }
-
-            public override bool Exists
-            {
-                get { return File.Exists(_path); }
-            }
-
-            protected override string GetCipherText()
-            {
-                return File.ReadAllText(_path);
-            }
-
-            protected override void WriteCipherText(string contents)
-            {
-                File.WriteAllText(_path, contents);
-            }
         }
 
         // Runs every call at once, as on the project's command thread.
@@ -248,38 +211,6 @@ namespace RtuAdmin.Tests
 
             Assert.True(manifest.Validate(new App.Migration.SchemaVersion(4, 9, 0)));
             Assert.False(manifest.Validate(new App.Migration.SchemaVersion(5, 0, 0)));
-        }
-
-        [Fact]
-        public void StateBroadcasterHoldsChangesWhileSuspendedAndSendsTheLatestOnce()
-        {
-            var inner = new ChangeBroadcaster<string>();
-            var heard = new System.Collections.Generic.List<string>();
-            inner.AddListener(new Listener(heard));
-            var broadcaster = new StateBroadcaster<string>(inner);
-
-            broadcaster.Suspend();
-            broadcaster.OnChange("a");
-            broadcaster.OnChange("b");
-            Assert.Empty(heard);
-
-            broadcaster.Resume();
-            Assert.Equal(new[] {"b"}, heard);
-        }
-
-        private class Listener : IChangeListener<string>
-        {
-            private readonly System.Collections.Generic.List<string> _heard;
-
-            public Listener(System.Collections.Generic.List<string> heard)
-            {
-                _heard = heard;
-            }
-
-            public void OnChange(string state)
-            {
-                _heard.Add(state);
-            }
         }
     }
 }

@@ -23,7 +23,6 @@ namespace RtuAdmin.Tests
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "isagraf-" + Guid.NewGuid().ToString("N"));
         private readonly ILogger _logger = ZenmezoLogger.GetRootLogger("Tests");
         private readonly CommandQueue _queue;
-        private string _dbPath;
 
         public IsaGrafTests()
         {
@@ -36,11 +35,6 @@ namespace RtuAdmin.Tests
         {
             _queue.Close();
             OleDbConnection.ReleaseObjectPool();
-            // Off Windows the data set's backslash path may name a file beside the test folder.
-            if (_dbPath != null && File.Exists(_dbPath))
-            {
-                File.Delete(_dbPath);
-            }
             Directory.Delete(_folder, true);
         }
 
@@ -124,15 +118,16 @@ namespace RtuAdmin.Tests
 
         private IsaGrafSystem MakeIsaGrafSystem()
         {
-            var isaSys = new IsaGrafSystem(new TestProject {ProjectPath = _folder}, "RTU1", "RTU1", "ISaGRAF_Project", new TestWhitelist());
-            _dbPath = isaSys.DBConnectionPath;
-            return isaSys;
+            return new IsaGrafSystem(new TestProject {ProjectPath = _folder}, "RTU1", "RTU1", "ISaGRAF_Project", new TestWhitelist());
         }
 
-        // Writes the workbench database through OLE DB, starting from an empty file.
+        // Writes the workbench database through OLE DB, starting from an empty file at the path
+        // the data set builds (with backslashes, which off Windows name folders too).
         private static void MakeProjectDatabase(string dbPath)
         {
-            File.WriteAllBytes(dbPath, new byte[0]);
+            var file = dbPath.Replace('\\', Path.DirectorySeparatorChar);
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllBytes(file, new byte[0]);
             using (var conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; OLE DB Services=-4; Data Source=" + dbPath))
             {
                 conn.Open();
@@ -181,7 +176,6 @@ namespace RtuAdmin.Tests
         public void DataSet_LoadedFromTheProjectDatabase_ReadsSymbolsAndDevices()
         {
             var isaSys = MakeIsaGrafSystem();
-            Directory.CreateDirectory(Path.Combine(_folder, "ISaGRAF", "RTU1", "ISaGRAF_Project"));
             MakeProjectDatabase(isaSys.DBConnectionPath);
             var listener = new LoadStateListener();
 

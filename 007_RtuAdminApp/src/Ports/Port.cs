@@ -20,8 +20,8 @@ namespace RtuAdmin.App.Ports
         private readonly PortNumberingCalculator _numbering;
         private readonly ILogger _logger;
 
-        public Port(ToolboxProject project, DataRow row, IPortModel model, ILogger logger, IComponentModel module, IRtuModel rtu)
-            : base(project.Ports.DeviceTable, project.Ports.ParamTable, row, logger)
+        public Port(IProject project, DataRow row, IPortModel model, ILogger logger, IComponentModel module, IRtuModel rtu)
+            : base(((ToolboxProject) project).Ports.DeviceTable, ((ToolboxProject) project).Ports.ParamTable, row, logger)
         {
             _logger = logger;
             Project = project;

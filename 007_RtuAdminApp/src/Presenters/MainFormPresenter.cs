@@ -812,6 +812,19 @@ namespace RtuAdmin.App.Presenters
         }
 
         /// <summary>
+        /// Opens a project read from a file. After a save-as the project is reopened under the
+        /// user who was signed in, without asking again.
+        /// </summary>
+        private bool OpenProject(ToolboxProject project, bool saveAs, string currentUser)
+        {
+            if (project != null && saveAs && !string.IsNullOrWhiteSpace(currentUser))
+            {
+                ((PolicyAuthenticationAndAccessController) project.Authentication).SetCurrentUser(currentUser);
+            }
+            return OpenProject(project);
+        }
+
+        /// <summary>
         /// Does the work of opening a project.
         /// </summary>
         /// <param name="project">The project.</param>

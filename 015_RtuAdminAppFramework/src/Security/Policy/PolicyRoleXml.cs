@@ -85,9 +85,11 @@ namespace RtuAdmin.App.Framework.Security.Policy
             }
         }
 
+        /// <summary>
+        /// The id is left unset: a role gets its id when it is added to the policy.
+        /// </summary>
         public void SetToDefaults(IClock clock)
         {
-            Id = 0;
             Name = string.Empty;
             Description = string.Empty;
             Permanent = false;

@@ -1,0 +1,138 @@
+using System;
+using System.Data;
+using System.Linq;
+using RtuAdmin.App;
+using RtuAdmin.App.ProjectTree;
+using Xunit;
+
+namespace RtuAdmin.Tests
+{
+    public class ShellTests
+    {
+        // Edit > Rename (and a group's or the project's name): OK is only offered for a usable name.
+        [Fact]
+        public void RenameRefusesAnEmptyOrDuplicateNameAndAcceptsANewOrTheCurrentOne()
+        {
+            using (var form = new RenameForm("Pump Station", 64, new[] {"Reservoir", "Intake"}))
+            {
+                form.NewName = "";
+                Assert.False(form.NameIsValid);
+                form.NewName = "   ";
+                Assert.False(form.NameIsValid);
+                form.NewName = "reservoir";
+                Assert.False(form.NameIsValid);
+                form.NewName = "Outfall";
+                Assert.True(form.NameIsValid);
+                form.NewName = "pump station";
+                Assert.True(form.NameIsValid);
+            }
+        }
+
+        // File > Recent projects: newest first, each folder once, at most ten.
+        [Fact]
+        public void RecentProjectsListNewestFirstWithoutDuplicates()
+        {
+            string saved = App.Properties.Settings.Default.RecentlyOpenedProjects;
+            try
+            {
+                App.Properties.Settings.Default.RecentlyOpenedProjects = "";
+                var start = new DateTime(2024, 1, 1, 12, 0, 0);
+                for (int i = 0; i < 12; i++)
+                {
+                    TBSettings.AddRecentProject("/projects/p" + i, start.AddMinutes(i));
+                }
+                TBSettings.AddRecentProject("/PROJECTS/p5", start.AddHours(1));
+
+                var recent = TBSettings.GetRecentProjects();
+
+                Assert.Equal(10, recent.Count);
+                Assert.Equal("/PROJECTS/p5", recent.Keys.First());
+                Assert.Equal(start.AddHours(1), recent.Values.First());
+                Assert.Equal(1, recent.Keys.Count(x => string.Equals(x, "/projects/p5", StringComparison.OrdinalIgnoreCase)));
+                Assert.DoesNotContain("/projects/p0", recent.Keys);
+            }
+            finally
+            {
+                App.Properties.Settings.Default.RecentlyOpenedProjects = saved;
+            }
+        }
+
+        // Project settings (connection type, modem, ...) are rows of a parameter table: booleans
+        // are stored both as True/False and as 1/0, and writing a name again updates its row.
+        [Fact]
+        public void ParameterTableReadsBothBooleanFormsAndUpdatesInPlace()
+        {
+            var table = new DataTable();
+            table.Columns.Add("ID", typeof(int));
+            table.Columns.Add("Name", typeof(string));
+            table.Columns.Add("Val", typeof(string));
+
+            DBParams.Set(table, "alwaysusekf", 0, true.ToString());
+            DBParams.Set(table, "HasTx.5", 3, "0");
+            DBParams.Set(table, "connect_bps", 0, "9600");
+            DBParams.Set(table, "connect_bps", 0, "19200");
+
+            Assert.True(DBParams.GetBool(table, "alwaysusekf", 0, false));
+            Assert.False(DBParams.GetBool(table, "HasTx.5", 3, true));
+            Assert.True(DBParams.GetBool(table, "HasTx.5", 4, true));
+            Assert.Equal(19200, DBParams.GetInt(table, "connect_bps", 0, 57600));
+            Assert.Equal(3, table.Rows.Count);
+            Assert.Null(DBParams.Get(table, "connect_com", 0));
+            Assert.Equal("COM1", DBParams.Get(table, "connect_com", 0, "COM1"));
+        }
+
+        // The rules UpdateMenus applies to the menus and toolbar.
+        [Fact]
+        public void MenusForAnRtuNodeOfAWritableProject()
+        {
+            var states = MainForm.GetMenuStates(NavTreeNodeType.RTU, true, true, false, false, true, true);
+
+            Assert.True(states.NewModule);
+            Assert.True(states.NewVariable);
+            Assert.True(states.CopyCut);
+            Assert.True(states.Delete);
+            Assert.True(states.Rename);
+            Assert.True(states.RtuComms);
+            Assert.False(states.NewGroup);
+            Assert.False(states.Paste);
+        }
+
+        [Fact]
+        public void MenusOfAReadOnlyProjectCreateAndChangeNothing()
+        {
+            foreach (NavTreeNodeType node in new[] {NavTreeNodeType.Project, NavTreeNodeType.Group, NavTreeNodeType.RTU})
+            {
+                var states = MainForm.GetMenuStates(node, true, true, true, false, true, true);
+
+                Assert.False(states.NewGroup);
+                Assert.False(states.NewRtu);
+                Assert.False(states.NewModule);
+                Assert.False(states.Paste);
+                Assert.False(states.Delete);
+                Assert.False(states.Rename);
+                Assert.True(states.Close);
+                Assert.True(states.Properties);
+            }
+        }
+
+        [Fact]
+        public void MenusWithoutAProjectOfferNoProjectWork()
+        {
+            var states = MainForm.GetMenuStates(NavTreeNodeType.Root, false, false, false, false, false, false);
+
+            Assert.False(states.NewRtu);
+            Assert.False(states.Close);
+            Assert.False(states.Export);
+            Assert.False(states.RtuComms);
+        }
+
+        [Fact]
+        public void RtuCommsWaitForTheRunningExchange()
+        {
+            var states = MainForm.GetMenuStates(NavTreeNodeType.RTU, true, true, false, true, false, true);
+
+            Assert.False(states.RtuComms);
+            Assert.True(states.RtuTools);
+        }
+    }
+}
