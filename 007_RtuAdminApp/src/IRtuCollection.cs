@@ -7,7 +7,7 @@ namespace RtuAdmin.App
     /// <summary>
     /// Units are looked up either by numeric id or by name.
     /// </summary>
-    public interface IRtuCollection : IDeviceCollection
+    public interface IRtuCollection : Framework.ModelLayer.IDeviceCollection
     {
         bool Changed { get; }
 

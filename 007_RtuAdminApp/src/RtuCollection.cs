@@ -29,7 +29,7 @@ using Zalnemex.Utilities;
 
 namespace RtuAdmin.App
 {
-    public class RtuCollection : DeviceCollection, IRtuCollection, IDeviceCollection
+    public class RtuCollection : DeviceCollection, IRtuCollection, Framework.ModelLayer.IDeviceCollection
     {
         private readonly IChangeListener<object> _dictionaryChangedListener;
         private readonly PortConfigDialogFactory _portConfigDialogFactory;

@@ -43,8 +43,12 @@ namespace System.Data.OleDb
                 if (open > 0)
                 {
                     int close = MatchingParenthesis(tokens, open);
+                    var definitions = SplitTopLevel(tokens, open + 1, close).ToList();
+                    var autoNumbers = definitions.Select(d => d.Where(t => !IsSpace(t)).ToList())
+                                                 .Where(w => w.Count >= 2 && AutoNumberTypes.Contains(w[1].ToUpperInvariant()))
+                                                 .Select(w => Unquote(w[0])).ToList();
                     result.Append(Plain(tokens.Take(open + 1)));
-                    result.Append(string.Join(",", SplitTopLevel(tokens, open + 1, close).Select(ColumnDefinition)));
+                    result.Append(string.Join(",", definitions.Where(d => !IsAutoNumberKey(d, autoNumbers)).Select(ColumnDefinition)));
                     result.Append(Plain(tokens.Skip(close)));
                     return result.ToString();
                 }
@@ -276,6 +280,27 @@ namespace System.Data.OleDb
                 return head + sized + " DEFAULT 0" + rest;
             }
             return Plain(definition);
+        }
+
+        /// <summary>
+        /// A table constraint that makes an AutoNumber column the key, which the column itself
+        /// already is in SQLite.
+        /// </summary>
+        private static bool IsAutoNumberKey(List<string> definition, List<string> autoNumbers)
+        {
+            var words = definition.Where(t => !IsSpace(t)).ToList();
+            int primary = words.FindIndex(w => Is(w, "PRIMARY"));
+            if (words.Count == 0 || !IsAny(words[0], "CONSTRAINT", "PRIMARY") || primary < 0)
+            {
+                return false;
+            }
+            var columns = words.Skip(primary + 2).Where(w => w != "(" && w != ")" && w != ",").Select(Unquote).ToList();
+            return columns.Count == 1 && autoNumbers.Any(a => Is(a, columns[0]));
+        }
+
+        private static string Unquote(string name)
+        {
+            return name.StartsWith("[") && name.EndsWith("]") ? name.Substring(1, name.Length - 2) : name;
         }
 
         private static IEnumerable<List<string>> SplitTopLevel(List<string> tokens, int start, int end)

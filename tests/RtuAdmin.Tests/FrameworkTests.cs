@@ -147,6 +147,50 @@ namespace RtuAdmin.Tests
             Assert.True(reopened.Login("Operator", "op"));
         }
 
+        // A policy document holding the default policy, made secure under the given id.
+        private XDocument SecuredPolicyDocument(string policyId, string adminPassword)
+        {
+            WriteDefaultPolicy(adminPassword);
+            var document = PolicyFile().Read();
+            new PoliciesXml(document, new Clock(), Logger).Policies.Single().Id = policyId;
+            return document;
+        }
+
+        [Fact]
+        public void MergingPoliciesAddsMissingUsersAndKeepsTheNewerEdit()
+        {
+            var policyId = Guid.NewGuid().ToString();
+            var project = SecuredPolicyDocument(policyId, "old");
+            var rtu = SecuredPolicyDocument(policyId, "new");
+            var rtuUsers = rtu.Descendants("users").Single();
+            var rtuAdmin = rtuUsers.Elements("user").Single();
+            rtuAdmin.SetAttributeValue("lastEdited", "2100-01-01T00:00:00Z");
+            rtuUsers.Add(new XElement("user", new XAttribute("name", "Operator"), new XAttribute("passwordHash", _keyAlgorithm.GetKey("op")),
+                new XAttribute("lastEdited", "2000-01-01T00:00:00Z")));
+
+            var strategy = new PolicyMergeStrategy(new Clock(), Logger);
+            var merged = new XmlPolicyMergeService(strategy, null, new ChangeBroadcaster<IPolicyMergeService>(),
+                new OpenProjectPolicyDocument(project), new OpenProjectPolicyDocument(rtu)).Read();
+
+            var users = merged.Descendants("user").ToDictionary(x => x.Attribute("name").Value);
+            Assert.Equal(new[] {"Admin", "Operator"}, users.Keys.OrderBy(x => x));
+            Assert.True(_keyAlgorithm.IsAMatch("new", users["Admin"].Attribute("passwordHash").Value));
+        }
+
+        [Fact]
+        public void MergingIgnoresAnotherPolicy()
+        {
+            var project = SecuredPolicyDocument(Guid.NewGuid().ToString(), "old");
+            var other = SecuredPolicyDocument(Guid.NewGuid().ToString(), "new");
+            other.Descendants("user").Single().SetAttributeValue("lastEdited", "2100-01-01T00:00:00Z");
+
+            var strategy = new PolicyMergeStrategy(new Clock(), Logger);
+            strategy.Reset(project);
+
+            Assert.False(strategy.Merge(other));
+            Assert.True(_keyAlgorithm.IsAMatch("old", project.Descendants("user").Single().Attribute("passwordHash").Value));
+        }
+
         // Runs every call at once, as on the project's command thread.
         private class SameThreadDispatcher : ISynchronizeInvoke
         {

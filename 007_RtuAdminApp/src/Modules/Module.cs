@@ -152,7 +152,15 @@ namespace RtuAdmin.App.Modules
 
         public bool IsCard()
         {
-            return G30ModuleInfo.IsCard(Type);
+            return IsCard(RtuType, Type);
+        }
+
+        /// <summary>
+        /// Cards are the I/O and power cards (and the MPU) that fit in a G30 unit.
+        /// </summary>
+        public static bool IsCard(RtuTypes rtuType, RTUModuleType modType)
+        {
+            return G30ModuleInfo.IsCard(modType);
         }
 
         public RedundancyLevel ProcessorRedundancy()

@@ -10,9 +10,6 @@ namespace RtuAdmin.App.Modules
 
     using Framework;
     using Framework.Binding;
-    using Framework.DatabaseLayer.Components;
-    using Framework.DatabaseLayer.DataSets;
-    using Framework.IsaGrafInt;
     using Framework.LegacyInterop;
     using Framework.ModelLayer;
     using Framework.ModelLayer.Models;
@@ -21,12 +18,11 @@ namespace RtuAdmin.App.Modules
     using Framework.ProtocolDrivers;
     using Framework.Security.RBAC;
     using Framework.Synchronisation;
-    using Framework.Utilities;
 
     using Components;
 
-    using DataLayer;
-    using DataLayer.AccessDb.Entities;
+    using Framework.DataLayer;
+    using Framework.DataLayer.AccessDb.Entities;
 
     using IsaGrafCs;
     using Properties;
@@ -635,7 +631,7 @@ namespace RtuAdmin.App.Modules
 
         protected override int? GetNumber(DataRow row)
         {
-            return GetDeviceNumber("ComponentNumber", row);
+            return Components.Device.GetDeviceNumber("ComponentNumber", row);
         }
 
         public Module GetModule(ToolboxProject project, DataRow devRow)

@@ -311,10 +311,10 @@ namespace RtuAdmin.App.Workspaces
             //
             // outlookGrid1
             //
-            this.outlookGrid1.CollapseIcon  = Resources.outlookGrid1_CollapseIcon;
+            this.outlookGrid1.CollapseIcon  = Properties.Resources.outlookGrid1_CollapseIcon;
             this.outlookGrid1.ColumnHeadersHeightSizeMode =  System.Windows.Forms.DataGridViewColumnHeadersHeightSizeMode.AutoSize;
             this.outlookGrid1.Dock          = System.Windows.Forms.DockStyle.Fill;
-            this.outlookGrid1.ExpandIcon    = Resources.outlookGrid1_ExpandIcon;
+            this.outlookGrid1.ExpandIcon    = Properties.Resources.outlookGrid1_ExpandIcon;
             this.outlookGrid1.Location      = new System.Drawing.Point(0, 0);
             this.outlookGrid1.MultiSelect   = false;
             this.outlookGrid1.Name          = "outlookGrid1";

@@ -205,7 +205,7 @@ namespace RtuAdmin.App.Workspaces
         private ContextMenuStrip MakeClearAreaMenu()
         {
             var menu = new ContextMenuStrip();
-            var file = new ToolStripMenuItem("&New RTU", Resources.rack, NewRtu) { Name = "newRtu" };
+            var file = new ToolStripMenuItem("&New RTU", Properties.Resources.rack, NewRtu) { Name = "newRtu" };
             menu.Items.Add(file);
             file.Enabled = ToolboxApplication.IsaGrafInstalled;
             return menu;

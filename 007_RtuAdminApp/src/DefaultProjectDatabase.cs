@@ -1,0 +1,61 @@
+using System.IO;
+using System.Linq;
+using System.Text;
+using RtuAdmin.App.Utilities;
+
+namespace RtuAdmin.App
+{
+    /// <summary>
+    /// The default project's database ships as its SQL script ("Default Project.sql" beside the
+    /// "Default Project" folder). At first use the script is run through the project database
+    /// code into the folder's project file.
+    /// </summary>
+    public static class DefaultProjectDatabase
+    {
+        /// <summary>
+        /// Makes the folder's project file from the script when the file is not there yet, and
+        /// gives back the folder.
+        /// </summary>
+        public static string EnsureCreated(string folder, string projectFile)
+        {
+            string dbPath = Path.Combine(folder, projectFile);
+            string scriptPath = folder + ".sql";
+            if (File.Exists(dbPath) || !File.Exists(scriptPath))
+            {
+                return folder;
+            }
+
+            Directory.CreateDirectory(folder);
+            string partPath = dbPath + ".part";
+            File.WriteAllBytes(partPath, new byte[0]);
+            using (var session = DbUtil.GetConnection(partPath))
+            {
+                foreach (string statement in Statements(File.ReadAllLines(scriptPath)))
+                {
+                    session.DoCommand(statement);
+                }
+            }
+            File.Move(partPath, dbPath);
+            return folder;
+        }
+
+        /// <summary>
+        /// Each statement of the script ends a line with ';'; lines starting with "--" are notes.
+        /// </summary>
+        private static string[] Statements(string[] lines)
+        {
+            var statements = new System.Collections.Generic.List<string>();
+            var statement = new StringBuilder();
+            foreach (string line in lines.Where(x => !x.TrimStart().StartsWith("--")))
+            {
+                statement.AppendLine(line);
+                if (line.TrimEnd().EndsWith(";"))
+                {
+                    statements.Add(statement.ToString().Trim().TrimEnd(';'));
+                    statement.Clear();
+                }
+            }
+            return statements.ToArray();
+        }
+    }
+}

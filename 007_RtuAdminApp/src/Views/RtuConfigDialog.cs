@@ -1,0 +1,150 @@
+using System;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Context;
+using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.LegacyInterop;
+using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
+using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Subscriptions;
+using RtuAdmin.App.IsaGrafCs;
+using RtuAdmin.App.Modules;
+using RtuAdmin.App.Utilities;
+using RtuAdmin.App.Views;
+using ILogger = Zalnemex.Utilities.Logging.ILogger;
+
+namespace RtuAdmin.App
+{
+    /// <summary>
+    /// The RTU's properties: name, number, description, contact, map position and the number of
+    /// events kept. A new RTU also gets its type here. Without the permission to edit RTU
+    /// properties the dialog is read-only.
+    /// </summary>
+    public class RtuConfigDialog : BasePropertyDialog
+    {
+        private readonly Rtu _rtu;
+        private readonly ToolboxProject _project;
+        private readonly bool _createNew;
+        private readonly ILogger _logger;
+        private readonly TextBox _nameTextBox;
+        private readonly NumericUpDown _numberNumeric;
+        private readonly TextBox _descriptionTextBox;
+        private readonly TextBox _contactTextBox;
+        private readonly NumericUpDown _latitudeNumeric;
+        private readonly NumericUpDown _longitudeNumeric;
+        private readonly NumericUpDown _eventsNumeric;
+        private readonly ComboBox _typeCombo;
+        private readonly Label _errorLabel;
+
+        public RtuConfigDialog(Rtu rtu, ToolboxProject project, bool createNew, PortConfigDialogFactory portConfigDialogFactory,
+            ICurrentContextService contextService, LegacyEntitiesInterop legacyInterop, ISubscriptionService subscriptionService,
+            ModuleCollection modules, IAccessControl accessController, IRtuLoader rtuLoader, IOwningWindow parentView,
+            INavigationController navigationController, ILogger logger)
+            : base(accessController)
+        {
+            _rtu = rtu;
+            _project = project;
+            _createNew = createNew;
+            _logger = logger.GetChild("RtuProperties");
+            Text = createNew ? "New RTU" : "RTU Properties - " + rtu.Name;
+
+            var page = new TabPage("General") {UseVisualStyleBackColor = true};
+            tabControl.TabPages.Add(page);
+            int y = 12;
+            _typeCombo = new ComboBox {DropDownStyle = ComboBoxStyle.DropDownList, Width = 220};
+            _typeCombo.Items.Add(new TypeItem(RtuTypes.Cp30, ToolboxApplication.Brand.Cp30));
+            _typeCombo.Items.Add(new TypeItem(RtuTypes.G30SA, ToolboxApplication.Brand.G30));
+            _typeCombo.SelectedItem = _typeCombo.Items.Cast<TypeItem>().FirstOrDefault(x => x.Type == rtu.RtuType) ?? _typeCombo.Items[0];
+            _typeCombo.Enabled = createNew;
+            AddRow(page, "Type:", _typeCombo, ref y);
+            _nameTextBox = new TextBox {Width = 220, MaxLength = 64, Text = rtu.Name};
+            AddRow(page, "Name:", _nameTextBox, ref y);
+            _numberNumeric = new NumericUpDown {Width = 90, Minimum = 1, Maximum = 65534};
+            UiUtils.SetValue(_numberNumeric, rtu.Number ?? 1);
+            AddRow(page, "Number:", _numberNumeric, ref y);
+            _descriptionTextBox = new TextBox {Width = 220, Text = rtu.Description};
+            AddRow(page, "Description:", _descriptionTextBox, ref y);
+            _contactTextBox = new TextBox {Width = 220, Text = rtu.Contact};
+            AddRow(page, "Contact:", _contactTextBox, ref y);
+            _latitudeNumeric = new NumericUpDown {Width = 110, Minimum = -90, Maximum = 90, DecimalPlaces = 5, Increment = 0.001m};
+            UiUtils.SetValue(_latitudeNumeric, (decimal) rtu.Latitude);
+            AddRow(page, "Latitude:", _latitudeNumeric, ref y);
+            _longitudeNumeric = new NumericUpDown {Width = 110, Minimum = -180, Maximum = 180, DecimalPlaces = 5, Increment = 0.001m};
+            UiUtils.SetValue(_longitudeNumeric, (decimal) rtu.Longitude);
+            AddRow(page, "Longitude:", _longitudeNumeric, ref y);
+            _eventsNumeric = new NumericUpDown {Width = 110, Minimum = 0, Maximum = 1000000};
+            UiUtils.SetValue(_eventsNumeric, rtu.EventsMaximum);
+            AddRow(page, "Events kept:", _eventsNumeric, ref y);
+            _errorLabel = new Label {Location = new Point(10, y + 4), AutoSize = true, ForeColor = Color.Red};
+            page.Controls.Add(_errorLabel);
+
+            ReadOnlyMode = !accessController.HasPermission(PermissionID.EditRtuProperties);
+            if (ReadOnlyMode)
+            {
+                Text += " (Read Only)";
+            }
+            okButton.Click += OkButtonClick;
+        }
+
+        protected override Button OkButton => okButton;
+
+        private static void AddRow(TabPage page, string label, Control control, ref int y)
+        {
+            page.Controls.Add(new Label {Text = label, Location = new Point(10, y + 3), AutoSize = true});
+            control.Location = new Point(110, y);
+            page.Controls.Add(control);
+            y += 30;
+        }
+
+        /// <summary>
+        /// Keeps the dialog open while the name is empty or used by another RTU of the project.
+        /// </summary>
+        private void OkButtonClick(object sender, EventArgs e)
+        {
+            if (ReadOnlyMode)
+            {
+                return;
+            }
+            string name = _nameTextBox.Text.Trim();
+            if (name.Length == 0 || (!name.Equals(_rtu.Name, StringComparison.OrdinalIgnoreCase) &&
+                                     _project.GetUsedRtuNames(_rtu).Contains(name, StringComparer.OrdinalIgnoreCase)))
+            {
+                _errorLabel.Text = name.Length == 0 ? "A name is required." : "\"" + name + "\" already exists.";
+                DialogResult = DialogResult.None;
+                return;
+            }
+            if (_createNew)
+            {
+                _rtu.RtuType = ((TypeItem) _typeCombo.SelectedItem).Type;
+            }
+            _rtu.Name = name;
+            _rtu.Number = (int) _numberNumeric.Value;
+            _rtu.Description = _descriptionTextBox.Text;
+            _rtu.Contact = _contactTextBox.Text;
+            _rtu.Latitude = (double) _latitudeNumeric.Value;
+            _rtu.Longitude = (double) _longitudeNumeric.Value;
+            _rtu.EventsMaximum = (int) _eventsNumeric.Value;
+            _logger.Info("RTU '{0}' properties changed.", name);
+        }
+
+        private sealed class TypeItem
+        {
+            public TypeItem(RtuTypes type, string text)
+            {
+                Type = type;
+                Text = text;
+            }
+
+            public RtuTypes Type { get; }
+
+            public string Text { get; }
+
+            public override string ToString()
+            {
+                return Text;
+            }
+        }
+    }
+}
