@@ -293,8 +293,8 @@ namespace RtuAdmin.App
             ISelectByDiscoveryController selectByDiscoveryController, IRtuLoader rtuLoader, IChangeListener<IProject> projectDirtyChangedListener,
             IProjectStateListener loadStateListener)
         {
-            FileUtil.CopyDirectory(Defaultproject, folder);
             string projectFile = ToolboxApplication.Brand.ProjectFile;
+            FileUtil.CopyDirectory(DefaultProjectDatabase.EnsureCreated(Defaultproject, projectFile), folder);
             var migration = new DatabaseMigrationController(Path.Combine(folder, projectFile), Defaultproject, projectFile, report, Logger);
             if (migration.RequiresMigration())
             {

@@ -778,7 +778,7 @@ namespace RtuAdmin.App
                     var dnp = new DnpVariables(_rtu, processorId, _logger);
                     dnp.UpdateVariableCount();
 
-                    MultiSym.GetProtocolSymbols(SymbolQueryType.Type, processorId);
+                    MultiSym.GetProtocolSymbols(ProtocolVarInfos.DNP, processorId);
 
                     // The connection parameters and the debug IP file are updated only when the
                     // RTU resolves an IP address, and the file only when the RTU folder exists.
@@ -826,7 +826,7 @@ namespace RtuAdmin.App
             // removed below.
             if ((secondary != null) && (isaDataSet != null) && (isaDataSet.Symbols != null))
             {
-                var dnpSyms = MultiSym.GetProtocolSymbols(SymbolQueryType.Type, processorId);
+                var dnpSyms = MultiSym.GetProtocolSymbols(ProtocolVarInfos.DNP, processorId);
                 var varCountDictionary = DnpVariables.GetNumVarsDictionary(_rtu, processorId);
                 var info = ProtocolVarInfos.DnpInfo;
                 var types = info.Types;
@@ -1264,7 +1264,7 @@ namespace RtuAdmin.App
             var procId = _rtu.GetProcessorId(redundancyLevel);
             if (procId != 0)
             {
-                var syms = MultiSym.GetProtocolSymbols(SymbolQueryType.Type, procId);
+                var syms = MultiSym.GetProtocolSymbols(ProtocolVarInfos.DNP, procId);
                 foreach (var sym in syms)
                 {
                     sym.DnpParams.OnChange(item);

@@ -496,35 +496,81 @@ namespace RtuAdmin.App
             return table;
         }
 
+        /// <summary>
+        /// The module rows of the RTU (a module sits in a slot of one of the RTU's backplanes).
+        /// </summary>
         public DataTable SelectRTUModules(int rtuId)
         {
             DataTable table = Database.TblComponent.Clone();
-            foreach (DataRow row in Database.TblComponent.Select("RTUID=" + rtuId))
+            foreach (DataRow row in Database.TblComponent.Select("", "", DataViewRowState.CurrentRows))
             {
-                table.ImportRow(row);
+                if (ComponentIdToRtuId(Convert.ToInt32(row["ComponentID"])) == rtuId)
+                {
+                    table.ImportRow(row);
+                }
             }
             return table;
         }
 
+        /// <summary>
+        /// The row of the numbered slot on the RTU's backplane, or null.
+        /// </summary>
         public DataRow GetRowForSlot(int rtuId, int slotNumber)
         {
-            return Database.TblSlot.Select(string.Format("RTUID={0} AND SlotNumber={1}", rtuId, slotNumber)).FirstOrDefault();
+            foreach (DataRow backplane in Database.TblBp.Select("RTUID=" + rtuId, "", DataViewRowState.CurrentRows))
+            {
+                DataRow slot = Database.TblSlot.Select(string.Format("BPID={0} AND SlotNumber={1}", backplane["BPID"], slotNumber), "",
+                    DataViewRowState.CurrentRows).FirstOrDefault();
+                if (slot != null)
+                {
+                    return slot;
+                }
+            }
+            return null;
         }
 
+        /// <summary>
+        /// The port rows of the RTU's modules for the processor, each with the type of its module
+        /// in an added ModuleType column.
+        /// </summary>
         public DataTable GetRtuPorts(int rtuId, int processorId)
         {
             DataTable table = Database.TblPort.Clone();
-            foreach (DataRow row in Database.TblPort.Select(string.Format("RTUID={0} AND ProcessorID={1}", rtuId, processorId)))
+            table.Columns.Add("ModuleType", typeof(int));
+            foreach (DataRow component in SelectRTUModules(rtuId).Rows)
             {
-                table.ImportRow(row);
+                string filter = string.Format("ComponentID={0} AND ProcessorId={1}", component["ComponentID"], processorId);
+                foreach (DataRow port in Database.TblPort.Select(filter, "", DataViewRowState.CurrentRows))
+                {
+                    DataRow row = table.NewRow();
+                    foreach (DataColumn column in Database.TblPort.Columns)
+                    {
+                        row[column.ColumnName] = port[column];
+                    }
+                    row["ModuleType"] = component["ComponentType"];
+                    table.Rows.Add(row);
+                }
             }
             return table;
         }
 
+        /// <summary>
+        /// The RTU a module belongs to (module, slot, backplane, RTU), or 0.
+        /// </summary>
         public int ComponentIdToRtuId(int componentId)
         {
-            DataRow row = Database.TblComponent.Select("ComponentID=" + componentId).FirstOrDefault();
-            return row == null ? 0 : Convert.ToInt32(row["RTUID"]);
+            DataRow component = Database.TblComponent.Select("ComponentID=" + componentId, "", DataViewRowState.CurrentRows).FirstOrDefault();
+            if (component == null)
+            {
+                return 0;
+            }
+            DataRow slot = Database.TblSlot.Select("SlotID=" + component["SlotID"], "", DataViewRowState.CurrentRows).FirstOrDefault();
+            if (slot == null)
+            {
+                return 0;
+            }
+            DataRow backplane = Database.TblBp.Select("BPID=" + slot["BPID"], "", DataViewRowState.CurrentRows).FirstOrDefault();
+            return backplane == null ? 0 : Convert.ToInt32(backplane["RTUID"]);
         }
 
         public IEnumerable<IRtu> GetRtus()

@@ -208,8 +208,8 @@ namespace System.Data.OleDb
                 return path;
             }
             string[] parts = path.Split('/');
-            string current = parts[0].Length == 0 ? "/" : parts[0];
-            for (int i = 1; i < parts.Length; i++)
+            string current = path.StartsWith("/") ? "/" : ".";
+            for (int i = 0; i < parts.Length; i++)
             {
                 if (parts[i].Length == 0)
                 {

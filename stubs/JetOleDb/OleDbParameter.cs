@@ -3,7 +3,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using System.Data.Common;
-using System.Linq;
 
 namespace System.Data.OleDb
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data.OleDb;
 using System.IO;
 using System.Text;
 using RtuAdmin.App;
@@ -34,7 +33,6 @@ namespace RtuAdmin.Tests
         public void Dispose()
         {
             _queue.Close();
-            OleDbConnection.ReleaseObjectPool();
             Directory.Delete(_folder, true);
         }
 
@@ -121,29 +119,23 @@ namespace RtuAdmin.Tests
             return new IsaGrafSystem(new TestProject {ProjectPath = _folder}, "RTU1", "RTU1", "ISaGRAF_Project", new TestWhitelist());
         }
 
-        // Writes the workbench database through OLE DB, starting from an empty file at the path
-        // the data set builds (with backslashes, which off Windows name folders too).
+        // Writes the workbench database through the project's database helper, starting from an
+        // empty file at the path the data set builds (with backslashes, which off Windows name
+        // folders too).
         private static void MakeProjectDatabase(string dbPath)
         {
             var file = dbPath.Replace('\\', Path.DirectorySeparatorChar);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
             File.WriteAllBytes(file, new byte[0]);
-            using (var conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0; OLE DB Services=-4; Data Source=" + dbPath))
+            using (var session = DbUtil.GetConnection(dbPath))
             {
-                conn.Open();
                 foreach (var table in Tables)
                 {
-                    using (var cmd = new OleDbCommand("CREATE TABLE " + table, conn))
-                    {
-                        cmd.ExecuteNonQuery();
-                    }
+                    session.DoCommand("CREATE TABLE " + table);
                 }
                 foreach (var row in Rows)
                 {
-                    using (var cmd = new OleDbCommand(row, conn))
-                    {
-                        cmd.ExecuteNonQuery();
-                    }
+                    session.DoCommand(row);
                 }
             }
         }

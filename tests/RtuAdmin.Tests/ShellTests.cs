@@ -28,33 +28,27 @@ namespace RtuAdmin.Tests
             }
         }
 
-        // File > Recent projects: newest first, each folder once, at most ten.
+        // File > Recent projects: newest first, each folder once, at most ten. (Writes the test
+        // user's settings file.)
         [Fact]
         public void RecentProjectsListNewestFirstWithoutDuplicates()
         {
-            string saved = App.Properties.Settings.Default.RecentlyOpenedProjects;
-            try
+            string root = "/projects-" + Guid.NewGuid().ToString("N") + "/p";
+            var start = new DateTime(2024, 1, 1, 12, 0, 0);
+            for (int i = 0; i < 12; i++)
             {
-                App.Properties.Settings.Default.RecentlyOpenedProjects = "";
-                var start = new DateTime(2024, 1, 1, 12, 0, 0);
-                for (int i = 0; i < 12; i++)
-                {
-                    TBSettings.AddRecentProject("/projects/p" + i, start.AddMinutes(i));
-                }
-                TBSettings.AddRecentProject("/PROJECTS/p5", start.AddHours(1));
-
-                var recent = TBSettings.GetRecentProjects();
-
-                Assert.Equal(10, recent.Count);
-                Assert.Equal("/PROJECTS/p5", recent.Keys.First());
-                Assert.Equal(start.AddHours(1), recent.Values.First());
-                Assert.Equal(1, recent.Keys.Count(x => string.Equals(x, "/projects/p5", StringComparison.OrdinalIgnoreCase)));
-                Assert.DoesNotContain("/projects/p0", recent.Keys);
+                TBSettings.AddRecentProject(root + i, start.AddMinutes(i));
             }
-            finally
-            {
-                App.Properties.Settings.Default.RecentlyOpenedProjects = saved;
-            }
+            TBSettings.AddRecentProject((root + "5").ToUpperInvariant(), start.AddHours(1));
+
+            var recent = TBSettings.GetRecentProjects();
+
+            Assert.Equal(10, recent.Count);
+            Assert.Equal((root + "5").ToUpperInvariant(), recent.Keys.First());
+            Assert.Equal(start.AddHours(1), recent.Values.First());
+            Assert.Equal(1, recent.Keys.Count(x => string.Equals(x, root + "5", StringComparison.OrdinalIgnoreCase)));
+            Assert.Equal(root + "11", recent.Keys.ElementAt(1));
+            Assert.DoesNotContain(root + "1", recent.Keys);
         }
 
         // Project settings (connection type, modem, ...) are rows of a parameter table: booleans

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Timers;
 using NDependencyInjection.interfaces;
 using NLog;
@@ -408,7 +409,8 @@ namespace IxvoRio.NWorkflow.Steps
             {
                 throw new WorkflowConfigurationException("To use ExitWithAnyResult the step and workflow result types must both be the same enums.");
             }
-            var results = Enum.GetValues(typeof (T));
+            // Synonyms share a value: each value is mapped once.
+            var results = Enum.GetValues(typeof (T)).Cast<object>().Distinct();
             foreach (var result in results)
             {
                 OnResult((TStepResult)result).Exit((TResult)result);

@@ -115,7 +115,7 @@ namespace RtuAdmin.App.Download
     var view = _system.Get<IOwningWindow>();
     var navigationController = _system.Get<INavigationController>();
     // Passes 0 when the device updater supports auto restart and 1 otherwise.
-    var updater = new ConfigDownLoadFiles(mode, buildBeforeDownloading, rtu, deviceInfo.Updater.Capability.HasFlag(DeviceCapability.SupportsAutoRestart) ? 0 : 1, _portConfigDialogFactory,  context,  backup,  view,  navigationController,   () => _system, _selectByDiscoveryController, _logger);
+    var updater = new ConfigDownLoadFiles(mode, buildBeforeDownloading, rtu, deviceInfo.Updater.Capability.HasFlag(UpdaterCapability.SupportsAutoRestart) ? 0 : 1, _portConfigDialogFactory,  context,  backup,  view,  navigationController,   () => _system, _selectByDiscoveryController, _logger);
             
     var report = _system.Get<IWorkflowReportListener>();
 

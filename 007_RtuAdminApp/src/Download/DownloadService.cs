@@ -1,6 +1,5 @@
 using NDependencyInjection.interfaces;
 using Zalnemex.Utilities.Logging;
-using ZalnemexConfigDBDataLayer;
 using RtuAdmin.App.Downloading;
 using RtuAdmin.App.Downloading.Exceptions;
 using RtuAdmin.App.Framework;

@@ -18,9 +18,9 @@ namespace RtuAdmin.App.Routes
         private readonly ToolboxProject _project;
         private readonly Rtu _rtu;
 
-        public RouteList(ToolboxProject project, Rtu rtu, ILogger logger)
+        public RouteList(IProject project, Rtu rtu, ILogger logger)
         {
-            _project = project;
+            _project = (ToolboxProject) project;
             _rtu = rtu;
             _logger = logger;
         }

@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
+using IxvoRio.NWorkflow;
+using NDependencyInjection.interfaces;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Context;
+using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Views;
+using RtuAdmin.App.IsaGrafCs;
+using RtuAdmin.App.Utilities;
+using RtuAdmin.App.Utilities.Backups;
+using ILogger = Zalnemex.Utilities.Logging.ILogger;
+
+namespace RtuAdmin.App
+{
+    /// <summary>
+    /// Makes a project from a configuration uploaded from an RTU: the project the RTU was sent
+    /// with (project.zip among the uploaded files) is unpacked into a new temporary project folder
+    /// and opened.
+    /// </summary>
+    public class RtuUploader : IRtuUploader
+    {
+        private const string ProjectArchive = "project.zip";
+        private readonly string _uploadFolder;
+        private readonly ILogger _logger;
+
+        public RtuUploader(string uploadFolder, PortConfigDialogFactory portConfigDialogFactory, ICurrentContextService contextService,
+            IBackupService backupService, ILogger logger, IOwningWindow parent, INavigationController navigationController,
+            Func<ISystemDefinition> getSystem, IAccessControl accessControl, ISelectByDiscoveryController selectByDiscoveryController,
+            IRtuLoader rtuLoader, IChangeListener<IProject> projectDirtyChangedListener, IProjectStateListener projectStateListener)
+        {
+            _uploadFolder = uploadFolder;
+            _logger = logger.GetChild("Upload");
+        }
+
+        public IQueuedOperation CreateImportedRTU(string projectPassword, ICompletedListener<Outcome> listener)
+        {
+            return ToolboxApplication.RootForm.Presenter.CommandEnqueue(() =>
+            {
+                string archive = Path.Combine(_uploadFolder, ProjectArchive);
+                if (!File.Exists(archive))
+                {
+                    _logger.Error("The upload holds no project ({0} is missing).", ProjectArchive);
+                    listener.OnCompleted(Outcome.Failed);
+                    return;
+                }
+                try
+                {
+                    string folder = Path.Combine(ProjectCollection.Tempfolder, "Uploaded " + DateTime.Now.ToString("yyyyMMdd HHmmss"));
+                    new FastZip().ExtractZip(archive, folder, null);
+                    _logger.Info("Uploaded project unpacked to '{0}'.", folder);
+                    ToolboxApplication.RootForm.Presenter.OpenProject(folder, projectPassword);
+                    listener.OnCompleted(Outcome.Succeeded);
+                }
+                catch (Exception e)
+                {
+                    _logger.ErrorException("Unable to open the uploaded project.", e);
+                    listener.OnCompleted(Outcome.Failed);
+                }
+            }, CommandQueuePriority.Normal);
+        }
+    }
+}
