@@ -22,11 +22,6 @@ namespace RtuAdmin.App
     {
         string Text { get; set; }
         /// <summary>
-        /// Runs calls on the window's UI thread.
-        /// </summary>
-        IDispatcher Dispatcher { get; }
-        bool InvokeRequired { get; }
-        /// <summary>
         /// Marked as used implicitly because it is read or set by name rather than by direct call.
         /// </summary>
         [UsedImplicitly] bool UiIsBusy { get; set; }

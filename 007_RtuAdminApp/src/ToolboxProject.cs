@@ -178,7 +178,7 @@ namespace RtuAdmin.App
             set { _saveOperation.SavingState = value; }
         }
 
-        public bool IsDirty => Rtus != null && Rtus.Changed;
+        public bool IsDirty => (Rtus != null && Rtus.Changed) || (Repositories != null && Repositories.IsDirty);
 
         public int DefaultGroupId
         {

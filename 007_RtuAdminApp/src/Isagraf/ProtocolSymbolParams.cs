@@ -33,16 +33,27 @@ namespace RtuAdmin.App.Isagraf
             IsaDataSet = symbol != null ? symbol.IsaDataSet : isaDataSet;
             _varType = varType ?? "";
             Logger = logger;
-            Slot = Card = Channel = Offset = -1;
+            _slot = _card = _slotCard = Channel = Offset = -1;
             CardTrip = ChannelTrip = CardClose = ChannelClose = -1;
             RefDefType = symbol != null ? symbol.RefDefType : 0;
         }
 
-        public int Card { get; set; }
+        private int _card;
+        private int _slot;
+        private int _slotCard;
 
-        public int CardClose { get; set; }
+        /// <summary>
+        /// Setting the slot or card also sets SlotCard to match; SlotCard alone is what is stored.
+        /// </summary>
+        public int Card
+        {
+            get { return _card; }
+            set { _card = value; _slotCard = GetSlotCard(_slot, _card); }
+        }
 
-        public int CardTrip { get; set; }
+        public virtual int CardClose { get; set; }
+
+        public virtual int CardTrip { get; set; }
 
         public int Channel { get; set; }
 
@@ -84,6 +95,7 @@ namespace RtuAdmin.App.Isagraf
                 Card = value != null ? value.ComponentNum : -1;
                 Channel = value != null ? value.Channel : -1;
                 Offset = value != null ? value.Offset : -1;
+                SlotCard = value != null ? value.SlotCard : -1;
             }
         }
 
@@ -96,15 +108,20 @@ namespace RtuAdmin.App.Isagraf
 
         public int RefDefType { get; set; }
 
-        public int Slot { get; set; }
+        public int Slot
+        {
+            get { return _slot; }
+            set { _slot = value; _slotCard = GetSlotCard(_slot, _card); }
+        }
 
         /// <summary>
-        /// Standard RTUs address points by slot; other RTU types by card (component) number.
+        /// Standard RTUs address points by slot; other RTU types by card (component) number. -1
+        /// means unmapped.
         /// </summary>
         public int SlotCard
         {
-            get { return GetSlotCard(Slot, Card); }
-            set { SetSlotCard(value, Offset, out int slot, out int card); Slot = slot; Card = card; }
+            get { return _slotCard; }
+            set { _slotCard = value; }
         }
 
         public IToolboxSymbol Symbol { get; set; }
@@ -180,12 +197,12 @@ namespace RtuAdmin.App.Isagraf
 
         protected virtual bool IsMappedTo(int slot, int card, int channel)
         {
-            return (Slot == slot) && (Card == card) && (Channel == channel) && (Slot >= 0);
+            return (Slot == slot) && (Card == card) && (Channel == channel) && (SlotCard >= 0);
         }
 
         protected int GetSlotCard(int slot, int card)
         {
-            if ((slot < 0) || (card < 0))
+            if (slot < 0)
             {
                 return -1;
             }
@@ -228,9 +245,8 @@ namespace RtuAdmin.App.Isagraf
         /// <summary>
         /// "SlotCard:Channel:Offset", or NoMapping.
         /// </summary>
-        protected string MakeMappingString(int slot, int card, int channel, int offset)
+        protected static string MakeMappingString(int slotCard, int channel, int offset)
         {
-            int slotCard = GetSlotCard(slot, card);
             if (slotCard < 0)
             {
                 return NoMapping;
@@ -242,10 +258,10 @@ namespace RtuAdmin.App.Isagraf
         /// <summary>
         /// Reads "SlotCard:Channel:Offset"; anything else reads as no mapping.
         /// </summary>
-        protected void ParseMappingString(string text, out int slot, out int card, out int channel, out int offset)
+        protected void ParseMappingString(string text, out int slotCard, out int slot, out int card, out int channel, out int offset)
         {
             string[] parts = (text ?? "").Split(':');
-            int slotCard = -1;
+            slotCard = -1;
             channel = -1;
             offset = -1;
             if ((parts.Length != 3) || !int.TryParse(parts[0], out slotCard) ||
@@ -257,7 +273,7 @@ namespace RtuAdmin.App.Isagraf
             SetSlotCard(slotCard, offset, out slot, out card);
             if (slot < 0)
             {
-                channel = offset = -1;
+                slotCard = channel = offset = -1;
             }
         }
 
