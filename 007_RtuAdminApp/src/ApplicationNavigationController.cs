@@ -2,7 +2,7 @@ using System;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.ModelLayer.Commands;
 using RtuAdmin.App.Framework.ModelLayer.Help;
-using RtuAdmin.App.Framework.Wpf;
+using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.Utilities;
 using Zalnemex.Utilities.Logging;

@@ -4,7 +4,7 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.ModelLayer.Models.Security;
-using RtuAdmin.App.Framework.Wpf;
+using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.Users.Commands;

@@ -1,10 +1,11 @@
 namespace RtuAdmin.App.Framework
 {
     /// <summary>
-    /// NoValue is the only member, usable as a type argument where no result is carried.
+    /// NoValue (also named Null) is the only value, usable as a type argument where no result is carried.
     /// </summary>
     public enum VoidType
     {
-        NoValue = 0
+        NoValue = 0,
+        Null = NoValue
     }
 }

@@ -1,7 +1,8 @@
-// Stand-in for the WPF members the program's start touches (System.Windows.Application,
-// ShutdownMode, ResourceDictionary of PresentationFramework). Mono has no WPF; this unsigned
-// assembly is loaded from beside RtuAdmin.exe so that classes naming these types can load.
-// It shows no window and runs no XAML: a merged dictionary keeps only its Source address.
+// Stand-in for the few WPF members of PresentationFramework that run outside WPF views: those the
+// program's start touches (System.Windows.Application, ShutdownMode, ResourceDictionary) and the
+// validation rule of the port pass-through model. Mono has no WPF; this unsigned assembly is
+// loaded from beside RtuAdmin.exe so that classes naming these types can load. It shows no window
+// and runs no XAML: a merged dictionary keeps only its Source address.
 using System;
 
 namespace System.Windows

@@ -3,6 +3,7 @@ using System.Data;
 using System.Text;
 using System.Windows.Forms;
 using RtuAdmin.App.Components;
+using RtuAdmin.App.G30SA.DiagControlsG30;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Protocols.Parsers;
 using RtuAdmin.App.RtuTimeZone;
@@ -177,6 +178,25 @@ namespace RtuAdmin.Tests
                 Assert.Equal("Nowhere Standard Time", store.TimeZoneId);
                 Assert.Equal(345, store.MinutesTimeZoneIsAfterUtc);
             }
+        }
+
+        [Fact]
+        public void MxDigitalInputPageKeepsChannelTypesInTheModeMasksAndAQuadTakesTheNextChannel()
+        {
+            var settings = new SettingsDictionary(2);
+            settings.Add("H_CounterMask", "0x1");
+            settings.Add("H_DIFreqMask", "0x2");
+            settings.Add("H_QuadCntMask", "0x4");
+
+            using (var page = new ConfigCtrl_MXDI(settings, 4, 2))
+            {
+                page.WriteSettings();
+            }
+
+            Assert.Equal("0x1", settings.Get("H_CounterMask"));
+            Assert.Equal("0x2", settings.Get("H_DIFreqMask"));
+            // A quad counter on channel 3 uses channel 4 as well, so both bits are set.
+            Assert.Equal("0xC", settings.Get("H_QuadCntMask"));
         }
 
         private class TimeZoneStore : ITimeZoneStore

@@ -64,6 +64,12 @@ namespace RtuAdmin.App.Isagraf
             _validationController = validationController;
             InitializeComponent();
             SetupPresenters();
+            if (VarType == "BO")
+            {
+                // The panel sets the mapping mode at once, which needs the "No Mapping" item.
+                ResetCombo(ioMapCombo);
+                BOControls = new DictionaryDnpItemControlActionsPanel(this, _params);
+            }
             Load += OnLoad;
         }
 
@@ -301,11 +307,14 @@ namespace RtuAdmin.App.Isagraf
             }
 
             SetIoMapEnable();
-            // A new actions panel is created on every call. Before that, the ControlActionsMask
-            // setter does nothing.
+            // The actions panel of a binary output is made once (the form shows it on its own
+            // tab) and refreshed here. Without it the ControlActionsMask setter does nothing.
             if (VarType == "BO")
             {
-                BOControls = new DictionaryDnpItemControlActionsPanel(this, _params);
+                if (BOControls == null)
+                {
+                    BOControls = new DictionaryDnpItemControlActionsPanel(this, _params);
+                }
                 ControlActionsMask = _params.ControlActions;
             }
 

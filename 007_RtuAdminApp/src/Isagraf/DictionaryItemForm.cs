@@ -10,6 +10,7 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.ErrorValidation;
 using RtuAdmin.App.Framework.ModelLayer.Help;
 using RtuAdmin.App.Isagraf.Views;
+using RtuAdmin.App.Isagraf.Views.Dictionary.ProtocolsTable;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Utilities;
@@ -25,7 +26,7 @@ namespace RtuAdmin.App.Isagraf
     public class DictionaryItemForm : Form, IChangeListener<DnpSymbolParams>, IChangeListener<ErrorStateId>
     {
         public const int PROTOCOLTAB = 2;
-        private const int MULTITAB = 1;
+        public const int MULTITAB = 1;
         public const int SINGLETAB = 0;
         private readonly DataTable _currentDataTable;
         private readonly IIsaGrafDataSet _isaDataSet;

@@ -383,7 +383,7 @@ namespace RtuAdmin.App.Protocols
 								if (sd)
 								{
 									dailyCount++;
-									s = "dailyArchiveSymbol" + dailyCount + " = " + ts.Name + "," + stat + "," + pms.HourlyCalcOption + "\n";
+									s = "dailyArchiveSymbol" + dailyCount + " = " + ts.Name + "," + stat + "," + pms.DailyCalcOption + "\n";
 									sb.Append(s);
 								}
 							}

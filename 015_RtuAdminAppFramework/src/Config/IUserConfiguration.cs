@@ -1,3 +1,4 @@
+using System;
 using System.Configuration;
 
 namespace RtuAdmin.App.Framework.Config
@@ -6,7 +7,7 @@ namespace RtuAdmin.App.Framework.Config
     /// GetSection requires a ConfigurationSection with a parameterless constructor; changes persist
     /// only after Save.
     /// </summary>
-    public interface IUserConfiguration
+    public interface IUserConfiguration : IDisposable
     {
         string Path { get; }
         T GetSection<T>(string name) where T : ConfigurationSection, new();

@@ -15,6 +15,7 @@ namespace RtuAdmin.App.Framework.ModelLayer
         /// Flags combine with OR. For example, V1Updater | ProvidesFeedback equals 5.
         /// </summary>
         RequiresChecksumFile = 1 << 1,
-        ProvidesFeedback = 1 << 2
+        ProvidesFeedback = 1 << 2,
+        SupportsAutoRestart = 1 << 3
     }
 }

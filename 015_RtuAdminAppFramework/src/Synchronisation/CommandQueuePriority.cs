@@ -18,6 +18,7 @@ namespace RtuAdmin.App.Framework.Synchronisation
         Backup = Low,
         UserAction = High,
         UserCommand = High,
+        UI = High,
         Highest = VeryHigh,
         Immediate = 3
     }

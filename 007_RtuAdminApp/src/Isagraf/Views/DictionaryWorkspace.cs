@@ -6,6 +6,7 @@ namespace RtuAdmin.App.Isagraf.Views
     using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
     using RtuAdmin.App.Framework.Security.RBAC;
     using RtuAdmin.App.IsaGrafCs;
+    using RtuAdmin.App.Isagraf.Views.Dictionary.ProtocolsTable;
     using RtuAdmin.App.Utilities;
     using IxvoRio.NWorkflow;
     using global::Zalnemex.Utilities.Logging;
