@@ -17,6 +17,15 @@ namespace RtuAdmin.App
     /// </summary>
     public class ComponentClass : IComponentClass
     {
+        /// <summary>
+        /// ComponentType codes of the G30 modules that carry their own ISaGRAF folder.
+        /// </summary>
+        public enum Types
+        {
+            G306Code = RTUModuleType.G30DNP_Cp,
+            G307Code = RTUModuleType.G30Host
+        }
+
         #region Fields
 
         private readonly ILogger _logger;

@@ -154,6 +154,8 @@ namespace RtuAdmin.App
                 rtu != null && rtu.LoadState == LoadState.Loaded, ToolboxApplication.ReadOnly, CommunicatingToRTU,
                 Presenter.CopyCutItem != null, node != null && !node.NoPropertiesDialog);
             bool mayEdit = project != null && Presenter.CurrentProjectAccessControlService.HasPermission(PermissionID.EditConfiguration);
+            Presenter.DownloadAccessController.Update(project != null, rtu != null && rtu.LoadState == LoadState.Loaded,
+                ToolboxApplication.ReadOnly, Presenter.IsaGrafInstalled, Presenter.GetCurrentAccessControl());
 
             newGroupMenuItem.Enabled = groupToolbarItem.Enabled = states.NewGroup && mayEdit;
             newRtuMenuItem.Enabled = rtuToolbarItem.Enabled = states.NewRtu && mayEdit;

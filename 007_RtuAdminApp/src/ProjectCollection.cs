@@ -59,9 +59,11 @@ namespace RtuAdmin.App
         public static string Tempfolder => new ApplicationFolders().TempProjectsFolder;
 
         /// <summary>
-        /// The default project shipped beside the program, the template of every new project.
+        /// The default project shipped beside the program, the template of every new project and
+        /// the source the migrators merge class tables from; its database is made at first use.
         /// </summary>
-        public static string Defaultproject => Path.Combine(Application.StartupPath, "Default Project");
+        public static string Defaultproject =>
+            DefaultProjectDatabase.EnsureCreated(Path.Combine(Application.StartupPath, "Default Project"), ToolboxApplication.Brand.ProjectFile);
 
         private static ICommandQueue SharedQueue
         {
@@ -294,7 +296,7 @@ namespace RtuAdmin.App
             IProjectStateListener loadStateListener)
         {
             string projectFile = ToolboxApplication.Brand.ProjectFile;
-            FileUtil.CopyDirectory(DefaultProjectDatabase.EnsureCreated(Defaultproject, projectFile), folder);
+            FileUtil.CopyDirectory(Defaultproject, folder);
             var migration = new DatabaseMigrationController(Path.Combine(folder, projectFile), Defaultproject, projectFile, report, Logger);
             if (migration.RequiresMigration())
             {

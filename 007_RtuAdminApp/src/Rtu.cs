@@ -235,7 +235,7 @@ namespace RtuAdmin.App
         public bool ClearEvents
         {
             get { return GetBoolParam("ClearEvents", false); }
-            set { SetBoolParam("ClearEvents", value); }
+            set { SetBoolParam("ClearEvents", value, 0); }
         }
 
         public bool EnableSharedAddress
@@ -244,7 +244,7 @@ namespace RtuAdmin.App
             {
                 return GetBoolParam("EnableSharedAddress", false);
             }
-            set { SetBoolParam("EnableSharedAddress", value); }
+            set { SetBoolParam("EnableSharedAddress", value, 0); }
         }
 
         /// <summary>

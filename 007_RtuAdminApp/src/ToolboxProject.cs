@@ -28,6 +28,7 @@ using RtuAdmin.App.Ports;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Utilities.Backups;
+using RtuAdmin.Users.Commands;
 using RtuAdmin.Users.Controllers;
 using Zalnemex.Utilities;
 using ILogger = Zalnemex.Utilities.Logging.ILogger;
@@ -226,7 +227,8 @@ namespace RtuAdmin.App
                 PortClass = new PortClass(Database.TblPortClass, ToolboxApplication.Brand);
                 ProtocolClass = new ProtocolClass(Database.TblProtocolClass);
                 _legacyInterop = new LegacyEntitiesInterop(_contextService, Repositories, entities, SubscriptionService, _logger);
-                Operations = new ProjectOperationsService(Navigation, Authentication, _contextService, _backupService, _parent, null, this, _logger);
+                Operations = new ProjectOperationsService(Navigation, Authentication, _contextService, _backupService, _parent,
+                    new DesecureProjectCommand(Authentication, this, _parent, Navigation, null), this, _logger);
                 Modules = new ModuleCollection(Database.TblComponent, Database.TblComponentParam, this, _portConfigDialogFactory, _legacyInterop,
                     _getSystem, _parent, LifecycleBroadcaster, _logger);
                 Ports = new PortCollection(Database.TblPort, Database.TblPortParam, this, _legacyInterop, _logger);

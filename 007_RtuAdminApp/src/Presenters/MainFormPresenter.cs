@@ -1796,9 +1796,10 @@ namespace RtuAdmin.App.Presenters
         }
 
         /// <summary>
-        /// Loads the project in the folder of the path (the folder or its project file), bringing
-        /// its database up to the current schema first. Null, with the user told, when it can't be
-        /// opened.
+        /// Loads the project in the folder of the path (the folder or its project file). A project
+        /// saved by a newer version opens only when the user agrees; an older schema is brought up
+        /// to the current one first, and the saved-by version moves up to this version. Null, with
+        /// the user told, when it can't be opened; null too when the user declines.
         /// </summary>
         private ToolboxProject OpenProjectFile(string path)
         {
@@ -1807,12 +1808,19 @@ namespace RtuAdmin.App.Presenters
             try
             {
                 string projectFile = ToolboxApplication.Brand.ProjectFile;
-                var migration = new Migration.DatabaseMigrationController(Path.Combine(directory, projectFile), ProjectCollection.Defaultproject,
+                string dbPath = Path.Combine(directory, projectFile);
+                var authoriser = new Migration.MigrationUserAuthorisation(ToolboxApplication.PROGRAMNAME, ToolboxApplication.PROGRAMVERSION, _view, _logger);
+                if (!authoriser.Allow(dbPath))
+                {
+                    return null;
+                }
+                var migration = new Migration.DatabaseMigrationController(dbPath, ProjectCollection.Defaultproject,
                     projectFile, new NullReport(), _logger);
                 if (migration.RequiresMigration())
                 {
                     migration.Migrate();
                 }
+                migration.UpdateLastSavedByVersion(new AppVersion(ToolboxApplication.PROGRAMVERSION));
                 var project = new ToolboxProject(directory, false, DictionaryChangeBroadcaster, PortConfigDialogFactory, ContextService,
                     BackupService, _view, Navigation, GetSystemDefinition, SelectByDiscoveryController, _view, _view, _view,
                     Projects.CommandQueue, _clock, _logger);

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using System.Windows.Forms.Integration;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
@@ -13,14 +14,16 @@ using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Modules;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Views;
+using RtuAdmin.PortPassThrus.ViewModels;
 using ILogger = Zalnemex.Utilities.Logging.ILogger;
 
 namespace RtuAdmin.App
 {
     /// <summary>
     /// The RTU's properties: name, number, description, contact, map position and the number of
-    /// events kept. A new RTU also gets its type here. Without the permission to edit RTU
-    /// properties the dialog is read-only.
+    /// events kept. A new RTU also gets its type here. An existing RTU also lists its port
+    /// pass-thrus (the WPF list of 023, hosted on its own tab and built when that tab is first
+    /// shown). Without the permission to edit RTU properties the dialog is read-only.
     /// </summary>
     public class RtuConfigDialog : BasePropertyDialog
     {
@@ -37,6 +40,7 @@ namespace RtuAdmin.App
         private readonly NumericUpDown _eventsNumeric;
         private readonly ComboBox _typeCombo;
         private readonly Label _errorLabel;
+        private Action _closePortPassThrus;
 
         public RtuConfigDialog(Rtu rtu, ToolboxProject project, bool createNew, PortConfigDialogFactory portConfigDialogFactory,
             ICurrentContextService contextService, LegacyEntitiesInterop legacyInterop, ISubscriptionService subscriptionService,
@@ -80,6 +84,20 @@ namespace RtuAdmin.App
             _errorLabel = new Label {Location = new Point(10, y + 4), AutoSize = true, ForeColor = Color.Red};
             page.Controls.Add(_errorLabel);
 
+            if (!createNew)
+            {
+                var passThrusPage = new TabPage("Port Pass-Thrus") {UseVisualStyleBackColor = true};
+                tabControl.TabPages.Add(passThrusPage);
+                tabControl.Selected += (s, e) =>
+                {
+                    if (e.TabPage == passThrusPage && _closePortPassThrus == null)
+                    {
+                        ShowPortPassThrus(passThrusPage, contextService, subscriptionService, parentView, navigationController);
+                    }
+                };
+                FormClosed += (s, e) => _closePortPassThrus?.Invoke();
+            }
+
             ReadOnlyMode = !accessController.HasPermission(PermissionID.EditRtuProperties);
             if (ReadOnlyMode)
             {
@@ -89,6 +107,15 @@ namespace RtuAdmin.App
         }
 
         protected override Button OkButton => okButton;
+
+        private void ShowPortPassThrus(TabPage page, ICurrentContextService contextService, ISubscriptionService subscriptionService,
+            IOwningWindow parentView, INavigationController navigationController)
+        {
+            var viewModel = new PortPassThruListViewModel(contextService, _project.Repositories, _logger, subscriptionService,
+                parentView, navigationController, Handle);
+            _closePortPassThrus = viewModel.Close;
+            page.Controls.Add(new ElementHost {Dock = DockStyle.Fill, Child = viewModel.View, Enabled = !ReadOnlyMode});
+        }
 
         private static void AddRow(TabPage page, string label, Control control, ref int y)
         {

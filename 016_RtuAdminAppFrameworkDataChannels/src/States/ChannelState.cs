@@ -13,7 +13,9 @@ namespace RtuAdmin.App.Framework.DataChannels.States
         OpenDisconnected,
         OpenConnected,
         Closing,
-        Stopped
+        Stopped,
+        ReadOnly,
+        MustDisconnect
     }
 
     /// <summary>

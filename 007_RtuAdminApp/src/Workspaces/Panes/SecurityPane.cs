@@ -11,7 +11,7 @@ namespace RtuAdmin.App.Workspaces
 {
     /// <summary>
     /// The project's security: whether it is secured and who is signed in, with the command that
-    /// secures it.
+    /// unsecures it.
     /// </summary>
     public class SecurityPane : ListPane
     {
@@ -25,7 +25,7 @@ namespace RtuAdmin.App.Workspaces
             _accessControl = accessControl;
             if (operations.SecureProjectCommand != null)
             {
-                AddButton("&Secure Project", operations.SecureProjectCommand, () => project);
+                AddButton("&Unsecure Project", operations.SecureProjectCommand, () => project);
             }
             Reload();
         }
