@@ -96,7 +96,7 @@ namespace RtuAdmin.App
             set => _showDev = value;
         }
 
-        public static bool ShowDnpArchive => Parser != null && Parser.Has('a');
+        public static bool ShowDnpArchive => Parser != null && Parser.Has('t');
 
         public static bool NotifyUserIfNoIsagraf { get; private set; }
 

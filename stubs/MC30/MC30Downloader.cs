@@ -1,3 +1,5 @@
+// Stand-in for the MC30 module's firmware loader (a device protocol over a serial port, not part of
+// this source): compiled into RtuAdmin; it reports the loader as not available.
 using System;
 using System.IO;
 using System.Windows.Forms;

@@ -8,13 +8,19 @@ using ICSharpCode.SharpZipLib.Semaphore;
 using ICSharpCode.SharpZipLib.Tar;
 using IxvoRio.NWorkflow;
 using Moq;
+using RtuAdmin.App;
 using RtuAdmin.App.Download;
 using RtuAdmin.App.Downloading;
+using RtuAdmin.App.Downloading.Controllers;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.DotNetInterop;
 using RtuAdmin.App.Framework.Files;
+using RtuAdmin.App.Framework.ModelLayer.Models.Security;
+using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
+using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Transactions;
 using RtuAdmin.App.Framework.Workflows.Activities;
+using RtuAdmin.App.Migration;
 using RtuAdmin.App.Migration.Migrators;
 using RtuAdmin.App.Uploading.ServiceReport;
 using RtuAdmin.App.Uploading.ServiceReport.Workflow;
@@ -264,6 +270,70 @@ namespace RtuAdmin.Tests
             Assert.Contains("Exit code:     127", text);
             Assert.Contains("The RTU did not provide a report.", text);
             Assert.DoesNotContain("Firmware data:", text);
+        }
+
+        private static IAccessControl AccessControl(bool secured, bool mayDownload)
+        {
+            var user = Mock.Of<IUserModel>(u => u.HasPermission(It.IsAny<PermissionID[]>()) == mayDownload);
+            return Mock.Of<IAccessControl>(a => a.ProjectIsSecured == secured && a.CurrentUser == user &&
+                                                 a.Broadcaster == Mock.Of<IStateBroadcaster<IAccessControl>>());
+        }
+
+        private static DownloadAccessController DownloadAccess()
+        {
+            Action<object> none = x => { };
+            return new DownloadAccessController(none, none, none, none, none, ZenmezoLogger.GetRootLogger("Tests"));
+        }
+
+        // The menus hand the controller the project, RTU and access state each time they update.
+        [Fact]
+        public void DownloadCommands_NeedTheRtuAndTheDownloadPermissionOfASecuredProject()
+        {
+            var access = DownloadAccess();
+
+            access.Update(true, true, false, false, AccessControl(true, false));
+            Assert.False(access.DownloadConfigurationCommand.CanExecute);
+            Assert.False(access.DownloadConfigLogicAndProjectCommand.CanExecute);
+            Assert.False(access.DownloadFirmwareCommand.CanExecute);
+
+            access.Update(true, false, false, false, AccessControl(true, true));
+            Assert.False(access.DownloadLogicCommand.CanExecute);
+            Assert.True(access.DownloadFirmwareCommand.CanExecute);
+
+            access.Update(true, true, false, false, AccessControl(false, false));
+            Assert.True(access.DownloadConfigurationCommand.CanExecute);
+            Assert.True(access.DownloadLogicCommand.CanExecute);
+            Assert.True(access.DownloadConfigAndLogicCommand.CanExecute);
+            Assert.True(access.DownloadConfigLogicAndProjectCommand.CanExecute);
+        }
+
+        [Fact]
+        public void DownloadFirmware_IsOfferedWithNoProjectOpen()
+        {
+            var access = DownloadAccess();
+
+            access.Update(false, false, false, false, AccessControl(true, false));
+
+            Assert.True(access.DownloadFirmwareCommand.CanExecute);
+            Assert.False(access.DownloadConfigurationCommand.CanExecute);
+        }
+
+        // Open project: a project file of an older schema is migrated before it is loaded.
+        [Fact]
+        public void ProjectOfAnOlderSchemaRequiresMigration()
+        {
+            string folder = Path.Combine(_folder, "Old Project");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project.sql"), folder + ".sql");
+            DefaultProjectDatabase.EnsureCreated(folder, "tb3.mdb");
+            string dbPath = Path.Combine(folder, "tb3.mdb");
+            var migration = new DatabaseMigrationController(dbPath, folder, "tb3.mdb", new NullReport(), _logger);
+
+            Assert.False(migration.RequiresMigration());
+            using (var session = DbUtil.GetConnection(dbPath))
+            {
+                session.DoCommand("UPDATE ProjectParam SET Val = '6.1.10' WHERE Name = 'SchemaVersion'");
+            }
+            Assert.True(migration.RequiresMigration());
         }
 
         [Fact]

@@ -12,6 +12,7 @@ using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Security.Persistence;
 using RtuAdmin.App.Framework.Security.Policy;
+using RtuAdmin.App.Framework.Security.Policy.Store;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Utilities;
@@ -189,6 +190,27 @@ namespace RtuAdmin.Tests
 
             Assert.False(strategy.Merge(other));
             Assert.True(_keyAlgorithm.IsAMatch("old", project.Descendants("user").Single().Attribute("passwordHash").Value));
+        }
+
+        [Fact]
+        public void PolicyStoreLoadsThePoliciesKeptForTheUser()
+        {
+            var policyId = Guid.NewGuid().ToString();
+            var strategy = new PolicyMergeStrategy(new Clock(), Logger);
+            strategy.Reset(SecuredPolicyDocument(policyId, "s3cret"));
+            try
+            {
+                new PolicyInLocalStorePersistence(strategy, new AesEncryption(), Logger).Write(strategy.Document);
+
+                var store = new PolicyStore(Logger);
+                store.Load();
+
+                Assert.Contains(store.GetAll(), x => x.Id.Equals(policyId));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(new ApplicationFolders().PolicyStore.FullName, policyId));
+            }
         }
 
         // Runs every call at once, as on the project's command thread.

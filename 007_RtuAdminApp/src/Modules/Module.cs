@@ -260,11 +260,28 @@ namespace RtuAdmin.App.Modules
         }
 
         /// <summary>
-        /// Appends one "name=value" line per setting of the module for the processor.
+        /// Appends the module's section of the configuration text for the processor: its lines read
+        /// "module[&lt;slot or card&gt;].name = value", followed by the scalings of its analog
+        /// channels ("module[&lt;slot or card&gt;:&lt;offset&gt;].minvalue = ...", the form the
+        /// scalings take from this prefix).
         /// </summary>
         public void MakeModuleConfigText(StringBuilder confStr, int processorId)
         {
-            string prefix = "module." + SlotCard + ".";
+            string prefix = "module[" + SlotCard + "].";
+            MakeCP30ConfigText(confStr, prefix, processorId);
+            // Only a module type with I/O points has analog channels to scale.
+            if (ModPoints != null)
+            {
+                ((ToolboxProject) Project).IoScalings.GetConfigText(confStr, prefix, this);
+            }
+        }
+
+        /// <summary>
+        /// One line per setting of the module for the processor; a CP30 processor writes its
+        /// processor section instead.
+        /// </summary>
+        protected virtual void MakeCP30ConfigText(StringBuilder confStr, string prefix, int processorId)
+        {
             foreach (var pair in GetParams(0).Concat(GetParams(processorId)))
             {
                 string name = (string) pair.Src;
@@ -272,8 +289,15 @@ namespace RtuAdmin.App.Modules
                 {
                     continue;
                 }
-                confStr.AppendLine(prefix + name + "=" + pair.Dest);
+                confStr.Append(prefix + name + " = " + pair.Dest + "\n");
             }
+        }
+
+        /// <summary>
+        /// The settings a new processor starts with; only a CP30 has any.
+        /// </summary>
+        protected virtual void SetDefaultCp30Settings()
+        {
         }
 
         public void ChangeProcessorId(int oldId, int newId)

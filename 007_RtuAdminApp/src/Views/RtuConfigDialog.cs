@@ -115,6 +115,9 @@ namespace RtuAdmin.App
                 parentView, navigationController, Handle);
             _closePortPassThrus = viewModel.Close;
             page.Controls.Add(new ElementHost {Dock = DockStyle.Fill, Child = viewModel.View, Enabled = !ReadOnlyMode});
+            // The list and its commands take the selected RTU from a selection event: the current
+            // selection is announced again.
+            contextService.Refresh();
         }
 
         private static void AddRow(TabPage page, string label, Control control, ref int y)

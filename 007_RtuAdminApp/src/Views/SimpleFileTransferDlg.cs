@@ -2,17 +2,19 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using CG.Animation;
+using Zalnemex.Utilities;
 
 namespace RtuAdmin.App
 {
     /// <summary>
     /// A small modeless window shown while a file is transferred: a status line and a progress
-    /// bar (running while the size is unknown).
+    /// bar (running while the size is unknown). Closing it cancels the transfer.
     /// </summary>
-    public class SimpleFileTransferDlg : Form
+    public class SimpleFileTransferDlg : Form, IDisplayer, ICancelable
     {
         private readonly Label _statusLabel;
         private readonly ProgressBar _progressBar;
+        private volatile bool _canceled;
 
         public SimpleFileTransferDlg(IWin32Window owner, CGAVIFileType animation)
         {
@@ -27,6 +29,7 @@ namespace RtuAdmin.App
             _progressBar = new ProgressBar {Location = new Point(10, 34), Size = new Size(340, 20), Style = ProgressBarStyle.Marquee};
             Controls.Add(_statusLabel);
             Controls.Add(_progressBar);
+            FormClosing += (s, e) => _canceled = true;
         }
 
         public CGAVIFileType Animation { get; private set; }
@@ -49,6 +52,27 @@ namespace RtuAdmin.App
                 _progressBar.Style = ProgressBarStyle.Continuous;
                 _progressBar.Value = Math.Max(0, Math.Min(100, percent));
             });
+        }
+
+        public void ShowProgress(string message, int percent)
+        {
+            SetStatus(message);
+            SetProgress(percent);
+        }
+
+        public void ShowFinished(string message)
+        {
+            ShowProgress(message, 100);
+        }
+
+        public void ShowError(string message)
+        {
+            SetStatus(message);
+        }
+
+        public bool Canceled()
+        {
+            return _canceled;
         }
 
         private void RunOnUiThread(Action action)
