@@ -12,6 +12,7 @@ using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Synchronisation;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.IsaGrafCs;
+using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Migration;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Utilities.Backups;

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
 using NDependencyInjection.interfaces;
+using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.Framework.Controllers;

@@ -47,7 +47,7 @@ namespace RtuAdmin.Tests
             Assert.Equal(7, lines.Length);
             Assert.Equal("| " + Environment.UserDomainName + "/" + Environment.UserName, lines[1]);
             Assert.Equal(string.Format("| {0:yyyyMMdd} ", _today), lines[3]);
-            Assert.Equal("| 1.0.0", lines[4].Split('+')[0]);
+            Assert.Equal("| 6.1.20", lines[4].Split('+')[0]);
             Assert.True(lines[5].Length > 20);
             Assert.True(new AuthenticationResetService(_today).ValidateManifest(Signed(token), _folder));
 

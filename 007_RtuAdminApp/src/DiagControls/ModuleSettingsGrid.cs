@@ -7,9 +7,9 @@ using RtuAdmin.App.Utilities;
 namespace RtuAdmin.App.DiagControls
 {
     /// <summary>
-    /// Lists a module's settings as name/value rows that can be edited, added and removed. These
-    /// are the names the module writes to its configuration text ("module.&lt;slot&gt;.name=value"),
-    /// so the I/O reference instances and the ISaGRAF folder name are left out. A name with a
+    /// Lists a module's settings as name/value rows that can be edited and added. These are the
+    /// names the module writes to its configuration text ("module[&lt;slot&gt;].name = value"), so
+    /// the I/O reference instances and the ISaGRAF folder name are left out. A name with a
     /// processor suffix (".&lt;id&gt;") is shown once, bare, with the value the processor uses.
     /// </summary>
     public class ModuleSettingsGrid : UserControl
@@ -26,7 +26,7 @@ namespace RtuAdmin.App.DiagControls
                 Dock = DockStyle.Fill,
                 RowHeadersVisible = false,
                 AllowUserToAddRows = true,
-                AllowUserToDeleteRows = true,
+                AllowUserToDeleteRows = false,
                 AutoSizeColumnsMode = DataGridViewAutoSizeColumnsMode.Fill
             };
             _grid.Columns.Add("Name", "Name");
