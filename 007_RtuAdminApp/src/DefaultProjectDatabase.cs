@@ -1,25 +1,37 @@
 using System.IO;
 using System.Linq;
 using System.Text;
+using RtuAdmin.App.Framework.Security.Policy;
 using RtuAdmin.App.Utilities;
+using Zalnemex.Security;
 
 namespace RtuAdmin.App
 {
     /// <summary>
     /// The default project's database ships as its SQL script ("Default Project.sql" beside the
     /// "Default Project" folder). At first use the script is run through the project database
-    /// code into the folder's project file.
+    /// code into the folder's project file, and the folder gets the default (unsecured) policy file
+    /// and the (empty) ISaGRAF folder of the RTUs' ISaGRAF projects that every project has.
     /// </summary>
     public static class DefaultProjectDatabase
     {
         /// <summary>
-        /// Makes the folder's project file from the script when the file is not there yet, and
-        /// gives back the folder.
+        /// Makes the folder's project file from the script, its policy file and ISaGRAF folder when
+        /// they are not there yet, and gives back the folder.
         /// </summary>
         public static string EnsureCreated(string folder, string projectFile)
         {
             string dbPath = Path.Combine(folder, projectFile);
             string scriptPath = folder + ".sql";
+            string policyPath = Path.Combine(folder, "data.1.1");
+            if (File.Exists(scriptPath))
+            {
+                Directory.CreateDirectory(Path.Combine(folder, "ISaGRAF"));
+                if (!File.Exists(policyPath))
+                {
+                    new DefaultPolicyFileWriter(new UserPasswordKeyAlgorithm(new PasswordKeyAlgorithm()).GetNullHash()).Write(policyPath);
+                }
+            }
             if (File.Exists(dbPath) || !File.Exists(scriptPath))
             {
                 return folder;

@@ -263,7 +263,7 @@ namespace RtuAdmin.App
         {
             var name = GetValue("rtu", (int)rtuType);
 
-            if (name == null)
+            if (string.IsNullOrEmpty(name))
             {
                 name = defaultName;
             }

@@ -235,10 +235,11 @@ namespace RtuAdmin.App
                 Ports = new PortCollection(Database.TblPort, Database.TblPortParam, this, _legacyInterop, _logger);
                 Protocols = new ProtocolCollection(Database.TblProtocol, Database.TblProtocolParam, this, _dictionaryChangedListener, _legacyInterop, _logger);
                 IoScalings = new IoScalingCollection(this, new NullChangeListener<IoScalingItem>(), _logger);
-                Rtus = new RtuCollection(Database.TblRtu, Database.TblBpParam, this, _dictionaryChangedListener, _portConfigDialogFactory,
+                Rtus = new RtuCollection(Database.TblRtu, dataSet.Tables["RTUParam"], this, _dictionaryChangedListener, _portConfigDialogFactory,
                     _contextService, _legacyInterop, _logger, SubscriptionService, Modules, _parent, _getSystem, _selectByDiscoveryController,
                     _rtuLoader, CommandQueue.SynchronizingObject);
                 ProjectVersion = DBParams.Get(Database.TblProjectParam, "version", 0, "");
+                FileWatcher.Start(ProjectPath, new NullChangeListener<IFilesWatcher>());
                 SetLoadState(LoadState.Loaded);
             }
             catch (Exception e)
@@ -385,6 +386,7 @@ namespace RtuAdmin.App
 
         public void Close()
         {
+            FileWatcher.Stop();
             FileWatcher.Close();
             CommandQueue.Remove(this);
             SetLoadState(LoadState.Unloaded);
@@ -399,8 +401,12 @@ namespace RtuAdmin.App
             return zipFileName;
         }
 
+        /// <summary>
+        /// Saves the (temporary) project and moves it to its new folder.
+        /// </summary>
         public void MoveProject(string newPath)
         {
+            SynchronousSave();
             Directory.Move(ProjectPath, newPath);
             SetProjectFolderPath(newPath);
             IsTemp = false;

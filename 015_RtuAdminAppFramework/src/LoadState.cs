@@ -19,7 +19,7 @@ namespace RtuAdmin.App.Framework
         Failed = LoadFailed,
         fillError = LoadFailed,
         Error = LoadFailed,
-        Queued = 4,
+        Queued = NotLoaded,
         Offline = 5,
         Online = 6,
         Warning = 7,

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using RtuAdmin.App;
 using RtuAdmin.App.Framework;
@@ -37,12 +38,12 @@ namespace RtuAdmin.Tests
         }
 
         // IsaGrafSystem reads the project folder from its project by reflection.
-        private class TestProject
+        internal class TestProject
         {
             public string ProjectPath { get; set; }
         }
 
-        private class TestWhitelist : IFileSecurityWhitelist
+        internal class TestWhitelist : IFileSecurityWhitelist
         {
             public IReentrantScope GetWhitelistScope(params string[] paths)
             {
@@ -65,7 +66,7 @@ namespace RtuAdmin.Tests
 
         // The workbench tables the data set reads, with the columns it selects; [Param] and
         // [ProjectHistory] are left for the data set to create.
-        private static readonly string[] Tables =
+        internal static readonly string[] Tables =
         {
             "[Symbols] ([RefSymbols] INTEGER, [Name] VARCHAR(128), [RefVarInstance] INTEGER, [RefResourcePOU] INTEGER, [RefScope] INTEGER, [SingleTextLine] VARCHAR(255), [Alias] VARCHAR(255), [RefDefType] INTEGER, [StringSize] INTEGER, [RefAttribute] INTEGER, [RefDirection] INTEGER, [RefGroup] INTEGER, [UserAddress] VARCHAR(255), [Wiring] VARCHAR(255), [IsRetain] YESNO, [Order] INTEGER, [HasDimension] YESNO, [CRCInitValueDim] INTEGER, [CRCInitValueType] INTEGER, [Hook] INTEGER, [RefLibrary] INTEGER, [InitialValue] VARCHAR(255))",
             "[Dimension] ([RefSymbols] INTEGER, [s_GUID] VARCHAR(64), [Start] INTEGER, [End] INTEGER, [Order] INTEGER)",
@@ -111,7 +112,6 @@ namespace RtuAdmin.Tests
             "INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (103, 'IOPOINT_R')",
             "INSERT INTO [I/O device] ([RefDevice], [Name]) VALUES (11, 'rtunetAnalogIn')",
             "INSERT INTO [I/O device] ([RefDevice], [Name]) VALUES (12, 'rtunetDigitalIn')",
-            "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'PUMP_RUN', 1, 1, 1, 1, 1, 1)",
         };
 
         private IsaGrafSystem MakeIsaGrafSystem()
@@ -122,7 +122,7 @@ namespace RtuAdmin.Tests
         // Writes the workbench database through the project's database helper, starting from an
         // empty file at the path the data set builds (with backslashes, which off Windows name
         // folders too).
-        private static void MakeProjectDatabase(string dbPath)
+        internal static void MakeProjectDatabase(string dbPath, params string[] symbols)
         {
             var file = dbPath.Replace('\\', Path.DirectorySeparatorChar);
             Directory.CreateDirectory(Path.GetDirectoryName(file));
@@ -133,7 +133,7 @@ namespace RtuAdmin.Tests
                 {
                     session.DoCommand("CREATE TABLE " + table);
                 }
-                foreach (var row in Rows)
+                foreach (var row in Rows.Concat(symbols))
                 {
                     session.DoCommand(row);
                 }
@@ -168,7 +168,8 @@ namespace RtuAdmin.Tests
         public void DataSet_LoadedFromTheProjectDatabase_ReadsSymbolsAndDevices()
         {
             var isaSys = MakeIsaGrafSystem();
-            MakeProjectDatabase(isaSys.DBConnectionPath);
+            MakeProjectDatabase(isaSys.DBConnectionPath,
+                "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'PUMP_RUN', 1, 1, 1, 1, 1, 1)");
             var listener = new LoadStateListener();
 
             var dataSet = Load(isaSys, listener);

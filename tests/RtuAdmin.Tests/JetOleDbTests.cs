@@ -4,10 +4,19 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using app::System.Data.OleDb;
+using Moq;
 using RtuAdmin.App;
 using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Context;
+using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Views;
+using RtuAdmin.App.Isagraf;
+using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Utilities;
+using RtuAdmin.App.Utilities.Backups;
 using Xunit;
+using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.Tests
@@ -174,6 +183,41 @@ namespace RtuAdmin.Tests
 
             Assert.Contains("tb3.mdb", e.Message);
             Assert.False(File.Exists(dbPath));
+        }
+
+        /// <summary>
+        // File > New > Project, New > RTU, Save, Open: a project made from the default project
+        // keeps an added RTU through a save of its database and a fresh load of its folder.
+        [Fact]
+        public void NewProjectWithAnRtuSavedOpensWithTheRtu()
+        {
+            FileUtil.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project"), Path.Combine(_folder, "Default Project"));
+            string defaultProject = Path.GetDirectoryName(MakeDefaultProject("Default Project"));
+            string projectFolder = Path.Combine(_folder, "Pumps");
+            FileUtil.CopyDirectory(defaultProject, projectFolder);
+            var queue = new CommandQueue(new CommandQueueThread("CommandQueue"), new NullChangeListener<ICommandQueue>(), _logger);
+
+            ToolboxProject project = OpenProject(projectFolder, queue);
+            project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            project.Database.Save(project.DbPath);
+            project.Close();
+
+            ToolboxProject reopened = OpenProject(projectFolder, queue);
+            DataRow rtu = reopened.SelectRTUs().Rows.Cast<DataRow>().Single();
+            Assert.Equal("Pump Station", rtu["Name"]);
+            Assert.Equal(7, Convert.ToInt32(rtu["RTUAddress"]));
+            Assert.Equal("None", rtu["GroupName"]);
+            reopened.Close();
+        }
+
+        private ToolboxProject OpenProject(string folder, ICommandQueue queue)
+        {
+            var project = new ToolboxProject(folder, false, new NullChangeListener<object>(), null, Mock.Of<ICurrentContextService>(),
+                Mock.Of<IBackupService>(), Mock.Of<IOwningWindow>(), Mock.Of<INavigationController>(), () => null,
+                Mock.Of<ISelectByDiscoveryController>(), Mock.Of<IRtuLoader>(), new NullChangeListener<IProject>(),
+                new NullProjectStateListener(), queue, new Clock(), _logger);
+            project.Load();
+            return project;
         }
 
         /// <summary>

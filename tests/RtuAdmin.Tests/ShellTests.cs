@@ -1,9 +1,16 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
+using ICSharpCode.SharpZipLib.Zip;
+using Moq;
 using RtuAdmin.App;
+using RtuAdmin.App.Commands;
+using RtuAdmin.App.Framework;
 using RtuAdmin.App.ProjectTree;
+using RtuAdmin.App.Utilities;
 using Xunit;
+using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.Tests
 {
@@ -127,6 +134,43 @@ namespace RtuAdmin.Tests
 
             Assert.False(states.RtuComms);
             Assert.True(states.RtuTools);
+        }
+
+        // File > Export > Log Files: once a file is chosen, the log folder with its sub-folders is
+        // zipped into it on the UI dispatcher, leaving out .bak files.
+        [Fact]
+        public void LogFilesExportZipsTheLogFolderWithoutBakFiles()
+        {
+            var logger = new NLogLogger("ShellTests");
+            var dispatcher = new Mock<IDispatcher>();
+            dispatcher.Setup(x => x.Invoke(It.IsAny<Action>())).Callback<Action>(action => action());
+            var view = new Mock<IMainView>();
+            view.Setup(x => x.Dispatcher).Returns(dispatcher.Object);
+            new ProjectCollection(view.Object, Mock.Of<ICurrentProjectService>(), logger);
+
+            string folder = Path.Combine(Path.GetTempPath(), "logs-" + Guid.NewGuid().ToString("N"));
+            string destination = folder + ".app.logs";
+            Directory.CreateDirectory(Path.Combine(folder, "old"));
+            File.WriteAllText(Path.Combine(folder, "RtuAdmin.log"), "started");
+            File.WriteAllText(Path.Combine(folder, "old", "RtuAdmin.1.log"), "earlier");
+            File.WriteAllText(Path.Combine(folder, "RtuAdmin.log.bak"), "backup");
+            try
+            {
+                new CompressToFileCommand(logger).Execute(new[] {folder, destination});
+
+                using (var zip = new ZipFile(destination))
+                {
+                    var names = zip.Cast<ZipEntry>().Select(x => x.Name).ToList();
+                    Assert.Contains("RtuAdmin.log", names);
+                    Assert.Contains("old/RtuAdmin.1.log", names);
+                    Assert.DoesNotContain(names, x => x.EndsWith(".bak"));
+                }
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                File.Delete(destination);
+            }
         }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Windows.Forms;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.ModelLayer.Models.Security;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
@@ -15,7 +14,7 @@ namespace RtuAdmin.App.Presenters
     /// The access control every permission check of the main window goes through. It hands each
     /// call on to the current project's access controller, or to the application's open controller
     /// when no project is open. While the application is read-only (maintenance mode) nothing may be
-    /// saved, and while the UI is busy no operation may start.
+    /// saved, nor while the UI is busy.
     /// </summary>
     public class AuthenticationAndAccessService : IAuthenticationAndAccessService, IChangeListener<IAccessControl>
     {
@@ -132,18 +131,11 @@ namespace RtuAdmin.App.Presenters
         }
 
         /// <summary>
-        /// Refuses, with a message, any operation while the UI is busy with another; otherwise the
-        /// current controller checks the permissions and tells the user.
+        /// The current controller checks the permissions and tells the user. The main window's
+        /// operations mark the UI busy before they check, so being busy refuses nothing here.
         /// </summary>
         public bool NotifyIfUserMayPerformOperation(params PermissionID[] soughtPermissions)
         {
-            if (_isUiBusy())
-            {
-                _logger.Info("Operation refused: the application is busy.");
-                MessageBox.Show(_owner, "The application is busy. Please wait for the current operation to finish.",
-                    ToolboxApplication.PROGRAMNAME, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                return false;
-            }
             return _current.NotifyIfUserMayPerformOperation(soughtPermissions);
         }
 
@@ -154,7 +146,7 @@ namespace RtuAdmin.App.Presenters
 
         public bool HasPermissionToSaveProject()
         {
-            return !_isReadOnly() && _current.HasPermissionToSaveProject();
+            return !_isReadOnly() && !_isUiBusy() && _current.HasPermissionToSaveProject();
         }
     }
 }

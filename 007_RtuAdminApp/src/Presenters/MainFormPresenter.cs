@@ -308,10 +308,8 @@ namespace RtuAdmin.App.Presenters
 
             if (dialogResult == DialogResult.OK)
             {
-                // The folder is whatever comes before the last backslash in the chosen file name.
-                // A file name with no backslash would make Substring throw.
-                int x = fd.FileName.LastIndexOf('\\');
-                var projectFolder = fd.FileName.Substring(0, x);
+                // The folder of the chosen file.
+                var projectFolder = Path.GetDirectoryName(fd.FileName);
 
                 // An already open project is only focused, not opened a second time.
                 if (IsProjectOpened(projectFolder))

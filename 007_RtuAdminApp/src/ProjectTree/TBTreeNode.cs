@@ -167,7 +167,7 @@ namespace RtuAdmin.App.ProjectTree
             Logger.Info("Selected");
             TreeView.LabelEdit = false;
 
-            if (ToolboxApplication.RootForm.DictionaryCtrl != null)
+            if (ToolboxApplication.RootForm?.DictionaryCtrl != null)
             {
                 ToolboxApplication.RootForm.DictionaryCtrl.DictionaryTable.UnselectAllRows();
             }

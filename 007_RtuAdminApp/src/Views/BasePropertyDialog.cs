@@ -17,6 +17,7 @@ namespace RtuAdmin.App.Views
 
         public BasePropertyDialog()
         {
+            ClientSize = new Size(414, 458);
             tabControl = new TabControl {Location = new Point(10, 10), Size = new Size(394, 408), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right};
             okButton = new Button {Text = "OK", DialogResult = DialogResult.OK, Size = new Size(75, 23), Location = new Point(248, 426), Anchor = AnchorStyles.Bottom | AnchorStyles.Right};
             cancelButton = new Button {Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(75, 23), Location = new Point(329, 426), Anchor = AnchorStyles.Bottom | AnchorStyles.Right};
@@ -25,7 +26,6 @@ namespace RtuAdmin.App.Views
             Controls.Add(cancelButton);
             AcceptButton = okButton;
             CancelButton = cancelButton;
-            ClientSize = new Size(414, 458);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MinimizeBox = false;

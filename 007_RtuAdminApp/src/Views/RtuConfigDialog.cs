@@ -21,9 +21,10 @@ namespace RtuAdmin.App
 {
     /// <summary>
     /// The RTU's properties: name, number, description, contact, map position and the number of
-    /// events kept. A new RTU also gets its type here. An existing RTU also lists its port
-    /// pass-thrus (the WPF list of 023, hosted on its own tab and built when that tab is first
-    /// shown). Without the permission to edit RTU properties the dialog is read-only.
+    /// events kept. A new RTU gets its type, name, number and description here. An existing RTU
+    /// also lists its port pass-thrus (the WPF list of 023, hosted on its own tab and built when
+    /// that tab is first shown). Without the permission to edit RTU properties the dialog is
+    /// read-only.
     /// </summary>
     public class RtuConfigDialog : BasePropertyDialog
     {
@@ -71,16 +72,20 @@ namespace RtuAdmin.App
             _descriptionTextBox = new TextBox {Width = 220, Text = rtu.Description};
             AddRow(page, "Description:", _descriptionTextBox, ref y);
             _contactTextBox = new TextBox {Width = 220, Text = rtu.Contact};
-            AddRow(page, "Contact:", _contactTextBox, ref y);
             _latitudeNumeric = new NumericUpDown {Width = 110, Minimum = -90, Maximum = 90, DecimalPlaces = 5, Increment = 0.001m};
             UiUtils.SetValue(_latitudeNumeric, (decimal) rtu.Latitude);
-            AddRow(page, "Latitude:", _latitudeNumeric, ref y);
             _longitudeNumeric = new NumericUpDown {Width = 110, Minimum = -180, Maximum = 180, DecimalPlaces = 5, Increment = 0.001m};
             UiUtils.SetValue(_longitudeNumeric, (decimal) rtu.Longitude);
-            AddRow(page, "Longitude:", _longitudeNumeric, ref y);
             _eventsNumeric = new NumericUpDown {Width = 110, Minimum = 0, Maximum = 1000000};
             UiUtils.SetValue(_eventsNumeric, rtu.EventsMaximum);
-            AddRow(page, "Events kept:", _eventsNumeric, ref y);
+            // These are parameters of the RTU's row, which a new RTU gets only after the dialog.
+            if (!createNew)
+            {
+                AddRow(page, "Contact:", _contactTextBox, ref y);
+                AddRow(page, "Latitude:", _latitudeNumeric, ref y);
+                AddRow(page, "Longitude:", _longitudeNumeric, ref y);
+                AddRow(page, "Events kept:", _eventsNumeric, ref y);
+            }
             _errorLabel = new Label {Location = new Point(10, y + 4), AutoSize = true, ForeColor = Color.Red};
             page.Controls.Add(_errorLabel);
 
@@ -152,10 +157,13 @@ namespace RtuAdmin.App
             _rtu.Name = name;
             _rtu.Number = (int) _numberNumeric.Value;
             _rtu.Description = _descriptionTextBox.Text;
-            _rtu.Contact = _contactTextBox.Text;
-            _rtu.Latitude = (double) _latitudeNumeric.Value;
-            _rtu.Longitude = (double) _longitudeNumeric.Value;
-            _rtu.EventsMaximum = (int) _eventsNumeric.Value;
+            if (!_createNew)
+            {
+                _rtu.Contact = _contactTextBox.Text;
+                _rtu.Latitude = (double) _latitudeNumeric.Value;
+                _rtu.Longitude = (double) _longitudeNumeric.Value;
+                _rtu.EventsMaximum = (int) _eventsNumeric.Value;
+            }
             _logger.Info("RTU '{0}' properties changed.", name);
         }
 
