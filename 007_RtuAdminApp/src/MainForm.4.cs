@@ -134,8 +134,8 @@ namespace RtuAdmin.App
             string prjPath = item.Name;
             // The project is opened through the command queue at high priority and skipped if that
             // path is already open. The menu item's Name holds the project path.
+            if (Presenter.IsProjectOpened(prjPath)) return;
             Presenter.CommandInvoke(() => {
-                if (Presenter.IsProjectOpened(prjPath)) return;
                 Presenter.OpenProject(prjPath, null, false);
             }, CommandQueuePriority.High);
         }

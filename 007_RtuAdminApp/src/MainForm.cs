@@ -429,8 +429,9 @@ namespace RtuAdmin.App
                     }
                     if (_errorStr != null)
                     {
-                        DisplayError(_errorStr);
+                        string error = _errorStr;
                         _errorStr = null;
+                        DisplayError(error);
                     }
                 }
             }

@@ -10,6 +10,7 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Threading;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Isagraf;
@@ -72,7 +73,7 @@ namespace RtuAdmin.App
             {
                 if (_sharedQueue == null)
                 {
-                    _sharedQueue = new CommandQueue(new CommandQueueThread("CommandQueue"), new NullChangeListener<ICommandQueue>(), Logger);
+                    _sharedQueue = new CommandQueue(new SingleThreadDispatcher(Logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), Logger);
                 }
                 return _sharedQueue;
             }

@@ -213,7 +213,9 @@ namespace RtuAdmin.App
             {
                 var dataSet = new DataSet("Project");
                 var entities = new DatabaseEntityRespositoriesFactory(_logger).Create(ProjectPath, dataSet, SubscriptionService);
-                var database = new ProjectDatabase(null, dataSet, entities, _logger);
+                ProjectDatabase database = null;
+                // New components get their real key on insert; the key is carried down to their ports.
+                database = new ProjectDatabase((sender, e) => database.UpdateHandler.OnRowUpdateComponent(sender, e), dataSet, entities, _logger);
                 database.Load(DbPath);
                 Database = database;
 
@@ -240,6 +242,8 @@ namespace RtuAdmin.App
                     _rtuLoader, CommandQueue.SynchronizingObject);
                 ProjectVersion = DBParams.Get(Database.TblProjectParam, "version", 0, "");
                 FileWatcher.Start(ProjectPath, new NullChangeListener<IFilesWatcher>());
+                // What the load itself set in the policy is no change of the user's.
+                Authentication.Policy.Load();
                 SetLoadState(LoadState.Loaded);
             }
             catch (Exception e)
@@ -473,11 +477,11 @@ namespace RtuAdmin.App
         }
 
         /// <summary>
-        /// The RTU's row, or null.
+        /// The RTU's row of SelectRTUs, or null.
         /// </summary>
         public DataRow SelectRTU(int rtuId)
         {
-            return Database.TblRtu.Select("RTUID=" + rtuId, "", DataViewRowState.CurrentRows).FirstOrDefault();
+            return SelectRTUs().Select("RTUID=" + rtuId).FirstOrDefault();
         }
 
         public List<string> GetUsedGroupNames()

@@ -63,6 +63,11 @@ namespace RtuAdmin.App.Framework
             OnRowUpdate(e, "BPID", _entityRepositories.Backplanes);
         }
 
+        public void OnRowUpdateComponent(object sender, OleDbRowUpdatedEventArgs e)
+        {
+            OnRowUpdate(e, "ComponentID", _entityRepositories.Components);
+        }
+
         public void OnRowUpdateGroup(object sender, OleDbRowUpdatedEventArgs e)
         {
             OnRowUpdate("GroupId", e);

@@ -5,6 +5,7 @@ using RtuAdmin.App;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Threading;
 using RtuAdmin.App.Framework.Workflows;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.IsaGrafCs;
@@ -28,7 +29,7 @@ namespace RtuAdmin.Tests
         public DictionaryTests()
         {
             Directory.CreateDirectory(_folder);
-            _queue = new CommandQueue(new CommandQueueThread("DictionaryTests"), new NullChangeListener<ICommandQueue>(), _logger);
+            _queue = new CommandQueue(new SingleThreadDispatcher(_logger, "DictionaryTests"), new NullChangeListener<ICommandQueue>(), _logger);
             var isaSys = new IsaGrafSystem(new IsaGrafTests.TestProject {ProjectPath = _folder}, "RTU1", "RTU1", "ISaGRAF_Project", new IsaGrafTests.TestWhitelist());
             IsaGrafTests.MakeProjectDatabase(isaSys.DBConnectionPath,
                 "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'DNPAI5', 1, 1, 1, 102, 3, 1)",

@@ -1,17 +1,31 @@
 using System;
 using System.Data;
+using System.IO;
+using System.Linq;
 using System.Text;
 using System.Windows.Forms;
+using Moq;
+using RtuAdmin.App;
 using RtuAdmin.App.Components;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Context;
+using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Threading;
+using RtuAdmin.App.Framework.Views;
+using RtuAdmin.App.Isagraf;
+using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.G30SA.DiagControlsG30;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Protocols.Parsers;
 using RtuAdmin.App.RtuTimeZone;
 using RtuAdmin.App.Utilities;
+using RtuAdmin.App.Utilities.Backups;
 using RtuAdmin.Framework.Protocols;
 using Xunit;
 using Zalnemex.Protocols.Kf.Kingfisher;
 using Zalnemex.Protocols.Kf.KFPackets;
+using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.Tests
@@ -178,6 +192,50 @@ namespace RtuAdmin.Tests
                 Assert.Equal("Nowhere Standard Time", store.TimeZoneId);
                 Assert.Equal(345, store.MinutesTimeZoneIsAfterUtc);
             }
+        }
+
+        // RTU properties: the zone picked in the dialog's time-zone box (the selector over the RTU)
+        // is kept on the RTU through a save of the project.
+        [Fact]
+        public void TimeZoneChosenForAnRtuIsKeptWithTheProject()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "timezone-" + Guid.NewGuid().ToString("N"));
+            string folder = Path.Combine(root, "Pumps");
+            FileUtil.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project"), folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project.sql"), folder + ".sql");
+            DefaultProjectDatabase.EnsureCreated(folder, "tb3.mdb");
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            var queue = new CommandQueue(new SingleThreadDispatcher(logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), logger);
+            var zone = TimeZoneInfo.GetSystemTimeZones().First(x => x.BaseUtcOffset == TimeSpan.FromHours(10));
+
+            ToolboxProject project = OpenProject(folder, queue, logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            using (var combo = new ComboBox())
+            {
+                var selector = new TimeZoneSelectorBrain(combo, rtu);
+                selector.Load();
+                combo.SelectedItem = zone;
+                selector.StoreSelected();
+            }
+            project.Database.Save(project.DbPath);
+            project.Close();
+
+            ToolboxProject reopened = OpenProject(folder, queue, logger);
+            int id = Convert.ToInt32(reopened.SelectRTUs().Rows.Cast<DataRow>().Single()["RTUID"]);
+            Assert.Equal(zone.Id, DBParams.Get(reopened.Rtus.ParamTable, "TimeZoneId", id));
+            Assert.Equal("600", DBParams.Get(reopened.Rtus.ParamTable, "MinutesTimeZoneIsAfterUtc", id));
+            reopened.Close();
+            Directory.Delete(root, true);
+        }
+
+        private static ToolboxProject OpenProject(string folder, ICommandQueue queue, ILogger logger)
+        {
+            var project = new ToolboxProject(folder, false, new NullChangeListener<object>(), null, Mock.Of<ICurrentContextService>(),
+                Mock.Of<IBackupService>(), Mock.Of<IOwningWindow>(), Mock.Of<INavigationController>(), () => null,
+                Mock.Of<ISelectByDiscoveryController>(), Mock.Of<IRtuLoader>(), new NullChangeListener<IProject>(),
+                new NullProjectStateListener(), queue, new Clock(), logger);
+            project.Load();
+            return project;
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using RtuAdmin.App;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Threading;
 using RtuAdmin.App.Framework.Workflows;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.IsaGrafCs;
@@ -28,7 +29,7 @@ namespace RtuAdmin.Tests
         {
             Directory.CreateDirectory(_folder);
             // The project command queue, as ProjectCollection builds it.
-            _queue = new CommandQueue(new CommandQueueThread("IsaGrafTests"), new NullChangeListener<ICommandQueue>(), _logger);
+            _queue = new CommandQueue(new SingleThreadDispatcher(_logger, "IsaGrafTests"), new NullChangeListener<ICommandQueue>(), _logger);
         }
 
         public void Dispose()

@@ -10,6 +10,7 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.Synchronisation;
+using RtuAdmin.App.Framework.Threading;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.IsaGrafCs;
@@ -195,7 +196,7 @@ namespace RtuAdmin.Tests
             string defaultProject = Path.GetDirectoryName(MakeDefaultProject("Default Project"));
             string projectFolder = Path.Combine(_folder, "Pumps");
             FileUtil.CopyDirectory(defaultProject, projectFolder);
-            var queue = new CommandQueue(new CommandQueueThread("CommandQueue"), new NullChangeListener<ICommandQueue>(), _logger);
+            var queue = new CommandQueue(new SingleThreadDispatcher(_logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), _logger);
 
             ToolboxProject project = OpenProject(projectFolder, queue);
             project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
@@ -208,6 +209,64 @@ namespace RtuAdmin.Tests
             Assert.Equal(7, Convert.ToInt32(rtu["RTUAddress"]));
             Assert.Equal("None", rtu["GroupName"]);
             reopened.Close();
+        }
+
+        // New > RTU puts the processor's modules and onboard ports in; saved, each new component
+        // takes its key from the file and its ports go with it, so the project opens again.
+        [Fact]
+        public void NewRtuModulesSavedOpenWithTheirPorts()
+        {
+            FileUtil.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project"), Path.Combine(_folder, "Default Project"));
+            string defaultProject = Path.GetDirectoryName(MakeDefaultProject("Default Project"));
+            string projectFolder = Path.Combine(_folder, "Pumps");
+            FileUtil.CopyDirectory(defaultProject, projectFolder);
+            var queue = new CommandQueue(new SingleThreadDispatcher(_logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), _logger);
+
+            ToolboxProject project = OpenProject(projectFolder, queue);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+            project.Database.Save(project.DbPath);
+            project.Close();
+
+            ToolboxProject reopened = OpenProject(projectFolder, queue);
+            DataRow cp = reopened.Database.TblComponent.Select("ComponentType = " + (int) RTUModuleType.cp30Cp).Single();
+            Assert.True(Convert.ToInt32(cp["ComponentID"]) > 0);
+            Assert.Equal(2, reopened.Database.TblPort.Select("ComponentID = " + cp["ComponentID"]).Length);
+            reopened.Close();
+        }
+
+        // File > Open, then Exit: a project just opened has no change to save.
+        [Fact]
+        public void ProjectJustOpenedHasNothingToSave()
+        {
+            var queue = new CommandQueue(new SingleThreadDispatcher(_logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), _logger);
+
+            ToolboxProject project = OpenProject(CopyOfDefaultProject(), queue);
+
+            Assert.False(project.IsDirty);
+            project.Close();
+        }
+
+        // New > RTU: the row the project tree places the RTU by names the RTU's group.
+        [Fact]
+        public void RtuRowForTheTreeNamesItsGroup()
+        {
+            var queue = new CommandQueue(new SingleThreadDispatcher(_logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), _logger);
+            ToolboxProject project = OpenProject(CopyOfDefaultProject(), queue);
+
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+
+            Assert.Equal("None", project.SelectRTU(rtu.Id)["GroupName"]);
+            project.Close();
+        }
+
+        private string CopyOfDefaultProject()
+        {
+            FileUtil.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project"), Path.Combine(_folder, "Default Project"));
+            string defaultProject = Path.GetDirectoryName(MakeDefaultProject("Default Project"));
+            string projectFolder = Path.Combine(_folder, "Pumps");
+            FileUtil.CopyDirectory(defaultProject, projectFolder);
+            return projectFolder;
         }
 
         private ToolboxProject OpenProject(string folder, ICommandQueue queue)

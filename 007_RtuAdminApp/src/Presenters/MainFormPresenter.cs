@@ -236,6 +236,11 @@ namespace RtuAdmin.App.Presenters
         {
             _logger.Debug("ISaGRAF load completed.");
             IIsaGrafDataSet isa = dataSet;
+            // As with the loading waits, a data set that failed to load is not handed on.
+            if (isa.LoadState == LoadState.LoadFailed)
+            {
+                return;
+            }
 
             // The project is looked up from the ISaGRAF root folder before the queued work runs.
             // If no project matches, the tree is not updated, but the checks below still run.

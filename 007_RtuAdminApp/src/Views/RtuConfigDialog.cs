@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Data;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -7,11 +9,14 @@ using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.LegacyInterop;
+using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Modules;
+using RtuAdmin.App.Protocols;
+using RtuAdmin.App.RtuTimeZone;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Views;
 using RtuAdmin.PortPassThrus.ViewModels;
@@ -22,9 +27,9 @@ namespace RtuAdmin.App
     /// <summary>
     /// The RTU's properties: name, number, description, contact, map position and the number of
     /// events kept. A new RTU gets its type, name, number and description here. An existing RTU
-    /// also lists its port pass-thrus (the WPF list of 023, hosted on its own tab and built when
-    /// that tab is first shown). Without the permission to edit RTU properties the dialog is
-    /// read-only.
+    /// also has its time zone, its protocols (added and set up on their own dialogs, stored on OK)
+    /// and its port pass-thrus (the WPF list of 023, hosted on its own tab and built when that tab
+    /// is first shown). Without the permission to edit RTU properties the dialog is read-only.
     /// </summary>
     public class RtuConfigDialog : BasePropertyDialog
     {
@@ -41,6 +46,9 @@ namespace RtuAdmin.App
         private readonly NumericUpDown _eventsNumeric;
         private readonly ComboBox _typeCombo;
         private readonly Label _errorLabel;
+        private readonly TimeZoneSelectorBrain _timeZoneSelector;
+        private readonly ListBox _protocolList;
+        private bool _protocolsChanged;
         private Action _closePortPassThrus;
 
         public RtuConfigDialog(Rtu rtu, ToolboxProject project, bool createNew, PortConfigDialogFactory portConfigDialogFactory,
@@ -85,12 +93,33 @@ namespace RtuAdmin.App
                 AddRow(page, "Latitude:", _latitudeNumeric, ref y);
                 AddRow(page, "Longitude:", _longitudeNumeric, ref y);
                 AddRow(page, "Events kept:", _eventsNumeric, ref y);
+                var timeZoneCombo = new ComboBox {DropDownStyle = ComboBoxStyle.DropDownList, Width = 260};
+                _timeZoneSelector = new TimeZoneSelectorBrain(timeZoneCombo, rtu);
+                _timeZoneSelector.Load();
+                _timeZoneSelector.SelectStored();
+                AddRow(page, "Time zone:", timeZoneCombo, ref y);
             }
             _errorLabel = new Label {Location = new Point(10, y + 4), AutoSize = true, ForeColor = Color.Red};
             page.Controls.Add(_errorLabel);
 
             if (!createNew)
             {
+                var protocolsPage = new TabPage("Protocols") {UseVisualStyleBackColor = true};
+                tabControl.TabPages.Add(protocolsPage);
+                _protocolList = new ListBox {Location = new Point(10, 10), Size = new Size(366, 320), FormattingEnabled = true};
+                _protocolList.Format += (s, e) => e.Value = ((ProtocolData) e.ListItem).ProtocolName;
+                foreach (DataRow row in project.Database.TblProtocol.Select("RTUID = " + rtu.Id + " AND ProcessorId = " + rtu.ProcessorId))
+                {
+                    var type = (RtuProtocolType) row["ProtocolType"];
+                    var id = Convert.ToInt32(row["ProtocolId"]);
+                    _protocolList.Items.Add(MakeProtocolData(type, id, project.Protocols.GetProtocolConfig(id, type, rtu)));
+                }
+                var addButton = new Button {Text = "Add...", Location = new Point(220, 340)};
+                addButton.Click += (s, e) => AddProtocols(accessController);
+                var settingsButton = new Button {Text = "Settings...", Location = new Point(301, 340)};
+                settingsButton.Click += (s, e) => EditProtocolSettings(accessController);
+                protocolsPage.Controls.AddRange(new Control[] {_protocolList, addButton, settingsButton});
+
                 var passThrusPage = new TabPage("Port Pass-Thrus") {UseVisualStyleBackColor = true};
                 tabControl.TabPages.Add(passThrusPage);
                 tabControl.Selected += (s, e) =>
@@ -123,6 +152,51 @@ namespace RtuAdmin.App
             // The list and its commands take the selected RTU from a selection event: the current
             // selection is announced again.
             contextService.Refresh();
+        }
+
+        private ProtocolData MakeProtocolData(RtuProtocolType type, int id, ProtocolConfig config)
+        {
+            DataRow classRow = _project.ProtocolClass.GetProtRow(type);
+            return new ProtocolData
+            {
+                ProtocolType = type, ProtocolId = id, ProtConfig = config,
+                ProtocolName = classRow != null ? Convert.ToString(classRow["Name"]) : type.ToString(),
+                ProtocolDesc = classRow != null ? Convert.ToString(classRow["Description"]) : ""
+            };
+        }
+
+        /// <summary>
+        /// Protocols chosen on the add dialog join the list unsaved (id -10000) with default settings.
+        /// </summary>
+        private void AddProtocols(IAccessControl accessController)
+        {
+            var installed = new ArrayList(_protocolList.Items.Cast<ProtocolData>().Select(x => x.ProtocolType).ToArray());
+            using (var dialog = new ProtocolConfigDialog(installed, _rtu, accessController))
+            {
+                if (dialog.ShowDialog(this) != DialogResult.OK)
+                {
+                    return;
+                }
+                // With no row selected the dialog returns the single type -1.
+                foreach (var type in dialog.SelectedProtocols.Where(x => (int) x >= 0))
+                {
+                    _protocolList.Items.Add(MakeProtocolData(type, -10000, _project.Protocols.GetDefaultProtocolConfig(_rtu, _rtu.ProcessorId, type)));
+                    _protocolsChanged = true;
+                }
+            }
+        }
+
+        private void EditProtocolSettings(IAccessControl accessController)
+        {
+            var protocol = (ProtocolData) _protocolList.SelectedItem;
+            if (protocol == null)
+            {
+                return;
+            }
+            using (var dialog = new ProtocolSettingsDialog(_rtu, protocol, _rtu.IsaGraf.FindIsaDataSet(_rtu.ProcessorId), accessController, _logger))
+            {
+                _protocolsChanged |= dialog.ShowDialog(this) == DialogResult.OK;
+            }
         }
 
         private static void AddRow(TabPage page, string label, Control control, ref int y)
@@ -163,6 +237,11 @@ namespace RtuAdmin.App
                 _rtu.Latitude = (double) _latitudeNumeric.Value;
                 _rtu.Longitude = (double) _longitudeNumeric.Value;
                 _rtu.EventsMaximum = (int) _eventsNumeric.Value;
+                _timeZoneSelector.StoreSelected();
+                if (_protocolsChanged)
+                {
+                    _project.Protocols.UpdateDeviceProtocols(_rtu, _protocolList.Items.Cast<ProtocolData>().ToList());
+                }
             }
             _logger.Info("RTU '{0}' properties changed.", name);
         }

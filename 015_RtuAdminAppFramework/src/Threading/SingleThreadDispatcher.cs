@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Threading;
+using RtuAdmin.App.Framework.Synchronisation;
 using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.App.Framework.Threading
@@ -11,7 +12,7 @@ namespace RtuAdmin.App.Framework.Threading
     /// a timer's synchronizing object so that its Elapsed handler never runs on two threads at
     /// once. Close ends the thread and drops the delegates not yet run.
     /// </summary>
-    public class SingleThreadDispatcher : ISynchronizeInvoke
+    public class SingleThreadDispatcher : ISynchronousDispatcher
     {
         private readonly ILogger _logger;
         private readonly Thread _thread;
