@@ -63,9 +63,23 @@ namespace RtuAdmin.App.Framework
             OnRowUpdate(e, "BPID", _entityRepositories.Backplanes);
         }
 
+        /// <summary>
+        /// A processor's ports name it by key in their ProcessorId column and in the ".id" suffix of
+        /// their parameter names, which no relation carries, so a new component's real key is
+        /// written there too before the ports are inserted.
+        /// </summary>
         public void OnRowUpdateComponent(object sender, OleDbRowUpdatedEventArgs e)
         {
+            var tempId = e.Row.RowState == DataRowState.Added ? (int)e.Row["ComponentID"] : 0;
             OnRowUpdate(e, "ComponentID", _entityRepositories.Components);
+            if (tempId < 0)
+            {
+                var newId = (int)e.Row["ComponentID"];
+                foreach (DataRow port in e.Row.Table.DataSet.Tables["Port"].Select("ProcessorId = " + tempId))
+                    port["ProcessorId"] = newId;
+                foreach (DataRow param in e.Row.Table.DataSet.Tables["PortParam"].Select("Name LIKE '%." + tempId + "'"))
+                    param["Name"] = ((string)param["Name"]).Substring(0, ((string)param["Name"]).LastIndexOf('.') + 1) + newId;
+            }
         }
 
         public void OnRowUpdateGroup(object sender, OleDbRowUpdatedEventArgs e)

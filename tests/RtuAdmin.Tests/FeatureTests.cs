@@ -6,10 +6,12 @@ using System.Text;
 using System.Windows.Forms;
 using Moq;
 using RtuAdmin.App;
+using RtuAdmin.App.Capture;
 using RtuAdmin.App.Components;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Synchronisation;
 using RtuAdmin.App.Framework.Threading;
 using RtuAdmin.App.Framework.Views;
@@ -101,6 +103,48 @@ namespace RtuAdmin.Tests
             Assert.Equal("Unknown", Describe(new byte[] {0x10, 0x20, 0x30}, ParserUnknown));
             Assert.Equal(-1, ProtocolFinder.Find(null, false));
             Assert.Null(ProtocolFinder.GetParser(-1, null));
+        }
+
+        // Capture exported as text: the packets in the workspace's cache (its start note and a
+        // received packet, added as the workspace adds them) are written by the exporter its
+        // Export button uses, one row each, laid out by the workspace's rules; NEWEST writes the
+        // last ones only.
+        [Fact]
+        public void CaptureExportWritesEachCachedPacketAsOneRow()
+        {
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            var cache = new CaptureCache(logger);
+            var path = Path.GetTempFileName();
+            using (new CommsAnalyzerWorkspace(Mock.Of<IOwningWindow>(), cache, Mock.Of<IAccessControl>(), logger))
+            {
+                var rules = CommsAnalyzerWorkspace.Rules;
+                rules.BytesPerLine = 8;
+                rules.HexSpacing = 1;
+                rules.UseHexSpacing = false;
+                rules.AlphaSpacing = 0;
+                rules.LowercaseHex = false;
+                rules.OffsetFormat = CaptureFileRules.NumberFormat.Decimal;
+                rules.MessageFormatMode = CaptureFileRules.FormatMode.Comma;
+                cache.AddInfoText("Start capturing\nCOM1");
+                var packet = new byte[] {0x00, 0x01, 0x00, 0x00, 0x00, 0x06, 0x11, 0x03, 0x00, 0x00, 0x00, 0x0A};
+                cache.AddObject(new CapturePacket(packet, KfCommsAnalyserDataArgs.DataMode.RX, null));
+                var exporter = new CaptureExporter(logger);
+                const string packetRow = ",0,0,,Modbus TCP,,\"Unit Identifier: 17  Read multiple registers (0x03)\",\"0\n8\","
+                                         + "\"00 01 00 00 00 06 11 03\n00 00 00 0A \",\"........\n....\"";
+
+                Assert.True(exporter.Export(path, cache, CaptureRangeMode.ALL, 0, new int[0]));
+                var rows = File.ReadAllText(path).Split(new[] {"\r\n"}, StringSplitOptions.None);
+                Assert.Equal(3, rows.Length);
+                Assert.EndsWith(",,,,,,\"Start capturing\nCOM1\",\"\",\"\",\"\"", rows[0]);
+                Assert.EndsWith(packetRow, rows[1]);
+                Assert.Equal("", rows[2]);
+
+                Assert.True(exporter.Export(path, cache, CaptureRangeMode.NEWEST, 1, new int[0]));
+                rows = File.ReadAllText(path).Split(new[] {"\r\n"}, StringSplitOptions.None);
+                Assert.Equal(2, rows.Length);
+                Assert.EndsWith(packetRow, rows[0]);
+            }
+            File.Delete(path);
         }
 
         [Fact]

@@ -235,6 +235,28 @@ namespace RtuAdmin.Tests
             reopened.Close();
         }
 
+        // New > RTU, Save: the processor's ports name it by the key it takes from the file, not
+        // by the temporary key it had before the save.
+        [Fact]
+        public void NewProcessorSavedGivesItsPortsItsKey()
+        {
+            string projectFolder = CopyOfDefaultProject();
+            var queue = new CommandQueue(new SingleThreadDispatcher(_logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), _logger);
+            ToolboxProject project = OpenProject(projectFolder, queue);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+            project.Database.Save(project.DbPath);
+            project.Close();
+
+            DataRow cp = DbUtil.GetRows("SELECT ComponentID, ComponentType FROM Component", project.DbPath).Cast<DataRow>()
+                               .Single(x => Convert.ToInt32(x["ComponentType"]) == (int) RTUModuleType.cp30Cp);
+            DataRow[] ports = DbUtil.GetRows("SELECT ComponentID, ProcessorId FROM Port", project.DbPath).Cast<DataRow>()
+                                    .Where(x => x["ComponentID"].Equals(cp["ComponentID"])).ToArray();
+            Assert.NotEmpty(ports);
+            Assert.All(ports, x => Assert.Equal(cp["ComponentID"], x["ProcessorId"]));
+            Assert.DoesNotContain(DbUtil.GetRows("SELECT Name FROM PortParam", project.DbPath).Cast<DataRow>(), x => ((string) x["Name"]).Contains(".-"));
+        }
+
         // File > Open, then Exit: a project just opened has no change to save.
         [Fact]
         public void ProjectJustOpenedHasNothingToSave()
