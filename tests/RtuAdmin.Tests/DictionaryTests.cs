@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using RtuAdmin.App;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security;
@@ -125,6 +127,27 @@ namespace RtuAdmin.Tests
             Assert.Equal(-1, dnp.SlotCardClose);
             // The default-online field follows the close mapping.
             Assert.Equal("1,2,0,-1:-1:-1,16,101,3:4:2,-1:-1:-1,0", dnp.ParamString);
+        }
+
+        // A binary output's Controls tab: the actions are the relay output block's flags, and
+        // paired (trip/close) operation excludes pulse and latch and switches the mapping mode.
+        [Fact]
+        public void BinaryOutputActions_PairedOperationExcludesPulseAndLatch()
+        {
+            var symbol = Symbol("DNPBO3");
+            symbol.DnpParams.ParamString = "1,2,0,-1:-1:-1,5,101,-1:-1:-1,-1:-1:-1";
+            using (var control = new DictionaryDnpItemControl(null, _dataSet, symbol, null, _logger, symbol.DnpParams, null))
+            {
+                var panel = control.BOControls;
+                Assert.Equal(5, panel.ControlActionsMask);
+
+                panel.Controls.OfType<CheckBox>().Last().Checked = true;
+
+                Assert.Equal(0x10, panel.ControlActionsMask);
+                Assert.True(control.UpdateParamsFromControls().TripCloseModeEnabled);
+                panel.Controls.OfType<CheckBox>().First().Checked = true;
+                Assert.Equal(1, panel.ControlActionsMask);
+            }
         }
 
         [Fact]

@@ -1,23 +1,35 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using Moq;
 using RtuAdmin.App;
 using RtuAdmin.App.Capture;
 using RtuAdmin.App.Components;
+using RtuAdmin.App.EventLog;
 using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.ModelLayer;
+using RtuAdmin.App.Framework.ModelLayer.Models;
+using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Subscriptions;
 using RtuAdmin.App.Framework.Synchronisation;
 using RtuAdmin.App.Framework.Threading;
 using RtuAdmin.App.Framework.Views;
+using RtuAdmin.App.Framework.Workflows;
 using RtuAdmin.App.Isagraf;
+using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.G30SA.DiagControlsG30;
+using RtuAdmin.App.Ports;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Protocols.Parsers;
 using RtuAdmin.App.RtuTimeZone;
@@ -147,6 +159,80 @@ namespace RtuAdmin.Tests
             File.Delete(path);
         }
 
+        // Event log exported as CSV: the workspace's Export writes the header and one line per
+        // event of the RTU's log to the file the user names in the save dialog (answered here as a
+        // user would: the path typed into its file-name box, then Save).
+        [Fact]
+        public void EventLogExportWritesTheHeaderAndOneCsvLinePerEvent()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "eventlog-" + Guid.NewGuid().ToString("N"));
+            string csv = Path.Combine(root, "events.csv");
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            ToolboxProject project = OpenProject(NewProjectFolder(root), NewCommandQueue(logger), logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            rtu.EvtLogInfo.ElData.Rows.Add("GridViewImage.9", "Older", 41u, new DateTime(2024, 3, 5, 14, 7, 9, 45), 7, "PUMP_RUN   ", "1", 1, "01", 3, 2);
+            rtu.EvtLogInfo.ElData.Rows.Add("GridViewImage.9", "Older", 42u, new DateTime(2024, 3, 5, 14, 7, 10, 500), 7, "LEVEL", "12.5", 0, "00", 4, 1);
+            // The workspace reaches the main window through ToolboxApplication.RootForm (internal to the app).
+            FieldInfo rootForm = typeof(MainForm).Assembly.GetType("RtuAdmin.App.ToolboxApplication").GetField("RootForm");
+            object previous = rootForm.GetValue(null);
+            Exception failure = null;
+            var ui = new Thread(() =>
+            {
+                try
+                {
+                    Thread.CurrentThread.Name = "MainUI";
+                    var access = Mock.Of<IAccessControl>();
+                    var context = Mock.Of<ICurrentContextService>();
+                    var form = new MainForm(true, context, new ChangeBroadcaster<ILifecycleScope>(), new Clock());
+                    rootForm.SetValue(null, form);
+                    using (form)
+                    using (var workspace = new EventWorkspace(form, new RtuTreeNode(rtu, access, context, logger, form.Dispatcher), access, logger))
+                    using (var timer = new System.Windows.Forms.Timer {Interval = 100})
+                    {
+                        timer.Tick += (sender, e) => AnswerSaveDialog(timer, csv);
+                        timer.Start();
+                        typeof(EventWorkspace).GetMethod("btnSave_Click", BindingFlags.Instance | BindingFlags.NonPublic)
+                            .Invoke(workspace, new object[] {null, EventArgs.Empty});
+                    }
+                }
+                catch (Exception e)
+                {
+                    failure = e;
+                }
+            }) {IsBackground = true};
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            bool ended = ui.Join(TimeSpan.FromSeconds(60));
+            rootForm.SetValue(null, previous);
+            project.Close();
+
+            Assert.True(ended, "The save dialog was not answered.");
+            Assert.True(failure == null, "Export failed: " + failure);
+            Assert.Equal("Id,Date,Time,RTU,Name,Value,Flags,Type,Priority\r\n"
+                         + "41,05/03/2024,14:07:09.045,7,PUMP_RUN,\"1\",1,3,2\r\n"
+                         + "42,05/03/2024,14:07:10.500,7,LEVEL,\"12.5\",0,4,1\r\n", File.ReadAllText(csv));
+            Directory.Delete(root, true);
+        }
+
+        // The file dialog open on this thread gets the path in its file-name box and its Save clicked.
+        private static void AnswerSaveDialog(System.Windows.Forms.Timer timer, string path)
+        {
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Modal);
+            if (dialog == null)
+            {
+                return;
+            }
+            timer.Stop();
+            var controls = Descendants(dialog).ToList();
+            controls.OfType<ComboBox>().First(x => x.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+            controls.OfType<Button>().First(x => x.Text.Replace("&", "") == "Save").PerformClick();
+        }
+
+        private static IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(x => new[] {x}.Concat(Descendants(x)));
+        }
+
         [Fact]
         public void ProtocolSettingsGoThroughTheParameterStoreIntoTheConfigurationText()
         {
@@ -244,12 +330,9 @@ namespace RtuAdmin.Tests
         public void TimeZoneChosenForAnRtuIsKeptWithTheProject()
         {
             string root = Path.Combine(Path.GetTempPath(), "timezone-" + Guid.NewGuid().ToString("N"));
-            string folder = Path.Combine(root, "Pumps");
-            FileUtil.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project"), folder);
-            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project.sql"), folder + ".sql");
-            DefaultProjectDatabase.EnsureCreated(folder, "tb3.mdb");
+            string folder = NewProjectFolder(root);
             var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
-            var queue = new CommandQueue(new SingleThreadDispatcher(logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), logger);
+            var queue = NewCommandQueue(logger);
             var zone = TimeZoneInfo.GetSystemTimeZones().First(x => x.BaseUtcOffset == TimeSpan.FromHours(10));
 
             ToolboxProject project = OpenProject(folder, queue, logger);
@@ -270,6 +353,94 @@ namespace RtuAdmin.Tests
             Assert.Equal("600", DBParams.Get(reopened.Rtus.ParamTable, "MinutesTimeZoneIsAfterUtc", id));
             reopened.Close();
             Directory.Delete(root, true);
+        }
+
+        // Port properties: the port's protocols are ticked in the dialog's protocol table, and OK
+        // writes the changed ticks back into the port's selection.
+        [Fact]
+        public void PortDialogTicksThePortsProtocolsAndOkWritesTheTicksBack()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "portdlg-" + Guid.NewGuid().ToString("N"));
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            ToolboxProject project = OpenProject(NewProjectFolder(root), NewCommandQueue(logger), logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            var port = new PortData((IPortModel) null) {Category = PortCategory.Serial, Name = "Com 1", PortConfig = new PortConfig(logger)};
+            port.PortConfig.Protocols = "8,4";
+            var protocols = new[] {RtuProtocolType.DNP_SLAVE, RtuProtocolType.MODBUS_RTU_SLAVE, RtuProtocolType.HART}
+                .Select(x => new ProtocolData {ProtocolName = x.ToString(), ProtocolType = x, Categories = uint.MaxValue, ProtConfig = new ProtocolConfig {ProcessorId = rtu.ProcessorId}})
+                .ToList();
+            var ports = new List<IPortData> {port};
+
+            using (Form dialog = new PortConfigDialogFactory(Mock.Of<ICurrentContextService>()).Create(Mock.Of<IOwningWindow>(), false, project, port,
+                       ports, ports, protocols, rtu, false, logger, 0, null, null, Mock.Of<IAccessControl>()))
+            {
+                dialog.Show();
+                var rows = Descendants(dialog).OfType<ProtocolTable>().Single().Rows.Cast<DataGridViewRow>()
+                    .ToDictionary(x => (RtuProtocolType) x.Cells["ProtocolType"].Value, x => x.Cells["Use"]);
+                Assert.Equal(new[] {true, true, false}, protocols.Select(x => Convert.ToBoolean(rows[x.ProtocolType].Value)));
+
+                rows[RtuProtocolType.DNP_SLAVE].Value = false;
+                rows[RtuProtocolType.HART].Value = true;
+                Descendants(dialog).OfType<Button>().Single(x => x.Text == "OK").PerformClick();
+            }
+            Assert.Equal("4,19", port.PortConfig.Protocols);
+            project.Close();
+            Directory.Delete(root, true);
+        }
+
+        // RTU Properties, Protocols, DNP3 slave Settings..., Archive: the settings the settings
+        // dialog hands back are stored with the RTU dialog's OK, so protocols.txt archives the
+        // chosen analog input hourly for the chosen days. The test database numbers IOPOINT_D 56,
+        // the type protocols.txt takes for analog points.
+        [Fact]
+        public void DnpArchiveSettingsAcceptedForAnRtuReachProtocolsTxt()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "archive-" + Guid.NewGuid().ToString("N"));
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            ToolboxProject project = OpenProject(NewProjectFolder(root), NewCommandQueue(logger), logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+            project.Protocols.AddDevice(rtu.Id, RtuProtocolType.DnpSlave, rtu.ProcessorId);
+            rtu.IsaGraf.Setup(true);
+            IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath,
+                "UPDATE [Definition type] SET [RefDefType] = 56 WHERE [Name] = 'IOPOINT_D'",
+                "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'DNPAI0', 1, 1, 1, 56, 3, 1)");
+            ((IsaGrafDataSet) rtu.IsaGraf.FindIsaDataSet(rtu.ProcessorId)).Load(new NullCompletedListener<IIsaGrafDataSet>(), "Load").Wait();
+            var accepted = new DnpArchivingParams(1);
+            accepted.Hourly.Names = accepted.Daily.Names = new[] {"DNPAI0"};
+            accepted.Hourly.On = true;
+            accepted.Hourly.Days = 30;
+            accepted.Hourly.ActiveItems[0] = true;
+            accepted.Hourly.CalcOptionItems[0] = 2;
+
+            using (var dialog = new RtuConfigDialog(rtu, project, false, null, Mock.Of<ICurrentContextService>(), rtu.LegacyInterop,
+                       Mock.Of<ISubscriptionService>(), project.Modules, Mock.Of<IAccessControl>(x => x.HasPermission(It.IsAny<PermissionID>())),
+                       Mock.Of<IRtuLoader>(), Mock.Of<IOwningWindow>(), Mock.Of<INavigationController>(), logger) {DnpArchParams = accepted})
+            {
+                dialog.Show();
+                dialog.AcceptButton.PerformClick();
+            }
+
+            string text = project.Protocols.MakeProtocolsConfigText(rtu, rtu.ProcessorId);
+            Assert.Contains("hourlyArchiveSymbol1 = DNPAI0,4,2\n", text);
+            Assert.Contains("hourlyArchiveSymbols = 1\nhourlyArchivePeriod = 30\n", text);
+            Assert.DoesNotContain("daily", text);
+            project.Close();
+            Directory.Delete(root, true);
+        }
+
+        private static string NewProjectFolder(string root)
+        {
+            string folder = Path.Combine(root, "Pumps");
+            FileUtil.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project"), folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project.sql"), folder + ".sql");
+            DefaultProjectDatabase.EnsureCreated(folder, "tb3.mdb");
+            return folder;
+        }
+
+        private static ICommandQueue NewCommandQueue(ILogger logger)
+        {
+            return new CommandQueue(new SingleThreadDispatcher(logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), logger);
         }
 
         private static ToolboxProject OpenProject(string folder, ICommandQueue queue, ILogger logger)

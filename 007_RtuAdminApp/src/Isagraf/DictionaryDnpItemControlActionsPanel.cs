@@ -1,33 +1,37 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using RtuAdmin.App.Models.DnpObjects;
 
 namespace RtuAdmin.App.Isagraf
 {
     /// <summary>
-    /// The control actions a DNP3 binary output accepts, one bit each: pulse on 0x01, pulse off
-    /// 0x02, latch on 0x04, latch off 0x08, trip 0x10 and close 0x20. Trip and close exclude the
-    /// pulse and latch actions; choosing either puts the owner's mapping into trip/close mode.
+    /// The control actions a DNP3 binary output accepts, kept as the relay output block's flags:
+    /// pulse on, pulse off, latch on, latch off and paired (trip/close) operation. Paired
+    /// operation excludes the pulse and latch actions; choosing it puts the owner's mapping into
+    /// trip/close mode.
     /// </summary>
     public class DictionaryDnpItemControlActionsPanel : UserControl
     {
-        private const int TripCloseMask = 0x10 | 0x20;
-
         private readonly DictionaryDnpItemControl _owner;
-        private readonly CheckBox[] _actionChecks;
+        private readonly CheckBox _pulseOn = new CheckBox {Text = "Pulse on"};
+        private readonly CheckBox _pulseOff = new CheckBox {Text = "Pulse off"};
+        private readonly CheckBox _latchOn = new CheckBox {Text = "Latch on"};
+        private readonly CheckBox _latchOff = new CheckBox {Text = "Latch off"};
+        private readonly CheckBox _paired = new CheckBox {Text = "Paired operation (trip/close)"};
         private bool _updating;
 
         public DictionaryDnpItemControlActionsPanel(DictionaryDnpItemControl owner, DnpSymbolParams dnpParams)
         {
             _owner = owner;
             Size = new Size(385, 200);
-            var names = new[] {"Pulse on", "Pulse off", "Latch on", "Latch off", "Trip", "Close"};
-            _actionChecks = new CheckBox[names.Length];
-            for (var i = 0; i < names.Length; i++)
+            var checks = new[] {_pulseOn, _pulseOff, _latchOn, _latchOff, _paired};
+            for (var i = 0; i < checks.Length; i++)
             {
-                _actionChecks[i] = new CheckBox {AutoSize = true, Location = new Point(20, 20 + i * 26), Text = names[i], Tag = 1 << i};
-                _actionChecks[i].CheckedChanged += ActionCheckedChanged;
-                Controls.Add(_actionChecks[i]);
+                checks[i].AutoSize = true;
+                checks[i].Location = new Point(20, 20 + i * 26);
+                checks[i].CheckedChanged += ActionCheckedChanged;
+                Controls.Add(checks[i]);
             }
 
             ControlActionsMask = dnpParams.ControlActions;
@@ -37,48 +41,51 @@ namespace RtuAdmin.App.Isagraf
         {
             get
             {
-                var mask = 0;
-                foreach (var check in _actionChecks)
-                {
-                    if (check.Checked)
-                    {
-                        mask |= (int) check.Tag;
-                    }
-                }
-
-                return mask;
+                return new DnpControlRelayOutputBlockModel(0)
+                       {
+                           PulseOn = _pulseOn.Checked,
+                           PulseOff = _pulseOff.Checked,
+                           LatchOn = _latchOn.Checked,
+                           LatchOff = _latchOff.Checked,
+                           PairedOperation = _paired.Checked
+                       };
             }
             set
             {
+                var crob = new DnpControlRelayOutputBlockModel(value);
                 _updating = true;
-                foreach (var check in _actionChecks)
-                {
-                    check.Checked = (value & (int) check.Tag) != 0;
-                }
-
+                _pulseOn.Checked = crob.PulseOn;
+                _pulseOff.Checked = crob.PulseOff;
+                _latchOn.Checked = crob.LatchOn;
+                _latchOff.Checked = crob.LatchOff;
+                _paired.Checked = crob.PairedOperation;
                 _updating = false;
-                _owner.MapIoModeChanged((value & TripCloseMask) != 0);
+                _owner.MapIoModeChanged(crob.PairedOperation);
             }
         }
 
         private void ActionCheckedChanged(object sender, EventArgs e)
         {
-            var changed = (CheckBox) sender;
-            if (_updating || !changed.Checked)
+            if (_updating)
             {
-                if (!_updating)
-                {
-                    _owner.MapIoModeChanged((ControlActionsMask & TripCloseMask) != 0);
-                }
-
                 return;
             }
 
-            // Trip and close exclude the pulse and latch actions, and the reverse.
-            var isTripClose = ((int) changed.Tag & TripCloseMask) != 0;
-            var mask = ControlActionsMask;
-            mask &= isTripClose ? TripCloseMask : ~TripCloseMask;
-            ControlActionsMask = mask;
+            if (((CheckBox) sender).Checked)
+            {
+                // Paired operation excludes the pulse and latch actions, and the reverse.
+                var crob = new DnpControlRelayOutputBlockModel(ControlActionsMask);
+                var paired = sender == _paired;
+                crob.PulseOn &= !paired;
+                crob.PulseOff &= !paired;
+                crob.LatchOn &= !paired;
+                crob.LatchOff &= !paired;
+                crob.PairedOperation = paired;
+                ControlActionsMask = crob;
+                return;
+            }
+
+            _owner.MapIoModeChanged(_paired.Checked);
         }
     }
 }

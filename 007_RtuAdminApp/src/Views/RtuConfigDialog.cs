@@ -13,6 +13,7 @@ using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Subscriptions;
+using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Modules;
 using RtuAdmin.App.Protocols;
@@ -50,6 +51,12 @@ namespace RtuAdmin.App
         private readonly ListBox _protocolList;
         private bool _protocolsChanged;
         private Action _closePortPassThrus;
+
+        /// <summary>
+        /// The DNP archive settings accepted on a protocol's settings dialog: handed to the next
+        /// one opened and stored with the protocols on OK.
+        /// </summary>
+        public DnpArchivingParams DnpArchParams;
 
         public RtuConfigDialog(Rtu rtu, ToolboxProject project, bool createNew, PortConfigDialogFactory portConfigDialogFactory,
             ICurrentContextService contextService, LegacyEntitiesInterop legacyInterop, ISubscriptionService subscriptionService,
@@ -195,7 +202,40 @@ namespace RtuAdmin.App
             }
             using (var dialog = new ProtocolSettingsDialog(_rtu, protocol, _rtu.IsaGraf.FindIsaDataSet(_rtu.ProcessorId), accessController, _logger))
             {
-                _protocolsChanged |= dialog.ShowDialog(this) == DialogResult.OK;
+                dialog.DnpArchParams = DnpArchParams;
+                if (dialog.ShowDialog(this) == DialogResult.OK)
+                {
+                    _protocolsChanged = true;
+                    DnpArchParams = dialog.DnpArchParams;
+                }
+            }
+        }
+
+        /// <summary>
+        /// On/off and days go to the RTU's parameters of the processor, each analog input's
+        /// choices to the DNP parameters of its symbol (DNPAI0, DNPAI1...), where protocols.txt
+        /// reads them.
+        /// </summary>
+        private void StoreDnpArchParams()
+        {
+            _rtu.SetIntParam("dnpHourArchive", DnpArchParams.Hourly.On ? 1 : 0, _rtu.ProcessorId);
+            _rtu.SetIntParam("dnpDayArchive", DnpArchParams.Daily.On ? 1 : 0, _rtu.ProcessorId);
+            _rtu.SetIntParam("dnpHourlyDays", DnpArchParams.Hourly.Days, _rtu.ProcessorId);
+            _rtu.SetIntParam("dnpDailyDays", DnpArchParams.Daily.Days, _rtu.ProcessorId);
+            var isaDataSet = _rtu.IsaGraf.FindIsaDataSet(_rtu.ProcessorId);
+            for (int i = 0; i < DnpArchParams.Hourly.Names.Length; i++)
+            {
+                var isgSym = isaDataSet.Symbols.Get(DnpArchParams.Hourly.Names[i], 1, isaDataSet.RefResource);
+                if (isgSym == null)
+                {
+                    continue;
+                }
+                var dnpParams = new ToolboxSymbol(_rtu, isgSym.IsaDataSet, isgSym.Row, _logger).DnpParams;
+                dnpParams.HourlyArchiving = DnpArchParams.Hourly.ActiveItems[i];
+                dnpParams.DailyArchiving = DnpArchParams.Daily.ActiveItems[i];
+                dnpParams.HourlyCalcOption = DnpArchParams.Hourly.CalcOptionItems[i];
+                dnpParams.DailyCalcOption = DnpArchParams.Daily.CalcOptionItems[i];
+                dnpParams.Save();
             }
         }
 
@@ -241,6 +281,10 @@ namespace RtuAdmin.App
                 if (_protocolsChanged)
                 {
                     _project.Protocols.UpdateDeviceProtocols(_rtu, _protocolList.Items.Cast<ProtocolData>().ToList());
+                }
+                if (DnpArchParams != null)
+                {
+                    StoreDnpArchParams();
                 }
             }
             _logger.Info("RTU '{0}' properties changed.", name);

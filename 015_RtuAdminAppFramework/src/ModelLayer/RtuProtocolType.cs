@@ -70,7 +70,7 @@ namespace RtuAdmin.App.Framework.ModelLayer
         InterProcessor = 37,
         KFG = 38,
         Loopback = 39,
-        Modbus485Master = 40,
+        Modbus485Master = MODBUS_TCP_SLAVE,
         NMEA0183 = 41,
         PPP = 42,
         PT500 = 43,

@@ -16,8 +16,8 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.App.Views.Ports
 {
     /// <summary>
-    /// Adds a port to a module or edits one: its module, type and number (the description panel)
-    /// and its timeout and retries. OK writes the choices into the port data.
+    /// Adds a port to a module or edits one: its module, type and number (the description panel),
+    /// its timeout and retries, and the protocols it uses. OK writes the choices into the port data.
     /// </summary>
     public partial class PortConfigDlg : Form
     {
@@ -26,6 +26,7 @@ namespace RtuAdmin.App.Views.Ports
         private readonly PortDescriptionPanel _descriptionPanel;
         private readonly NumericUpDown _timeoutNumeric;
         private readonly NumericUpDown _retriesNumeric;
+        private readonly ProtocolTable _protocolTable;
         private readonly ILogger _logger;
 
         /// <summary>
@@ -74,8 +75,14 @@ namespace RtuAdmin.App.Views.Ports
             _retriesNumeric = new NumericUpDown {Location = new Point(110, top + 30), Width = 80, Maximum = 100};
             UiUtils.SetValue(_retriesNumeric, portData.Retries);
             Controls.Add(_retriesNumeric);
+            _protocolTable = new ProtocolTable {Location = new Point(_descriptionPanel.Right + 10, 10), Size = new Size(260, 300), ReadOnly = readOnly};
+            var protocolDescLabel = new Label {Location = new Point(_protocolTable.Left, _protocolTable.Bottom + 6), Size = new Size(260, 70)};
+            Controls.Add(_protocolTable);
+            Controls.Add(protocolDescLabel);
+            // The callers' port data are PortData objects, the class the table reads.
+            _protocolTable.Setup((PortData) portData, project, rtu.Id, availableProtocols, protocolDescLabel);
 
-            var okButton = new Button {Text = "OK", DialogResult = DialogResult.OK, Location = new Point(Math.Max(_descriptionPanel.Right - 160, 10), top + 64)};
+            var okButton = new Button {Text = "OK", DialogResult = DialogResult.OK, Location = new Point(protocolDescLabel.Right - 160, top + 64)};
             var cancelButton = new Button {Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(okButton.Right + 6, top + 64)};
             okButton.Enabled = !readOnly;
             okButton.Click += OkButtonClick;
@@ -83,7 +90,10 @@ namespace RtuAdmin.App.Views.Ports
             Controls.Add(cancelButton);
             AcceptButton = okButton;
             CancelButton = cancelButton;
-            ClientSize = new Size(Math.Max(_descriptionPanel.Right + 10, cancelButton.Right + 10), okButton.Bottom + 10);
+            ClientSize = new Size(protocolDescLabel.Right + 10, okButton.Bottom + 10);
+            // The Ethernet dialog sets a smaller size of its own after this; the minimum keeps every
+            // control on the form.
+            MinimumSize = Size;
             _timeoutNumeric.Enabled = _retriesNumeric.Enabled = !readOnly;
         }
 
@@ -115,6 +125,20 @@ namespace RtuAdmin.App.Views.Ports
             }
             _portData.Timeout = (int) _timeoutNumeric.Value;
             _portData.Retries = (int) _retriesNumeric.Value;
+            // Each listed protocol is added or removed by its tick; protocols the table does not list
+            // stay selected as they were.
+            foreach (DataGridViewRow row in _protocolTable.Rows)
+            {
+                var protocolType = (RtuProtocolType) row.Cells["ProtocolType"].Value;
+                if (Convert.ToBoolean(row.Cells["Use"].Value))
+                {
+                    _portData.PortConfig.AddSelectedProtocol(protocolType);
+                }
+                else
+                {
+                    _portData.PortConfig.SelectedProtocols.Remove((int) protocolType);
+                }
+            }
             _logger.Debug("Port {0} set: slot {1}, timeout {2}, retries {3}.", _portData.Name, _portData.CardSlotNumber, _portData.Timeout, _portData.Retries);
         }
     }
