@@ -64,9 +64,10 @@ namespace RtuAdmin.App.Framework
         }
 
         /// <summary>
-        /// A processor's ports name it by key in their ProcessorId column and in the ".id" suffix of
-        /// their parameter names, which no relation carries, so a new component's real key is
-        /// written there too before the ports are inserted.
+        /// Ports, protocols, network and phone lists name their processor by key in a ProcessorId
+        /// column, and parameters in the ".id" suffix of their names, which no relation carries, so
+        /// a new component's real key is written there too (rows already inserted are saved again
+        /// as modified).
         /// </summary>
         public void OnRowUpdateComponent(object sender, OleDbRowUpdatedEventArgs e)
         {
@@ -75,10 +76,15 @@ namespace RtuAdmin.App.Framework
             if (tempId < 0)
             {
                 var newId = (int)e.Row["ComponentID"];
-                foreach (DataRow port in e.Row.Table.DataSet.Tables["Port"].Select("ProcessorId = " + tempId))
-                    port["ProcessorId"] = newId;
-                foreach (DataRow param in e.Row.Table.DataSet.Tables["PortParam"].Select("Name LIKE '%." + tempId + "'"))
-                    param["Name"] = ((string)param["Name"]).Substring(0, ((string)param["Name"]).LastIndexOf('.') + 1) + newId;
+                foreach (DataTable table in e.Row.Table.DataSet.Tables)
+                {
+                    if (table.Columns.Contains("ProcessorId"))
+                        foreach (DataRow row in table.Select("ProcessorId = " + tempId))
+                            row["ProcessorId"] = newId;
+                    if (table.TableName.EndsWith("Param") && table.Columns.Contains("Name"))
+                        foreach (DataRow param in table.Select("Name LIKE '%." + tempId + "'"))
+                            param["Name"] = ((string)param["Name"]).Substring(0, ((string)param["Name"]).LastIndexOf('.') + 1) + newId;
+                }
             }
         }
 

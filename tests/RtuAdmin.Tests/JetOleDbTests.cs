@@ -9,6 +9,7 @@ using RtuAdmin.App;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.Synchronisation;
 using RtuAdmin.App.Framework.Threading;
 using RtuAdmin.App.Framework.Views;
@@ -235,8 +236,8 @@ namespace RtuAdmin.Tests
             reopened.Close();
         }
 
-        // New > RTU, Save: the processor's ports name it by the key it takes from the file, not
-        // by the temporary key it had before the save.
+        // New > RTU, Save: the processor's ports, protocols and parameters name it by the key it
+        // takes from the file, not by the temporary key it had before the save.
         [Fact]
         public void NewProcessorSavedGivesItsPortsItsKey()
         {
@@ -245,6 +246,8 @@ namespace RtuAdmin.Tests
             ToolboxProject project = OpenProject(projectFolder, queue);
             Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
             project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+            project.Protocols.AddDevice(rtu.Id, RtuProtocolType.DnpSlave, rtu.ProcessorId);
+            rtu.SetIntParam("dnpHourArchive", 1, rtu.ProcessorId);
             project.Database.Save(project.DbPath);
             project.Close();
 
@@ -255,6 +258,8 @@ namespace RtuAdmin.Tests
             Assert.NotEmpty(ports);
             Assert.All(ports, x => Assert.Equal(cp["ComponentID"], x["ProcessorId"]));
             Assert.DoesNotContain(DbUtil.GetRows("SELECT Name FROM PortParam", project.DbPath).Cast<DataRow>(), x => ((string) x["Name"]).Contains(".-"));
+            Assert.All(DbUtil.GetRows("SELECT ProcessorId FROM Protocol", project.DbPath).Cast<DataRow>(), x => Assert.Equal(cp["ComponentID"], x["ProcessorId"]));
+            Assert.Contains(DbUtil.GetRows("SELECT Name FROM RTUParam", project.DbPath).Cast<DataRow>(), x => (string) x["Name"] == "dnpHourArchive." + cp["ComponentID"]);
         }
 
         // File > Open, then Exit: a project just opened has no change to save.

@@ -14,9 +14,9 @@ namespace RtuAdmin.Framework.Protocols
                            new ProtocolTypeVarInfo("BI", "Binary input", 0, 65535, "IOPOINT_B"),
                            new ProtocolTypeVarInfo("BO", "Binary output", 0, 65535, "IOPOINT_B"),
                            new ProtocolTypeVarInfo("BC", "Binary counter", 0, 65535, "IOPOINT_D"),
-                           new ProtocolTypeVarInfo("FC", "Frozen counter", 0, 65535, "IOPOINT_D"),
                            new ProtocolTypeVarInfo("AI", "Analog input", 0, 65535, "IOPOINT_D"),
-                           new ProtocolTypeVarInfo("AO", "Analog output", 0, 65535, "IOPOINT_D")
+                           new ProtocolTypeVarInfo("AO", "Analog output", 0, 65535, "IOPOINT_D"),
+                           new ProtocolTypeVarInfo("FC", "Frozen counter", 0, 65535, "IOPOINT_D")
                        };
         }
     }
