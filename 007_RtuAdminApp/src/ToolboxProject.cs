@@ -510,16 +510,20 @@ namespace RtuAdmin.App
         }
 
         /// <summary>
-        /// The module rows of the RTU (a module sits in a slot of one of the RTU's backplanes).
+        /// The module rows of the RTU (a module sits in a slot of one of the RTU's backplanes), each
+        /// with the number of its slot in an added SlotNumber column.
         /// </summary>
         public DataTable SelectRTUModules(int rtuId)
         {
             DataTable table = Database.TblComponent.Clone();
+            table.Columns.Add("SlotNumber", typeof(int));
             foreach (DataRow row in Database.TblComponent.Select("", "", DataViewRowState.CurrentRows))
             {
                 if (ComponentIdToRtuId(Convert.ToInt32(row["ComponentID"])) == rtuId)
                 {
                     table.ImportRow(row);
+                    DataRow slot = Database.TblSlot.Select("SlotID=" + row["SlotID"], "", DataViewRowState.CurrentRows).First();
+                    table.Rows[table.Rows.Count - 1]["SlotNumber"] = slot["SlotNumber"];
                 }
             }
             return table;

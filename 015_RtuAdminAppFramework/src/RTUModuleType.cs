@@ -66,7 +66,7 @@ namespace RtuAdmin.App.Framework
         G30Base_Cp_B = 298,
         G30SA_Base_RTUBase_CPUBase = 299,
         CPU = 300,
-        CPUBase = 301,
+        CPUBase = PS2x,
         PS30ACDC = 302,
         G30AC_DI16_DO7 = 303,
         G30DC_DI16_DO7 = 304,

@@ -31,7 +31,7 @@ namespace RtuAdmin.App.Framework
         NovusRTU = G30SA,
         SCADASense = G30SA,
         Standard = 2,
-        DNP3 = 3,
+        DNP3 = Cp30,
         RSP = 4,
         noetic = 5
     }

@@ -429,6 +429,36 @@ namespace RtuAdmin.Tests
             Directory.Delete(root, true);
         }
 
+        // New RTU, then Module Properties of its processor: the pre-installed power supply and
+        // processor are listed with their slots, and a port edited there (Ports > Edit > OK, then
+        // OK, which hands the dialog's ports to UpdateModulePorts) is saved under its name.
+        [Fact]
+        public void PortEditedInTheModuleDialogOfANewRtuIsSaved()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "modules-" + Guid.NewGuid().ToString("N"));
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            ToolboxProject project = OpenProject(NewProjectFolder(root), NewCommandQueue(logger), logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            var processor = project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id)[0];
+            DataTable listed = rtu.GetModuleDataTable();
+            Assert.Equal(new[] {"31 in 0", "60 in 1"}, listed.Rows.Cast<DataRow>().Select(x => x["ComponentType"] + " in " + x["SlotNumber"]).OrderBy(x => x));
+
+            using (var dialog = new App.Views.ModuleConfigDlg(Mock.Of<IOwningWindow>(), false, processor, rtu, project, listed, false, null, rtu.LegacyInterop,
+                       project.Modules, logger, Mock.Of<IAccessControl>(x => x.HasPermission(It.IsAny<PermissionID>()))))
+            {
+                dialog.Show();
+                IPortData serial = dialog.Ports.Single(x => x.PortNumber == 2);
+                Assert.Equal("Serial", serial.Name);
+                serial.Timeout = 2500;
+                typeof(App.Views.ModuleConfigDlg).GetMethod("OnPortChanged", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(dialog, new object[] {serial, serial.CardSlotNumber});
+                project.Ports.UpdateModulePorts(processor.Id, dialog.Ports, rtu.ProcessorId);
+                Assert.Equal(2500, Convert.ToInt32(project.Database.TblPort.Select("PortID = " + serial.PortId).Single()["Timeout"]));
+            }
+            project.Close();
+            Directory.Delete(root, true);
+        }
+
         private static string NewProjectFolder(string root)
         {
             string folder = Path.Combine(root, "Pumps");

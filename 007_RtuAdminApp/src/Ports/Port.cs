@@ -81,6 +81,11 @@ namespace RtuAdmin.App.Ports
 
         public PortCategory Category => ((ToolboxProject) Project).PortClass.GetCategory(PortType);
 
+        /// <summary>
+        /// The row holds no name: a port is named by its type, as PortCollection.GetName does.
+        /// </summary>
+        public override string Name => ((ToolboxProject) Project).PortClass.GetPortName(PortType);
+
         public RedundancyLevel RedundLevel => RTU == null ? RedundancyLevel.Unknown : RTU.RedundLevel;
 
         public string LocationOnModule

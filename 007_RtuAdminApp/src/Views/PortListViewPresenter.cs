@@ -50,6 +50,9 @@ namespace RtuAdmin.App.Views
             Rtu rtu = _module.RTU;
             foreach (IPortData portData in PortCollection.GetPortData(rtu, rtu.ProcessorId).Where(x => x.ComponentId == _module.Id))
             {
+                // The rows are edited and saved through the port's stored model, not the bare one
+                // that GetPortData gives.
+                portData.Model = _legacyInterop.Ports.GetById(portData.PortId);
                 AddPortsViewRow(portData.PortNumber, portData.Name, portData);
             }
         }
