@@ -11,7 +11,8 @@ namespace RtuAdmin.App
     /// The default project's database ships as its SQL script ("Default Project.sql" beside the
     /// "Default Project" folder). At first use the script is run through the project database
     /// code into the folder's project file, and the folder gets the default (unsecured) policy file
-    /// and the (empty) ISaGRAF folder of the RTUs' ISaGRAF projects that every project has.
+    /// and the (empty) ISaGRAF folder of the RTUs' ISaGRAF projects that every project has. The
+    /// ISaGRAF template project ("Default ISaGRAF\ISaGRAF_Project.sql") ships the same way.
     /// </summary>
     public static class DefaultProjectDatabase
     {
@@ -21,7 +22,6 @@ namespace RtuAdmin.App
         /// </summary>
         public static string EnsureCreated(string folder, string projectFile)
         {
-            string dbPath = Path.Combine(folder, projectFile);
             string scriptPath = folder + ".sql";
             string policyPath = Path.Combine(folder, "data.1.1");
             if (File.Exists(scriptPath))
@@ -32,6 +32,17 @@ namespace RtuAdmin.App
                     new DefaultPolicyFileWriter(new UserPasswordKeyAlgorithm(new PasswordKeyAlgorithm()).GetNullHash()).Write(policyPath);
                 }
             }
+            return EnsureDatabase(folder, projectFile);
+        }
+
+        /// <summary>
+        /// Makes the folder's database file from the script beside the folder ("folder.sql") when
+        /// it is not there yet, and gives back the folder.
+        /// </summary>
+        public static string EnsureDatabase(string folder, string databaseFile)
+        {
+            string dbPath = Path.Combine(folder, databaseFile);
+            string scriptPath = folder + ".sql";
             if (File.Exists(dbPath) || !File.Exists(scriptPath))
             {
                 return folder;

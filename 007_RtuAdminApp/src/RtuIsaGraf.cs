@@ -460,8 +460,9 @@ namespace RtuAdmin.App
                     using (_rtu.Project.GetUpdateScope())
                     {
                         // The template folder lives under the application directory; its
-                        // PrjLibrary.mdb is the marker that the template is usable.
-                        var defaultIsa = Application.StartupPath + "\\Default ISaGRAF\\ISaGRAF_Project";
+                        // PrjLibrary.mdb, made from its script at first use, is the marker that
+                        // the template is usable.
+                        var defaultIsa = DefaultProjectDatabase.EnsureDatabase(Application.StartupPath + "\\Default ISaGRAF\\ISaGRAF_Project", "PrjLibrary.mdb");
                         var connFilePath = defaultIsa + "\\PrjLibrary.mdb";
                         var isaSys = CreateIsaSystem(redund);
                         var ds = FindIsaDataSet(redund);
@@ -1025,7 +1026,7 @@ namespace RtuAdmin.App
                         var ignore = false;
                         foreach (var sys in _isaSys.Values)
                         {
-                            if (sys.GetFolder(IsaFolder.RtuPath).Equals(dir))
+                            if (Path.GetFullPath(sys.GetFolder(IsaFolder.RtuPath)).Equals(Path.GetFullPath(dir)))
                             {
                                 ignore = true;
                             }

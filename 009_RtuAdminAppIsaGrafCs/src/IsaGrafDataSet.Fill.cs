@@ -152,11 +152,16 @@ namespace RtuAdmin.App.IsaGrafCs
             Pous = new IsaGrafPouCollection(this, _fileSecurityWhitelist, _rtuLoader);
         }
 
+        /// <summary>
+        /// New rows take the keys the database gives next, so the rows that refer to them (I/O
+        /// symbols, instances) still point at them once saved.
+        /// </summary>
         private static void SetTemporaryKeys(DataTable table, string column)
         {
+            var max = table.Compute("MAX([" + column + "])", "");
             table.Columns[column].AutoIncrement = true;
-            table.Columns[column].AutoIncrementSeed = -1;
-            table.Columns[column].AutoIncrementStep = -1;
+            table.Columns[column].AutoIncrementSeed = max is DBNull ? 1 : Convert.ToInt64(max) + 1;
+            table.Columns[column].AutoIncrementStep = 1;
         }
     }
 }

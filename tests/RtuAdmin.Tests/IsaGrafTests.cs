@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 using System.Text;
 using RtuAdmin.App;
 using RtuAdmin.App.Framework;
@@ -65,78 +64,26 @@ namespace RtuAdmin.Tests
             }
         }
 
-        // The workbench tables the data set reads, with the columns it selects; [Param] and
-        // [ProjectHistory] are left for the data set to create.
-        internal static readonly string[] Tables =
-        {
-            "[Symbols] ([RefSymbols] INTEGER, [Name] VARCHAR(128), [RefVarInstance] INTEGER, [RefResourcePOU] INTEGER, [RefScope] INTEGER, [SingleTextLine] VARCHAR(255), [Alias] VARCHAR(255), [RefDefType] INTEGER, [StringSize] INTEGER, [RefAttribute] INTEGER, [RefDirection] INTEGER, [RefGroup] INTEGER, [UserAddress] VARCHAR(255), [Wiring] VARCHAR(255), [IsRetain] YESNO, [Order] INTEGER, [HasDimension] YESNO, [CRCInitValueDim] INTEGER, [CRCInitValueType] INTEGER, [Hook] INTEGER, [RefLibrary] INTEGER, [InitialValue] VARCHAR(255))",
-            "[Dimension] ([RefSymbols] INTEGER, [s_GUID] VARCHAR(64), [Start] INTEGER, [End] INTEGER, [Order] INTEGER)",
-            "[I/O Symbols] ([RefSymbols] INTEGER, [Gaina] DOUBLE, [Gainb] DOUBLE, [Offset] DOUBLE, [RefConvFunction] INTEGER, [RefInstance] INTEGER, [Order] INTEGER, [RefDevice] INTEGER, [Gainaf] DOUBLE, [Gainbf] DOUBLE, [Offsetf] DOUBLE, [PhysicalOrder] INTEGER)",
-            "[Project] ([RefProject] INTEGER, [Name] VARCHAR(255), [SingleTextLine] VARCHAR(255), [Comment] VARCHAR(255), [VersionNb] INTEGER, [AEServerName] VARCHAR(255), [GUID] VARCHAR(64), [IsBuildDone] YESNO, [DBVersion] VARCHAR(32), [Status] INTEGER, [SystemEventsZone] INTEGER, [AEServerNameSecondary] VARCHAR(255), [SecondaryIsEnable] YESNO, [SecondaryMode] INTEGER, [LegacyBindings] YESNO, [Password] VARCHAR(64), [ReadOnly] YESNO, [VSCStatus] VARCHAR(64), [ThirdPartyKey] VARCHAR(64))",
-            "[Resources] ([RefResource] INTEGER, [RefConfiguration] INTEGER, [Name] VARCHAR(255), [Address] VARCHAR(255), [ResourceNb] INTEGER, [SingleTextLine] VARCHAR(255), [Comment] VARCHAR(255), [LastModifDate] INTEGER, [GenerateDebugInfo] YESNO, [NumVersionCompil] INTEGER, [Password] VARCHAR(64), [ReadOnly] YESNO, [UseProjectPassword] YESNO, [UserName] VARCHAR(64), [VSCStatus] VARCHAR(64))",
-            "[Code for resource] ([RefResource] INTEGER, [RefTypeCode] INTEGER)",
-            "[Resource Links] ([RefResourceLink] INTEGER, [RefStartResource] INTEGER, [RefDesResource] INTEGER, [RefNet] INTEGER, [FirstConfig] INTEGER)",
-            "[Instance of ResPara] ([RefPara] INTEGER, [RefResource] INTEGER, [Value] VARCHAR(255))",
-            "[Instance of ResNetPara] ([RefResource] INTEGER, [RefResNetPara] INTEGER, [Value] VARCHAR(255))",
-            "[Resource properties] ([RefResource] INTEGER, [Test] INTEGER, [TrigCycles] YESNO, [CyTiming] INTEGER, [DeErrors] INTEGER, [NbStErrors] INTEGER, [ExecMode] INTEGER, [EmbedTable] INTEGER, [TypeEmbedTable] INTEGER, [EmbedSource] INTEGER, [SimulationCode] INTEGER, [SFCGain] INTEGER, [SFCOffset] INTEGER, [EmbeddedSFC] INTEGER, [ReadableImage] INTEGER, [RealImage] INTEGER, [LocExp] INTEGER, [Unlab] INTEGER, [AriOpe] INTEGER, [BooOpe] INTEGER, [BooExp] INTEGER, [GloExp] INTEGER, [VarCpy] INTEGER, [UnCod] INTEGER, [MapFile] INTEGER, [DumpPOU] INTEGER, [DumpConfiguration] INTEGER, [DumpNetwork] INTEGER, [CompileIncrementally] INTEGER, [LinkIncrementally] INTEGER, [RefDefaultNetwork] INTEGER, [CheckArray] INTEGER, [ArrStr] INTEGER, [OnLineMemory] INTEGER, [OnlineMemoryVariable] INTEGER, [MemRetain] INTEGER, [TypeEmbedSource] INTEGER)",
-            "[Configurations] ([RefConfiguration] INTEGER, [RefProject] INTEGER, [Name] VARCHAR(255), [SingleTextLine] VARCHAR(255), [Comment] VARCHAR(255), [RefTarget] INTEGER, [Password] VARCHAR(64), [VSCStatus] VARCHAR(64), [UseBitmap] YESNO, [IsEnhanced] YESNO)",
-            "[Group] ([RefGroup] INTEGER, [RefResource] INTEGER, [Name] VARCHAR(128), [SingleTextLine] VARCHAR(255))",
-            "[I/O device] ([RefDevice] INTEGER, [Name] VARCHAR(128), [RefDefType] INTEGER, [RefDirection] INTEGER, [NbMinChannel] INTEGER, [NbMaxChannel] INTEGER, [IsSimple] YESNO, [SingleTextLine] VARCHAR(255), [Comment] VARCHAR(255), [RefTarget] INTEGER, [DriverName] VARCHAR(64), [PackageName] VARCHAR(64), [Help] VARCHAR(255))",
-            "[Instance of device] ([RefInstance] INTEGER, [RefDevice] INTEGER, [RefResource] INTEGER, [Index] INTEGER, [NbOfChannels] INTEGER, [Virtual] YESNO, [Order] INTEGER)",
-            "[Instance of Oem parameters] ([RefInstance] INTEGER, [RefOemParameter] INTEGER, [Value] VARCHAR(255))",
-            "[POUs] ([RefPOUs] INTEGER, [Name] VARCHAR(128), [RefResource] INTEGER, [RefPOUType] INTEGER, [SingleTextLine] VARCHAR(255), [Comment] VARCHAR(255), [RefLanguage] INTEGER, [RefLocalization] INTEGER, [Order] INTEGER, [Encrypted] YESNO, [GenerateDebugInfo] YESNO, [GenerateSymbMon] YESNO, [Is1499] YESNO, [Password] VARCHAR(64), [UseResPassword] YESNO, [VSCStatus] VARCHAR(64), [GroupName] VARCHAR(128))",
-            "[Programs] ([RefPOUs] INTEGER, [Order] INTEGER, [RefFather] INTEGER)",
-            "[Function blocks] ([RefPOUs] INTEGER, [IdentifierNb] INTEGER, [Help] VARCHAR(255), [Keyword] VARCHAR(255), [InitInstance] INTEGER, [CRC] INTEGER, [StrCRC] VARCHAR(64), [Order] INTEGER, [RefFather] INTEGER, [SFCFactor] INTEGER, [SymbMonExtraBytes] INTEGER)",
-            "[Functions] ([RefPOUs] INTEGER, [RefDefType] INTEGER, [IdentifierNb] INTEGER, [Help] VARCHAR(255), [Keyword] VARCHAR(255), [ConvDirection] INTEGER)",
-            "[Functions and FB Parameters] ([RefParameter] INTEGER, [RefPOUs] INTEGER, [Name] VARCHAR(128), [Order] INTEGER, [RefDefType] INTEGER, [RefParDirection] INTEGER, [ShortName] VARCHAR(64), [Extend] YESNO, [NbMaxExtend] INTEGER, [SingleTextLine] VARCHAR(255), [StringSize] INTEGER, [RefParamInstance] INTEGER, [InitValue] VARCHAR(255), [RefLibrary] INTEGER)",
-            "[Instance of ConnectPara] ([RefConnection] INTEGER, [RefConnectPara] INTEGER, [Value] VARCHAR(255))",
-            "[Connections] ([RefConnection] INTEGER, [RefDPMNetwork] INTEGER, [RefConfiguration] INTEGER)",
-            "[Definition type] ([RefDefType] INTEGER, [Name] VARCHAR(128), [RefDataType] INTEGER, [RefDefType1] INTEGER, [SingleTextLine] VARCHAR(255), [StringSize] INTEGER, [Order] INTEGER, [RefTypeAccess] INTEGER, [CRC] INTEGER, [RefLibrary] INTEGER, [StrCRC] VARCHAR(64), [zOrderOfFieldToDisplay] INTEGER)",
-            "[Direction] ([SingleTextLine] VARCHAR(255), [Name] VARCHAR(64), [RefDirection] INTEGER)",
-            "[Libraries] ([RefLibrary] INTEGER, [FullPath] VARCHAR(255), [Name] VARCHAR(255))",
-            "[Reserved Words] ([Name] VARCHAR(64))",
-            "[Scopes] ([Name] VARCHAR(64), [RefScope] INTEGER)",
-            "[Attributes] ([SingleTextLine] VARCHAR(255), [Name] VARCHAR(64), [RefAttribute] INTEGER)",
-        };
-
-        private static readonly string[] Rows =
-        {
-            "INSERT INTO [Project] ([RefProject], [Name], [DBVersion]) VALUES (1, 'RTU1', '5.21')",
-            "INSERT INTO [Configurations] ([RefConfiguration], [RefProject], [Name]) VALUES (1, 1, 'config')",
-            "INSERT INTO [Connections] ([RefConnection], [RefDPMNetwork], [RefConfiguration]) VALUES (1, 1, 1)",
-            "INSERT INTO [Resources] ([RefResource], [RefConfiguration], [Name], [ResourceNb]) VALUES (1, 1, 'res', 1)",
-            "INSERT INTO [Group] ([RefGroup], [RefResource], [Name], [SingleTextLine]) VALUES (1, 1, 'General', 'General')",
-            "INSERT INTO [Group] ([RefGroup], [RefResource], [Name], [SingleTextLine]) VALUES (2, 1, 'IEC_Variables', 'IEC Variables')",
-            "INSERT INTO [Group] ([RefGroup], [RefResource], [Name], [SingleTextLine]) VALUES (3, 1, 'Analog_Inputs', 'Analog Inputs')",
-            "INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (101, 'IOPOINT_B')",
-            "INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (102, 'IOPOINT_D')",
-            "INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (103, 'IOPOINT_R')",
-            "INSERT INTO [I/O device] ([RefDevice], [Name]) VALUES (11, 'rtunetAnalogIn')",
-            "INSERT INTO [I/O device] ([RefDevice], [Name]) VALUES (12, 'rtunetDigitalIn')",
-        };
-
         private IsaGrafSystem MakeIsaGrafSystem()
         {
             return new IsaGrafSystem(new TestProject {ProjectPath = _folder}, "RTU1", "RTU1", "ISaGRAF_Project", new TestWhitelist());
         }
 
-        // Writes the workbench database through the project's database helper, starting from an
-        // empty file at the path the data set builds (with backslashes, which off Windows name
-        // folders too).
-        internal static void MakeProjectDatabase(string dbPath, params string[] symbols)
+        // Makes the workbench database from the template project the program ships
+        // ("Default ISaGRAF\ISaGRAF_Project.sql"), as the program makes its template, at the path
+        // the data set builds (with backslashes, which off Windows name folders too), then runs the
+        // test's own statements on it.
+        internal static void MakeProjectDatabase(string dbPath, params string[] statements)
         {
-            var file = dbPath.Replace('\\', Path.DirectorySeparatorChar);
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllBytes(file, new byte[0]);
+            var folder = Path.GetDirectoryName(dbPath.Replace('\\', Path.DirectorySeparatorChar));
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default ISaGRAF", "ISaGRAF_Project.sql"), folder + ".sql");
+            DefaultProjectDatabase.EnsureDatabase(folder, "PrjLibrary.mdb");
             using (var session = DbUtil.GetConnection(dbPath))
             {
-                foreach (var table in Tables)
+                foreach (var statement in statements)
                 {
-                    session.DoCommand("CREATE TABLE " + table);
-                }
-                foreach (var row in Rows.Concat(symbols))
-                {
-                    session.DoCommand(row);
+                    session.DoCommand(statement);
                 }
             }
         }
@@ -178,12 +125,33 @@ namespace RtuAdmin.Tests
             Assert.Equal(LoadState.Loaded, dataSet.LoadState);
             Assert.Equal(7, (int) dataSet.Symbols.Find("Name", "PUMP_RUN")["RefSymbols"]);
             var analogIn = dataSet.IsaDevices.Get(IsaGrafDevices.CP30RTU, IoType.AnalogueInput);
-            Assert.Equal(11, analogIn.RefDevice);
+            Assert.Equal(1, analogIn.RefDevice);
             Assert.Equal(102, analogIn.RefDefNum);
             Assert.Equal(3, analogIn.Group);
             // The General and IEC groups already exist, so the freshly loaded set has nothing to save.
             Assert.Equal(1, dataSet.Groups.GeneralGroup);
             Assert.False(dataSet.IsDirty());
+        }
+
+        // File > New > RTU copies the template project and opens it; the program takes a loaded
+        // project only with resource number 2, names it after the RTU's folder, and the new RTU's
+        // groups are saved under the keys the database gives them.
+        [Fact]
+        public void TemplateProject_OpensAsResource2AndKeepsTheNewRtusChangesOnSave()
+        {
+            var isaSys = MakeIsaGrafSystem();
+            MakeProjectDatabase(isaSys.DBConnectionPath);
+            var dataSet = Load(isaSys, new LoadStateListener());
+            dataSet.ProjectName = isaSys.ISaGRAF_Project;
+            dataSet.AddToProjectHistory("Created by {0}", "test");
+            dataSet.Groups.Add("DNP Variables");
+
+            dataSet.Save();
+            var reloaded = Load(isaSys, new LoadStateListener());
+
+            Assert.Equal(2, dataSet.ResourceNumber);
+            Assert.Equal("ISaGRAF_Project", reloaded.ProjectName);
+            Assert.Equal(7, reloaded.Groups.DnpGroup);
         }
 
         [Fact]
