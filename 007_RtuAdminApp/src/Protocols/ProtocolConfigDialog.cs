@@ -89,8 +89,8 @@ namespace RtuAdmin.App.Protocols
                 (Type != (int) RtuProtocolType.ToolMuxClient && Type != (int) RtuProtocolType.ToolMuxServer))
             {
                 var imageCell = new DataGridViewImageCell();
-                imageCell.ValueIsIcon = true;
-                imageCell.Value = new Icon(Resources.protocolIcon, new Size(16, 16));
+                // The 16x16 icon goes in as a bitmap: Mono's grid cannot paint Icon values.
+                imageCell.Value = new Icon(Resources.protocolIcon, new Size(16, 16)).ToBitmap();
 
                 var typeCell = new DataGridViewTextBoxCell();
                 // The type is stored as a string, and both selection handlers cast this cell value

@@ -52,8 +52,8 @@ namespace RtuAdmin.App.Protocols
 			// port.
 			useCell.Value = 0;
 			var imgCell = new DataGridViewImageCell();
-			imgCell.ValueIsIcon = true;
-			imgCell.Value = new Icon(Properties.Resources.protocolIcon, new Size(16, 16));
+			// The 16x16 icon goes in as a bitmap: Mono's grid cannot paint Icon values.
+			imgCell.Value = new Icon(Properties.Resources.protocolIcon, new Size(16, 16)).ToBitmap();
 			var nameCell = new DataGridViewTextBoxCell();
 			nameCell.Value = Name;
 			var typeCell = new DataGridViewTextBoxCell();
