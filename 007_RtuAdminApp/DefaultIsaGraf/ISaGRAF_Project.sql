@@ -49,9 +49,13 @@ INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Analog
 INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Analog_Outputs', 'Analog Outputs');
 INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Digital_Inputs', 'Digital Inputs');
 INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Digital_Outputs', 'Digital Outputs');
--- The I/O point types the program looks up by name.
+INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'DNP_Variables', 'DNP Variables');
+INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Kingfisher_Registers', 'Kingfisher Registers');
+INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Modbus_Variables', 'Modbus Variables');
+-- The I/O point types the program looks up by name; the DNP3 analog points' type is one of the
+-- two (56, 57) that protocols.txt counts for them.
 INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (101, 'IOPOINT_B');
-INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (102, 'IOPOINT_D');
+INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (56, 'IOPOINT_D');
 INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (103, 'IOPOINT_R');
 -- The I/O devices the program looks up by name (numbered 1 to 13 in this order): the RTUs' I/O
 -- instances refer to them.

@@ -34,7 +34,7 @@ namespace RtuAdmin.Tests
             _queue = new CommandQueue(new SingleThreadDispatcher(_logger, "DictionaryTests"), new NullChangeListener<ICommandQueue>(), _logger);
             var isaSys = new IsaGrafSystem(new IsaGrafTests.TestProject {ProjectPath = _folder}, "RTU1", "RTU1", "ISaGRAF_Project", new IsaGrafTests.TestWhitelist());
             IsaGrafTests.MakeProjectDatabase(isaSys.DBConnectionPath,
-                "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'DNPAI5', 1, 1, 1, 102, 3, 1)",
+                "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'DNPAI5', 1, 1, 1, 56, 3, 1)",
                 "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (8, 'DNPBO3', 1, 1, 1, 101, 1, 2)");
             _dataSet = new IsaGrafDataSet(new IsaGrafTests.TestWhitelist(), new NullRtuLoader(), _queue, new NullListener(), _logger);
             _dataSet.IsaSystem = isaSys;
@@ -91,7 +91,7 @@ namespace RtuAdmin.Tests
             var readBack = symbol.DnpParams;
 
             Assert.NotEqual(0, symbol.Hook);
-            Assert.Equal("2,3,3,5,80,10,4:1:2,102,0,1,0,0,0,0", (string) _dataSet.IsaParams.Find(symbol.Hook)["Val"]);
+            Assert.Equal("2,3,3,5,80,10,4:1:2,56,0,1,0,0,0,0", (string) _dataSet.IsaParams.Find(symbol.Hook)["Val"]);
             Assert.Equal(2, readBack.Class.Value);
             Assert.Equal(3, readBack.StaticVariation);
             Assert.Equal(4, readBack.SlotCard);
@@ -106,11 +106,11 @@ namespace RtuAdmin.Tests
         public void FileParamString_GivesTheLimitsAsWholeAbsoluteValues()
         {
             var dnp = Symbol("DNPAI5").DnpParams;
-            dnp.ParamString = "2,3,3,5,80,10,4:1:2,102,0,1,0,0,0,0";
+            dnp.ParamString = "2,3,3,5,80,10,4:1:2,56,0,1,0,0,0,0";
 
             // The protocols.txt line of the point: 5 %, 80 % and 10 % of 0..32767, rounded, and
             // the absolute-values flag set.
-            Assert.Equal("2,3,3,1638,26214,3277,4:1:2,102,1,1,0,0,0,0", dnp.FileParamString);
+            Assert.Equal("2,3,3,1638,26214,3277,4:1:2,56,1,1,0,0,0,0", dnp.FileParamString);
         }
 
         [Fact]
@@ -153,7 +153,7 @@ namespace RtuAdmin.Tests
         [Fact]
         public void ProjectDefaults_WithoutASymbol_TakeTheirDataTypeFromTheString()
         {
-            var dnp = new DnpSymbolParams(null, _dataSet, "AI", 102, _logger, new ChangeCounter());
+            var dnp = new DnpSymbolParams(null, _dataSet, "AI", 56, _logger, new ChangeCounter());
 
             dnp.ParamString = "1,5,5,0,100,0,-1:-1:-1,103,1,0,0,0,0,0";
 
@@ -166,7 +166,7 @@ namespace RtuAdmin.Tests
         public void ChangingAnAbsoluteLimit_MovesItsPercentageAndTellsTheListener()
         {
             var counter = new ChangeCounter();
-            var dnp = new DnpSymbolParams(null, _dataSet, "AI", 102, _logger, counter);
+            var dnp = new DnpSymbolParams(null, _dataSet, "AI", 56, _logger, counter);
 
             dnp.HighLimitNumeric.Value = 16383.5m;
 

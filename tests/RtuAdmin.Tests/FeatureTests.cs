@@ -390,8 +390,7 @@ namespace RtuAdmin.Tests
 
         // RTU Properties, Protocols, DNP3 slave Settings..., Archive: the settings the settings
         // dialog hands back are stored with the RTU dialog's OK, so protocols.txt archives the
-        // chosen analog input hourly for the chosen days. The test database numbers IOPOINT_D 56,
-        // the type protocols.txt takes for analog points.
+        // chosen analog input hourly for the chosen days.
         [Fact]
         public void DnpArchiveSettingsAcceptedForAnRtuReachProtocolsTxt()
         {
@@ -403,7 +402,6 @@ namespace RtuAdmin.Tests
             project.Protocols.AddDevice(rtu.Id, RtuProtocolType.DnpSlave, rtu.ProcessorId);
             rtu.IsaGraf.Setup(true);
             IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath,
-                "UPDATE [Definition type] SET [RefDefType] = 56 WHERE [Name] = 'IOPOINT_D'",
                 "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'DNPAI0', 1, 1, 1, 56, 3, 1)");
             ((IsaGrafDataSet) rtu.IsaGraf.FindIsaDataSet(rtu.ProcessorId)).Load(new NullCompletedListener<IIsaGrafDataSet>(), "Load").Wait();
             var accepted = new DnpArchivingParams(1);

@@ -126,7 +126,7 @@ namespace RtuAdmin.Tests
             Assert.Equal(7, (int) dataSet.Symbols.Find("Name", "PUMP_RUN")["RefSymbols"]);
             var analogIn = dataSet.IsaDevices.Get(IsaGrafDevices.CP30RTU, IoType.AnalogueInput);
             Assert.Equal(1, analogIn.RefDevice);
-            Assert.Equal(102, analogIn.RefDefNum);
+            Assert.Equal(56, analogIn.RefDefNum);
             Assert.Equal(3, analogIn.Group);
             // The General and IEC groups already exist, so the freshly loaded set has nothing to save.
             Assert.Equal(1, dataSet.Groups.GeneralGroup);
@@ -144,7 +144,7 @@ namespace RtuAdmin.Tests
             var dataSet = Load(isaSys, new LoadStateListener());
             dataSet.ProjectName = isaSys.ISaGRAF_Project;
             dataSet.AddToProjectHistory("Created by {0}", "test");
-            dataSet.Groups.Add("DNP Variables");
+            int added = dataSet.Groups.Add("Pump Variables");
 
             dataSet.Save();
             var reloaded = Load(isaSys, new LoadStateListener());
@@ -152,6 +152,7 @@ namespace RtuAdmin.Tests
             Assert.Equal(2, dataSet.ResourceNumber);
             Assert.Equal("ISaGRAF_Project", reloaded.ProjectName);
             Assert.Equal(7, reloaded.Groups.DnpGroup);
+            Assert.Equal(added, (int) reloaded.Groups.Find("SingleTextLine", "Pump Variables")["RefGroup"]);
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace RtuAdmin.App.Presenters
     /// The access control every permission check of the main window goes through. It hands each
     /// call on to the current project's access controller, or to the application's open controller
     /// when no project is open. While the application is read-only (maintenance mode) nothing may be
-    /// saved, nor while the UI is busy.
+    /// saved.
     /// </summary>
     public class AuthenticationAndAccessService : IAuthenticationAndAccessService, IChangeListener<IAccessControl>
     {
@@ -146,7 +146,7 @@ namespace RtuAdmin.App.Presenters
 
         public bool HasPermissionToSaveProject()
         {
-            return !_isReadOnly() && !_isUiBusy() && _current.HasPermissionToSaveProject();
+            return !_isReadOnly() && _current.HasPermissionToSaveProject();
         }
     }
 }

@@ -78,7 +78,7 @@ namespace RtuAdmin.App.Framework.ModelLayer
         RedBoxMaster = 45,
         SMAR = 46,
         SOE_CRSTATUS_BOOKMARK = 47,
-        Slave = 48,
+        Slave = DNP_SLAVE,
         ToolMuxClient = 49,
         ToolMuxServer = 50,
         UrAlpha = 51,
