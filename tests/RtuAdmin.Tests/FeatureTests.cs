@@ -429,7 +429,7 @@ namespace RtuAdmin.Tests
 
         // New RTU, then Module Properties of its processor: the pre-installed power supply and
         // processor are listed with their slots, and a port edited there (Ports > Edit > OK, then
-        // OK, which hands the dialog's ports to UpdateModulePorts) is saved under its name.
+        // OK, which hands the dialog's ports to UpdateModulePorts) keeps its timeout into the project file.
         [Fact]
         public void PortEditedInTheModuleDialogOfANewRtuIsSaved()
         {
@@ -453,6 +453,8 @@ namespace RtuAdmin.Tests
                 project.Ports.UpdateModulePorts(processor.Id, dialog.Ports, rtu.ProcessorId);
                 Assert.Equal(2500, Convert.ToInt32(project.Database.TblPort.Select("PortID = " + serial.PortId).Single()["Timeout"]));
             }
+            project.Database.Save(project.DbPath);
+            Assert.Contains(2500, DbUtil.GetRows("SELECT Timeout FROM Port", project.DbPath).Cast<DataRow>().Select(x => Convert.ToInt32(x["Timeout"])));
             project.Close();
             Directory.Delete(root, true);
         }

@@ -402,6 +402,9 @@ public class PortModel : ModelBase<IPortModel, PortModel>, IPortModel, IChangeLi
 
       CardSlotNumber = legacyPort.CardSlotNumber;
       ProcessorId = legacyPort.ProcessorId;
+      // The entity writes the whole Port row on save, timeout and retries included.
+      _entity.Timeout = TimeSpan.FromMilliseconds(legacyPort.Timeout);
+      _entity.Retries = legacyPort.Retries;
 
       UpdateFrom(legacyPort.RTU);
       // The port class is looked up by the integer value of the port type, and the category comes
@@ -441,6 +444,8 @@ public class PortModel : ModelBase<IPortModel, PortModel>, IPortModel, IChangeLi
       PortNumber = legacyPortData.PortNumber;
       CardSlotNumber = legacyPortData.CardSlotNumber;
       ProcessorId = legacyPortData.ProcessorId;
+      _entity.Timeout = TimeSpan.FromMilliseconds(legacyPortData.Timeout);
+      _entity.Retries = legacyPortData.Retries;
 
       UpdateFrom(legacyPortData.PortConfig);
     }
