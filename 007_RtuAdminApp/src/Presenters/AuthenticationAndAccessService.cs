@@ -21,18 +21,20 @@ namespace RtuAdmin.App.Presenters
         private readonly IAccessControl _applicationAccessControl;
         private readonly Func<IAccessControl> _getCurrentAccessControl;
         private readonly Func<bool> _isReadOnly;
-        private readonly Func<bool> _isUiBusy;
         private readonly IOwningWindow _owner;
         private readonly ILogger _logger;
         private IAccessControl _current;
 
+        /// <summary>
+        /// isUiBusy is taken as the presenter hands it in, but no check uses it: the presenter's own
+        /// save marks the UI busy before it asks whether the project may be saved.
+        /// </summary>
         public AuthenticationAndAccessService(IAccessControl applicationAccessControl, Func<IAccessControl> getCurrentAccessControl,
             Func<bool> isReadOnly, Func<bool> isUiBusy, IOwningWindow owner, ILogger logger)
         {
             _applicationAccessControl = applicationAccessControl;
             _getCurrentAccessControl = getCurrentAccessControl;
             _isReadOnly = isReadOnly;
-            _isUiBusy = isUiBusy;
             _owner = owner;
             _logger = logger;
             _current = applicationAccessControl;
