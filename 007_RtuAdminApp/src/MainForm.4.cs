@@ -674,7 +674,7 @@ namespace RtuAdmin.App
             {
                 string message = string.Format("ISaGRAF is not Installed.\n\n" +
                                                "{0} will open in Maintenance Mode with limited functionality.",
-                                               new Branding(_logger).ApplicationName);
+                                               ToolboxApplication.Brand.ApplicationName);
 
                 ShowMessageBox(message, "Maintenance Mode", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }

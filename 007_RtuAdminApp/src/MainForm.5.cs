@@ -137,6 +137,8 @@ namespace RtuAdmin.App
 			if (Presenter.Projects.Current != null)
 			{
 				Presenter.Projects.Current.Authentication.Broadcaster.AddListener(this);
+				// The security menus follow the access state of the project now current.
+				((IChangeListener<IAccessControl>) this).OnChange(Presenter.Projects.Current.Authentication);
 			}
 			LoadWorkspaceCtrl(CurrentNode);
 			Text = Presenter.GetTitle();

@@ -156,6 +156,8 @@ namespace RtuAdmin.App
             bool mayEdit = project != null && Presenter.CurrentProjectAccessControlService.HasPermission(PermissionID.EditConfiguration);
             Presenter.DownloadAccessController.Update(project != null, rtu != null && rtu.LoadState == LoadState.Loaded,
                 ToolboxApplication.ReadOnly, Presenter.IsaGrafInstalled, Presenter.GetCurrentAccessControl());
+            _isagrafAccessController.Update(rtu != null && rtu.LoadState == LoadState.Loaded, Presenter.IsaGrafInstalled,
+                Presenter.GetCurrentAccessControl());
 
             newGroupMenuItem.Enabled = groupToolbarItem.Enabled = states.NewGroup && mayEdit;
             newRtuMenuItem.Enabled = rtuToolbarItem.Enabled = states.NewRtu && mayEdit;

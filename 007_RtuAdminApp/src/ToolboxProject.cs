@@ -220,7 +220,8 @@ namespace RtuAdmin.App
                 Database = database;
 
                 var policyFile = new EncryptedXmlFilePersistenceService(ProjectPath, PolicyFileName, PolicySchema, new AesEncryption(), _logger);
-                Authentication = new AccessControllerFactory(Navigation, _parent, _clock, _logger).Create(policyFile);
+                var accessControllerFactory = new AccessControllerFactory(Navigation, _parent, _clock, _logger);
+                Authentication = accessControllerFactory.Create(policyFile);
                 var repositories = new ModelRepositories(entities, Authentication.Policy, SubscriptionService,
                     new ChangeBroadcaster<IModelRepositories>(), this, _clock, _logger);
                 Repositories = repositories;
@@ -231,7 +232,7 @@ namespace RtuAdmin.App
                 ProtocolClass = new ProtocolClass(Database.TblProtocolClass);
                 _legacyInterop = new LegacyEntitiesInterop(_contextService, Repositories, entities, SubscriptionService, _logger);
                 Operations = new ProjectOperationsService(Navigation, Authentication, _contextService, _backupService, _parent,
-                    new DesecureProjectCommand(Authentication, this, _parent, Navigation, null), this, _logger);
+                    new SecureProjectCommand(Authentication, this, _parent, accessControllerFactory.PromptUserToAuthenticate), this, _logger);
                 Modules = new ModuleCollection(Database.TblComponent, Database.TblComponentParam, this, _portConfigDialogFactory, _legacyInterop,
                     _getSystem, _parent, LifecycleBroadcaster, _logger);
                 Ports = new PortCollection(Database.TblPort, Database.TblPortParam, this, _legacyInterop, _logger);
@@ -471,7 +472,7 @@ namespace RtuAdmin.App
             foreach (DataRow rtu in Database.TblRtu.Select("", "RTUAddress", DataViewRowState.CurrentRows))
             {
                 DataRow group = Database.TblGroup.Select("GroupId=" + Convert.ToInt32(rtu["GroupId"]), "", DataViewRowState.CurrentRows).FirstOrDefault();
-                table.Rows.Add("Image", rtu["RTUID"], rtu["RTUAddress"], rtu["Name"], rtu["RTUType"], "", group == null ? "" : group["Name"]);
+                table.Rows.Add("GridViewImage", rtu["RTUID"], rtu["RTUAddress"], rtu["Name"], rtu["RTUType"], "", group == null ? "" : group["Name"]);
             }
             return table;
         }
@@ -504,7 +505,7 @@ namespace RtuAdmin.App
             table.Columns.Remove("GroupName");
             foreach (DataRow row in Database.TblRtu.Select("GroupId=" + groupId, "RTUAddress", DataViewRowState.CurrentRows))
             {
-                table.Rows.Add("Image", row["RTUID"], row["RTUAddress"], row["Name"], row["RTUType"], "");
+                table.Rows.Add("GridViewImage", row["RTUID"], row["RTUAddress"], row["Name"], row["RTUType"], "");
             }
             return table;
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Win32Mapi Simple-MAPI wrapper (mail sending through the user's mail client).
 // There is no MAPI mail client to drive here, so the message is written as an .eml file (with
-// its attachments) and handed to the shell, which opens it in the program registered for mail.
+// its attachments) and handed by name to the desktop's document opener (xdg-open), which opens it
+// in the program registered for mail (Mono's Process.Start hands no document to an opener).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -26,7 +27,7 @@ namespace Win32Mapi
         }
 
         /// <summary>
-        /// Writes the message with its attachments to a file in the temp folder and opens it.
+        /// Writes the message with its attachments to a file in the temp folder and hands it to the opener.
         /// </summary>
         public bool Send(string subject, string body, bool showDialog)
         {
@@ -55,7 +56,7 @@ namespace Win32Mapi
             File.WriteAllText(emlPath, sb.ToString());
             if (showDialog)
             {
-                Process.Start(new ProcessStartInfo(emlPath) {UseShellExecute = true});
+                Process.Start(new ProcessStartInfo("xdg-open", "\"" + emlPath + "\"") {UseShellExecute = false});
             }
             return true;
         }

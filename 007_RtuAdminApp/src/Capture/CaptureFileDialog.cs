@@ -260,6 +260,10 @@ namespace RtuAdmin.App.Capture
             {
                   _rules = Rules;
                   _rules.Store();
+                  if (!ReadOnlyMode)
+                  {
+                      DialogResult = DialogResult.OK;
+                  }
             }
 
             private void ApplyViewSettings()

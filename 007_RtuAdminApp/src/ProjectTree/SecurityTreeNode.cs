@@ -16,8 +16,8 @@ namespace RtuAdmin.App.ProjectTree
         private readonly ToolboxProject _project;
 
         /// <summary>
-        /// Starts with no children; they appear only after the first authentication change reports
-        /// a secured project.
+        /// Shows the Users and Roles children at once for a project opened secured (its login came
+        /// before the tree was built), and again on each authentication change.
         /// </summary>
         public SecurityTreeNode(ToolboxProject project, IDispatcher dispatcher, IAccessControl accessControl, ICurrentContextService currentContextService, ILogger logger)
             : base("Security", accessControl, currentContextService, dispatcher, logger.GetChild("Security"))
@@ -26,6 +26,7 @@ namespace RtuAdmin.App.ProjectTree
             Data = new TreeNodeData(NavTreeNodeType.Security, 1, "Security", project);
             ImageIndex = 18;
             project.Authentication.Broadcaster.AddListener(this);
+            Update();
         }
 
         public ModelsNode<UserTreeNode, IUserModel> Users { get; private set; }

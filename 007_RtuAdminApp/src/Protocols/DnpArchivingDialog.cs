@@ -297,6 +297,13 @@ namespace RtuAdmin.App.Protocols
         {
             _accessController = accessController;
             InitializeComponent();
+            okButton.Click += (s, e) =>
+            {
+                if (!ReadOnlyMode)
+                {
+                    DialogResult = DialogResult.OK;
+                }
+            };
             Text = "Archiving";
             // Editing needs the RtuEditing permission; without it the dialog opens read-only and
             // its title says so.

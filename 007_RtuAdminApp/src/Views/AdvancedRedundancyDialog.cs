@@ -72,6 +72,10 @@ namespace RtuAdmin.App.Views
 
             _settings.IgnoreModbus = ignoreModbusCheck.Checked;
             _settings.IgnoreDnp = ignoreDnpCheck.Checked;
+            if (!ReadOnlyMode)
+            {
+                DialogResult = DialogResult.OK;
+            }
         }
     }
 }

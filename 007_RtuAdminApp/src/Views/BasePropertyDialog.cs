@@ -6,7 +6,9 @@ namespace RtuAdmin.App.Views
 {
     /// <summary>
     /// Base of the property dialogs: a tab control over OK and Cancel. In read-only mode the
-    /// settings on the tabs can't be changed and OK only closes the dialog.
+    /// settings on the tabs can't be changed and OK only closes the dialog. Otherwise the OK
+    /// handler sets DialogResult at its end, so a failed check keeps the dialog open (under Mono a
+    /// button's own DialogResult closes the form before its handler runs).
     /// </summary>
     public class BasePropertyDialog : Form
     {
@@ -19,7 +21,7 @@ namespace RtuAdmin.App.Views
         {
             ClientSize = new Size(414, 458);
             tabControl = new TabControl {Location = new Point(10, 10), Size = new Size(394, 408), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right};
-            okButton = new Button {Text = "OK", DialogResult = DialogResult.OK, Size = new Size(75, 23), Location = new Point(248, 426), Anchor = AnchorStyles.Bottom | AnchorStyles.Right};
+            okButton = new Button {Text = "OK", Size = new Size(75, 23), Location = new Point(248, 426), Anchor = AnchorStyles.Bottom | AnchorStyles.Right};
             cancelButton = new Button {Text = "Cancel", DialogResult = DialogResult.Cancel, Size = new Size(75, 23), Location = new Point(329, 426), Anchor = AnchorStyles.Bottom | AnchorStyles.Right};
             Controls.Add(tabControl);
             Controls.Add(okButton);
@@ -71,7 +73,7 @@ namespace RtuAdmin.App.Views
                         control.Enabled = !value;
                     }
                 }
-                OkButton.DialogResult = value ? DialogResult.Cancel : DialogResult.OK;
+                OkButton.DialogResult = value ? DialogResult.Cancel : DialogResult.None;
             }
         }
     }

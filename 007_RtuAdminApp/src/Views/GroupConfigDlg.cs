@@ -23,6 +23,13 @@ namespace RtuAdmin.App
             _nameTextBox = new TextBox {Location = new Point(80, 12), Width = 280, MaxLength = 50};
             page.Controls.Add(_nameTextBox);
             _nameTextBox.TextChanged += (s, e) => okButton.Enabled = ReadOnlyMode || GroupName.Length > 0;
+            okButton.Click += (s, e) =>
+            {
+                if (!ReadOnlyMode)
+                {
+                    DialogResult = DialogResult.OK;
+                }
+            };
             ReadOnlyMode = !accessController.HasPermission(PermissionID.EditConfiguration);
             if (ReadOnlyMode)
             {

@@ -4,13 +4,14 @@ using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Modules;
 using RtuAdmin.App.Ports;
+using RtuAdmin.App.Properties;
 using ILogger = Zalnemex.Utilities.Logging.ILogger;
 
 namespace RtuAdmin.App.Views
 {
     /// <summary>
-    /// Fills the port list of the module dialog: one row per port of the module, holding the port
-    /// data, its type, number, card slot and location on the module.
+    /// Fills the port list of the module dialog: one row per port of the module, holding its icon,
+    /// the port data, its type, number, card slot and location on the module.
     /// </summary>
     public class PortListViewPresenter
     {
@@ -61,6 +62,8 @@ namespace RtuAdmin.App.Views
         {
             int index = _view.Rows.Add();
             DataGridViewRow row = _view.Rows[index];
+            // The port's icon goes in as a bitmap: Mono's grid cannot paint Icon values.
+            row.Cells["Image"].Value = Resources.PortsIcon.ToBitmap();
             row.Cells["PortData"].Value = portData;
             row.Cells["PortType"].Value = name;
             row.Cells["PortNumber"].Value = portNumber.ToString();

@@ -261,7 +261,6 @@ namespace RtuAdmin.App
                                      _project.GetUsedRtuNames(_rtu).Contains(name, StringComparer.OrdinalIgnoreCase)))
             {
                 _errorLabel.Text = name.Length == 0 ? "A name is required." : "\"" + name + "\" already exists.";
-                DialogResult = DialogResult.None;
                 return;
             }
             if (_createNew)
@@ -288,6 +287,7 @@ namespace RtuAdmin.App
                 }
             }
             _logger.Info("RTU '{0}' properties changed.", name);
+            DialogResult = DialogResult.OK;
         }
 
         private sealed class TypeItem

@@ -14,7 +14,7 @@ namespace RtuAdmin.App.Framework.Security
     /// <summary>
     /// Access control by a project's security policy. In an unsecured project the administrator is
     /// the current user and every operation is allowed; in a secured one the logged-in user's roles
-    /// decide.
+    /// decide (before a login, a user with no permissions).
     /// </summary>
     public class PolicyAuthenticationAndAccessController : IAccessControl, IAuthenticationService
     {
@@ -37,10 +37,8 @@ namespace RtuAdmin.App.Framework.Security
             _promptUserToAuthenticate = promptUserToAuthenticate;
             _parent = parent;
 
-            if (!ProjectIsSecured)
-            {
-                CurrentUser = GetAdministrator();
-            }
+            // Until a login, a secured project's current user has no name and no permissions.
+            CurrentUser = ProjectIsSecured ? new NoSignedInUserModel() : GetAdministrator();
         }
 
         public IStateBroadcaster<IAccessControl> Broadcaster { get; private set; }

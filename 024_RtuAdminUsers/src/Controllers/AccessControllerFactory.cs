@@ -66,7 +66,7 @@ namespace RtuAdmin.Users.Controllers
         /// Shows a change-password dialog for the given user acting on their own account and
         /// returns what the dialog's Show returns.
         /// </summary>
-        private bool PromptUserToAuthenticate(IUserModel user, IAccessControl accessController, string title)
+        public bool PromptUserToAuthenticate(IUserModel user, IAccessControl accessController, string title)
         {
             return new ChangePasswordViewModel(user, user, accessController, _parent, title, _navigationController, _logger).Show();
         }

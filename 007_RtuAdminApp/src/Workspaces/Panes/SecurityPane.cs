@@ -5,13 +5,14 @@ using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.Users.Commands;
 using ILogger = Zalnemex.Utilities.Logging.ILogger;
 
 namespace RtuAdmin.App.Workspaces
 {
     /// <summary>
-    /// The project's security: whether it is secured and who is signed in, with the command that
-    /// unsecures it.
+    /// The project's security: whether it is secured and who is signed in, with the commands that
+    /// secure it (while unsecured) and unsecure it (while secured).
     /// </summary>
     public class SecurityPane : ListPane
     {
@@ -25,8 +26,9 @@ namespace RtuAdmin.App.Workspaces
             _accessControl = accessControl;
             if (operations.SecureProjectCommand != null)
             {
-                AddButton("&Unsecure Project", operations.SecureProjectCommand, () => project);
+                AddButton("&Secure Project", operations.SecureProjectCommand, () => project);
             }
+            AddButton("&Unsecure Project", new DesecureProjectCommand(accessControl, project, owner, navigation, null), () => project);
             Reload();
         }
 
