@@ -107,3 +107,6 @@ INSERT INTO ComponentClass (ComponentType, Name, Description, PortTypes, EthProt
 INSERT INTO ComponentClass (ComponentType, Name, Description, PortTypes, EthProtocolTypes) VALUES (293, 'G30 MX2', 'G30 module', '', '');
 INSERT INTO ComponentClass (ComponentType, Name, Description, PortTypes, EthProtocolTypes) VALUES (294, 'G30 MX3', 'G30 module', '', '');
 INSERT INTO ComponentClass (ComponentType, Name, Description, PortTypes, EthProtocolTypes) VALUES (295, 'G30 MX4', 'G30 module', '', '');
+-- The G30's pre-installed base (298) and power supply (302): names guessed from the type names, no ports.
+INSERT INTO ComponentClass (ComponentType, Name, Description, PortTypes, EthProtocolTypes) VALUES (298, 'G30 Base', 'G30 base', '', '');
+INSERT INTO ComponentClass (ComponentType, Name, Description, PortTypes, EthProtocolTypes) VALUES (302, 'PS-30', 'Power supply', '', '');

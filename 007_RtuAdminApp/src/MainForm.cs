@@ -174,10 +174,12 @@ namespace RtuAdmin.App
             statusMenuItem.Enabled = statusToolbarButton.Enabled = states.RtuComms;
             restartMenuItem.Enabled = states.RtuComms;
             uploadMenuItem.Enabled = states.RtuComms;
+            // Mirroring is turned on and off on any RTU with two processors; switching between them
+            // and copying the primary onto the secondary need them unmirrored.
             bool redundant = states.RtuTools && rtu.HasRedundancy;
             switchMenuItem.Enabled = redundancyToolbarButton.Enabled = redundant;
-            mirrorMenuItem.Enabled = mirrortoolStripButton.Enabled = redundant && mayEdit;
-            duplicateToolbarButton.Enabled = redundant && mayEdit && !rtu.IsMirrored;
+            mirrorMenuItem.Enabled = mirrortoolStripButton.Enabled = states.RtuTools && rtu.HasMultipleProcessors && mayEdit;
+            duplicateToolbarButton.Enabled = redundant && mayEdit;
         }
 
         /// <summary>

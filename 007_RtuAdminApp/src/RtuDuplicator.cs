@@ -516,6 +516,8 @@ namespace RtuAdmin.App
                 // Throws IndexOutOfRange if the source had no 'isagrafname' parameter. The
                 // exception is caught and logged, but the unit row has already been added.
                 paramrows[0]["Val"] = name;
+                // The copy is an RTU of its own, so it gets its own id rather than the source's.
+                DBParams.Set(destProj.Rtus.ParamTable, "id", (int) rtuPair.Dest, Guid.NewGuid().ToString());
                 _legacyEntitiesInterop.Rtus.OnNew((int)rtuPair.Dest, destRow);
             }
             catch (Exception e)

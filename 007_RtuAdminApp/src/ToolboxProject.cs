@@ -168,7 +168,10 @@ namespace RtuAdmin.App
 
         public ICommandDispatcher Dispatcher { get; private set; }
 
-        public RedundancyLevel RedundLevel { get; set; }
+        /// <summary>
+        /// The processor of redundant RTUs being edited; the primary until Switch.
+        /// </summary>
+        public RedundancyLevel RedundLevel { get; set; } = RedundancyLevel.Primary;
 
         public LoadState LoadState => _loadState;
 

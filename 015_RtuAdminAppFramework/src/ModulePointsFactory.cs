@@ -242,6 +242,18 @@ namespace RtuAdmin.App.Framework
                     return mp;
                 }
 
+                // The G30's own AC/DC power supply: the power cards' layout above, taken as a guess.
+                case RTUModuleType.PS30ACDC:
+                {
+                    var mp = new ModulePoints(128,
+                                              5, 0,
+                                              1, 5,
+                                              4, 6,
+                                              3, 10,
+                                              "PS30");
+                    return mp;
+                }
+
                 // AI at 0..5, DI at 6..19, DO at 20..27. There is no AO.
                 case RTUModuleType.MX2:
                 {
@@ -277,7 +289,9 @@ namespace RtuAdmin.App.Framework
                     return mp;
                 }
 
+                // The G30 base beside the processor has no points of its own either.
                 case RTUModuleType.G30Proc:
+                case RTUModuleType.G30Base_Cp_B:
                 {
                     var mp = new ModulePoints(0,
                                               0, 0,

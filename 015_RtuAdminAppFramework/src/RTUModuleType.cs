@@ -65,7 +65,8 @@ namespace RtuAdmin.App.Framework
         ModMAC30 = 297,
         G30Base_Cp_B = 298,
         G30SA_Base_RTUBase_CPUBase = 299,
-        CPU = 300,
+        // The processor module of a CP-30 RTU: the type Rtu counts processors and finds ports by.
+        CPU = CP30,
         CPUBase = PS2x,
         PS30ACDC = 302,
         G30AC_DI16_DO7 = 303,
