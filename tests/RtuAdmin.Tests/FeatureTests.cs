@@ -228,7 +228,7 @@ namespace RtuAdmin.Tests
             controls.OfType<Button>().First(x => x.Text.Replace("&", "") == "Save").PerformClick();
         }
 
-        private static IEnumerable<Control> Descendants(Control control)
+        internal static IEnumerable<Control> Descendants(Control control)
         {
             return control.Controls.Cast<Control>().SelectMany(x => new[] {x}.Concat(Descendants(x)));
         }
