@@ -28,6 +28,10 @@ namespace Zalnemex.Utilities
                     catch (PingException)
                     {
                     }
+                    catch (SocketException)
+                    {
+                        // Mono reports an unreachable network this way.
+                    }
                 }
             }
             return false;

@@ -294,8 +294,9 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
               // if not recognised function code, set the func code to NoCommand
               args.FuncCode = Zalnemex.Protocols.Kf.KFPackets.KFFuncCodes.NoCommands;
             }
-            // Initiating RTU is low byte 3 plus high byte 8, e.g. 0x05 and 0x01 give 261.
-            args.InitiatingRtu = tempBuf[3] + tempBuf[8]*256;
+            // Initiating RTU is low byte 3 plus, in the extended header, high byte 8, e.g. 0x05 and
+            // 0x01 give 261. A short header has no high byte.
+            args.InitiatingRtu = tempBuf[3] + (hasExtendedHeader ? tempBuf[8]*256 : 0);
             args.Result = Zalnemex.Protocols.Kf.KFPackets.RxResult.Success;
           }
         }

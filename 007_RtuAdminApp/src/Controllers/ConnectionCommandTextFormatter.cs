@@ -82,9 +82,9 @@ namespace RtuAdmin.App.Controllers
                     {
                         hintText = "Via serial port";
                     }
-                    else if(CurrentProjectConnection.ConnectionType == ConnectionSetupType.Ethernet)
+                    else if(CurrentProjectConnection.ConnectionType == ConnectionSetupType.Tcp)
                     {                        
-                        // For Ethernet the hint is the bare IP address.
+                        // For TCP/IP the hint is the bare IP address.
                         hintText = string.Format("{0}", CurrentProjectConnection.IpAddress);
                     }
                     else if(CurrentProjectConnection.ConnectionType == ConnectionSetupType.Modem)

@@ -192,10 +192,8 @@ namespace RtuAdmin.App.Download
             _logger.Info("User has selected file '{0}' for firmware download.", firmwareFilePath);
             Files = new List<DownloadFile>();
 
-            // Assumes the path contains a backslash; the part before the last one becomes the next
-            // default folder.
-            var lastIndex = firmwareFilePath.LastIndexOf('\\');
-            var filePath = firmwareFilePath.Substring(0, lastIndex);
+            // The folder of the selected file becomes the next default folder.
+            var filePath = Path.GetDirectoryName(firmwareFilePath);
             Properties.Settings.Default.PreviousFirmwarePath = filePath;
 
             if (TarGzip.DoUntarGZip(firmwareFilePath, FirmwareFolder))

@@ -12,6 +12,7 @@ using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.IsaGrafCs;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Utilities.Backups;
+using RtuAdmin.App.Views;
 using ILogger = Zalnemex.Utilities.Logging.ILogger;
 
 namespace RtuAdmin.App
@@ -24,8 +25,11 @@ namespace RtuAdmin.App
     public class RtuUploader : IRtuUploader
     {
         private const string ProjectArchive = "project.zip";
+        private const string InfoFile = "info.txt";
         private readonly string _uploadFolder;
         private readonly ILogger _logger;
+        private readonly IOwningWindow _parent;
+        private readonly IAccessControl _accessControl;
 
         public RtuUploader(string uploadFolder, PortConfigDialogFactory portConfigDialogFactory, ICurrentContextService contextService,
             IBackupService backupService, ILogger logger, IOwningWindow parent, INavigationController navigationController,
@@ -34,6 +38,8 @@ namespace RtuAdmin.App
         {
             _uploadFolder = uploadFolder;
             _logger = logger.GetChild("Upload");
+            _parent = parent;
+            _accessControl = accessControl;
         }
 
         public IQueuedOperation CreateImportedRTU(string projectPassword, ICompletedListener<Outcome> listener)
@@ -41,9 +47,11 @@ namespace RtuAdmin.App
             return ToolboxApplication.RootForm.Presenter.CommandEnqueue(() =>
             {
                 string archive = Path.Combine(_uploadFolder, ProjectArchive);
-                if (!File.Exists(archive))
+                ShowInfo();
+                // A configuration downloaded without its project leaves an empty archive.
+                if (!File.Exists(archive) || new FileInfo(archive).Length == 0)
                 {
-                    _logger.Error("The upload holds no project ({0} is missing).", ProjectArchive);
+                    _logger.Error("The upload holds no project ({0} is missing or empty).", ProjectArchive);
                     listener.OnCompleted(Outcome.Failed);
                     return;
                 }
@@ -61,6 +69,23 @@ namespace RtuAdmin.App
                     listener.OnCompleted(Outcome.Failed);
                 }
             }, CommandQueuePriority.Normal);
+        }
+
+        /// <summary>
+        /// The uploaded RTU's info.txt is shown in the "Uploaded RTU" dialog.
+        /// </summary>
+        private void ShowInfo()
+        {
+            string infoPath = Path.Combine(_uploadFolder, InfoFile);
+            if (File.Exists(infoPath))
+            {
+                _parent.Dispatcher.BeginInvoke(() =>
+                {
+                    var form = new ProjectInfoForm(_accessControl);
+                    form.LoadFile(infoPath);
+                    form.Show(_parent);
+                });
+            }
         }
     }
 }

@@ -795,11 +795,9 @@ namespace RtuAdmin.App.Views
         private void AddModuleViewRow(int slot, string name, string desc, RTUModuleType type, int swVersion)
         {
            
-            var newIconCell = new DataGridViewImageCell
-                                  {
-                                      ValueIsIcon = true,
-                                      Value = ModuleCollection.GetModuleImage(_rtuType, type)
-                                  };
+            // The icon goes in as a bitmap: Mono's grid cannot paint Icon values.
+            var icon = ModuleCollection.GetModuleImage(_rtuType, type);
+            var newIconCell = new DataGridViewImageCell {Value = icon == null ? null : icon.ToBitmap()};
 
             // The slot is shown 1-based, so protocol slot 0 appears as 1.
             var newSlotCell = new DataGridViewTextBoxCell {Value = (slot + 1).ToString(CultureInfo.InvariantCulture)};

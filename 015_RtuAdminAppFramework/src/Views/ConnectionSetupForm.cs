@@ -8,9 +8,9 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.App.Framework.Views
 {
     /// <summary>
-    /// Dialog for how to reach an RTU: over a serial port, a modem or TCP/IP, with the RTU's
-    /// address and the link timing. On OK the port, speed and IP address are remembered as the
-    /// previous connection.
+    /// Dialog for how to reach an RTU: through its primary port, over a serial port, a modem or
+    /// TCP/IP, with the RTU's address and the link timing. On OK the port, speed and IP address are
+    /// remembered as the previous connection.
     /// </summary>
     public class ConnectionSetupForm : Form
     {
@@ -20,6 +20,7 @@ namespace RtuAdmin.App.Framework.Views
         private readonly ISelectByDiscoveryController _selectByDiscovery;
         private readonly ILogger _logger;
 
+        private readonly RadioButton _primaryPortRadioButton = new RadioButton {Text = "RTU's primary port", AutoSize = true};
         private readonly RadioButton _serialRadioButton = new RadioButton {Text = "Serial port", AutoSize = true};
         private readonly RadioButton _modemRadioButton = new RadioButton {Text = "Modem", AutoSize = true};
         private readonly RadioButton _tcpRadioButton = new RadioButton {Text = "TCP/IP", AutoSize = true};
@@ -66,6 +67,7 @@ namespace RtuAdmin.App.Framework.Views
             IpAddress = _appConnectionSettings.PreviousRtuIpAddress;
             ConnectionType = ConnectionSetupType.Serial;
 
+            _primaryPortRadioButton.CheckedChanged += (sender, e) => UpdateEnabledFields();
             _serialRadioButton.CheckedChanged += (sender, e) => UpdateEnabledFields();
             _modemRadioButton.CheckedChanged += (sender, e) => UpdateEnabledFields();
             _tcpRadioButton.CheckedChanged += (sender, e) => UpdateEnabledFields();
@@ -81,13 +83,18 @@ namespace RtuAdmin.App.Framework.Views
                 {
                     return ConnectionSetupType.Tcp;
                 }
+                if (_primaryPortRadioButton.Checked)
+                {
+                    return ConnectionSetupType.PrimaryPort;
+                }
                 return _modemRadioButton.Checked ? ConnectionSetupType.Modem : ConnectionSetupType.Serial;
             }
             set
             {
                 _tcpRadioButton.Checked = value == ConnectionSetupType.Tcp;
                 _modemRadioButton.Checked = value == ConnectionSetupType.Modem;
-                _serialRadioButton.Checked = value != ConnectionSetupType.Tcp && value != ConnectionSetupType.Modem;
+                _primaryPortRadioButton.Checked = value == ConnectionSetupType.PrimaryPort;
+                _serialRadioButton.Checked = value != ConnectionSetupType.Tcp && value != ConnectionSetupType.Modem && value != ConnectionSetupType.PrimaryPort;
             }
         }
 
@@ -207,15 +214,16 @@ namespace RtuAdmin.App.Framework.Views
         private void UpdateEnabledFields()
         {
             var tcp = _tcpRadioButton.Checked;
-            _comPortComboBox.Enabled = !tcp;
-            _bpsComboBox.Enabled = !tcp;
+            var serial = !tcp && !_primaryPortRadioButton.Checked;
+            _comPortComboBox.Enabled = serial;
+            _bpsComboBox.Enabled = serial;
             _ipAddressTextBox.Enabled = tcp;
         }
 
         private void BuildLayout()
         {
             var typePanel = new FlowLayoutPanel {AutoSize = true, FlowDirection = FlowDirection.LeftToRight};
-            typePanel.Controls.AddRange(new Control[] {_serialRadioButton, _modemRadioButton, _tcpRadioButton});
+            typePanel.Controls.AddRange(new Control[] {_primaryPortRadioButton, _serialRadioButton, _modemRadioButton, _tcpRadioButton});
 
             var linkTable = NewTable();
             AddRow(linkTable, "COM port:", _comPortComboBox);

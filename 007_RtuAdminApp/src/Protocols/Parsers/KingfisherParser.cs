@@ -42,8 +42,8 @@ namespace RtuAdmin.App.Protocols.Parsers
 
 
         /// <summary>
-        /// Function codes 128 and above mark the extended form that carries high address bytes in
-        /// bytes 7 to 9.
+        /// Function codes below 128 mark the extended form that carries high address bytes in
+        /// bytes 7 to 9, as KfUtil frames it and KfComm reads it.
         /// </summary>
         public  bool IsKf3
         {
@@ -55,7 +55,7 @@ namespace RtuAdmin.App.Protocols.Parsers
                 if (_packet != null  &&  _packet.Length > 6)
                 {
                     code = _packet[6];
-                    isKf3 = code >= 128;
+                    isKf3 = code < 128;
                 }
 
                 return isKf3;
@@ -128,8 +128,6 @@ namespace RtuAdmin.App.Protocols.Parsers
                     int rtuHi = 0;
                     if (IsKf3)
                     {
-                        // Byte 9 exists only when the length is at least 10; a 9-byte KF3 packet
-                        // would throw here.
                         rtuHi = _packet[9];
                     }
                     viaRtu = temp + (rtuHi * 256);

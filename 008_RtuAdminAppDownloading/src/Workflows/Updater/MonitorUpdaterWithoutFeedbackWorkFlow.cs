@@ -26,9 +26,9 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater
             using (var step = AddStep<Outcome>(_NotifyCompleted))
             {
                 step.OnEntry.StartTimer(TimeSpan.FromSeconds(0.1));
-                // The parent run workflow maps Cancelled straight to its own Cancelled exit, so
-                // the update is not reported as a success.
-                step.OnTimeout.Exit(Outcome.Cancelled);
+                // With no feedback the outcome cannot be confirmed: the parent run workflow counts
+                // Unknown as success.
+                step.OnTimeout.Exit(Outcome.Unknown);
             }
         }
     }
