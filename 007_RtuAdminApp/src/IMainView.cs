@@ -45,6 +45,7 @@ namespace RtuAdmin.App
         void SetStatusText(string txt);
         void SetStatusTextWithProgress(string txt);
         void SetMenus();
+        void RefreshRecentOpenedProjects();
         void ClearStatusText();
         void SetDeveloperSettings();
         void SelectRtuId(int id);

@@ -163,24 +163,25 @@ namespace RtuAdmin.App
             if (Presenter.CurrentProject != null)
             {
                 // A dirty project must be saved before zipping so the archive matches what is on
-                // disk. Cancelling, or a failed save, stops the export before the file dialog
-                // opens.
+                // disk. The save runs on the command thread and the export goes on from there once
+                // it is saved. Cancelling, or a failed save, stops the export before the file
+                // dialog opens.
                 if (Presenter.CurrentProject.IsDirty)
                 {
                     DialogResult dResult = ShowMessageBox("The Project has to be saved.\r\nProceed?", "Save Project",
                         MessageBoxButtons.OKCancel, MessageBoxIcon.Question);
                     if (dResult == DialogResult.OK)
                     {
-                        var saved = Presenter.CurrentProject.SynchronousSaveAndClose();
-                        if (!saved)
+                        ToolboxProject project = Presenter.CurrentProject;
+                        project.Invoke(() =>
                         {
-                            return;
-                        }
+                            if (project.SynchronousSave())
+                            {
+                                Dispatcher.BeginInvoke(AskZipCurrentProject);
+                            }
+                        });
                     }
-                    else
-                    {
-                        return;
-                    }
+                    return;
                 }
 
                 // Now zip the project

@@ -104,6 +104,7 @@ namespace RtuAdmin.App
                 // Save database or copy temporary data into it.
                 _project.CheckDatabaseFileNotLocked();
                 _saveProjectDatabase();
+                _buildSecurityManifest(_project.ProjectPath);
 
                 OnSaveFinished();
             }

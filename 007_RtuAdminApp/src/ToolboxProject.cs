@@ -58,6 +58,7 @@ namespace RtuAdmin.App
         private readonly IClock _clock;
         private readonly ILogger _logger;
         private readonly ProjectSaveOperation _saveOperation;
+        private readonly IProjectIntegrityController _integrityController;
         private LegacyEntitiesInterop _legacyInterop;
         private LoadState _loadState = LoadState.NotLoaded;
         private BusyStateId _busyState = BusyStateId.Idle;
@@ -93,6 +94,7 @@ namespace RtuAdmin.App
             Authentication = new ApplicationAuthenticationAndAccessController(clock, _logger);
             IsaHash = new IsaGrafHash(this, rtuLoader, commandQueue, _logger);
             _saveOperation = new ProjectSaveOperation(this, SaveDatabase, BuildSecurityManifest, _logger);
+            _integrityController = new ProjectIntegrityController(backupService, this, _logger);
         }
 
         public static ChangeBroadcaster<PreSaveNotificationEvent> PreSaveBroadcaster
@@ -300,7 +302,7 @@ namespace RtuAdmin.App
 
         public IReentrantScope GetWhitelistScope(params string[] paths)
         {
-            return new ReentrantScopeProxy();
+            return new ProjectManifestFactory(_logger).Create(ProjectPath, CommandQueue.SynchronizingObject).GetWhitelistScope(paths);
         }
 
         public void PreSaveNotification(PreSaveNotificationEvent notification)
@@ -308,9 +310,12 @@ namespace RtuAdmin.App
             PreSaveBroadcaster?.OnChange(notification);
         }
 
+        /// <summary>
+        /// On the command thread the save is done when this returns; from another thread it is queued.
+        /// </summary>
         public void SaveAndReopen(ICompletedListener<ProjectSaveResult> listener)
         {
-            Enqueue(() =>
+            Invoke(() =>
             {
                 bool saved = SynchronousSave();
                 listener.OnCompleted(saved ? ProjectSaveResult.Succeeded : ProjectSaveResult.Failed);
@@ -318,20 +323,38 @@ namespace RtuAdmin.App
         }
 
         /// <summary>
-        /// Saves on the calling thread; false when saving failed.
+        /// Saves on the calling thread; false when saving failed. A project saved before (one with a
+        /// manifest) gets a pre-save backup, put back when the save fails.
         /// </summary>
         public bool SynchronousSave()
         {
+            bool saved = false;
+            IFileRestorePoint restorePoint = null;
             try
             {
+                if (File.Exists(Path.Combine(ProjectPath, ProjectManifest.ManifestFileName)))
+                {
+                    restorePoint = _integrityController.PreSaveBackup();
+                }
                 _saveOperation.SynchronousSave(false);
-                return SavingState != SavingState.Error;
+                saved = SavingState != SavingState.Error;
             }
             catch (Exception e)
             {
                 _logger.ErrorException("Saving project failed.", e);
-                return false;
             }
+            if (restorePoint != null)
+            {
+                if (saved)
+                {
+                    restorePoint.Discard();
+                }
+                else
+                {
+                    restorePoint.Restore();
+                }
+            }
+            return saved;
         }
 
         public bool SynchronousSaveAndClose()
@@ -388,8 +411,15 @@ namespace RtuAdmin.App
             }
         }
 
+        /// <summary>
+        /// A project closed already (a new one that Save As moved) stays closed.
+        /// </summary>
         public void Close()
         {
+            if (LoadState == LoadState.Unloaded)
+            {
+                return;
+            }
             FileWatcher.Stop();
             FileWatcher.Close();
             CommandQueue.Remove(this);
@@ -416,11 +446,13 @@ namespace RtuAdmin.App
             IsTemp = false;
         }
 
+        /// <summary>
+        /// Saves the project and copies its folder to the new path; the project stays on its own folder.
+        /// </summary>
         public void CopyProject(string newPath, IWin32Window owner)
         {
+            SynchronousSave();
             FileUtil.CopyDirectory(ProjectPath, newPath);
-            SetProjectFolderPath(newPath);
-            IsTemp = false;
         }
 
         public Rtu Copy(Rtu rtu, int groupId, bool forceIsaGrafLoad)

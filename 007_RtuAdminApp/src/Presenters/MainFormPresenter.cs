@@ -594,8 +594,8 @@ namespace RtuAdmin.App.Presenters
 
                                 if (GetCurrentAccessControl().HasPermissionToSaveProject())
                                 {
-                                    // SaveAndReopen completes asynchronously. The backup prompt
-                                    // and RTU reselection run in its completion callback. The
+                                    // SaveAndReopen saves here, on the command thread. The backup
+                                    // prompt and RTU reselection run in its completion callback. The
                                     // return skips the reselection below so it is not done twice.
                                     project.SaveAndReopen(new OnCompletionAction<ProjectSaveResult>(x => 
                                     {
@@ -1525,8 +1525,7 @@ namespace RtuAdmin.App.Presenters
             _view.SetStatusText("Saving project");
 
             string newPath = PromptUserForProjectPath(project);
-            // An empty or whitespace path means the dialog was cancelled. SavingState stays Saving
-            // in that case and is not set to Cancelled.
+            // An empty or whitespace path means the dialog was cancelled, and the save is Cancelled.
             if (!string.IsNullOrWhiteSpace(newPath))
             {
                 string tx = newPath;
@@ -1536,6 +1535,7 @@ namespace RtuAdmin.App.Presenters
             {
                 _view.ShowFinished("Saving canceled");
                 UiIsBusy = false;
+                project.SavingState = SavingState.Cancelled;
             }
             // Changed flags and menus are refreshed whether the save ran or was cancelled.
             UpdateChanged();
@@ -1774,16 +1774,28 @@ namespace RtuAdmin.App.Presenters
                 UiIsBusy = true;
                 // A temp project is moved to the new path and then closed. A normal project is
                 // copied and stays open at its old path. In both cases the new path is then
-                // opened.
+                // opened. A refused move or copy leaves the project where it was, the save cancelled.
                 bool closeTempProject = project.IsTemp;
-                if (closeTempProject)
+                try
                 {
-                    project.MoveProject(newPath);
+                    if (closeTempProject)
+                    {
+                        project.MoveProject(newPath);
+                    }
+                    else
+                    {
+                        _view.ShowProgress("Copying project", 0);
+                        project.CopyProject(newPath, _view);
+                    }
                 }
-                else
+                catch (Exception e)
                 {
-                    _view.ShowProgress("Copying project", 0);
-                    project.CopyProject(newPath, _view);
+                    _logger.ErrorException("Unable to save project to '" + newPath + "'.", e);
+                    _view.ShowFinished("Saving failed");
+                    UiIsBusy = false;
+                    project.SavingState = SavingState.Cancelled;
+                    _view.ShowError("Unable to save the project to '" + newPath + "': " + e.Message);
+                    return;
                 }
 
                 if (closeTempProject)
@@ -1819,6 +1831,14 @@ namespace RtuAdmin.App.Presenters
                 }
                 var migration = new Migration.DatabaseMigrationController(dbPath, ProjectCollection.Defaultproject,
                     projectFile, new NullReport(), _logger);
+                // The project's files are checked against its manifest before anything writes to
+                // them; a failed check opens the project only with a valid reset token.
+                var projectManifestFactory = new ProjectManifestFactory(_logger);
+                if (!IsProjectIntact(directory, migration.GetSchemaVersion(), projectManifestFactory) && !AuthorisationReset(directory))
+                {
+                    OnSecurityFileIntegrityErrorOpeningProject(directory, projectManifestFactory);
+                    return null;
+                }
                 if (migration.RequiresMigration())
                 {
                     migration.Migrate();
@@ -1830,6 +1850,7 @@ namespace RtuAdmin.App.Presenters
                 project.Load();
                 Properties.Settings.Default.PreviousProjectPath = FileUtil.GetParent(directory);
                 TBSettings.AddRecentProject(directory, DateTime.Now);
+                _view.RefreshRecentOpenedProjects();
                 return project;
             }
             catch (Exception e)
@@ -1840,7 +1861,23 @@ namespace RtuAdmin.App.Presenters
             }
         }
 
-        private static bool AuthorisationReset(string path)
+        /// <summary>
+        /// False when the project's files fail the manifest's check, or it can't be made.
+        /// </summary>
+        private bool IsProjectIntact(string directory, Migration.SchemaVersion schemaVersion, IProjectManifestFactory projectManifestFactory)
+        {
+            try
+            {
+                return projectManifestFactory.Create(directory, Projects.CommandQueue.SynchronizingObject).Validate(schemaVersion);
+            }
+            catch (RtuAdminSecurityException e)
+            {
+                _logger.ErrorException("Integrity check of project '" + directory + "' failed.", e);
+                return false;
+            }
+        }
+
+        private bool AuthorisationReset(string path)
         {
             var applicationFolders = new ApplicationFolders();
 
@@ -1855,9 +1892,17 @@ namespace RtuAdmin.App.Presenters
                 // Validity is checked against the current UTC time, so the result depends on when
                 // this runs.
                 var authenticationResetService = new global::Zalnemex.Security.AuthenticationResetService(DateTime.UtcNow);
-                if (authenticationResetService.IsValid(inString, directory))
+                try
                 {
-                    validresetfound = true;
+                    if (authenticationResetService.IsValid(inString, directory))
+                    {
+                        validresetfound = true;
+                    }
+                }
+                catch (Exception e)
+                {
+                    // A token whose signature can't be checked (no licensing authority) is refused.
+                    _logger.ErrorException("Reset token refused.", e);
                 }
                 // The token file is deleted whether or not it validated, so each token is read at
                 // most once.

@@ -153,11 +153,14 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Entities
                 throw new InvalidOperationException("Reloading an entity that has been deleted.");
             if (Row != null)
             {
-                // A row that has been removed from the table makes the entity delete itself.
+                // A row that has been removed from the table makes the entity delete itself, with
+                // nothing left to update from.
                 if ((Row.RowState == DataRowState.Deleted) || (Row.RowState == DataRowState.Detached))
+                {
                     Delete();
-                else
-                    PersistenceId = (int)Row[PrimaryKeyColumnName];
+                    return;
+                }
+                PersistenceId = (int)Row[PrimaryKeyColumnName];
             }
             Update();
         }
