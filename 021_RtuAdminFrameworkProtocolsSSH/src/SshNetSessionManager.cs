@@ -80,9 +80,8 @@ namespace RtuAdmin.Framework.Protocols.SSH
 
         private void CreateSshSession(PasswordAuthenticationMethod authenticationMethod)
         {
-            // The username passed here is a placeholder; the password method carries the username
-            // actually used to log in.
-            var connectionInfo = new ConnectionInfo(_cp30DeviceInfo.IpAddress, "username", new[] { authenticationMethod })
+            // The connection logs in as the password method's user.
+            var connectionInfo = new ConnectionInfo(_cp30DeviceInfo.IpAddress, authenticationMethod.Username, new[] { authenticationMethod })
             {
                 // Two retries and a five minute timeout apply to connecting; SshNetCommandRunner
                 // later overwrites Timeout with its command time limit.

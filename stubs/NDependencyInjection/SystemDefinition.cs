@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using NDependencyInjection.interfaces;
 
 namespace NDependencyInjection
@@ -40,8 +42,8 @@ namespace NDependencyInjection
 
         public IServiceDefinition HasSingleton<T>()
         {
-            Func<object> get = new Singleton(this, () => Create(typeof(T), null, null)).Get;
-            return new ServiceDefinition(this, type => get(), get, null);
+            var singleton = new Singleton(this, () => Create(typeof(T), null, null));
+            return new ServiceDefinition(this, singleton.GetAs, singleton.Get, null);
         }
 
         public IServiceDefinition HasFactory<T>()
@@ -210,6 +212,46 @@ namespace NDependencyInjection
                         }
                     }
                     return _instance;
+                }
+            }
+
+            /// <summary>
+            /// The singleton as the given type. Asked for as an interface while it is being built
+            /// (two singletons that take each other in their constructors), it gives a stand-in
+            /// of that interface that hands each call on to the singleton once it is built.
+            /// </summary>
+            public object GetAs(Type type)
+            {
+                lock (_system._syncRoot)
+                {
+                    if (_creating && !_created && type.IsInterface)
+                        return new PendingProxy(type, this).GetTransparentProxy();
+                    return Get();
+                }
+            }
+        }
+
+        private class PendingProxy : RealProxy
+        {
+            private readonly Singleton _singleton;
+
+            public PendingProxy(Type type, Singleton singleton)
+                : base(type)
+            {
+                _singleton = singleton;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage) message;
+                try
+                {
+                    object result = call.MethodBase.Invoke(_singleton.Get(), call.Args);
+                    return new ReturnMessage(result, call.Args, call.ArgCount, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException e)
+                {
+                    return new ReturnMessage(e.InnerException, call);
                 }
             }
         }

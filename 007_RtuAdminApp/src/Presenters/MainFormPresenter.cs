@@ -1695,7 +1695,7 @@ namespace RtuAdmin.App.Presenters
         private IPolicyProvider GetCurrentPolicyProvider()
         {
             // With no project open, the application-wide policy is used.
-            return (IPolicyProvider) CurrentProject ?? Policy;
+            return (IPolicyProvider) CurrentProject?.Authentication ?? Policy;
         }
 
         private IAuthenticationService GetAuthentication()

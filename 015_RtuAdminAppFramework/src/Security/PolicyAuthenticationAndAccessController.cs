@@ -16,7 +16,7 @@ namespace RtuAdmin.App.Framework.Security
     /// the current user and every operation is allowed; in a secured one the logged-in user's roles
     /// decide.
     /// </summary>
-    public class PolicyAuthenticationAndAccessController : IAccessControl, IAuthenticationService
+    public class PolicyAuthenticationAndAccessController : IAccessControl, IAuthenticationService, IPolicyProvider
     {
         private const string RandomPasswordCharacters = "abcdefghijkmnpqrstuvwxyzABCDEFGHJKLMNPQRSTUVWXYZ23456789";
         private const int RandomPasswordLength = 8;
@@ -53,6 +53,11 @@ namespace RtuAdmin.App.Framework.Security
         }
 
         public IUserModel CurrentUser { get; private set; }
+
+        public System.Xml.Linq.XDocument GetPolicyDocument()
+        {
+            return ((IPolicyProvider)Policy).GetPolicyDocument();
+        }
 
         public PolicyId PolicyId
         {

@@ -11,7 +11,11 @@ namespace NDependencyInjection.interfaces
         /// <summary>The given object.</summary>
         IServiceDefinition HasInstance<T>(T instance);
 
-        /// <summary>One T, built by constructor injection the first time it is asked for.</summary>
+        /// <summary>
+        /// One T, built by constructor injection the first time it is asked for. Singletons that
+        /// take each other through interfaces are both built: the one asked for again while it is
+        /// being built is given as a stand-in of that interface.
+        /// </summary>
         IServiceDefinition HasSingleton<T>();
 
         /// <summary>A new T, built by constructor injection, each time it is asked for.</summary>

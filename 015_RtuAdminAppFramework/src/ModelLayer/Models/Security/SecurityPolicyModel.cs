@@ -24,7 +24,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
     /// Model over a project's security policy entity; users and roles repositories are built over
     /// the entity's own collections, so edits through them land in that entity.
     /// </summary>
-    public class SecurityPolicyModel : ModelBase<ISecurityPolicyModel, SecurityPolicyModel>, ISecurityPolicyModel
+    public class SecurityPolicyModel : ModelBase<ISecurityPolicyModel, SecurityPolicyModel>, ISecurityPolicyModel, IPolicyProvider
     {
         /// <summary>
         /// Every broadcaster made by CreateStateBroadcaster is kept here so SuspendNotifications
@@ -52,6 +52,15 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
             {
                 return _entity;
             }
+        }
+
+
+        /// <summary>
+        /// The entity's live policy document: what is written into it is the open policy.
+        /// </summary>
+        public System.Xml.Linq.XDocument GetPolicyDocument()
+        {
+            return _entity.Document;
         }
 
 

@@ -1,0 +1,290 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using ICSharpCode.SharpZipLib.Zip;
+using IxvoRio.NWorkflow;
+using RtuAdmin.App;
+using RtuAdmin.App.Download;
+using RtuAdmin.App.Downloading;
+using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.DataChannels.ProtocolDrivers;
+using RtuAdmin.App.Framework.DataChannels.Workflows;
+using RtuAdmin.App.Framework.ModelLayer;
+using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
+using RtuAdmin.App.Framework.Models;
+using RtuAdmin.App.Framework.ProtocolDrivers.Framework;
+using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Views;
+using RtuAdmin.App.Framework.Workflows.Activities;
+using RtuAdmin.App.Protocols;
+using RtuAdmin.App.Uploading.ServiceReport.Views;
+using Xunit;
+using Zalnemex.Utilities;
+using Zalnemex.Utilities.Logging;
+
+namespace RtuAdmin.Tests
+{
+    /// <summary>
+    /// The RTU's SSH side, through the program's own commands in the real main window, against the
+    /// SSH stand-in (stubs/SshRtu: OpenSSH on 127.0.0.1:22 in a private mount namespace). The
+    /// project reaches the RTU over TCP/IP at 127.0.0.1 with "Always use Kingfisher" off.
+    /// </summary>
+    [Collection("Start")]
+    public class SshRtuTests : IClassFixture<SshRtuTests.SshStandIn>
+    {
+        private static readonly TimeSpan Patience = TimeSpan.FromMinutes(3);
+        private readonly SshStandIn _rtu;
+        private readonly ILogger _logger = ZenmezoLogger.GetRootLogger("SshRtuTests");
+
+        public SshRtuTests(SshStandIn rtu)
+        {
+            _rtu = rtu;
+        }
+
+        // Upload > Service Report: the folder is chosen, the RTU's diag.sh report is read over SCP
+        // and saved there, and the completion dialog names the file.
+        [Fact]
+        public void ServiceReportIsCreatedOnTheRtuAndSavedInTheChosenFolder()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(_rtu.Root, "reports")).FullName;
+            new SettingsInterop().PreviousServiceReportPath = folder;
+
+            RunApp((form, rtu) =>
+            {
+                form.BeginInvoke(new Action(() => form.Presenter.Operations.Upload.UploadServiceReportCommand.Execute(rtu)));
+                Click(WaitForForm(x => x.Modal && !(x is UploadServiceReportCompletedView) && FindButton(x, "OK") != null), "OK");
+
+                var completed = (UploadServiceReportCompletedView) WaitForForm(x => x is UploadServiceReportCompletedView);
+                string report = Directory.GetFiles(folder).Single();
+                Assert.Contains(report, (string) completed.Invoke(new Func<string>(() => completed.Message)));
+                Assert.Contains("Service report of", File.ReadAllText(report));
+                Click(completed, "OK");
+            });
+        }
+
+        // Download > Configuration (built first, as with ISaGRAF installed), once the user has said
+        // OK to its warning: the package and its audit file go over SCP, the RTU's updater unpacks
+        // it and reports 200, and the progress dialog ends with no error.
+        [Fact]
+        public void ConfigurationDownloadIsUnpackedByTheRtuUpdater()
+        {
+            RunApp((form, rtu) =>
+            {
+                var presenter = form.Presenter;
+                var system = presenter.GetSystemDefinition();
+                system.Broadcasts<IWorkflowReportListener>();
+                system.HasSubsystem(new DataChannelPostConnectPolicyActivityBuilder(PermissionID.Download, false)).Provides<IPostconnectActivity[]>();
+                var deviceInfo = new Cp30DeviceInfo();
+                deviceInfo.Updater.SetMode(new Cp30UpdaterConfigurationModeInfo());
+                system.HasInstance(deviceInfo).Provides<Cp30DeviceInfo>().Provides<IDeviceInfo>().Provides<ICp30DeviceInfo>();
+                DownloadAndUpdateTask task = new ConfigurationDownloaderFactory(system, presenter.PortConfigDialogFactory, presenter.CurrentProjectService,
+                        presenter.GetCurrentAccessControl(), presenter.SelectByDiscoveryController, _logger)
+                    .Create(rtu, ConfigDownloadMode.ConfigMinimum, "Configuration", true);
+                // The user's OK to the warning box: the task goes on as its listener does.
+                var prompt = typeof(DownloadAndUpdateTask).GetField("_getPermissionToDownloadActivity", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(task);
+                typeof(PromptUserActivity).GetField("_outcome", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(prompt, PermissionOutcome.PermissionGranted);
+                ((IActivityListener<PermissionOutcome>) task).OnCompleted(null);
+
+                Form progress = WaitForForm(x => x is TransactionProgressView && FindButton(x, "OK").Visible);
+                Assert.Equal("", (string) progress.Invoke(new Func<string>(() => Descendants(progress).OfType<TextBox>().Single().Text)));
+                Assert.Equal("200 Update complete", File.ReadAllText(_rtu.Path("/usr/kingfisher/var/update.txt")).Trim());
+                Assert.True(File.Exists(_rtu.Path("/usr/config/rtu.txt")), "The package was not unpacked on the RTU.");
+                Click(progress, "OK");
+            });
+        }
+
+        // Upload > Configuration: the RTU's configuration files are read over SCP and its project
+        // archive is opened as the current project.
+        [Fact]
+        public void ConfigurationUploadOpensTheRtusProject()
+        {
+            RunApp((form, rtu) =>
+            {
+                Directory.CreateDirectory(_rtu.Path("/usr/config"));
+                new FastZip().CreateZip(_rtu.Path("/usr/config/project.zip"), rtu.Project.ProjectPath, true, null);
+
+                form.BeginInvoke(new Action(() => form.Presenter.Operations.Upload.UploadConfigurationCommand.Execute(rtu)));
+
+                var deadline = DateTime.UtcNow + Patience;
+                while (!form.Presenter.CurrentProject.ProjectPath.Contains("Uploaded ") && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(500);
+                }
+                Assert.Contains("Uploaded ", form.Presenter.CurrentProject.ProjectPath);
+                Assert.NotNull(form.Presenter.CurrentProject.Rtus.FindRtu("Pump Station"));
+            });
+        }
+
+        /// <summary>
+        /// Runs the job in the program the stand-in's fixture started, on the RTU of its current
+        /// project.
+        /// </summary>
+        private void RunApp(Action<MainForm, Rtu> job)
+        {
+            job(_rtu.Form, _rtu.Form.Presenter.CurrentProject.Rtus.FindRtu("Pump Station"));
+        }
+
+        /// <summary>
+        /// A project with one RTU whose Ethernet port and connection are 127.0.0.1.
+        /// </summary>
+        private static string MakeProject(string root)
+        {
+            var logger = ZenmezoLogger.GetRootLogger("SshRtuTests");
+            string folder = FeatureTests.NewProjectFolder(root);
+            ToolboxProject project = FeatureTests.OpenProject(folder, FeatureTests.NewCommandQueue(logger), logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+            project.Database.Save(project.DbPath);
+            project.Ports.ParamTable.Select("Name = 'IPAddress'").Single()["Val"] = "127.0.0.1";
+            new ConnectionSetupParams(project.Database.TblProjectParam)
+            {
+                ConnectionType = ConnectionSetupType.TcpIp, IpAddress = "127.0.0.1", AlwaysUseKingfisher = false
+            };
+            rtu.IsaGraf.Setup(true);
+            IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath);
+            project.Database.Save(project.DbPath);
+            project.Close();
+            return folder;
+        }
+
+        private static Form WaitForForm(Func<Form, bool> match)
+        {
+            var deadline = DateTime.UtcNow + Patience;
+            while (DateTime.UtcNow < deadline)
+            {
+                Form found = OpenForms().FirstOrDefault(x => (bool) x.Invoke(new Func<bool>(() => match(x))));
+                if (found != null)
+                {
+                    return found;
+                }
+                Thread.Sleep(200);
+            }
+            throw new TimeoutException("No such form; open forms: " + string.Join(", ", OpenForms().Select(x => x.GetType().Name)));
+        }
+
+        private static Form[] OpenForms()
+        {
+            try
+            {
+                return Application.OpenForms.Cast<Form>().ToArray();
+            }
+            catch (InvalidOperationException)
+            {
+                return new Form[0];
+            }
+        }
+
+        private static void Click(Form form, string text)
+        {
+            form.Invoke(new Action(() => FindButton(form, text).PerformClick()));
+        }
+
+        private static Button FindButton(Control control, string text)
+        {
+            return Descendants(control).OfType<Button>().FirstOrDefault(x => x.Text.Replace("&", "") == text);
+        }
+
+        private static System.Collections.Generic.IEnumerable<Control> Descendants(Control control)
+        {
+            return control.Controls.Cast<Control>().SelectMany(x => new[] {x}.Concat(Descendants(x)));
+        }
+
+        /// <summary>
+        /// The SSH stand-in, started with its script for the test class and ended with it. The RTU
+        /// port 22 is fixed in the program, so nothing else may listen on 127.0.0.1:22.
+        /// </summary>
+        public class SshStandIn : IDisposable
+        {
+            private readonly Process _process;
+            private readonly Thread _ui;
+            private Exception _failure;
+
+            public SshStandIn()
+            {
+                Root = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "sshrtu-" + Guid.NewGuid().ToString("N"));
+                Assert.False(Listening(), "Something already listens on 127.0.0.1:22; the SSH stand-in needs that port.");
+                string script = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/SshRtu/start"));
+                _process = Process.Start(new ProcessStartInfo(script) {UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true});
+                var deadline = DateTime.UtcNow + TimeSpan.FromSeconds(30);
+                while (!Listening() && !_process.HasExited && DateTime.UtcNow < deadline)
+                {
+                    Thread.Sleep(200);
+                }
+                Assert.True(Listening(), "The SSH stand-in did not start: " + (_process.HasExited ? _process.StandardError.ReadToEnd() : "timed out"));
+
+                string folder = MakeProject(Root);
+                _ui = new Thread(() =>
+                {
+                    try
+                    {
+                        RtuAdminProgram.Run(new[] {"-t", folder});
+                    }
+                    catch (Exception e)
+                    {
+                        _failure = e;
+                    }
+                }) {IsBackground = true};
+                _ui.SetApartmentState(ApartmentState.STA);
+                _ui.Start();
+                Form = (MainForm) WaitForForm(x => x is MainForm && x.IsHandleCreated && x.Visible);
+                var deadline2 = DateTime.UtcNow + Patience;
+                while (Form.Presenter.CurrentProject?.Rtus.FindRtu("Pump Station") == null && DateTime.UtcNow < deadline2)
+                {
+                    Thread.Sleep(200);
+                }
+            }
+
+            /// <summary>The program, started on a new project with one RTU.</summary>
+            public MainForm Form { get; private set; }
+
+            public string Root { get; private set; }
+
+            /// <summary>A path of the RTU's file system, as seen from outside its namespace.</summary>
+            public string Path(string rtuPath)
+            {
+                return "/proc/" + _process.Id + "/root" + rtuPath;
+            }
+
+            public void Dispose()
+            {
+                // The jobs leave the projects changed (the RTU policy merge, the build); they are
+                // closed unsaved, so that closing the window asks nothing.
+                foreach (ToolboxProject project in Form.Presenter.Projects.ToList())
+                {
+                    Form.Invoke(new Action(() =>
+                    {
+                        Form.Presenter.Projects.Remove(project);
+                        project.Close();
+                    }));
+                }
+                Form.BeginInvoke(new Action(Form.Close));
+                bool ended = _ui.Join(Patience);
+                _process.Kill();
+                _process.WaitForExit();
+                Directory.Delete(Root, true);
+                Assert.True(ended && _failure == null, "The program did not end: " + _failure);
+            }
+
+            private static bool Listening()
+            {
+                try
+                {
+                    using (var client = new TcpClient())
+                    {
+                        client.Connect("127.0.0.1", 22);
+                        return true;
+                    }
+                }
+                catch (SocketException)
+                {
+                    return false;
+                }
+            }
+        }
+    }
+}
