@@ -28,7 +28,7 @@ CREATE TABLE [Functions] ([RefPOUs] INTEGER, [RefDefType] INTEGER, [IdentifierNb
 CREATE TABLE [Functions and FB Parameters] ([RefParameter] INTEGER, [RefPOUs] INTEGER, [Name] VARCHAR(128), [Order] INTEGER, [RefDefType] INTEGER, [RefParDirection] INTEGER, [ShortName] VARCHAR(64), [Extend] YESNO, [NbMaxExtend] INTEGER, [SingleTextLine] VARCHAR(255), [StringSize] INTEGER, [RefParamInstance] INTEGER, [InitValue] VARCHAR(255), [RefLibrary] INTEGER);
 CREATE TABLE [Instance of ConnectPara] ([RefConnection] INTEGER, [RefConnectPara] INTEGER, [Value] VARCHAR(255));
 CREATE TABLE [Connections] ([RefConnection] INTEGER, [RefDPMNetwork] INTEGER, [RefConfiguration] INTEGER);
-CREATE TABLE [Definition type] ([RefDefType] INTEGER, [Name] VARCHAR(128), [RefDataType] INTEGER, [RefDefType1] INTEGER, [SingleTextLine] VARCHAR(255), [StringSize] INTEGER, [Order] INTEGER, [RefTypeAccess] INTEGER, [CRC] INTEGER, [RefLibrary] INTEGER, [StrCRC] VARCHAR(64), [zOrderOfFieldToDisplay] INTEGER);
+CREATE TABLE [Definition type] ([RefDefType] INTEGER, [Name] VARCHAR(128), [RefDataType] INTEGER, [RefDefType1] INTEGER, [SingleTextLine] VARCHAR(255), [StringSize] INTEGER, [Order] INTEGER, [RefTypeAccess] INTEGER, [CRC] INTEGER, [RefLibrary] INTEGER, [StrCRC] VARCHAR(64), [zOrderOfFieldToDisplay] INTEGER, [Editable] YESNO);
 CREATE TABLE [Direction] ([SingleTextLine] VARCHAR(255), [Name] VARCHAR(64), [RefDirection] INTEGER);
 CREATE TABLE [Libraries] ([RefLibrary] INTEGER, [FullPath] VARCHAR(255), [Name] VARCHAR(255));
 CREATE TABLE [Reserved Words] ([Name] VARCHAR(64));
@@ -52,13 +52,31 @@ INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Digita
 INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'DNP_Variables', 'DNP Variables');
 INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Kingfisher_Registers', 'Kingfisher Registers');
 INSERT INTO [Group] ([RefResource], [Name], [SingleTextLine]) VALUES (1, 'Modbus_Variables', 'Modbus Variables');
--- The I/O point types the program looks up by name; the DNP3 analog points' type is one of the
--- two (56, 57) that protocols.txt counts for them.
-INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (101, 'IOPOINT_B');
-INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (56, 'IOPOINT_D');
-INSERT INTO [Definition type] ([RefDefType], [Name]) VALUES (103, 'IOPOINT_R');
--- The I/O devices the program looks up by name (numbered 1 to 13 in this order): the RTUs' I/O
--- instances refer to them.
+-- The types a variable may take ([Editable]), numbered as the dictionary's DataType. The new-variable
+-- range picks them by position in this order: BOOL 0, DINT 2, REAL 3, and the I/O point types that
+-- the DNP3 and IEC 60870 points take at 18, 19 and 20 (the I/O point types the program also looks
+-- up by name; the DNP3 analog points' type is one of the two (56, 57) that protocols.txt counts).
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (1, 'BOOL', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (2, 'SINT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (3, 'DINT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (4, 'REAL', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (5, 'TIME', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (6, 'STRING', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (42, 'LREAL', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (43, 'INT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (44, 'LINT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (45, 'USINT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (46, 'UINT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (47, 'UDINT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (48, 'ULINT', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (49, 'DATE', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (50, 'BYTE', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (51, 'WORD', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (52, 'DWORD', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (53, 'LWORD', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (101, 'IOPOINT_B', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (56, 'IOPOINT_D', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (103, 'IOPOINT_R', 1);
 INSERT INTO [I/O device] ([Name]) VALUES ('rtunetAnalogIn');
 INSERT INTO [I/O device] ([Name]) VALUES ('rtunetAnalogOut');
 INSERT INTO [I/O device] ([Name]) VALUES ('rtunetDigitalIn');

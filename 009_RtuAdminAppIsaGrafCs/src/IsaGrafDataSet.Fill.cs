@@ -67,7 +67,9 @@ namespace RtuAdmin.App.IsaGrafCs
                     adapters.FunctionsAndFbParams.Fill(DataSet, "[Functions and FB Parameters]");
                     adapters.InstOfConnectPara.Fill(DataSet, "[Instance of ConnectPara]");
                     SimpleFill(SELECTCONNECTIONS, "[Connections]", conn);
-                    SimpleFill(SELECTDEFINITIONTYPE, "[Definition type]", conn);
+                    // All columns: the item forms offer the types the workbench marks [Editable]
+                    // (those a user variable may take), which SELECTDEFINITIONTYPE leaves out.
+                    SimpleFill("SELECT * FROM [Definition type]", "[Definition type]", conn);
                     SimpleFill(SELECTDIRECTION, "[Direction]", conn);
                     SimpleFill(SELECTLIBRARIES, "[Libraries]", conn);
                     SimpleFill(SELECTRESERVEDWORDS, "[Reserved Words]", conn);

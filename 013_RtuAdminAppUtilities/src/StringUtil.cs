@@ -18,8 +18,10 @@ namespace RtuAdmin.App.Utilities
         }
 
         /// <summary>
-        /// Reads the decimal number that starts at index start and gives the text after it in
-        /// varType, e.g. "KF12AI" from 2 gives 12 and "AI". Throws when no digit is there.
+        /// Reads the decimal number that starts at index start and gives its digits in varType,
+        /// e.g. "DNP12AI3" from 3 gives 12 and "12". Where no digit is there (a local name such
+        /// as "DNPAI3") varType is empty and the number 0; callers tell the two forms apart by
+        /// varType's length and step over it to the rest of the name.
         /// </summary>
         public static int GetNumber(string text, int start, out string varType)
         {
@@ -29,8 +31,8 @@ namespace RtuAdmin.App.Utilities
                 end++;
             }
 
-            varType = text.Substring(end);
-            return int.Parse(text.Substring(start, end - start));
+            varType = text.Substring(start, end - start);
+            return varType.Length > 0 ? int.Parse(varType) : 0;
         }
 
         /// <summary>

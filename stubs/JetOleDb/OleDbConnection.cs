@@ -1,6 +1,7 @@
 // Stand-in for the Jet OLE DB engine (Microsoft.Jet.OLEDB.4.0), compiled into RtuAdmin only off
 // Windows (Mono's System.Data.OleDb has no provider): the Access database named by the connection
-// string's Data Source is an SQLite file under that name, run through Mono.Data.Sqlite.
+// string's Data Source is an SQLite file under that name, run through Mono.Data.Sqlite; an Excel 8.0
+// workbook is opened through JetExcel.
 using System.Data.Common;
 using System.IO;
 using System.Linq;
@@ -12,6 +13,7 @@ namespace System.Data.OleDb
     {
         private string _connectionString;
         private SqliteConnection _sqlite;
+        private JetExcel _excel;
         private ConnectionState _state = ConnectionState.Closed;
 
         public OleDbConnection()
@@ -90,9 +92,10 @@ namespace System.Data.OleDb
             }
             var properties = JetSql.ParseConnectionString(ConnectionString);
             string extended;
-            if (properties.TryGetValue("extended properties", out extended) && extended.Trim().Length > 0)
+            bool excel = properties.TryGetValue("extended properties", out extended) && extended.Trim().Length > 0;
+            if (excel && !extended.Trim().StartsWith("Excel 8.0", StringComparison.OrdinalIgnoreCase))
             {
-                // Excel, text and other ISAM files are not databases this stand-in can open.
+                // Text and other ISAM files are not databases this stand-in can open.
                 throw new OleDbException("Could not find installable ISAM.");
             }
             string dataSource = DataSource;
@@ -102,20 +105,24 @@ namespace System.Data.OleDb
                 throw new OleDbException(string.Format("Could not find file '{0}'.", dataSource));
             }
 
-            var sqlite = new SqliteConnection("Data Source=" + path + ";Version=3");
+            var sqlite = new SqliteConnection("Data Source=" + (excel ? ":memory:" : path) + ";Version=3");
             try
             {
                 sqlite.Open();
+                if (excel)
+                {
+                    _excel = new JetExcel(path, sqlite);
+                }
                 using (var check = sqlite.CreateCommand())
                 {
                     check.CommandText = "SELECT count(*) FROM sqlite_master";
                     check.ExecuteScalar();
                 }
             }
-            catch (SqliteException e)
+            catch (Exception e) when (e is SqliteException || e is OleDbException)
             {
                 sqlite.Dispose();
-                throw new OleDbException(string.Format("Unrecognized database format '{0}'.", dataSource), e);
+                throw e as OleDbException ?? new OleDbException(string.Format("Unrecognized database format '{0}'.", dataSource), e);
             }
             _sqlite = sqlite;
             _state = ConnectionState.Open;
@@ -124,6 +131,11 @@ namespace System.Data.OleDb
 
         public override void Close()
         {
+            if (_excel != null)
+            {
+                _excel.Save();
+                _excel = null;
+            }
             if (_sqlite != null)
             {
                 _sqlite.Dispose();

@@ -459,7 +459,7 @@ namespace RtuAdmin.Tests
             Directory.Delete(root, true);
         }
 
-        private static string NewProjectFolder(string root)
+        internal static string NewProjectFolder(string root)
         {
             string folder = Path.Combine(root, "Pumps");
             FileUtil.CopyDirectory(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project"), folder);
@@ -468,12 +468,12 @@ namespace RtuAdmin.Tests
             return folder;
         }
 
-        private static ICommandQueue NewCommandQueue(ILogger logger)
+        internal static ICommandQueue NewCommandQueue(ILogger logger)
         {
             return new CommandQueue(new SingleThreadDispatcher(logger, "CommandQueue"), new NullChangeListener<ICommandQueue>(), logger);
         }
 
-        private static ToolboxProject OpenProject(string folder, ICommandQueue queue, ILogger logger)
+        internal static ToolboxProject OpenProject(string folder, ICommandQueue queue, ILogger logger)
         {
             var project = new ToolboxProject(folder, false, new NullChangeListener<object>(), null, Mock.Of<ICurrentContextService>(),
                 Mock.Of<IBackupService>(), Mock.Of<IOwningWindow>(), Mock.Of<INavigationController>(), () => null,

@@ -1,4 +1,6 @@
+using System;
 using System.Data.OleDb;
+using System.IO;
 using System.Threading;
 using RtuAdmin.App.Framework.Excel;
 using Zalnemex.Utilities;
@@ -60,8 +62,14 @@ namespace RtuAdmin.App.Excel
             return Read(mode);
         }
 
+        /// <summary>
+        /// The export fills a copy of the template workbook shipped beside the program
+        /// (Excel\Dictionary.xls: the Dictionary sheet's headers and its 'Dummy' row), made over
+        /// the chosen file.
+        /// </summary>
         public void ExportToSpreadsheet()
         {
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Excel", "Dictionary.xls"), _filePath, true);
             new Thread(() => Write()) {Name = "ExcelExport", IsBackground = true}.Start();
         }
 
@@ -76,14 +84,15 @@ namespace RtuAdmin.App.Excel
         }
 
         /// <summary>
-        /// Appends one row to the sheet; the values go in as parameters.
+        /// Appends one row to the sheet; the values go in as parameters, one for each field from
+        /// the first (fields past the last value are left empty).
         /// </summary>
         public int Insert(string[] fields, object[] values, string table)
         {
             using (var cmd = Connection.CreateCommand())
             {
-                cmd.CommandText = "INSERT INTO [" + table + "$] ([" + string.Join("],[", fields) + "]) VALUES (" +
-                                  string.Join(",", MakeMarkers(fields.Length)) + ")";
+                cmd.CommandText = "INSERT INTO [" + table + "$] ([" + string.Join("],[", fields, 0, values.Length) + "]) VALUES (" +
+                                  string.Join(",", MakeMarkers(values.Length)) + ")";
                 AddParameters(cmd, values);
                 return cmd.ExecuteNonQuery();
             }
@@ -91,14 +100,15 @@ namespace RtuAdmin.App.Excel
 
         /// <summary>
         /// Sets the fields of the rows that match the where clause; the values go in as
-        /// parameters.
+        /// parameters, one for each field from the first (fields past the last value are left as
+        /// they are).
         /// </summary>
         public int Update(string[] fields, object[] values, string table, string where)
         {
             using (var cmd = Connection.CreateCommand())
             {
-                var sets = new string[fields.Length];
-                for (var i = 0; i < fields.Length; i++)
+                var sets = new string[values.Length];
+                for (var i = 0; i < values.Length; i++)
                 {
                     sets[i] = "[" + fields[i] + "]=?";
                 }

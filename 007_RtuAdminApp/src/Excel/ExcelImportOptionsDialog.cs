@@ -6,13 +6,14 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.App.Excel
 {
     /// <summary>
-    /// Asks how imported symbols meet the existing dictionary: appended as new symbols, or
-    /// updating the symbols of the same name.
+    /// Asks how imported symbols meet the existing dictionary: appended as new symbols, updating
+    /// the symbols of the same name, or replacing the whole dictionary.
     /// </summary>
     public class ExcelImportOptionsDialog : Form
     {
         private readonly ILogger _logger;
         private readonly RadioButton _appendRadio;
+        private readonly RadioButton _replaceRadio;
 
         public ExcelImportOptionsDialog(ILogger logger)
         {
@@ -21,20 +22,21 @@ namespace RtuAdmin.App.Excel
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = MinimizeBox = false;
-            ClientSize = new Size(280, 120);
+            ClientSize = new Size(280, 148);
 
             _appendRadio = new RadioButton {Text = "Append new symbols", Location = new Point(12, 12), AutoSize = true, Checked = true};
             var updateRadio = new RadioButton {Text = "Update existing symbols", Location = new Point(12, 40), AutoSize = true};
-            var okButton = new Button {Text = "OK", DialogResult = DialogResult.OK, Location = new Point(112, 84)};
-            var cancelButton = new Button {Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(194, 84)};
-            Controls.AddRange(new Control[] {_appendRadio, updateRadio, okButton, cancelButton});
+            _replaceRadio = new RadioButton {Text = "Replace all symbols", Location = new Point(12, 68), AutoSize = true};
+            var okButton = new Button {Text = "OK", DialogResult = DialogResult.OK, Location = new Point(112, 112)};
+            var cancelButton = new Button {Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(194, 112)};
+            Controls.AddRange(new Control[] {_appendRadio, updateRadio, _replaceRadio, okButton, cancelButton});
             AcceptButton = okButton;
             CancelButton = cancelButton;
         }
 
         public ImportMode Mode
         {
-            get { return _appendRadio.Checked ? ImportMode.Append : ImportMode.Update; }
+            get { return _appendRadio.Checked ? ImportMode.Append : _replaceRadio.Checked ? ImportMode.Replace : ImportMode.Update; }
         }
     }
 }

@@ -487,6 +487,10 @@ namespace RtuAdmin.App.Isagraf
             StaticVariation = statics.Length > 0 ? statics[0] : 0;
             int[] frozenStatics = AvailableFrozenStaticVariations;
             FrozenStaticVariation.SilentUpdate(frozenStatics.Length > 0 ? frozenStatics[0] : 0);
+            int[] events = AvailableEventVarariations;
+            EventVariation.SilentUpdate(events.Length > 0 ? events[0] : 0);
+            int[] frozenEvents = AvailableFrozenEventVariations;
+            FrozenEventVariation.SilentUpdate(frozenEvents.Length > 0 ? frozenEvents[0] : 0);
         }
 
         private decimal ToRaw(decimal value)

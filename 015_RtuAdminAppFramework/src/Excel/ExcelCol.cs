@@ -90,7 +90,9 @@ namespace RtuAdmin.App.Framework.Excel
         ModuleSlot = SLOT,
         ModuleSlotClose = SLOTCLOSE,
         ModuleSlotTrip = SLOTTRIP,
-        Name = SYMBOLNAME,
+        // As ExcelSymbol reads a row: Name is the text it gives the symbol (the Comment column),
+        // OldName the symbol's name.
+        Name = COMMENT,
         RefLibrary = LIBRARY,
         Retain = RETAIN,
         Scope = SCOPE,
@@ -100,6 +102,6 @@ namespace RtuAdmin.App.Framework.Excel
         StringSize = STRINGSIZE,
         SymbolName = SYMBOLNAME,
         VarType = SYMBOLTYPE,
-        OldName = 39
+        OldName = SYMBOLNAME
     }
 }
