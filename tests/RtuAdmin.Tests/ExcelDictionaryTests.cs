@@ -39,7 +39,7 @@ namespace RtuAdmin.Tests
             _rtu.IsaGraf.Setup(true);
             IsaGrafTests.MakeProjectDatabase(_rtu.IsaGraf.GetIsaSystem(_rtu.ProcessorId).DBConnectionPath,
                 SymbolRow(7, "PUMP_RUN", 1, 1, "Pump running"), SymbolRow(8, "DNPBI0", 101, 7, ""), SymbolRow(9, "DNP3BI0", 101, 7, ""));
-            ((IsaGrafDataSet) _rtu.CurrentIsaDataSet).Load(new NullCompletedListener<IIsaGrafDataSet>(), "Load").Wait();
+            IsaGrafTests.LoadOnCommandThread(_project, _rtu.CurrentIsaDataSet);
         }
 
         public void Dispose()

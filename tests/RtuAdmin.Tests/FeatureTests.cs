@@ -217,7 +217,7 @@ namespace RtuAdmin.Tests
         // The file dialog open on this thread gets the path in its file-name box and its Save clicked.
         private static void AnswerSaveDialog(System.Windows.Forms.Timer timer, string path)
         {
-            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Modal);
+            Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(x => !x.InvokeRequired && x.Modal);
             if (dialog == null)
             {
                 return;
@@ -403,7 +403,7 @@ namespace RtuAdmin.Tests
             rtu.IsaGraf.Setup(true);
             IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath,
                 "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'DNPAI0', 1, 1, 1, 56, 3, 1)");
-            ((IsaGrafDataSet) rtu.IsaGraf.FindIsaDataSet(rtu.ProcessorId)).Load(new NullCompletedListener<IIsaGrafDataSet>(), "Load").Wait();
+            IsaGrafTests.LoadOnCommandThread(project, rtu.IsaGraf.FindIsaDataSet(rtu.ProcessorId));
             var accepted = new DnpArchivingParams(1);
             accepted.Hourly.Names = accepted.Daily.Names = new[] {"DNPAI0"};
             accepted.Hourly.On = true;

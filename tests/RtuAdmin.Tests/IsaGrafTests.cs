@@ -88,6 +88,14 @@ namespace RtuAdmin.Tests
             }
         }
 
+        // Loads a project's ISaGRAF data set as the program does: begun on the project's command thread.
+        internal static void LoadOnCommandThread(ToolboxProject project, IIsaGrafDataSet dataSet)
+        {
+            IQueuedOperation load = null;
+            project.Invoke(() => load = ((IsaGrafDataSet) dataSet).Load(new NullCompletedListener<IIsaGrafDataSet>(), "Load")).Wait();
+            load.Wait();
+        }
+
         private IsaGrafDataSet Load(IsaGrafSystem isaSys, LoadStateListener listener)
         {
             var dataSet = new IsaGrafDataSet(new TestWhitelist(), new NullRtuLoader(), _queue, listener, _logger);

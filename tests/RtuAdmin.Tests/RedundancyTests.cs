@@ -190,7 +190,7 @@ namespace RtuAdmin.Tests
             foreach (int processorId in processors.Where(x => x != 0))
             {
                 IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(processorId).DBConnectionPath);
-                ((IsaGrafDataSet) rtu.IsaGraf.FindIsaDataSet(processorId)).Load(new NullCompletedListener<IIsaGrafDataSet>(), "Load").Wait();
+                IsaGrafTests.LoadOnCommandThread(_project, rtu.IsaGraf.FindIsaDataSet(processorId));
             }
             return rtu.IsaGraf.FindIsaDataSet(rtu.PrimaryProcId);
         }

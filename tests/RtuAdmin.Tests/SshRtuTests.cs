@@ -18,6 +18,7 @@ using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.Models;
 using RtuAdmin.App.Framework.ProtocolDrivers.Framework;
+using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Framework.Workflows.Activities;
@@ -106,7 +107,8 @@ namespace RtuAdmin.Tests
             RunApp((form, rtu) =>
             {
                 Directory.CreateDirectory(_rtu.Path("/usr/config"));
-                new FastZip().CreateZip(_rtu.Path("/usr/config/project.zip"), rtu.Project.ProjectPath, true, null);
+                // Zipped on the command thread, where nothing of the program rewrites the project's files meanwhile.
+                form.Presenter.CurrentProject.Invoke(() => new FastZip().CreateZip(_rtu.Path("/usr/config/project.zip"), rtu.Project.ProjectPath, true, null)).Wait();
 
                 form.BeginInvoke(new Action(() => form.Presenter.Operations.Upload.UploadConfigurationCommand.Execute(rtu)));
 
@@ -136,7 +138,8 @@ namespace RtuAdmin.Tests
         {
             var logger = ZenmezoLogger.GetRootLogger("SshRtuTests");
             string folder = FeatureTests.NewProjectFolder(root);
-            ToolboxProject project = FeatureTests.OpenProject(folder, FeatureTests.NewCommandQueue(logger), logger);
+            var queue = FeatureTests.NewCommandQueue(logger);
+            ToolboxProject project = FeatureTests.OpenProject(folder, queue, logger);
             Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
             project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
             project.Database.Save(project.DbPath);
@@ -148,6 +151,8 @@ namespace RtuAdmin.Tests
             rtu.IsaGraf.Setup(true);
             IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath);
             project.Database.Save(project.DbPath);
+            // As a save by the program: the manifest that opening checks the files against.
+            new ProjectManifestFactory(logger).Create(folder, queue.SynchronizingObject).BuildAndWrite();
             project.Close();
             return folder;
         }
@@ -210,32 +215,41 @@ namespace RtuAdmin.Tests
                 Assert.False(Listening(), "Something already listens on 127.0.0.1:22; the SSH stand-in needs that port.");
                 string script = System.IO.Path.GetFullPath(System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../stubs/SshRtu/start"));
                 _process = Process.Start(new ProcessStartInfo(script) {UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true});
-                var deadline = DateTime.UtcNow + TimeSpan.FromSeconds(30);
-                while (!Listening() && !_process.HasExited && DateTime.UtcNow < deadline)
+                try
                 {
-                    Thread.Sleep(200);
-                }
-                Assert.True(Listening(), "The SSH stand-in did not start: " + (_process.HasExited ? _process.StandardError.ReadToEnd() : "timed out"));
+                    var deadline = DateTime.UtcNow + TimeSpan.FromSeconds(30);
+                    while (!Listening() && !_process.HasExited && DateTime.UtcNow < deadline)
+                    {
+                        Thread.Sleep(200);
+                    }
+                    Assert.True(Listening(), "The SSH stand-in did not start: " + (_process.HasExited ? _process.StandardError.ReadToEnd() : "timed out"));
 
-                string folder = MakeProject(Root);
-                _ui = new Thread(() =>
-                {
-                    try
+                    string folder = MakeProject(Root);
+                    _ui = new Thread(() =>
                     {
-                        RtuAdminProgram.Run(new[] {"-t", folder});
-                    }
-                    catch (Exception e)
+                        try
+                        {
+                            RtuAdminProgram.Run(new[] {"-t", folder});
+                        }
+                        catch (Exception e)
+                        {
+                            _failure = e;
+                        }
+                    }) {IsBackground = true};
+                    _ui.SetApartmentState(ApartmentState.STA);
+                    _ui.Start();
+                    Form = (MainForm) WaitForForm(x => x is MainForm && x.IsHandleCreated && x.Visible);
+                    var deadline2 = DateTime.UtcNow + Patience;
+                    while (Form.Presenter.CurrentProject?.Rtus.FindRtu("Pump Station") == null && DateTime.UtcNow < deadline2)
                     {
-                        _failure = e;
+                        Thread.Sleep(200);
                     }
-                }) {IsBackground = true};
-                _ui.SetApartmentState(ApartmentState.STA);
-                _ui.Start();
-                Form = (MainForm) WaitForForm(x => x is MainForm && x.IsHandleCreated && x.Visible);
-                var deadline2 = DateTime.UtcNow + Patience;
-                while (Form.Presenter.CurrentProject?.Rtus.FindRtu("Pump Station") == null && DateTime.UtcNow < deadline2)
+                }
+                catch
                 {
-                    Thread.Sleep(200);
+                    // A start that fails leaves no stand-in behind on the port.
+                    _process.Kill();
+                    throw;
                 }
             }
 
