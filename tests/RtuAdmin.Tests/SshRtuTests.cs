@@ -248,7 +248,10 @@ namespace RtuAdmin.Tests
                 catch
                 {
                     // A start that fails leaves no stand-in behind on the port.
-                    _process.Kill();
+                    if (!_process.HasExited)
+                    {
+                        _process.Kill();
+                    }
                     throw;
                 }
             }
