@@ -157,11 +157,17 @@ namespace RtuAdmin.Tests
             return folder;
         }
 
-        private static Form WaitForForm(Func<Form, bool> match)
+        /// <param name="failure">The exception that ended the program's start, if any: reported at once.</param>
+        private static Form WaitForForm(Func<Form, bool> match, Func<Exception> failure = null)
         {
             var deadline = DateTime.UtcNow + Patience;
             while (DateTime.UtcNow < deadline)
             {
+                Exception ended = failure?.Invoke();
+                if (ended != null)
+                {
+                    throw new InvalidOperationException("The program's start failed.", ended);
+                }
                 Form found = OpenForms().FirstOrDefault(x => (bool) x.Invoke(new Func<bool>(() => match(x))));
                 if (found != null)
                 {
@@ -238,7 +244,7 @@ namespace RtuAdmin.Tests
                     }) {IsBackground = true};
                     _ui.SetApartmentState(ApartmentState.STA);
                     _ui.Start();
-                    Form = (MainForm) WaitForForm(x => x is MainForm && x.IsHandleCreated && x.Visible);
+                    Form = (MainForm) WaitForForm(x => x is MainForm && x.IsHandleCreated && x.Visible, () => _failure);
                     var deadline2 = DateTime.UtcNow + Patience;
                     while (Form.Presenter.CurrentProject?.Rtus.FindRtu("Pump Station") == null && DateTime.UtcNow < deadline2)
                     {
