@@ -212,7 +212,7 @@ namespace RtuAdmin.Tests
         public class SshStandIn : IDisposable
         {
             private readonly Process _process;
-            private readonly Thread _ui;
+            private Thread _ui;
             private Exception _failure;
 
             public SshStandIn()
@@ -231,20 +231,32 @@ namespace RtuAdmin.Tests
                     Assert.True(Listening(), "The SSH stand-in did not start: " + (_process.HasExited ? _process.StandardError.ReadToEnd() : "timed out"));
 
                     string folder = MakeProject(Root);
-                    _ui = new Thread(() =>
+                    // The program's single-copy check fails a start when another process of the
+                    // machine ends while it counts them; as a user would, the test starts it again once.
+                    for (var tries = 1; Form == null; tries++)
                     {
+                        _failure = null;
+                        _ui = new Thread(() =>
+                        {
+                            try
+                            {
+                                RtuAdminProgram.Run(new[] {"-t", folder});
+                            }
+                            catch (Exception e)
+                            {
+                                _failure = e;
+                            }
+                        }) {IsBackground = true};
+                        _ui.SetApartmentState(ApartmentState.STA);
+                        _ui.Start();
                         try
                         {
-                            RtuAdminProgram.Run(new[] {"-t", folder});
+                            Form = (MainForm) WaitForForm(x => x is MainForm && x.IsHandleCreated && x.Visible, () => _failure);
                         }
-                        catch (Exception e)
+                        catch (InvalidOperationException e) when (tries == 1 && e.InnerException.StackTrace.Contains("AnotherAppProcessRunning"))
                         {
-                            _failure = e;
                         }
-                    }) {IsBackground = true};
-                    _ui.SetApartmentState(ApartmentState.STA);
-                    _ui.Start();
-                    Form = (MainForm) WaitForForm(x => x is MainForm && x.IsHandleCreated && x.Visible, () => _failure);
+                    }
                     var deadline2 = DateTime.UtcNow + Patience;
                     while (Form.Presenter.CurrentProject?.Rtus.FindRtu("Pump Station") == null && DateTime.UtcNow < deadline2)
                     {
