@@ -74,9 +74,9 @@ INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (50, 'BY
 INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (51, 'WORD', 1);
 INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (52, 'DWORD', 1);
 INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (53, 'LWORD', 1);
-INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (101, 'IOPOINT_B', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (55, 'IOPOINT_B', 1);
 INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (56, 'IOPOINT_D', 1);
-INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (103, 'IOPOINT_R', 1);
+INSERT INTO [Definition type] ([RefDefType], [Name], [Editable]) VALUES (57, 'IOPOINT_R', 1);
 INSERT INTO [I/O device] ([Name]) VALUES ('rtunetAnalogIn');
 INSERT INTO [I/O device] ([Name]) VALUES ('rtunetAnalogOut');
 INSERT INTO [I/O device] ([Name]) VALUES ('rtunetDigitalIn');

@@ -11,6 +11,7 @@ namespace RtuAdmin.App.IsaGrafCs
   public class ISaGRAFDataUpdateHandler
   {
     private readonly DataTable _tblSymbols;
+    private readonly DataTable _tblDimension;
     private readonly DataTable _tblPrograms;
     private readonly DataTable _tblFunctionBlocks;
     private readonly DataTable _tblFunctions;
@@ -26,11 +27,12 @@ namespace RtuAdmin.App.IsaGrafCs
     private int maxRefSymbols = -9999;
 
     public ISaGRAFDataUpdateHandler(
-      DataTable tblSymbols, DataTable tblPrograms, DataTable tblFunctionBlocks,
+      DataTable tblSymbols, DataTable tblDimension, DataTable tblPrograms, DataTable tblFunctionBlocks,
       DataTable tblFunctions, DataTable tblFunctionsAndFbParams, DataTable tblIOSymbols,
       DataTable tblInstOfOemParams, Dictionary<int, int> refInstanceChanges)
     {
       _tblSymbols = tblSymbols;
+      _tblDimension = tblDimension;
       _tblPrograms = tblPrograms;
       _tblFunctionBlocks = tblFunctionBlocks;
       _tblFunctions = tblFunctions;
@@ -45,7 +47,9 @@ namespace RtuAdmin.App.IsaGrafCs
       if (e.Row.RowState == DataRowState.Added)
       {
         // This relies on each added row already being in the table when the handler runs, so that
-        // MAX returns the key of that row; the next keys are then assumed to go up by 1.
+        // MAX returns the key of that row; the next keys are then assumed to go up by 1. The
+        // symbol's I/O and dimension rows are moved from its temporary key onto that key.
+        var refSymbols = (int)e.Row["RefSymbols"];
         if (maxRefSymbols < 0)
         {
           using (var maxRefSymbolscmd = new OleDbCommand("SELECT Max (RefSymbols) FROM [SYMBOLS]", e.Command.Connection))
@@ -57,6 +61,10 @@ namespace RtuAdmin.App.IsaGrafCs
           ++maxRefSymbols;
 
         e.Row["RefSymbols"] = maxRefSymbols;
+
+        foreach (var tbl in new[] { _tblIOSymbols, _tblDimension })
+          foreach (var row in tbl.Select("RefSymbols = " + refSymbols, "", DataViewRowState.CurrentRows))
+            row["RefSymbols"] = maxRefSymbols;
       }
     }
 

@@ -138,7 +138,11 @@ namespace RtuAdmin.App.IsaGrafCs
             TblLibraries = DataSet.Tables["[Libraries]"];
             TblReservedWords = DataSet.Tables["[Reserved Words]"];
 
-            SetTemporaryKeys(TblSymbols, "RefSymbols");
+            // New symbols count down from -1 until saved: then they take the key the database
+            // hands out, and their I/O and dimension rows follow (ISaGRAFDataUpdateHandler).
+            TblSymbols.Columns["RefSymbols"].AutoIncrement = true;
+            TblSymbols.Columns["RefSymbols"].AutoIncrementSeed = -1;
+            TblSymbols.Columns["RefSymbols"].AutoIncrementStep = -1;
             SetTemporaryKeys(TblGroup, "RefGroup");
             SetTemporaryKeys(TblIODevice, "RefDevice");
             SetTemporaryKeys(TblInstOfDevice, "RefInstance");

@@ -1196,7 +1196,7 @@ WHERE [RefResource]=";
         private void PostFillInitialise(ISaGRAFAdapters adapters, OleDbConnection conn)
         {
             // Installs an update handler for whenever our symbol table changes
-            adapters.AddHandlers(new ISaGRAFDataUpdateHandler(TblSymbols, TblPrograms, TblFunctionBlocks, TblFunctions,
+            adapters.AddHandlers(new ISaGRAFDataUpdateHandler(TblSymbols, TblDimension, TblPrograms, TblFunctionBlocks, TblFunctions,
                                                               TblFunctionsAndFbParams, TblIOSymbols,
                                                               TblInstOfOemParams, RefInstanceChanges));
 

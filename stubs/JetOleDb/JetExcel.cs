@@ -74,7 +74,8 @@ namespace System.Data.OleDb
 
         private void Load(ISheet sheet)
         {
-            int width = 0;
+            // Jet gives an empty sheet one column, F1.
+            int width = 1;
             for (int r = 0; r <= sheet.LastRowNum; r++)
             {
                 width = Math.Max(width, sheet.GetRow(r)?.LastCellNum ?? 0);
@@ -84,10 +85,6 @@ namespace System.Data.OleDb
             using (var create = Command("CREATE TABLE " + Table(sheet) + " (" + string.Join(", ", names.Select(n => "[" + n + "]")) + ")"))
             {
                 create.ExecuteNonQuery();
-            }
-            if (width == 0)
-            {
-                return;
             }
             string insert = "INSERT INTO " + Table(sheet) + " VALUES (" + string.Join(", ", names.Select(n => "?")) + ")";
             for (int r = 1; r <= sheet.LastRowNum; r++)

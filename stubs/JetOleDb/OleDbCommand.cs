@@ -145,7 +145,8 @@ namespace System.Data.OleDb
         }
 
         /// <summary>
-        /// SQLite errors reach the code as the OleDbException Jet would raise.
+        /// SQLite errors reach the code as the OleDbException Jet would raise; Jet takes a column
+        /// name it does not know for a parameter given no value.
         /// </summary>
         internal static T Run<T>(Func<T> action)
         {
@@ -155,7 +156,7 @@ namespace System.Data.OleDb
             }
             catch (SqliteException e)
             {
-                throw new OleDbException(e.Message, e);
+                throw new OleDbException(e.Message.Contains("no such column") ? "No value given for one or more required parameters." : e.Message, e);
             }
         }
 

@@ -35,7 +35,7 @@ namespace RtuAdmin.Tests
             var isaSys = new IsaGrafSystem(new IsaGrafTests.TestProject {ProjectPath = _folder}, "RTU1", "RTU1", "ISaGRAF_Project", new IsaGrafTests.TestWhitelist());
             IsaGrafTests.MakeProjectDatabase(isaSys.DBConnectionPath,
                 "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (7, 'DNPAI5', 1, 1, 1, 56, 3, 1)",
-                "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (8, 'DNPBO3', 1, 1, 1, 101, 1, 2)");
+                "INSERT INTO [Symbols] ([RefSymbols], [Name], [RefVarInstance], [RefResourcePOU], [RefScope], [RefDefType], [RefGroup], [Order]) VALUES (8, 'DNPBO3', 1, 1, 1, 55, 1, 2)");
             _dataSet = new IsaGrafDataSet(new IsaGrafTests.TestWhitelist(), new NullRtuLoader(), _queue, new NullListener(), _logger);
             _dataSet.IsaSystem = isaSys;
             _dataSet.Load(new NullCompletedListener<IIsaGrafDataSet>(), "Load test project").Wait();
@@ -117,7 +117,7 @@ namespace RtuAdmin.Tests
         public void BinaryOutputString_InTheLastMigratorsLayout_KeepsItsMappingsAndControlActions()
         {
             var dnp = Symbol("DNPBO3").DnpParams;
-            dnp.ParamString = "1,2,0,-1:-1:-1,16,101,3:4:2,-1:-1:-1";
+            dnp.ParamString = "1,2,0,-1:-1:-1,16,55,3:4:2,-1:-1:-1";
 
             Assert.True(dnp.TripCloseModeEnabled);
             Assert.Equal(-1, dnp.SlotCard);
@@ -126,7 +126,7 @@ namespace RtuAdmin.Tests
             Assert.Equal(2, dnp.OffsetTrip);
             Assert.Equal(-1, dnp.SlotCardClose);
             // The default-online field follows the close mapping.
-            Assert.Equal("1,2,0,-1:-1:-1,16,101,3:4:2,-1:-1:-1,0", dnp.ParamString);
+            Assert.Equal("1,2,0,-1:-1:-1,16,55,3:4:2,-1:-1:-1,0", dnp.ParamString);
         }
 
         // A binary output's Controls tab: the actions are the relay output block's flags, and
@@ -135,7 +135,7 @@ namespace RtuAdmin.Tests
         public void BinaryOutputActions_PairedOperationExcludesPulseAndLatch()
         {
             var symbol = Symbol("DNPBO3");
-            symbol.DnpParams.ParamString = "1,2,0,-1:-1:-1,5,101,-1:-1:-1,-1:-1:-1";
+            symbol.DnpParams.ParamString = "1,2,0,-1:-1:-1,5,55,-1:-1:-1,-1:-1:-1";
             using (var control = new DictionaryDnpItemControl(null, _dataSet, symbol, null, _logger, symbol.DnpParams, null))
             {
                 var panel = control.BOControls;
@@ -155,9 +155,9 @@ namespace RtuAdmin.Tests
         {
             var dnp = new DnpSymbolParams(null, _dataSet, "AI", 56, _logger, new ChangeCounter());
 
-            dnp.ParamString = "1,5,5,0,100,0,-1:-1:-1,103,1,0,0,0,0,0";
+            dnp.ParamString = "1,5,5,0,100,0,-1:-1:-1,57,1,0,0,0,0,0";
 
-            Assert.Equal(103, dnp.RefDefType);
+            Assert.Equal(57, dnp.RefDefType);
             Assert.True(dnp.IsReal);
             Assert.Equal(new[] {5}, dnp.AvailableStaticVariations);
         }

@@ -38,7 +38,7 @@ namespace RtuAdmin.Tests
             _project.Modules.AddPreInstalledModules(RtuTypes.RTU, _rtu.Id);
             _rtu.IsaGraf.Setup(true);
             IsaGrafTests.MakeProjectDatabase(_rtu.IsaGraf.GetIsaSystem(_rtu.ProcessorId).DBConnectionPath,
-                SymbolRow(7, "PUMP_RUN", 1, 1, "Pump running"), SymbolRow(8, "DNPBI0", 101, 7, ""), SymbolRow(9, "DNP3BI0", 101, 7, ""));
+                SymbolRow(7, "PUMP_RUN", 1, 1, "Pump running"), SymbolRow(8, "DNPBI0", 55, 7, ""), SymbolRow(9, "DNP3BI0", 55, 7, ""));
             IsaGrafTests.LoadOnCommandThread(_project, _rtu.CurrentIsaDataSet);
         }
 
@@ -115,6 +115,19 @@ namespace RtuAdmin.Tests
             return new ToolboxExcelDatabase(path, _rtu, null, null, null, _logger).ImportFromSpreadsheet(mode);
         }
 
+        /// <summary>
+        /// Each row of the Dictionary sheet as "name slot:card:channel".
+        /// </summary>
+        private static string[] Channels(string path)
+        {
+            using (var file = File.OpenRead(path))
+            {
+                var sheet = new HSSFWorkbook(file).GetSheet("Dictionary");
+                return Enumerable.Range(1, sheet.LastRowNum).Select(sheet.GetRow)
+                    .Select(x => x.GetCell(0) + " " + x.GetCell(15) + ":" + x.GetCell(16) + ":" + x.GetCell(17)).OrderBy(x => x).ToArray();
+            }
+        }
+
         [Fact]
         public void NewVariableForms_OfferTheTemplatesEditableTypes()
         {
@@ -127,6 +140,18 @@ namespace RtuAdmin.Tests
             Assert.Equal(new[] {"BOOL", "SINT", "DINT", "REAL", "TIME", "STRING", "INT", "USINT", "UINT", "UDINT", "DATE", "IOPOINT_B", "IOPOINT_D", "IOPOINT_R"},
                 single.Cast<DataRowView>().Select(x => (string) x["Name"]));
             Assert.Equal(new[] {"BOOL", "DINT", "REAL", "IOPOINT_B", "IOPOINT_D", "IOPOINT_R"}, new[] {0, 2, 3, 18, 19, 20}.Select(x => (string) range[x]["Name"]));
+        }
+
+        // Edit Variable on a DNP analog input: the Type list offers the integer and the real I/O point.
+        [Fact]
+        public void EditVariableOfADnpAnalogInput_OffersIoPointDAndIoPointR()
+        {
+            var symbol = new ToolboxSymbol(_rtu, "DNPAI0", Isa.IoPoint_D, Isa.RefResource, Isa.Groups.DnpGroup, Isa, _logger);
+            Isa.Symbols.Add(symbol);
+            var form = new DictionaryItemForm(Isa, symbol.Row, _rtu, false, null, _logger);
+
+            Assert.Equal(new[] {"IOPOINT_D", "IOPOINT_R"},
+                new DataView(Isa.TblDefinitionType, form.TypeFilter(), "", DataViewRowState.CurrentRows).Cast<DataRowView>().Select(x => (string) x["Name"]));
         }
 
         [Fact]
@@ -186,6 +211,53 @@ namespace RtuAdmin.Tests
             Assert.True(Import(path, ImportMode.Append));
             Assert.Equal("Pump running", Comment("PUMP_STOP"));
             Assert.Equal("Pump running", Comment("PUMP_RUN"));
+        }
+
+        // With a DI-10 in the third slot: Import From Excel, Append of one new row, then Replace with the
+        // whole export, File > Save and a reopen: each I/O point is on the channel it had.
+        [Fact]
+        public void AppendThenReplaceImport_SavedAndReopened_KeepsEachIoPointOnItsChannel()
+        {
+            _project.Modules.AddImportedModule(RTUModuleType.DI10, 0, 2, _rtu.Id).IsaGraf.Install();
+            string path = Export();
+            string[] channels = Channels(path);
+            string append = Path.Combine(_root, "Append.xls");
+            File.Copy(path, append);
+            EditSheet(append, sheet =>
+            {
+                foreach (var row in Enumerable.Range(1, sheet.LastRowNum).Select(sheet.GetRow))
+                {
+                    row.GetCell(0).SetCellValue(row.GetCell(0).StringCellValue == "PUMP_RUN" ? "PUMP_STOP" : "");
+                }
+            });
+
+            Assert.True(Import(append, ImportMode.Append));
+            Assert.True(Import(path, ImportMode.Replace));
+            Isa.Save();
+            IsaGrafTests.LoadOnCommandThread(_project, Isa);
+
+            Assert.Contains(channels, x => x.StartsWith("SL03DI10AI1 3:1:1"));
+            Assert.Equal(channels, Channels(Export()));
+        }
+
+        // Import From Excel of a workbook whose Dictionary sheet is empty reports the damaged structure.
+        [Fact]
+        public void ImportOfAnEmptySheet_ReportsTheDamagedStructure()
+        {
+            string path = Path.Combine(_root, "Empty.xls");
+            var workbook = new HSSFWorkbook();
+            workbook.CreateSheet("Dictionary");
+            using (var file = File.Create(path))
+            {
+                workbook.Write(file);
+            }
+            var xls = new ToolboxExcelDatabase(path, _rtu, null, null, null, _logger);
+            xls.Connection.Open();
+
+            var errors = new ExcelDictionary(xls, _logger).Read(ImportMode.Append);
+
+            xls.Connection.Close();
+            Assert.StartsWith("The structure of the spreadsheet is damaged.", errors.Single().Message);
         }
     }
 }
