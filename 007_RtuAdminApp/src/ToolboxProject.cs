@@ -384,16 +384,17 @@ namespace RtuAdmin.App
         /// </summary>
         private void BuildSecurityManifest(string projectFolder)
         {
-            SavePolicy();
+            Authentication.Policy.Save();
             new ProjectManifestFactory(_logger).Create(projectFolder, CommandQueue.SynchronizingObject).BuildAndWrite();
         }
 
         /// <summary>
-        /// Writes the project's security policy (users, roles) to its policy file.
+        /// Writes the project's security policy (users, roles) to its policy file, and the manifest
+        /// with it.
         /// </summary>
         public void SavePolicy()
         {
-            Authentication.Policy.Save();
+            BuildSecurityManifest(ProjectPath);
         }
 
         public void SaveSecurityPolicy()

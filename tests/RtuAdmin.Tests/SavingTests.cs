@@ -117,6 +117,33 @@ namespace RtuAdmin.Tests
             }));
         }
 
+        /// <summary>
+        /// The next log-on form gets the user name and password and OK, or Cancel when the password
+        /// is null.
+        /// </summary>
+        public void AnswerLogOn(string user, string password)
+        {
+            Form.BeginInvoke(new Action(() =>
+            {
+                var timer = new System.Windows.Forms.Timer {Interval = 100};
+                timer.Tick += (sender, e) =>
+                {
+                    LoginForm dialog = System.Windows.Forms.Application.OpenForms.OfType<LoginForm>().FirstOrDefault(x => x.Modal);
+                    if (dialog == null)
+                    {
+                        return;
+                    }
+                    timer.Dispose();
+                    var controls = Descendants(dialog).ToList();
+                    TextBox[] boxes = controls.OfType<TextBox>().ToArray();
+                    boxes[0].Text = user;
+                    boxes[1].Text = password ?? "";
+                    controls.OfType<Button>().First(x => x.Text == (password == null ? "Cancel" : "OK")).PerformClick();
+                };
+                timer.Start();
+            }));
+        }
+
         public static int Rows(string table, string dbPath)
         {
             return DbUtil.GetRows("SELECT * FROM " + table, dbPath).Count;

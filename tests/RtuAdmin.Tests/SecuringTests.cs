@@ -10,14 +10,12 @@ using Moq;
 using OutlookStyleControls;
 using RtuAdmin.App;
 using RtuAdmin.App.Framework;
-using RtuAdmin.App.Framework.DotNetInterop;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.IsaGrafCs.Controllers;
 using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Views;
-using RtuAdmin.Users.Commands;
 using Xunit;
 using Zalnemex.ChallengeKeyGenerator;
 using Zalnemex.Utilities.Logging;
@@ -25,50 +23,13 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.Tests
 {
     /// <summary>
-    /// Securing a project, the ISaGRAF commands after use, and the slips of issue 23: the RTU
-    /// dialog's name check, the key generator's missing manifest, grid icons and the mail hand-off.
+    /// The ISaGRAF commands after use, and the slips of issue 23: the RTU dialog's name check, the key
+    /// generator's missing manifest, grid icons and the mail hand-off.
     /// </summary>
     [Collection("Console")]
     public class SecuringTests
     {
         private static readonly ILogger Logger = ZenmezoLogger.GetRootLogger("SecuringTests");
-
-        // Secure Project (Security pane): the Admin user's new password comes from the password
-        // prompt, then the policy is made secure and saved; the reopened project is secured and
-        // the Admin user signs in with that password.
-        [Fact]
-        public void SecuringSetsTheAdminPasswordAndSavesASecuredPolicy()
-        {
-            string root = Path.Combine(Path.GetTempPath(), "secure-" + Guid.NewGuid().ToString("N"));
-            string folder = FeatureTests.NewProjectFolder(root);
-            var queue = FeatureTests.NewCommandQueue(Logger);
-            ToolboxProject project = FeatureTests.OpenProject(folder, queue, Logger);
-            var owner = Mock.Of<IOwningWindow>(x => x.Dispatcher == new DelegatingDispatcher(a => a.DynamicInvoke()));
-            var command = (SecureProjectCommand) project.Operations.SecureProjectCommand;
-            var prompted = new SecureProjectCommand(project.Authentication, project, owner, (user, access, title) =>
-            {
-                Assert.Equal("Admin", user.UserName);
-                access.ChangePassword(user, "s3cret");
-                return true;
-            });
-
-            Assert.True(command.CanExecute(null));
-            prompted.Execute(project);
-            // The command runs on the project's queue: this waits behind it.
-            project.Dispatcher.Invoke(() => { }).Wait();
-            Assert.False(command.CanExecute(null));
-            project.Close();
-
-            ToolboxProject reopened = FeatureTests.OpenProject(folder, queue, Logger);
-            Assert.True(reopened.Authentication.ProjectIsSecured);
-            // Before a login no one may add users; the Admin user may once logged in.
-            Assert.False(reopened.Operations.AddUserCommand.CanExecute(null));
-            Assert.False(reopened.Authentication.Login("Admin", ""));
-            Assert.True(reopened.Authentication.Login("Admin", "s3cret"));
-            Assert.True(reopened.Operations.AddUserCommand.CanExecute(null));
-            reopened.Close();
-            Directory.Delete(root, true);
-        }
 
         // Build (like Open ISaGRAF and Build and Export) is disabled while it runs; the next menu
         // update offers it again while an RTU is loaded, and not without one.

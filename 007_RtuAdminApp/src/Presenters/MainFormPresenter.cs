@@ -847,9 +847,10 @@ namespace RtuAdmin.App.Presenters
 
             CommandInvoke(() =>
             {
-                // A log-on is asked for only the first time a secured project is added. A project
-                // that is already open is rebuilt without asking again.
-                if (!Projects.Contains(project) && authenticationService.ProjectIsSecured)
+                // A log-on is asked for only the first time a secured project is added, and only
+                // when no user is known (a Save As copy keeps its user). A project that is already
+                // open is rebuilt without asking again.
+                if (!Projects.Contains(project) && authenticationService.ProjectIsSecured && string.IsNullOrEmpty(currentUserName))
                 {
                     var logOn = new AuthenticateUser(_view, authenticationService, _logger);
                     if (!logOn.IsAuthenticated())
