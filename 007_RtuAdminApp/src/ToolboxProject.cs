@@ -316,12 +316,17 @@ namespace RtuAdmin.App
 
         /// <summary>
         /// On the command thread the save is done when this returns; from another thread it is queued.
+        /// A saved project is reopened in the tree, whose nodes then hold the keys the save gave.
         /// </summary>
         public void SaveAndReopen(ICompletedListener<ProjectSaveResult> listener)
         {
             Invoke(() =>
             {
                 bool saved = SynchronousSave();
+                if (saved)
+                {
+                    ToolboxApplication.RootForm.ReopenProjectNode(this);
+                }
                 listener.OnCompleted(saved ? ProjectSaveResult.Succeeded : ProjectSaveResult.Failed);
             });
         }
@@ -453,11 +458,15 @@ namespace RtuAdmin.App
 
         /// <summary>
         /// Saves the project and copies its folder to the new path; the project stays on its own folder.
+        /// As the move of a new project, an existing folder or a failed copy is refused with an IOException.
         /// </summary>
         public void CopyProject(string newPath, IWin32Window owner)
         {
             SynchronousSave();
-            FileUtil.CopyDirectory(ProjectPath, newPath);
+            if (Directory.Exists(newPath) || !FileUtil.CopyDirectory(ProjectPath, newPath))
+            {
+                throw new IOException("The folder exists already or can't be written.");
+            }
         }
 
         public Rtu Copy(Rtu rtu, int groupId, bool forceIsaGrafLoad)

@@ -70,7 +70,7 @@ namespace RtuAdmin.Tests
         /// </summary>
         private ToolboxProject OpenAsAdmin(string folder)
         {
-            _window.AnswerLogOn("Admin", "s3cret");
+            _window.AnswerForm<LoginForm>("OK", "Admin", "s3cret");
             _window.Form.Presenter.OpenProject(folder);
             _window.OnCommandThread(() => { });
             return _window.Form.Presenter.Projects.SingleOrDefault(x => x.ProjectPath == folder);
@@ -114,7 +114,7 @@ namespace RtuAdmin.Tests
             if (asked)
             {
                 // Cancel the log-on, so that the window goes on.
-                _window.AnswerLogOn("Admin", null);
+                _window.AnswerForm<LoginForm>("Cancel");
             }
 
             Assert.False(asked, "The copy asked for a log-on.");

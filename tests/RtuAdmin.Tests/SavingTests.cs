@@ -23,6 +23,7 @@ using RtuAdmin.App.Utilities.Backups;
 using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Framework.Controllers;
+using RtuAdmin.App.ProjectTree;
 using Xunit;
 using Zalnemex.Utilities.Logging;
 
@@ -118,17 +119,17 @@ namespace RtuAdmin.Tests
         }
 
         /// <summary>
-        /// The next log-on form gets the user name and password and OK, or Cancel when the password
-        /// is null.
+        /// The next modal form of the type gets the texts in its text boxes, in order, and a click on
+        /// the button of that text (a log-on, a new name).
         /// </summary>
-        public void AnswerLogOn(string user, string password)
+        public void AnswerForm<T>(string button, params string[] texts) where T : Form
         {
             Form.BeginInvoke(new Action(() =>
             {
                 var timer = new System.Windows.Forms.Timer {Interval = 100};
                 timer.Tick += (sender, e) =>
                 {
-                    LoginForm dialog = System.Windows.Forms.Application.OpenForms.OfType<LoginForm>().FirstOrDefault(x => x.Modal);
+                    T dialog = System.Windows.Forms.Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Modal);
                     if (dialog == null)
                     {
                         return;
@@ -136,9 +137,11 @@ namespace RtuAdmin.Tests
                     timer.Dispose();
                     var controls = Descendants(dialog).ToList();
                     TextBox[] boxes = controls.OfType<TextBox>().ToArray();
-                    boxes[0].Text = user;
-                    boxes[1].Text = password ?? "";
-                    controls.OfType<Button>().First(x => x.Text == (password == null ? "Cancel" : "OK")).PerformClick();
+                    for (var i = 0; i < texts.Length; i++)
+                    {
+                        boxes[i].Text = texts[i];
+                    }
+                    controls.OfType<Button>().First(x => x.Text == button).PerformClick();
                 };
                 timer.Start();
             }));
@@ -171,8 +174,8 @@ namespace RtuAdmin.Tests
     }
 
     /// <summary>
-    /// Saving keeps the user's work: File > Close/Exit, Save As, a cancelled or refused Save As, Recent
-    /// Projects, and a cut RTU's entities.
+    /// Saving keeps the user's work: File > Close/Exit, Save As, a cancelled or refused Save As, the
+    /// status and the tree after Save, Recent Projects, and a cut RTU's entities.
     /// </summary>
     [Collection("Start")]
     public class SavingTests : IClassFixture<RunningMainWindow>
@@ -273,6 +276,52 @@ namespace RtuAdmin.Tests
             Assert.True(Directory.Exists(project.ProjectPath));
             Assert.False(Presenter.UiIsBusy);
             Assert.Equal(SavingState.Cancelled, project.SavingState);
+        }
+
+        // Save As of a saved project into the folder of an open project is refused, as for a new
+        // project: nothing there is overwritten and that project is not opened twice.
+        [Fact]
+        public void SaveAsOfASavedProjectIntoAnOpenProjectsFolderIsRefused()
+        {
+            ToolboxProject open = _window.OpenNewProject("Taken");
+            ToolboxProject project = _window.OpenNewProject("Overwrite");
+            _window.OnCommandThread(() => AddGroup(project, "Wells"));
+
+            _window.AnswerFileDialog(open.ProjectPath);
+            Presenter.SaveAsProject();
+            _window.OnCommandThread(() => { });
+
+            Assert.Equal(1, RunningMainWindow.Rows("RTUGroup", open.DbPath));
+            Assert.Single(Presenter.Projects, x => x.ProjectPath == open.ProjectPath);
+            Assert.Equal(SavingState.Cancelled, project.SavingState);
+        }
+
+        // File > Save of a project with no ISaGRAF changes ends the status bar's progress.
+        [Fact]
+        public void SaveEndsTheStatusBarsProgress()
+        {
+            ToolboxProject project = _window.OpenNewProject("Status");
+
+            Presenter.SaveProject(project);
+            _window.OnCommandThread(() => { });
+
+            Assert.False((bool) typeof(MainForm).GetField("_showProgress", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_window.Form));
+        }
+
+        // New > Group, File > Save, then Rename of that group renames its row.
+        [Fact]
+        public void GroupAddedBeforeASaveCanBeRenamed()
+        {
+            ToolboxProject project = _window.OpenNewProject("Group");
+            _window.Form.Invoke(new Action(() => Presenter.ProjectTreeView.GetProjectNode(project).AddGroup()));
+            Presenter.SaveProject(project);
+            _window.OnCommandThread(() => { });
+
+            _window.AnswerForm<RenameForm>("OK", "Wells");
+            _window.Form.Invoke(new Action(() =>
+                Presenter.ProjectTreeView.GetProjectNode(project).Nodes.OfType<GroupTreeNode>().Single(x => x.Text == "New Group").Rename()));
+
+            Assert.Single(project.Database.TblGroup.Select("Name = 'Wells'"));
         }
 
         // File > Recent Projects lists a project opened while the program runs.

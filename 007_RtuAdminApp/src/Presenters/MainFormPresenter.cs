@@ -594,11 +594,13 @@ namespace RtuAdmin.App.Presenters
 
                                 if (GetCurrentAccessControl().HasPermissionToSaveProject())
                                 {
-                                    // SaveAndReopen saves here, on the command thread. The backup
-                                    // prompt and RTU reselection run in its completion callback. The
-                                    // return skips the reselection below so it is not done twice.
+                                    // SaveAndReopen saves here, on the command thread. The end of the
+                                    // status, the backup prompt and RTU reselection run in its
+                                    // completion callback. The return skips the reselection below so
+                                    // it is not done twice.
                                     project.SaveAndReopen(new OnCompletionAction<ProjectSaveResult>(x => 
                                     {
+                                        _view.ShowFinished(x == ProjectSaveResult.Succeeded ? "Saved" : "Saving failed");
                                         PromptForBackup(project);
 
                                         if (rtuid != 0)
@@ -689,7 +691,7 @@ namespace RtuAdmin.App.Presenters
                     {
                         // A dirty project must be saved before mailing. A declined or failed save
                         // logs off MAPI and sends nothing.
-                        bool saveProject = currentProject.SynchronousSaveAndClose();
+                        bool saveProject = currentProject.SynchronousSave();
                         if (!saveProject)
                         {
                             email.Logoff();
