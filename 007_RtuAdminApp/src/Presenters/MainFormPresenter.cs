@@ -594,11 +594,13 @@ namespace RtuAdmin.App.Presenters
 
                                 if (GetCurrentAccessControl().HasPermissionToSaveProject())
                                 {
-                                    // SaveAndReopen saves here, on the command thread. The backup
-                                    // prompt and RTU reselection run in its completion callback. The
-                                    // return skips the reselection below so it is not done twice.
+                                    // SaveAndReopen saves here, on the command thread. The end of the
+                                    // status, the backup prompt and RTU reselection run in its
+                                    // completion callback. The return skips the reselection below so
+                                    // it is not done twice.
                                     project.SaveAndReopen(new OnCompletionAction<ProjectSaveResult>(x => 
                                     {
+                                        _view.ShowFinished(x == ProjectSaveResult.Succeeded ? "Saved" : "Saving failed");
                                         PromptForBackup(project);
 
                                         if (rtuid != 0)
@@ -689,7 +691,7 @@ namespace RtuAdmin.App.Presenters
                     {
                         // A dirty project must be saved before mailing. A declined or failed save
                         // logs off MAPI and sends nothing.
-                        bool saveProject = currentProject.SynchronousSaveAndClose();
+                        bool saveProject = currentProject.SynchronousSave();
                         if (!saveProject)
                         {
                             email.Logoff();
@@ -847,9 +849,10 @@ namespace RtuAdmin.App.Presenters
 
             CommandInvoke(() =>
             {
-                // A log-on is asked for only the first time a secured project is added. A project
-                // that is already open is rebuilt without asking again.
-                if (!Projects.Contains(project) && authenticationService.ProjectIsSecured)
+                // A log-on is asked for only the first time a secured project is added, and only
+                // when no user is known (a Save As copy keeps its user). A project that is already
+                // open is rebuilt without asking again.
+                if (!Projects.Contains(project) && authenticationService.ProjectIsSecured && string.IsNullOrEmpty(currentUserName))
                 {
                     var logOn = new AuthenticateUser(_view, authenticationService, _logger);
                     if (!logOn.IsAuthenticated())
