@@ -2,14 +2,17 @@ using System;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.Zip;
 using Moq;
 using RtuAdmin.App;
 using RtuAdmin.App.Commands;
 using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.ProjectTree;
 using RtuAdmin.App.Utilities;
 using Xunit;
+using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.Tests
@@ -56,6 +59,30 @@ namespace RtuAdmin.Tests
             Assert.Equal(1, recent.Keys.Count(x => string.Equals(x, root + "5", StringComparison.OrdinalIgnoreCase)));
             Assert.Equal(root + "11", recent.Keys.ElementAt(1));
             Assert.DoesNotContain(root + "1", recent.Keys);
+        }
+
+        // Tools > Connection, TCP/IP: OK on an address the IP address check refuses keeps the dialog
+        // open with the check's message; a good address closes it and is remembered.
+        [Fact]
+        public void ConnectionDialogRefusesABadAddressWithTheChecksMessage()
+        {
+            var settings = new Mock<IConnectionSettings>().SetupAllProperties().Object;
+            using (var dialog = new ConnectionSetupForm(settings, Mock.Of<IToolboxBranding>(), Mock.Of<ISelectByDiscoveryController>(), new NLogLogger("ShellTests")))
+            {
+                dialog.ConnectionType = ConnectionSetupType.Tcp;
+                dialog.IpAddress = "127.0.0.300";
+                dialog.Show();
+                Button ok = FeatureTests.Descendants(dialog).OfType<Button>().Single(x => x.Text == "OK");
+                ok.PerformClick();
+
+                Assert.NotEqual(DialogResult.OK, dialog.DialogResult);
+                Assert.Contains(FeatureTests.Descendants(dialog).OfType<Label>(), x => x.Text.StartsWith("Unable to use this IP address"));
+                dialog.IpAddress = "127.0.0.1";
+                ok.PerformClick();
+                dialog.Close();
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                Assert.Equal("127.0.0.1", settings.PreviousRtuIpAddress);
+            }
         }
 
         // Project settings (connection type, modem, ...) are rows of a parameter table: booleans

@@ -1,9 +1,12 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using RtuAdmin.App;
+using RtuAdmin.App.Framework.Security;
 using Xunit;
+using Zalnemex.Utilities.Logging;
 
 namespace RtuAdmin.Tests
 {
@@ -21,28 +24,69 @@ namespace RtuAdmin.Tests
         // Start as the README runs it (RtuAdmin.exe -t): single-copy guard, options, WPF host and
         // the real main window with its presenter and the temporary project of the load. The window
         // is shown with no message box in front of it, and closing it ends Run.
+        private Thread _ui;
+        private Exception _failure;
+
         [Fact]
         public void StartShowsTheMainWindowWithoutAMessageBoxAndEndsWhenItCloses()
         {
-            Exception failure = null;
-            var ui = new Thread(() =>
+            MainForm form = Start("-t");
+
+            // Whatever the load and Shown queued (the ISaGRAF notice, the start-up project) has had
+            // its turn once this runs behind it on the UI thread.
+            Thread.Sleep(1000);
+            var shownForms = (string[]) form.Invoke(new Func<string[]>(OpenFormNames));
+            Assert.Equal(new[] {"MainForm"}, shownForms);
+
+            Close(form);
+        }
+
+        // RtuAdmin.exe -t <project folder>: the saved project opens, and Tools > Connection is offered
+        // for it as for a project opened from the File menu.
+        [Fact]
+        public void AProjectFolderGivenAtStartOpensWithItsConnectionOffered()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "start-" + Guid.NewGuid().ToString("N"));
+            string folder = FeatureTests.NewProjectFolder(root);
+            ILogger logger = ZenmezoLogger.GetRootLogger("StartTests");
+            new ProjectManifestFactory(logger).Create(folder, FeatureTests.NewCommandQueue(logger).SynchronizingObject).BuildAndWrite();
+            MainForm form = Start("-t", folder);
+
+            var deadline = DateTime.UtcNow + StartTimeout;
+            while (form.Presenter.CurrentProject == null && DateTime.UtcNow < deadline)
+            {
+                Thread.Sleep(200);
+            }
+            Thread.Sleep(1000);
+            Assert.Equal(Path.GetFullPath(folder), form.Presenter.CurrentProject?.ProjectPath);
+            Assert.True((bool) form.Invoke(new Func<bool>(() => ((ToolStripMenuItem) form.MainMenuStrip.Items["toolsMenuItem"]).DropDownItems["connectionMenuItem"].Enabled)),
+                "Tools > Connection is greyed.");
+
+            Close(form);
+            Directory.Delete(root, true);
+        }
+
+        // Start as the README runs it, with these arguments; returns the main window once shown.
+        private MainForm Start(params string[] args)
+        {
+            _ui = new Thread(() =>
             {
                 try
                 {
-                    RtuAdminProgram.Run(new[] {"-t"});
+                    RtuAdminProgram.Run(args);
                 }
                 catch (Exception e)
                 {
-                    failure = e;
+                    _failure = e;
                 }
             }) {IsBackground = true};
-            ui.SetApartmentState(ApartmentState.STA);
-            ui.Start();
+            _ui.SetApartmentState(ApartmentState.STA);
+            _ui.Start();
 
             MainForm form = null;
             var visible = false;
             var deadline = DateTime.UtcNow + StartTimeout;
-            while (!visible && ui.IsAlive && DateTime.UtcNow < deadline)
+            while (!visible && _ui.IsAlive && DateTime.UtcNow < deadline)
             {
                 Thread.Sleep(200);
                 form = form ?? OpenForms().OfType<MainForm>().FirstOrDefault();
@@ -51,18 +95,16 @@ namespace RtuAdmin.Tests
                     visible = (bool) form.Invoke(new Func<bool>(() => form.Visible));
                 }
             }
-            Assert.True(failure == null, "Start failed: " + failure);
+            Assert.True(_failure == null, "Start failed: " + _failure);
             Assert.True(visible, "No main window shown; open forms: " + string.Join(", ", OpenFormNames()));
+            return form;
+        }
 
-            // Whatever the load and Shown queued (the ISaGRAF notice, the start-up project) has had
-            // its turn once this runs behind it on the UI thread.
-            Thread.Sleep(1000);
-            var shownForms = (string[]) form.Invoke(new Func<string[]>(OpenFormNames));
-            Assert.Equal(new[] {"MainForm"}, shownForms);
-
+        private void Close(MainForm form)
+        {
             form.BeginInvoke(new Action(form.Close));
-            Assert.True(ui.Join(StartTimeout), "Run did not end after the main window closed.");
-            Assert.True(failure == null, "Run failed: " + failure);
+            Assert.True(_ui.Join(StartTimeout), "Run did not end after the main window closed.");
+            Assert.True(_failure == null, "Run failed: " + _failure);
             Assert.True(form.IsDisposed);
         }
 

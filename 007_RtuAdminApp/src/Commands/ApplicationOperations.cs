@@ -79,8 +79,9 @@ namespace RtuAdmin.App.Commands
 
         void IChangeListener<ICurrentProjectService>.OnChange(ICurrentProjectService state)
         {
-            // Backup is enabled whenever any project is open.
+            // Backup and the connection settings are enabled whenever any project is open.
             BackupProjectWinFormCommand.CanExecute = _currentProjectService.Project != null;
+            ShowConnectionSettingsCommand.CanExecute = _currentProjectService.Project != null;
             UpdateAddFtaCanExecute();
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO.Ports;
 using System.Windows.Forms;
+using RtuAdmin.App.Framework.ErrorValidation;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
 
@@ -10,7 +11,8 @@ namespace RtuAdmin.App.Framework.Views
     /// <summary>
     /// Dialog for how to reach an RTU: through its primary port, over a serial port, a modem or
     /// TCP/IP, with the RTU's address and the link timing. On OK the port, speed and IP address are
-    /// remembered as the previous connection.
+    /// remembered as the previous connection; a TCP/IP address that is not an IPv4 address keeps the
+    /// dialog open, with the reason under the address.
     /// </summary>
     public class ConnectionSetupForm : Form
     {
@@ -36,6 +38,7 @@ namespace RtuAdmin.App.Framework.Views
         private readonly NumericUpDown _repeatRateUpDown = NewUpDown(0, 600000);
         private readonly CheckBox _alwaysUseKingfisherCheckBox = new CheckBox {AutoSize = true};
         private readonly Panel _targetRtuPanel = new Panel {AutoSize = true};
+        private readonly Label _ipAddressErrorLabel = new Label {AutoSize = true, ForeColor = Color.Red};
 
         public ConnectionSetupForm(IConnectionSettings appConnectionSettings, IToolboxBranding branding,
                                    ISelectByDiscoveryController selectByDiscovery, ILogger logger)
@@ -197,6 +200,17 @@ namespace RtuAdmin.App.Framework.Views
             _appConnectionSettings.PreviousRtuIpAddress = IpAddress;
         }
 
+        private void OnOkClick(object sender, EventArgs e)
+        {
+            var validation = new IPAddressValidation("Unable to use this IP address\r\nTry something like '10.231.7.8'");
+            bool valid = ConnectionType != ConnectionSetupType.Tcp || validation.IsValid(IpAddress);
+            _ipAddressErrorLabel.Text = valid ? "" : validation.FormatErrorMessage(_ipAddressTextBox.Name);
+            if (valid)
+            {
+                DialogResult = DialogResult.OK;
+            }
+        }
+
         private void OnDiscoverClick(object sender, EventArgs e)
         {
             var connection = _selectByDiscovery.Run(this);
@@ -229,6 +243,7 @@ namespace RtuAdmin.App.Framework.Views
             AddRow(linkTable, "COM port:", _comPortComboBox);
             AddRow(linkTable, "Speed (bps):", _bpsComboBox);
             AddRow(linkTable, "IP address:", _ipAddressTextBox);
+            AddRow(linkTable, "", _ipAddressErrorLabel);
             AddRow(linkTable, "", _discoverButton);
             AddRow(linkTable, "System ID:", _systemIdUpDown);
             AddRow(linkTable, "Timeout (ms):", _timeoutUpDown);
@@ -240,7 +255,10 @@ namespace RtuAdmin.App.Framework.Views
             AddRow(targetTable, "Via RTU:", _viaUpDown);
             _targetRtuPanel.Controls.Add(targetTable);
 
-            var okButton = new Button {Text = "OK", DialogResult = DialogResult.OK};
+            // OK closes the dialog itself once the address passes its check (Mono closes a dialog on
+            // a button's DialogResult even when the click handler sets it back to None).
+            var okButton = new Button {Text = "OK"};
+            okButton.Click += OnOkClick;
             var cancelButton = new Button {Text = "Cancel", DialogResult = DialogResult.Cancel};
             var buttons = new FlowLayoutPanel {AutoSize = true, FlowDirection = FlowDirection.RightToLeft, Dock = DockStyle.Fill};
             buttons.Controls.AddRange(new Control[] {cancelButton, okButton});
