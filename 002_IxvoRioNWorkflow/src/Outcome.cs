@@ -14,9 +14,11 @@ namespace IxvoRio.NWorkflow
         InProgress = Unknown,
         Repeat = Unknown,
 
-        Succeeded,
-        Success = Succeeded,
-        Continue = Succeeded,
+        // Mono prints a value as the name its binary search over the names (in declaration
+        // order) lands on, here the third of this value's names: Succeeded stands there.
+        Success,
+        Continue = Success,
+        Succeeded = Success,
         Completed = Succeeded,
         Complete = Succeeded,
         WaitForever = Succeeded,

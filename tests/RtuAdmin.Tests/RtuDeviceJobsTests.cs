@@ -221,6 +221,48 @@ namespace RtuAdmin.Tests
         [Fact]
         public void ConfigurationDownloadSendsTheFilesAndTheRtuUpdatesItself()
         {
+            string built = Path.Combine(_project.ProjectPath, "download", _rtu.Name, "rtunet");
+            Directory.CreateDirectory(built);
+            foreach (var name in new[] {"rtu.txt", "routes.txt", "termservroute.txt", "protocols.txt"})
+            {
+                File.WriteAllText(Path.Combine(built, name), "# " + name + " of " + _rtu.Name + "\n");
+            }
+            var workflow = CreateConfigurationDownload(null);
+            var completed = new CompletionListener();
+            workflow.Begin(completed);
+
+            Assert.True(completed.Done.Wait(TimeSpan.FromSeconds(120)), "The download did not finish.");
+            Assert.Equal(WorkflowResult.Succeeded, workflow.End());
+            Assert.Contains("RtuNumber=" + RtuNumber, File.ReadAllText(Path.Combine(_deviceRoot, "usr/config/info.txt")));
+            Assert.Equal("# rtu.txt of Pump Station\n", File.ReadAllText(Path.Combine(_deviceRoot, "usr/config/rtu.txt")));
+            Assert.StartsWith("200", File.ReadAllText(Path.Combine(_deviceRoot, "usr/kingfisher/var/update.txt")));
+        }
+
+        // Download > Configuration of an RTU whose configuration was never built: its one "Error
+        // creating" box (taken here as the user's OK) ends the preparing of files, and the
+        // download ends as failed with nothing sent.
+        [Fact]
+        public void ConfigurationDownloadOfFilesNeverBuiltEndsAsFailed()
+        {
+            var boxes = new List<Delegate>();
+            var boxDispatcher = new DelegatingDispatcher(boxes.Add);
+            var workflow = CreateConfigurationDownload(Mock.Of<IOwningWindow>(x => x.Dispatcher == boxDispatcher));
+            var completed = new CompletionListener();
+            workflow.Begin(completed);
+
+            Assert.True(completed.Done.Wait(TimeSpan.FromSeconds(120)), "The download did not finish.");
+            Assert.Equal(WorkflowResult.Failed, workflow.End());
+            Assert.Single(boxes);
+            Assert.False(File.Exists(Path.Combine(_deviceRoot, "usr/kingfisher/var/usr.tgz")), "Files were sent.");
+        }
+
+        /// <summary>
+        /// The configuration download's workflow, put together as Download > Configuration does,
+        /// over Kingfisher to the stand-in. The boxes of the preparing of files go to boxOwner,
+        /// when one is given.
+        /// </summary>
+        private IActivity<WorkflowResult> CreateConfigurationDownload(IOwningWindow boxOwner)
+        {
             var logger = ZenmezoLogger.GetRootLogger("RtuDeviceJobsTests");
             var deviceInfo = new Cp30DeviceInfo {IpAddress = new IpAddress(new ConnectionSetupParams(_project.Database.TblProjectParam).IpAddress)};
             deviceInfo.Updater.SetMode(new Cp30UpdaterConfigurationModeInfo());
@@ -234,28 +276,14 @@ namespace RtuAdmin.Tests
             system.HasFactory<TestTargetRtuMatchActivity>().Provides<TestTargetRtuMatchActivity>();
             system.HasInstance(Mock.Of<IWorkflowReportListener>()).Provides<IWorkflowReportListener>();
             var jobDescriptor = new DownloadJobDescriptor {OutcomeOnUnableToReconnect = Outcome.FailedWithInconclusiveResult, ProgressAvailable = false};
-            string built = Path.Combine(_project.ProjectPath, "download", _rtu.Name, "rtunet");
-            Directory.CreateDirectory(built);
-            foreach (var name in new[] {"rtu.txt", "routes.txt", "termservroute.txt", "protocols.txt"})
-            {
-                File.WriteAllText(Path.Combine(built, name), "# " + name + " of " + _rtu.Name + "\n");
-            }
             var files = new ConfigDownLoadFiles(ConfigDownloadMode.ConfigMinimum, false, _rtu, 1, null, Mock.Of<ICurrentContextService>(),
                 Mock.Of<IBackupService>(), view, Mock.Of<INavigationController>(), () => system, Mock.Of<ISelectByDiscoveryController>(), logger);
             var postconnect = new SequentialPrePostconnectActivities("Connected, preparing files", logger,
-                new BuildFilesActivity(files, new HostInfo(), logger, Mock.Of<IWorkflowReportListener>(), jobDescriptor, view));
+                new BuildFilesActivity(files, new HostInfo(), logger, Mock.Of<IWorkflowReportListener>(), jobDescriptor, boxOwner ?? view));
             var channelFactory = new ProtocolDriverChannelFactoryFactory(deviceInfo, Mock.Of<IAuthenticationService>(), logger).GetProtocolDriverChannelFactory(_rtu, null);
 
-            var workflow = new DownloadAndUpdateWorkflowFactory(dispatcher, channelFactory, new HostInfo(), logger,
+            return new DownloadAndUpdateWorkflowFactory(dispatcher, channelFactory, new HostInfo(), logger,
                 deviceInfo, postconnect, system, jobDescriptor).Create().CreateWorkflow("Download_Configuration");
-            var completed = new CompletionListener();
-            workflow.Begin(completed);
-
-            Assert.True(completed.Done.Wait(TimeSpan.FromSeconds(120)), "The download did not finish.");
-            Assert.Equal(WorkflowResult.Succeeded, workflow.End());
-            Assert.Contains("RtuNumber=" + RtuNumber, File.ReadAllText(Path.Combine(_deviceRoot, "usr/config/info.txt")));
-            Assert.Equal("# rtu.txt of Pump Station\n", File.ReadAllText(Path.Combine(_deviceRoot, "usr/config/rtu.txt")));
-            Assert.StartsWith("200", File.ReadAllText(Path.Combine(_deviceRoot, "usr/kingfisher/var/update.txt")));
         }
 
         private static bool HasAnswer(List<KfCommsAnalyserDataArgs> packets)

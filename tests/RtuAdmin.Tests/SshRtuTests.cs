@@ -24,6 +24,7 @@ using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Framework.Workflows.Activities;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Uploading.ServiceReport.Views;
+using RtuAdmin.App.Views;
 using Xunit;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
@@ -119,6 +120,28 @@ namespace RtuAdmin.Tests
                 }
                 Assert.Contains("Uploaded ", form.Presenter.CurrentProject.ProjectPath);
                 Assert.NotNull(form.Presenter.CurrentProject.Rtus.FindRtu("Pump Station"));
+            });
+        }
+
+        // Upload > Configuration of an RTU that holds no project (the empty project.zip a
+        // configuration-only download leaves): the files are read and the RTU's info shown, the
+        // upload ends as not successful and the current project stays.
+        [Fact]
+        public void ConfigurationUploadOfAnRtuWithoutItsProjectEndsAsNotSuccessful()
+        {
+            RunApp((form, rtu) =>
+            {
+                Directory.CreateDirectory(_rtu.Path("/usr/config"));
+                File.WriteAllText(_rtu.Path("/usr/config/project.zip"), "");
+                File.WriteAllText(_rtu.Path("/usr/config/info.txt"), "RtuName=Pump Station\n");
+
+                form.BeginInvoke(new Action(() => form.Presenter.Operations.Upload.UploadConfigurationCommand.Execute(rtu)));
+
+                Form progress = WaitForForm(x => x is TransactionProgressView && FindButton(x, "OK").Visible);
+                Assert.Equal("Sorry, the upload was not successful.", (string) progress.Invoke(new Func<string>(() => Descendants(progress).OfType<TextBox>().Single().Text)));
+                Assert.Same(rtu.Project, form.Presenter.CurrentProject);
+                Click(progress, "OK");
+                Click(WaitForForm(x => x is ProjectInfoForm), "OK");
             });
         }
 

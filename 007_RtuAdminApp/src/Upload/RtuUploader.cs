@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using ICSharpCode.SharpZipLib.Zip;
 using IxvoRio.NWorkflow;
 using NDependencyInjection.interfaces;
@@ -60,8 +61,11 @@ namespace RtuAdmin.App
                     string folder = Path.Combine(ProjectCollection.Tempfolder, "Uploaded " + DateTime.Now.ToString("yyyyMMdd HHmmss"));
                     new FastZip().ExtractZip(archive, folder, null);
                     _logger.Info("Uploaded project unpacked to '{0}'.", folder);
-                    ToolboxApplication.RootForm.Presenter.OpenProject(folder, projectPassword);
-                    listener.OnCompleted(Outcome.Succeeded);
+                    var presenter = ToolboxApplication.RootForm.Presenter;
+                    // On this command thread the open runs at once; only an opened project joins
+                    // the presenter's projects.
+                    presenter.OpenProject(folder, projectPassword);
+                    listener.OnCompleted(presenter.Projects.Any(x => x.ProjectPath == Path.GetFullPath(folder)) ? Outcome.Succeeded : Outcome.Failed);
                 }
                 catch (Exception e)
                 {

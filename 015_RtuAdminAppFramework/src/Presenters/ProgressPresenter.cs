@@ -167,13 +167,14 @@ namespace RtuAdmin.App.Framework.Presenters
 
         private void ShowStatus(string status, double completed)
         {
+            // A step with nothing to show (a hidden step) leaves the last shown text in place.
             if (!string.IsNullOrEmpty(status))
             {
                 _lastStatus = status;
             }
             UpdateView(view =>
             {
-                view.SetStatusText(status);
+                view.SetStatusText(_lastStatus);
                 view.SetProgress(completed * 100);
             });
         }

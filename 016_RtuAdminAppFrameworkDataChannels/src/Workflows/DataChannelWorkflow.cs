@@ -99,9 +99,11 @@ namespace RtuAdmin.App.Framework.DataChannels.Workflows
             using (var postconnectStep = AddStep<Outcome>(_postconnectActivity.Name))
             {
                 postconnectStep.OnEntry.Start(_postconnectActivity);
-                // WaitForever from postconnect means run the main workflow; other results exit as
-                // for preconnect.
+                // WaitForever from postconnect means run the main workflow; Rejected (files not
+                // prepared) closes the connection and fails as the main workflow's Rejected does;
+                // other results exit as for preconnect.
                 postconnectStep.OnResult(Outcome.WaitForever).TransitionTo("_Running");
+                postconnectStep.OnResult(Outcome.Rejected).TransitionTo("Closing the connection");
                 postconnectStep.OnResult(Outcome.Terminate).Exit(WorkflowResult.Terminated);
                 postconnectStep.OnResult(Outcome.Redo).Exit(WorkflowResult.Failed);
                 postconnectStep.OnResult(Outcome.Failed).Exit(WorkflowResult.Inconclusive);

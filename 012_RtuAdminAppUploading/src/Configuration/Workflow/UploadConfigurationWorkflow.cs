@@ -72,6 +72,7 @@ namespace RtuAdmin.App.Uploading.Configuration.Workflow
                 finalStep.OnEntry.Invoke(
                     () => { _parent.Dispatcher.BeginInvoke((Action) CreateProjectAndRtu); });
                 finalStep.OnEvent(Outcome.Success).TransitionTo("_done");
+                finalStep.OnEvent(Outcome.Failed).Exit(WorkflowResult.Failed);
                 AddCancelAndFailedRules(finalStep);
                 finalStep.Duration.IsExpectedToBe(5d);
             }
