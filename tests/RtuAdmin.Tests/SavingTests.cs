@@ -50,7 +50,9 @@ namespace RtuAdmin.Tests
                 Thread.CurrentThread.Name = "MainUI";
                 System.Windows.Forms.Application.SetUnhandledExceptionMode(UnhandledExceptionMode.CatchException);
                 System.Windows.Forms.Application.ThreadException += (sender, e) => Errors.Add(e.Exception);
-                Form = new MainForm(true, Mock.Of<ICurrentContextService>(), new ChangeBroadcaster<ILifecycleScope>(), new Clock());
+                // The program's own selection service, as the start builds it (a mock gives no selection).
+                var selection = new SelectedContextManager(new ChangeBroadcaster<SelectedContextChangedEvent>(), ZenmezoLogger.GetRootLogger("SavingTests"));
+                Form = new MainForm(true, selection, new ChangeBroadcaster<ILifecycleScope>(), new Clock());
                 Application.GetField("RootForm").SetValue(null, Form);
                 Application.GetProperty("IsaGrafInstalled").SetValue(null, true);
                 Form.Shown += (sender, e) => shown.Set();
