@@ -98,26 +98,14 @@ namespace RtuAdmin.Tests
         /// </summary>
         public void AnswerFileDialog(string path)
         {
-            Form.BeginInvoke(new Action(() =>
+            AnswerModal(() => System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Modal), controls =>
             {
-                var timer = new System.Windows.Forms.Timer {Interval = 100};
-                timer.Tick += (sender, e) =>
+                if (path != null)
                 {
-                    Form dialog = System.Windows.Forms.Application.OpenForms.Cast<Form>().FirstOrDefault(x => x.Modal);
-                    if (dialog == null)
-                    {
-                        return;
-                    }
-                    timer.Dispose();
-                    var controls = Descendants(dialog).ToList();
-                    if (path != null)
-                    {
-                        controls.OfType<ComboBox>().First(x => x.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
-                    }
-                    controls.OfType<Button>().First(x => x.Text.Replace("&", "") == (path == null ? "Cancel" : "Save")).PerformClick();
-                };
-                timer.Start();
-            }));
+                    controls.OfType<ComboBox>().First(x => x.DropDownStyle == ComboBoxStyle.DropDown).Text = path;
+                }
+                controls.OfType<Button>().First(x => x.Text.Replace("&", "") == (path == null ? "Cancel" : "Save")).PerformClick();
+            });
         }
 
         /// <summary>
@@ -126,24 +114,34 @@ namespace RtuAdmin.Tests
         /// </summary>
         public void AnswerForm<T>(string button, params string[] texts) where T : Form
         {
+            AnswerModal(() => System.Windows.Forms.Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Modal), controls =>
+            {
+                TextBox[] boxes = controls.OfType<TextBox>().ToArray();
+                for (var i = 0; i < texts.Length; i++)
+                {
+                    boxes[i].Text = texts[i];
+                }
+                controls.OfType<Button>().First(x => x.Text == button).PerformClick();
+            });
+        }
+
+        /// <summary>
+        /// Once the window's timer finds the dialog, the answer gets the dialog's controls.
+        /// </summary>
+        private void AnswerModal(Func<Form> find, Action<List<Control>> answer)
+        {
             Form.BeginInvoke(new Action(() =>
             {
                 var timer = new System.Windows.Forms.Timer {Interval = 100};
                 timer.Tick += (sender, e) =>
                 {
-                    T dialog = System.Windows.Forms.Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Modal);
+                    Form dialog = find();
                     if (dialog == null)
                     {
                         return;
                     }
                     timer.Dispose();
-                    var controls = Descendants(dialog).ToList();
-                    TextBox[] boxes = controls.OfType<TextBox>().ToArray();
-                    for (var i = 0; i < texts.Length; i++)
-                    {
-                        boxes[i].Text = texts[i];
-                    }
-                    controls.OfType<Button>().First(x => x.Text == button).PerformClick();
+                    answer(Descendants(dialog).ToList());
                 };
                 timer.Start();
             }));
