@@ -219,8 +219,25 @@ namespace RtuAdmin.App
                 var dataSet = new DataSet("Project");
                 var entities = new DatabaseEntityRespositoriesFactory(_logger).Create(ProjectPath, dataSet, SubscriptionService);
                 ProjectDatabase database = null;
-                // New components get their real key on insert; the key is carried down to their ports.
-                database = new ProjectDatabase((sender, e) => database.UpdateHandler.OnRowUpdateComponent(sender, e), dataSet, entities, _logger);
+                // New components get their real key on insert; the key is carried down to their ports,
+                // the module tables cached by edit count are read again, and a new processor's
+                // ISaGRAF data set and system, kept by its key, move to it too.
+                database = new ProjectDatabase((sender, e) =>
+                {
+                    int tempId = e.Row.RowState == DataRowState.Added ? (int) e.Row["ComponentID"] : 0;
+                    database.UpdateHandler.OnRowUpdateComponent(sender, e);
+                    Modules.IncEditCount();
+                    IIsaGrafDataSet isaDataSet = IsaHash.Find(tempId);
+                    if (isaDataSet != null)
+                    {
+                        ((Dictionary<int, IIsaGrafDataSet>) IsaHash).Remove(tempId);
+                        IsaHash.Add((int) e.Row["ComponentID"], isaDataSet);
+                        foreach (Rtu rtu in Rtus)
+                        {
+                            rtu.IsaGraf.IsaSysCollection.Renumber(tempId, (int) e.Row["ComponentID"]);
+                        }
+                    }
+                }, dataSet, entities, _logger);
                 database.Load(DbPath);
                 Database = database;
 

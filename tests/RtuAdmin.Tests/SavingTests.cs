@@ -324,6 +324,35 @@ namespace RtuAdmin.Tests
             Assert.Single(project.Database.TblGroup.Select("Name = 'Wells'"));
         }
 
+        // An RTU added since the last save (with its ISaGRAF project, as the feature tests make one),
+        // File > Save, then Export > To Email: the mail is written with the RTU's ISaGRAF version,
+        // read under the key the save gave its processor.
+        [Fact]
+        public void RtuAddedBeforeASaveIsMailedWithItsIsaGrafVersion()
+        {
+            ToolboxProject project = _window.OpenNewProject("Mail");
+            Rtu rtu = null;
+            _window.OnCommandThread(() =>
+            {
+                rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+                project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+                rtu.IsaGraf.Setup(true);
+                IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath);
+            });
+            IsaGrafTests.LoadOnCommandThread(project, rtu.CurrentIsaDataSet);
+            Presenter.SaveProject(project);
+            _window.OnCommandThread(() => { });
+            string[] mails = Directory.GetFiles(Path.GetTempPath(), "*.eml");
+
+            var mapi = new Win32Mapi.Mapi();
+            mapi.Logon(IntPtr.Zero);
+            Presenter.Email(mapi);
+            _window.OnCommandThread(() => { });
+
+            string mail = Directory.GetFiles(Path.GetTempPath(), "*.eml").Except(mails).Single();
+            Assert.Contains("Current ISaGRAF version: 5.2", File.ReadAllText(mail));
+        }
+
         // File > Recent Projects lists a project opened while the program runs.
         [Fact]
         public void AnOpenedProjectIsInRecentProjectsAtOnce()
