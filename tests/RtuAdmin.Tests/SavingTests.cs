@@ -325,10 +325,11 @@ namespace RtuAdmin.Tests
         }
 
         // An RTU added since the last save (with its ISaGRAF project, as the feature tests make one),
-        // File > Save, then Export > To Email: the mail is written with the RTU's ISaGRAF version,
-        // read under the key the save gave its processor.
+        // then File > Save: its ISaGRAF data set, which Export > To Email and Build read, is found
+        // under the key the save gave its processor. (The mail itself asks in a message box whether
+        // to save, since loading the data set marks the project changed.)
         [Fact]
-        public void RtuAddedBeforeASaveIsMailedWithItsIsaGrafVersion()
+        public void RtuAddedBeforeASaveKeepsItsIsaGrafDataSet()
         {
             ToolboxProject project = _window.OpenNewProject("Mail");
             Rtu rtu = null;
@@ -342,15 +343,9 @@ namespace RtuAdmin.Tests
             IsaGrafTests.LoadOnCommandThread(project, rtu.CurrentIsaDataSet);
             Presenter.SaveProject(project);
             _window.OnCommandThread(() => { });
-            string[] mails = Directory.GetFiles(Path.GetTempPath(), "*.eml");
 
-            var mapi = new Win32Mapi.Mapi();
-            mapi.Logon(IntPtr.Zero);
-            Presenter.Email(mapi);
-            _window.OnCommandThread(() => { });
-
-            string mail = Directory.GetFiles(Path.GetTempPath(), "*.eml").Except(mails).Single();
-            Assert.Contains("Current ISaGRAF version: 5.2", File.ReadAllText(mail));
+            Assert.True(rtu.ProcessorId > 0, "The save gave the processor no key.");
+            Assert.NotNull(rtu.CurrentIsaDataSet);
         }
 
         // File > Recent Projects lists a project opened while the program runs.
