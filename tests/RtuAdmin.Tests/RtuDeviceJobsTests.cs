@@ -2,17 +2,20 @@ using System;
 using System.IO;
 using System.Net;
 using System.Threading;
+using System.Windows.Forms;
 using IxvoRio.NWorkflow;
 using IxvoRio.NWorkflow.ProgressMonitoring;
 using Moq;
 using NDependencyInjection;
 using RtuAdmin.App;
+using RtuAdmin.App.Commands;
 using RtuAdmin.App.Download;
 using RtuAdmin.App.Downloading;
 using RtuAdmin.App.Downloading.Workflows;
 using RtuAdmin.App.Downloading.Workflows.Activities;
 using RtuAdmin.App.Downloading.Workflows.Updater.Activities;
 using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.Framework.DataChannels.Workflows;
@@ -20,6 +23,7 @@ using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.Models;
 using RtuAdmin.App.Framework.ProtocolDrivers.Framework;
 using RtuAdmin.App.Framework.Security;
+using RtuAdmin.App.Framework.Security.Policy;
 using RtuAdmin.App.Framework.DotNetInterop;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Protocols;
@@ -29,6 +33,7 @@ using System.Linq;
 using System.Net.Sockets;
 using RtuAdmin.App.Utilities;
 using RtuAdmin.App.Utilities.Backups;
+using RtuAdmin.Users.Controllers;
 using RtuDevice;
 using Xunit;
 using Zalnemex.Protocols.Kf.Kingfisher;
@@ -126,6 +131,54 @@ namespace RtuAdmin.Tests
             {
                 kf.UninitKF();
             }
+        }
+
+        // Tools > Status of an RTU that has stopped answering: the access check Status runs first
+        // shows in its progress window the wait its data channel is in (until the RTU answers
+        // again), not an unseen wait; the test then ends the check as the end of its lifecycle
+        // scope does.
+        [Fact]
+        public void StatusCheckOfAnRtuThatStoppedAnsweringShowsItsWait()
+        {
+            KfInitialiser kf = _rtu.GetKFInitialiser();
+            Await<KFStatusEventArgs>(h => kf.KFProt.KFReqRTUStatusResponse += h, h => kf.KFProt.KFReqRTUStatusResponse -= h, kf.KFProt.RegRTUStatus);
+            _device.Dispose();
+            Form owner = null;
+            var handle = IntPtr.Zero;
+            var shown = new ManualResetEventSlim();
+            var ui = new Thread(() =>
+            {
+                owner = new Form();
+                owner.Shown += (sender, e) => { handle = owner.Handle; shown.Set(); };
+                Application.Run(owner);
+            }) {IsBackground = true};
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(shown.Wait(Patience), "The owner window was not shown.");
+            var window = Mock.Of<IOwningWindow>(x => x.Handle == handle && x.InvokeRequired && x.Dispatcher == new WinFormDispatcher(owner));
+            var system = new SystemDefinition();
+            system.HasInstance(window).Provides<IOwningWindow>();
+            system.HasInstance(Mock.Of<IAuthenticationService>()).Provides<IAuthenticationService>();
+            system.HasInstance(Mock.Of<ISecurityPolicyController>()).Provides<ISecurityPolicyController>();
+            system.HasInstance(Mock.Of<IAccessControllerFactory>()).Provides<IAccessControllerFactory>();
+            system.HasInstance(Mock.Of<INavigationController>()).Provides<INavigationController>();
+            system.HasInstance(new Clock()).Provides<IClock>();
+            var lifecycle = new ChangeBroadcaster<ILifecycleScope>();
+            var check = new SynchronousMergeRtuPolicyCommand(() => _rtu, () => system, kf, window, lifecycle, ZenmezoLogger.GetRootLogger("RtuDeviceJobsTests"));
+            var run = System.Threading.Tasks.Task.Run(() => check.Execute(null));
+
+            string shownText = "";
+            for (var deadline = DateTime.UtcNow + Patience; !shownText.StartsWith("Unable to connect") && DateTime.UtcNow < deadline; Thread.Sleep(200))
+            {
+                var view = (Form) owner.Invoke(new Func<Form>(() => Application.OpenForms.OfType<TransactionProgressView>().FirstOrDefault()));
+                shownText = view == null ? "" : (string) view.Invoke(new Func<string>(() => FeatureTests.Descendants(view).OfType<Label>().First().Text));
+            }
+            lifecycle.OnChange(Mock.Of<ILifecycleScope>(x => !x.IsActive));
+            Assert.True(run.Wait(Patience), "The check did not end when cancelled.");
+            owner.Invoke(new Action(owner.Close));
+            kf.Close();
+            Assert.False(check.Succeeded);
+            Assert.Equal("Unable to connect to the RTU\nWill continue when connection found\nCheck if plugged in.", shownText);
         }
 
         // Tools > Restart: a cold start answered is "The RTU is restarting".

@@ -9,9 +9,11 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.App.Framework.Presenters
 {
     /// <summary>
-    /// Shows the progress of a monitored activity in a progress view. When the activity ends a
-    /// failure is shown in the view; the strategy says whether the view then closes by itself or
-    /// waits for the user. The monitored activity is told it is complete once the view is done.
+    /// Shows a monitored activity in a progress view from its start, with the texts of its steps.
+    /// The strategy says whether the view shows a percentage or a running (marquee) bar, and
+    /// whether, once the activity has ended (a failure is shown in the view), the view closes by
+    /// itself or waits for the user. The monitored activity is told it is complete once the view
+    /// is done.
     /// </summary>
     public class ProgressPresenter : IScopedProgressListener, IProgressPresenter, IViewListener
     {
@@ -55,10 +57,7 @@ namespace RtuAdmin.App.Framework.Presenters
                 _lastStatus = string.Empty;
                 ErrorsDisplayed = false;
             }
-            if (Strategy.ShowProgress())
-            {
-                ShowView();
-            }
+            ShowView();
         }
 
         /// <summary>
@@ -175,7 +174,10 @@ namespace RtuAdmin.App.Framework.Presenters
             UpdateView(view =>
             {
                 view.SetStatusText(_lastStatus);
-                view.SetProgress(completed * 100);
+                if (Strategy.ShowProgress())
+                {
+                    view.SetProgress(completed * 100);
+                }
             });
         }
 
@@ -202,6 +204,10 @@ namespace RtuAdmin.App.Framework.Presenters
                 _view.SetListeners(this);
                 _view.SetCaption(_caption);
                 _view.SetStatusText(_lastStatus);
+                if (!Strategy.ShowProgress())
+                {
+                    _view.SetProgressBarToMarqueeStyle();
+                }
                 _view.ShowView(parent, _logger);
             });
         }

@@ -14,7 +14,7 @@ namespace RtuAdmin.App.Framework.Views
     /// </summary>
     public class TransactionProgressView : Form, IProgressView
     {
-        private readonly Label _statusLabel = new Label {AutoSize = false, Width = 360, Height = 40};
+        private readonly Label _statusLabel = new Label {AutoSize = false, Width = 360, Height = 56};
         private readonly ProgressBar _progressBar = new ProgressBar {Width = 360, Minimum = 0, Maximum = 100};
         private readonly TextBox _errorsTextBox = new TextBox
         {
