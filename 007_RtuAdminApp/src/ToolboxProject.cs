@@ -230,11 +230,12 @@ namespace RtuAdmin.App
                     IIsaGrafDataSet isaDataSet = IsaHash.Find(tempId);
                     if (isaDataSet != null)
                     {
+                        var realId = (int) e.Row["ComponentID"];
                         ((Dictionary<int, IIsaGrafDataSet>) IsaHash).Remove(tempId);
-                        IsaHash.Add((int) e.Row["ComponentID"], isaDataSet);
+                        IsaHash.Add(realId, isaDataSet);
                         foreach (Rtu rtu in Rtus)
                         {
-                            rtu.IsaGraf.IsaSysCollection.Renumber(tempId, (int) e.Row["ComponentID"]);
+                            rtu.IsaGraf.IsaSysCollection.Renumber(tempId, realId);
                         }
                     }
                 }, dataSet, entities, _logger);
