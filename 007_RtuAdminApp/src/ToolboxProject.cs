@@ -41,7 +41,7 @@ namespace RtuAdmin.App
     /// its RTUs, modules, ports and protocols. Work on a project runs on the shared command queue,
     /// with the project as the token.
     /// </summary>
-    public class ToolboxProject : IProject, IFileSecurityWhitelist, IListener<LoadState>
+    public class ToolboxProject : IProject, IFileSecurityWhitelist, IListener<LoadState>, ILifecycleScope
     {
         private const string PolicyFileName = "data.1.1";
         private const string PolicySchema = "RtuAdmin.App.Framework.Security.SecurityPolicySchema.xsd";
@@ -176,6 +176,11 @@ namespace RtuAdmin.App
         public RedundancyLevel RedundLevel { get; set; } = RedundancyLevel.Primary;
 
         public LoadState LoadState => _loadState;
+
+        /// <summary>
+        /// The project's lifecycle scope (LifecycleBroadcaster) ends when the project is closed.
+        /// </summary>
+        public bool IsActive => _loadState != LoadState.Unloaded;
 
         public BusyStateId BusyState => _busyState;
 
@@ -452,6 +457,7 @@ namespace RtuAdmin.App
             FileWatcher.Close();
             CommandQueue.Remove(this);
             SetLoadState(LoadState.Unloaded);
+            LifecycleBroadcaster.OnChange(this);
         }
 
         /// <summary>

@@ -135,8 +135,7 @@ namespace RtuAdmin.Tests
 
         // Tools > Status of an RTU that has stopped answering: the access check Status runs first
         // shows in its progress window the wait its data channel is in (until the RTU answers
-        // again), not an unseen wait; the test then ends the check as the end of its lifecycle
-        // scope does.
+        // again), not an unseen wait; closing the project, the RTU's lifecycle scope, ends it.
         [Fact]
         public void StatusCheckOfAnRtuThatStoppedAnsweringShowsItsWait()
         {
@@ -163,8 +162,7 @@ namespace RtuAdmin.Tests
             system.HasInstance(Mock.Of<IAccessControllerFactory>()).Provides<IAccessControllerFactory>();
             system.HasInstance(Mock.Of<INavigationController>()).Provides<INavigationController>();
             system.HasInstance(new Clock()).Provides<IClock>();
-            var lifecycle = new ChangeBroadcaster<ILifecycleScope>();
-            var check = new SynchronousMergeRtuPolicyCommand(() => _rtu, () => system, kf, window, lifecycle, ZenmezoLogger.GetRootLogger("RtuDeviceJobsTests"));
+            var check = new SynchronousMergeRtuPolicyCommand(() => _rtu, () => system, kf, window, _project.LifecycleBroadcaster, ZenmezoLogger.GetRootLogger("RtuDeviceJobsTests"));
             var run = System.Threading.Tasks.Task.Run(() => check.Execute(null));
 
             string shownText = "";
@@ -173,8 +171,8 @@ namespace RtuAdmin.Tests
                 var view = (Form) owner.Invoke(new Func<Form>(() => Application.OpenForms.OfType<TransactionProgressView>().FirstOrDefault()));
                 shownText = view == null ? "" : (string) view.Invoke(new Func<string>(() => FeatureTests.Descendants(view).OfType<Label>().First().Text));
             }
-            lifecycle.OnChange(Mock.Of<ILifecycleScope>(x => !x.IsActive));
-            Assert.True(run.Wait(Patience), "The check did not end when cancelled.");
+            _project.Close();
+            Assert.True(run.Wait(Patience), "The check did not end when the project closed.");
             owner.Invoke(new Action(owner.Close));
             kf.Close();
             Assert.False(check.Succeeded);
