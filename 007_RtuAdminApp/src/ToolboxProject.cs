@@ -236,6 +236,7 @@ namespace RtuAdmin.App
                     if (isaDataSet != null)
                     {
                         var realId = (int) e.Row["ComponentID"];
+                        // The dictionary's own Remove: IsaGrafHash.Remove would also take the set off the load queue.
                         ((Dictionary<int, IIsaGrafDataSet>) IsaHash).Remove(tempId);
                         IsaHash.Add(realId, isaDataSet);
                         foreach (Rtu rtu in Rtus)
