@@ -25,6 +25,7 @@ using System.Data;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using RtuAdmin.App.Framework.DataChannels;
 using RtuAdmin.App.Framework.Exceptions;
@@ -700,7 +701,15 @@ namespace RtuAdmin.App
                 ProjectTreeNode node = GetProjectNode(project);
                 if (node != null)
                 {
+                    TreeNode selected = treeView1.SelectedNode;
                     node.Remove();
+                    // When the selection was in the removed project, another open project, else the projects node, is
+                    // selected, and so becomes the current one.
+                    if (selected != null && selected.TreeView == null)
+                    {
+                        treeView1.SelectedNode = Presenter.ProjectTreeView.ProjectsNode.Nodes.OfType<ProjectTreeNode>().FirstOrDefault(x => !x.Data.Project.Deleted) ??
+                                                 Presenter.ProjectTreeView.ProjectsNode;
+                    }
                 }
             });
             // The Deleted flag is set at once on the calling thread, while the tree node is

@@ -190,7 +190,11 @@ namespace RtuAdmin.App
             set { _saveOperation.SavingState = value; }
         }
 
-        public bool IsDirty => (Rtus != null && Rtus.Changed) || (Repositories != null && Repositories.IsDirty);
+        /// <summary>
+        /// Whether a Save would write something: the RTUs' ISaGRAF data, the models, or changed rows of the project's tables.
+        /// </summary>
+        public bool IsDirty => (Rtus != null && Rtus.Changed) || (Repositories != null && Repositories.IsDirty) ||
+                               (Database != null && Database.TblRtu.DataSet.HasChanges());
 
         public int DefaultGroupId
         {
@@ -272,8 +276,9 @@ namespace RtuAdmin.App
                     _rtuLoader, CommandQueue.SynchronizingObject);
                 ProjectVersion = DBParams.Get(Database.TblProjectParam, "version", 0, "");
                 FileWatcher.Start(ProjectPath, new NullChangeListener<IFilesWatcher>());
-                // What the load itself set in the policy is no change of the user's.
+                // What the load itself set in the policy, or on the RTU models as their ports loaded, is no change of the user's.
                 Authentication.Policy.Load();
+                Repositories.Rtus.IsDirty = false;
                 SetLoadState(LoadState.Loaded);
             }
             catch (Exception e)
@@ -346,8 +351,10 @@ namespace RtuAdmin.App
         {
             Invoke(() =>
             {
+                // A save asked for by Close or Exit is followed by the close: the project is not reopened.
+                bool closing = SavingState == SavingState.InSequence;
                 bool saved = SynchronousSave();
-                if (saved)
+                if (saved && !closing)
                 {
                     ToolboxApplication.RootForm.ReopenProjectNode(this);
                 }

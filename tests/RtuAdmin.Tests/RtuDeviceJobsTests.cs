@@ -135,7 +135,7 @@ namespace RtuAdmin.Tests
 
         // Tools > Status of an RTU that has stopped answering: the access check Status runs first
         // shows in its progress window the wait its data channel is in (until the RTU answers
-        // again), not an unseen wait; closing the project, the RTU's lifecycle scope, ends it.
+        // again), not an unseen wait; closing the project, the RTU's lifecycle scope, ends it and its running bar.
         [Fact]
         public void StatusCheckOfAnRtuThatStoppedAnsweringShowsItsWait()
         {
@@ -166,13 +166,16 @@ namespace RtuAdmin.Tests
             var run = System.Threading.Tasks.Task.Run(() => check.Execute(null));
 
             string shownText = "";
+            Form view = null;
             for (var deadline = DateTime.UtcNow + Patience; !shownText.StartsWith("Unable to connect") && DateTime.UtcNow < deadline; Thread.Sleep(200))
             {
-                var view = (Form) owner.Invoke(new Func<Form>(() => Application.OpenForms.OfType<TransactionProgressView>().FirstOrDefault()));
+                view = (Form) owner.Invoke(new Func<Form>(() => Application.OpenForms.OfType<TransactionProgressView>().FirstOrDefault()));
                 shownText = view == null ? "" : (string) view.Invoke(new Func<string>(() => FeatureTests.Descendants(view).OfType<Label>().First().Text));
             }
             _project.Close();
             Assert.True(run.Wait(Patience), "The check did not end when the project closed.");
+            // The running bar stops once the check has ended.
+            Assert.NotEqual(ProgressBarStyle.Marquee, (ProgressBarStyle) view.Invoke(new Func<ProgressBarStyle>(() => FeatureTests.Descendants(view).OfType<ProgressBar>().Single().Style)));
             owner.Invoke(new Action(owner.Close));
             kf.Close();
             Assert.False(check.Succeeded);

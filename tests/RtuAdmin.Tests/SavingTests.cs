@@ -24,6 +24,8 @@ using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.ProjectTree;
+using RtuAdmin.App.Framework.ModelLayer;
+using RtuAdmin.App.Ports;
 using Xunit;
 using Zalnemex.Utilities.Logging;
 
@@ -346,6 +348,66 @@ namespace RtuAdmin.Tests
 
             Assert.True(rtu.ProcessorId > 0, "The save gave the processor no key.");
             Assert.NotNull(rtu.CurrentIsaDataSet);
+        }
+
+        // File > Close asks whether to save exactly when a Save would write something: not after an
+        // open or a save (a project with an RTU and its ISaGRAF project), but after a group rename
+        // and after a port edit.
+        [Fact]
+        public void CloseAsksToSaveOnlyWhenASaveWouldWriteSomething()
+        {
+            ToolboxProject project = _window.OpenNewProject("Asked");
+            _window.OnCommandThread(() =>
+            {
+                Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+                project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+                rtu.IsaGraf.Setup(true);
+                string dbPath = rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath;
+                IsaGrafTests.MakeProjectDatabase(dbPath);
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default ISaGRAF", "ISaGRAF_Project", "NetworkConf.xtc"),
+                    Path.Combine(Path.GetDirectoryName(dbPath.Replace('\\', Path.DirectorySeparatorChar)), "NetworkConf.xtc"));
+            });
+            Presenter.SaveProject(project);
+            _window.OnCommandThread(() => { });
+            Assert.False(project.IsDirty);
+            Presenter.AskToSaveAndCloseProject(project).Wait();
+            Presenter.OpenProject(project.ProjectPath);
+            _window.OnCommandThread(() => { });
+            ToolboxProject opened = Presenter.Projects.Single(x => x.ProjectPath == project.ProjectPath);
+            Assert.False(opened.IsDirty);
+
+            _window.AnswerForm<RenameForm>("OK", "Wells");
+            _window.Form.Invoke(new Action(() => Presenter.ProjectTreeView.GetProjectNode(opened).Nodes.OfType<GroupTreeNode>().First().Rename()));
+            Assert.True(opened.IsDirty);
+            Presenter.SaveProject(opened);
+            _window.OnCommandThread(() => { });
+            Assert.False(opened.IsDirty);
+
+            _window.OnCommandThread(() =>
+            {
+                var rtu = (Rtu) opened.Rtus.GetAll().Single();
+                List<IPortData> ports = PortCollection.GetPortData(rtu, rtu.ProcessorId);
+                IPortData ethernet = ports.First(x => x.PortConfig is PortConfigEthernet);
+                ((PortConfigEthernet) ethernet.PortConfig).IPAddress = "10.20.30.40";
+                opened.Ports.UpdateModulePorts(ethernet.ComponentId, ports, rtu.ProcessorId);
+            });
+            Assert.True(opened.IsDirty);
+        }
+
+        // File > Close of the current project while another is open: an open project becomes the
+        // current one, with its title.
+        [Fact]
+        public void ClosingTheCurrentProjectMakesAnotherCurrent()
+        {
+            _window.OpenNewProject("Other");
+            ToolboxProject project = _window.OpenNewProject("Current");
+
+            Presenter.AskToSaveAndCloseProject(project).Wait();
+            string title = (string) _window.Form.Invoke(new Func<string>(() => _window.Form.Text));
+
+            ToolboxProject current = Presenter.CurrentProject;
+            Assert.True(current != null && Presenter.Projects.Contains(current), "No open project is the current one.");
+            Assert.StartsWith(current.ProjectDisplayName + current.VersionText, title);
         }
 
         // File > Recent Projects lists a project opened while the program runs.

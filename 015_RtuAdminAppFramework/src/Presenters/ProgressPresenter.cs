@@ -115,7 +115,15 @@ namespace RtuAdmin.App.Framework.Presenters
             }
             else
             {
-                UpdateView(view => view.ShowOkButton());
+                UpdateView(view =>
+                {
+                    // A running bar stops with the activity: full when it succeeded, else empty.
+                    if (!Strategy.ShowProgress())
+                    {
+                        view.SetProgress(result == WorkflowResult.Succeeded ? 100 : 0);
+                    }
+                    view.ShowOkButton();
+                });
             }
         }
 
