@@ -736,6 +736,8 @@ namespace OutlookStyleControls
                         return tResult;
                     }
                 }
+                if (ix1 < len1) return 1;
+                if (ix2 < len2) return -1;
                 return 0;
             }
 
@@ -764,8 +766,8 @@ namespace OutlookStyleControls
                     result = tmp.CompareTo(Convert.ToInt32(rowY[_columnIndex]));
                 }
                 else {
-                    result = string.Compare(rowX[_columnIndex].ToString(),
-                                            rowY[_columnIndex].ToString().Substring(0, 1).ToUpper());
+                    result = string.Compare(FirstLetter(rowX[_columnIndex].ToString()),
+                                            FirstLetter(rowY[_columnIndex].ToString()));
                 }
                 if (result != 0)
                     return result;
@@ -775,6 +777,11 @@ namespace OutlookStyleControls
                     result = string.Compare(rowX[_columnIndexEx].ToString(), rowY[_columnIndexEx].ToString())*(_direction == ListSortDirection.Ascending ? 1 : -1);
                 }
                 return result;
+            }
+
+            private static string FirstLetter(string s)
+            {
+                return s.Length == 0 ? string.Empty : s.Substring(0, 1).ToUpper();
             }
         }
     }
