@@ -147,6 +147,7 @@ namespace IxvoRio.NWorkflow.Scopes
                     // tracked instance is the one removed.
                     _onBeginScope._runningActivities.Remove(_activity);
                 }
+                _listener.OnCompleted(activity);
             }
         }
 
