@@ -26,6 +26,8 @@ namespace IxvoRio.NWorkflow.Steps
         private readonly Timer _progressTickTimer;
         protected readonly ISystemDefinition System;
         private bool _progressAvailable;
+        private bool _progressTicking;
+        private bool _timeoutArmed;
         private TStepResult _currentResult;
         private readonly ActionsList OnEntryActions = new ActionsList();
         private readonly ActionsList OnLeavingActions = new ActionsList();
@@ -63,7 +65,7 @@ namespace IxvoRio.NWorkflow.Steps
             _timer.AutoReset = false;
             _timer.Elapsed += OnStepTimeout;
             // Non-repeating on purpose: each tick restarts it under the lock, so ticks never
-            // overlap and stop once the timer is closed.
+            // overlap and stop once the step is left.
             _progressTickTimer = new Timer() { Interval = 500, AutoReset = false };
             _progressTickTimer.Elapsed += ProgressTickTimerElapsed;
             _diagnosticsTimer = new Stopwatch();
@@ -79,6 +81,10 @@ namespace IxvoRio.NWorkflow.Steps
             double progress = double.NaN;
             lock (_syncRoot)
             {
+                if (!_progressTicking)
+                {
+                    return;
+                }
                 // Total is 0 when progress is unavailable, which would make the division
                 // meaningless, so nothing is reported then.
                 if (StepRuleProgress.Total > 0)
@@ -121,7 +127,11 @@ namespace IxvoRio.NWorkflow.Steps
             Progress.Completed = 0;
             if (TimedProgress)
             {
-                _progressTickTimer.Start();
+                lock (_syncRoot)
+                {
+                    _progressTicking = true;
+                    _progressTickTimer.Start();
+                }
             }
             RunActions(GetOnEntryActions());
         }
@@ -164,6 +174,7 @@ namespace IxvoRio.NWorkflow.Steps
                     _timer.Stop();
                 }
                 _timer.Interval = timeLimit.TotalMilliseconds;
+                _timeoutArmed = true;
                 _timer.Start();
             }
         }
@@ -180,9 +191,19 @@ namespace IxvoRio.NWorkflow.Steps
 
         private void OnStepTimeout(object sender, ElapsedEventArgs e)
         {
-            Action[] actions = GetOnTimeoutActions();
-            _logger.Debug("Timeout.");
-            RunActions(actions);
+            // The workflow's lock is taken first, as transitions take it before leaving a step.
+            lock (_workflowRunner.SyncRoot)
+            lock (_syncRoot)
+            {
+                if (!_timeoutArmed)
+                {
+                    return;
+                }
+                _timeoutArmed = false;
+                Action[] actions = GetOnTimeoutActions();
+                _logger.Debug("Timeout.");
+                RunActions(actions);
+            }
         }
 
         /// <summary>
@@ -215,22 +236,22 @@ namespace IxvoRio.NWorkflow.Steps
         }
 
         /// <summary>
-        /// Only enabled timers are stopped and closed; a timer that has already fired and not
+        /// Only enabled timers are stopped; a timer that has already fired and not
         /// restarted is left as it is.
         /// </summary>
         private void StopTimers()
         {
             lock (_syncRoot)
             {
+                _timeoutArmed = false;
+                _progressTicking = false;
                 if (_timer.Enabled)
                 {
                     _timer.Stop();
-                    _timer.Close();
                 }
                 if (_progressTickTimer.Enabled)
                 {
                     _progressTickTimer.Stop();
-                    _progressTickTimer.Close();
                 }
             }
         }
