@@ -87,6 +87,11 @@ namespace IxvoRio.NWorkflow
 
         public IWorkflow<TResult> CreateWorkflow(string name, ITimerFactory timerFactory)
         {
+            // BuildWorkflow adds the steps and begin actions again, so a second call starts empty.
+            _stepsByName.Clear();
+            Progress = new ProgressData();
+            OnBegin = new OnBeginEndScope<TResult>(this);
+            OnEnd = new OnBeginEndScope<TResult>(this);
             var workflow = new Workflow<TResult>(name, this, timerFactory);
             // Runner must be set before BuildWorkflow, because the steps added there capture the
             // current Runner.
