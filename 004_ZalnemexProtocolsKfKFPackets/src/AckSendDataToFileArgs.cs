@@ -18,8 +18,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
 		public override void FromBytes(byte[] b)
 		{
-			// Needs four bytes, yet HasEnoughBytes accepts from two, so a two or three byte
-			// payload throws here.
+			// Needs four bytes, which HasEnoughBytes requires.
 			FileId = ToLittleEndUInt32(b, 0);
 			// The sequence number is read only when all six bytes are present; otherwise it keeps
 			// its previous value.
@@ -31,7 +30,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool rtn = (b.Length > 1);
+			bool rtn = (b.Length > 3);
 			return rtn;
 		}
 
