@@ -210,9 +210,8 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 				string rtn = "";
 				try
 				{
-					// Switches on Ref alone, not DataType, so a system log event whose Ref matches
-					// one of these constants is formatted as that point.
-					switch (_logEvent.Ref)
+					// System log events skip the point cases below and show their plain value.
+					switch (_logEvent.DataType == SYSTEMLOG ? -1 : _logEvent.Ref)
 					{
 						case LOG_BINARY_OUT:
 							// Values 0 to 3 map two outputs as bit pairs; 4 or more indexes past
