@@ -117,8 +117,11 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 					case SEND_PREVIOUSLOG:
 					case SEND_NEXTLOG:
 					{
-						// Byte 2 is read after checking only two bytes, so a two-byte log reply
-						// throws here.
+						// Byte 2 holds the log count, so at least three bytes are needed to read it.
+						if (b.Length < 3)
+						{
+							break;
+						}
 						var numLogs = b[2];
 						// Each event takes 12 bytes after a 5-byte header, e.g. 3 logs need 41
 						// bytes.
