@@ -85,10 +85,15 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
 
         public KfComm Comm
         {
-            // Replacing Comm does not move the RxResponse subscription made in the constructor.
+            // Replacing Comm moves the RxResponse subscription made in the constructor to the new KfComm.
             // Dispose unsubscribes from whichever KfComm is current at that time.
             get { return this._kfComm; }
-            set { this._kfComm = value; }
+            set
+            {
+                if (this._kfComm != null) this._kfComm.KFRxMessage -= new EventHandler<KFRxEventArgs>(RxResponse);
+                this._kfComm = value;
+                if (this._kfComm != null) this._kfComm.KFRxMessage += new EventHandler<KFRxEventArgs>(RxResponse);
+            }
         }
 
         public SentMsgInfo SentMessageInfo
