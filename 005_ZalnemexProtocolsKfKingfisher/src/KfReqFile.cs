@@ -169,10 +169,10 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                                 amt = kb + " KB";
                             }
                             SetState(100, ProgressState.OKAY, "Retrieved: " + amt);
-                            // _isBusy is set to true after RequestChunk, which overrides the false
-                            // that RequestChunk sets when its send fails.
-                            RequestChunk(_fileId, seqNum);
-                            _isBusy = true;
+                            // _isBusy follows the result of RequestChunk, so a failed send ends
+                            // the transfer.
+                            var sent = RequestChunk(_fileId, seqNum);
+                            _isBusy = sent;
                             break;
                         }
                     case KFResult.FINISHED:
