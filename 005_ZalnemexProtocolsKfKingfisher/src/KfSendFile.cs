@@ -20,8 +20,9 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
         // member variables
         private readonly ILogger _logger;
         /// <summary>
-        /// Holds the files still waiting after the current one, as Src/Dest pairs. It is set only
-        /// by the queue overload of Send, and that overload dequeues from the caller's own queue.
+        /// Holds the files still waiting after the current one, as Src/Dest pairs. It is set by the
+        /// queue overload of Send and cleared by the single-file overload; the queue overload
+        /// dequeues from the caller's own queue.
         /// </summary>
         private Queue<Pair<string, string>> _files;
         protected string _pcPath = null;
@@ -243,6 +244,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
             {
                 // Send one file immediately
                 _isBusy = true;
+                _files = null;
 
                 // Get the file size in bytes for use in progress calculations
                 System.IO.FileInfo fileInfo = new System.IO.FileInfo(sourcePath);
@@ -270,7 +272,6 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
             if (!_isBusy && files != null && files.Count > 0)
             {
                 // Send files from queue one after another
-                _isBusy = true;
 
                 // Get the total file size in bytes for use in progress calculations
                 _totalBytes = 0;
@@ -282,6 +283,8 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                     // check whether files exist.
                     _totalBytes += (uint)fileInfo.Length;
                 }
+
+                _isBusy = true;
 
                 // Send the first file in the queue _files
                 _files = files;
@@ -353,9 +356,9 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                 _rtuPath = destPath;
 
                 //Read in file to send
-                _fileBytes = System.IO.File.ReadAllBytes(_pcPath);
                 try
                 {
+                    _fileBytes = System.IO.File.ReadAllBytes(_pcPath);
                     if (_fileBytes != null && _fileBytes.Length > 0)
                     {
                         var args = new SendDataToFileStartArgs();
