@@ -148,6 +148,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Tcp {
                                 + "  Target RTU " + TargetRtu + "  " +
                                 DateTime.Now.ToLongTimeString());
                 // When retries run out, the pending message is ended as a failure.
+                _retries = 0;
                 ProcessMessage(false, _msgToProcess.MsgNumber, null, 0);
             }
         }
@@ -163,13 +164,13 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Tcp {
 
             // Each pass sends the pending message if there is one, waits up to about 10 s for
             // data, then reads.
-            while (_running) {
+            while (_running && _commThread == Thread.CurrentThread) {
                 if (_stream != null) {
                     TimedOut = false;
                     sent = Send();
                     if (sent) {
                         // If Wait times out, it closes the port, which ends this loop.
-                        _running = Wait();
+                        _running = Wait() && _running;
                     }
                     if (_running) {
                         received = Receive();
@@ -184,8 +185,10 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Tcp {
                     Thread.Sleep(10);
                 }
             }
-            _running = false;
-            _commThread = null;
+            if (_commThread == Thread.CurrentThread) {
+                _running = false;
+                _commThread = null;
+            }
         }
 
         #endregion
@@ -196,7 +199,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Tcp {
             int retries = 0;
             // This waits up to about 10 s for the loop to clear _commThread itself before forcing
             // it.
-            while (_commThread != null && retries < 100) {
+            while (_commThread != null && _commThread != Thread.CurrentThread && retries < 100) {
                 _running = false;
                 Thread.Sleep(100);
                 retries++;
@@ -233,6 +236,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Tcp {
                             }
                             else {
                                 if (_msgToProcess != null) {
+                                    _retries = 0;
                                     ProcessMessage(true, _msgToProcess.MsgNumber, _buffer, bytesReceived);
                                     bResult = true;
                                 }
@@ -284,7 +288,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Tcp {
         private bool Wait() {
             int i = 0;
             // Up to 1000 sleeps of 10 ms, about 10 s, on top of the timer.
-            while (i < 1000 && !DataAvailable && !TimedOut) {
+            while (i < 1000 && !DataAvailable && !TimedOut && _running) {
                 Thread.Sleep(10);
                 i++;
             }
