@@ -208,10 +208,11 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
                               + "  Target RTU " + TargetRtu + "  " +
                               DateTime.Now.ToLongTimeString());
                 _retries++;
-                if (_msgToProcess != null) {
+                var msgToRetry = _msgToProcess;
+                if (msgToRetry != null) {
                     // A retry re-queues the same message through the manager rather than sending
                     // it directly.
-                    _manager.AddMessage(GetMessage(), _msgToProcess.FuncCode);
+                    _manager.AddMessage(GetMessage(), msgToRetry.FuncCode);
                 }
             }
             else {
@@ -221,8 +222,9 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
 
                 // This will clear the currently waiting message, but not the other Connections.
                 int messageNumber = 0;
-                if (_msgToProcess != null) {
-                    messageNumber = _msgToProcess.MsgNumber;
+                var msgToFail = _msgToProcess;
+                if (msgToFail != null) {
+                    messageNumber = msgToFail.MsgNumber;
                 }
                 ProcessMessage(false, messageNumber, null, 0);
             }
