@@ -56,6 +56,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
             if (_sockets != null && _sockets[BASENUMPORTS] != null
                 && _localEndPoints[BASENUMPORTS] != null && _sockets[BASENUMPORTS].IsBound) {
                 _sockets[BASENUMPORTS].Close();
+                _sockets[BASENUMPORTS] = null;
             }
         }
 
@@ -97,23 +98,25 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
             var epi = endPoint as IPEndPoint;
             // Throws if the sender endpoint is not an IPEndPoint.
             string ip = epi.Address.ToString();
-            foreach (UdpConnection conn in _connections) {
-                IPEndPoint remote = conn.RemoteIPEndPoint;
-                // A connection waiting for this reply code from this address takes priority.
-                // Otherwise the last connection that sent to that IP is used.
-                if (conn.MonitoringFuncCode == funcCode && remote != null && remote.Address.Equals(epi.Address)) {
-                    /* This will determine sender by Function Code.  In very desperate
-                     * search for a way to figure out sender by sequence number I came across this
-                     * idea.
-                     */
-                    return conn;
+            lock (_connections) {
+                foreach (UdpConnection conn in _connections) {
+                    IPEndPoint remote = conn.RemoteIPEndPoint;
+                    // A connection waiting for this reply code from this address takes priority.
+                    // Otherwise the last connection that sent to that IP is used.
+                    if (conn.MonitoringFuncCode == funcCode && remote != null && remote.Address.Equals(epi.Address)) {
+                        /* This will determine sender by Function Code.  In very desperate
+                         * search for a way to figure out sender by sequence number I came across this
+                         * idea.
+                         */
+                        return conn;
+                    }
                 }
+                if (_lastSender.ContainsKey(ip)) {
+                    rc = _lastSender[ip];
+                    return rc;
+                }
+                return null;
             }
-            if (_lastSender.ContainsKey(ip)) {
-                rc = _lastSender[ip];
-                return rc;
-            }
-            return null;
         }
 
         #endregion
@@ -137,11 +140,15 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
                 }
             }
 
-            if (!_connections.Contains(message.Connection)) {
-                _connections.Add(message.Connection);
-                WriteConnections();
+            lock (_connections) {
+                if (!_connections.Contains(message.Connection)) {
+                    _connections.Add(message.Connection);
+                    WriteConnections();
+                }
             }
-            _messages.Enqueue(message);
+            lock (_messages) {
+                _messages.Enqueue(message);
+            }
         }
 
         #endregion
@@ -149,9 +156,11 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
         #region Private Methods
 
         private void ClearConnections() {
-            _connections.Clear();
-            _lastSender.Clear();
-            WriteConnections();
+            lock (_connections) {
+                _connections.Clear();
+                _lastSender.Clear();
+                WriteConnections();
+            }
         }
 
         private void ClosePorts() {
@@ -215,13 +224,25 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
             if (_sockets != null) {
                 for (int i = 0; i < NumPorts; i++) {
                     if (_sockets != null && _sockets[i] != null
-                        && _sockets[i].Available > 8
+                        && HasData(_sockets[i])
                         ) {
                         rc = true;
                     }
                 }
             }
             return rc;
+        }
+
+        private static bool HasData(Socket socket) {
+            try {
+                return socket != null && socket.Available > 8;
+            }
+            catch (ObjectDisposedException) {
+                return false;
+            }
+            catch (SocketException) {
+                return false;
+            }
         }
 
         /// <summary>
@@ -271,7 +292,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
             // arrived on.
             for (int i = 0; i < NumPorts && _sockets != null && _sockets.Length >= NumPorts; i++) {
                 Socket socket = _sockets[i];
-                if (socket != null && socket.Available > 8)
+                if (HasData(socket))
                 {
                     try {
                         int bytesReceived = socket.ReceiveFrom(_buffer, ref _endPoint);
@@ -312,14 +333,16 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
         }
 
         internal void RemoveConnection(UdpConnection udpConnection) {
-            if (_connections.Contains(udpConnection)) {
-                _connections.Remove(udpConnection);
-                WriteConnections();
-            }
-            if (_lastSender.ContainsKey(udpConnection.IpAddress)) {
-                UdpConnection tmp = _lastSender[udpConnection.IpAddress];
-                if (tmp == udpConnection) {
-                    _lastSender.Remove(udpConnection.IpAddress);
+            lock (_connections) {
+                if (_connections.Contains(udpConnection)) {
+                    _connections.Remove(udpConnection);
+                    WriteConnections();
+                }
+                if (_lastSender.ContainsKey(udpConnection.IpAddress)) {
+                    UdpConnection tmp = _lastSender[udpConnection.IpAddress];
+                    if (tmp == udpConnection) {
+                        _lastSender.Remove(udpConnection.IpAddress);
+                    }
                 }
             }
             // When the last connection is removed, the sockets close and the thread stops.
@@ -330,8 +353,13 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
 
         private bool Send() {
             bool rc = false;
-            if (_messages.Count > 0) {
-                UdpMessage msg = _messages.Dequeue();
+            UdpMessage msg = null;
+            lock (_messages) {
+                if (_messages.Count > 0) {
+                    msg = _messages.Dequeue();
+                }
+            }
+            if (msg != null) {
                 UdpConnection conn = msg.Connection;
 
                 try {
@@ -365,10 +393,12 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
 
         private void UpdateLastSender(UdpConnection conn) {
             string ip = conn.IpAddress;
-            if (_lastSender.ContainsKey(ip)) {
-                _lastSender.Remove(ip);
+            lock (_connections) {
+                if (_lastSender.ContainsKey(ip)) {
+                    _lastSender.Remove(ip);
+                }
+                _lastSender.Add(ip, conn);
             }
-            _lastSender.Add(ip, conn);
         }
 
         private void Wait() {
@@ -384,8 +414,10 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
         }
 
         private void WriteConnections() {
-            foreach (UdpConnection conn in _connections) {
-                conn.Write();
+            lock (_connections) {
+                foreach (UdpConnection conn in _connections) {
+                    conn.Write();
+                }
             }
         }
 
