@@ -41,7 +41,7 @@ namespace RtuAdmin.App.Capture
                                 break;
 
                             case CaptureRangeMode.NEWEST:
-                                result = Export(fs, cache, numObjects - numNewest, numObjects - 1);
+                                result = Export(fs, cache, Math.Max(0, numObjects - numNewest), numObjects - 1);
                                 break;
 
                             case CaptureRangeMode.SELECTED:
