@@ -353,9 +353,9 @@ namespace RtuAdmin.App.Capture
         {
             get
             {
-                // The cache is keyed only on the format mode. The default mode value would not
-                // trigger a build, which would leave the text null.
-                if (messageFormatMode != CommsAnalyzerWorkspace.Rules.MessageFormatMode)
+                // The cache is keyed only on the format mode. The text is also built on first use,
+                // whatever the mode.
+                if (textMessage == null || messageFormatMode != CommsAnalyzerWorkspace.Rules.MessageFormatMode)
                 {
                     messageFormatMode = CommsAnalyzerWorkspace.Rules.MessageFormatMode;
                     textMessage = Parser == null ? Text : textDescription;
