@@ -20,7 +20,7 @@ namespace RtuAdmin.App.Capture
         private GroupBox rangeGroup;
         private RadioButton selectedRadio;
 
-        private bool _keepUpdating = true;
+        private volatile bool _keepUpdating = true;
 
         public CaptureRangeDialog()
         {
@@ -112,7 +112,15 @@ namespace RtuAdmin.App.Capture
                 {
                     // Invoke runs the label update on the UI thread, since controls may only be
                     // changed there. It blocks this thread until the update finishes.
-                    Invoke(new MethodInvoker(InvokedUpdateCounts));
+                    try
+                    {
+                        Invoke(new MethodInvoker(InvokedUpdateCounts));
+                    }
+                    catch (InvalidOperationException)
+                    {
+                        // The form was closed and its handle destroyed; stop refreshing.
+                        break;
+                    }
                 }
                 Thread.Sleep(500);
             }
