@@ -9,19 +9,20 @@ namespace RtuAdmin.App.Capture
         public bool WritePacket(System.IO.Stream fs, CapturePacket packet)
         {
             var result = true;
-            // Writes one CSV row. Message, offsets, hex and text columns are quoted; the other
-            // columns are not. Source and target are left empty when there is no parser.
+            // Writes one CSV row. Message, offsets, hex and text columns are quoted, and remarks when
+            // they hold a comma, quote or line break; the other columns are not. Source and target are
+            // left empty when there is no parser.
             string data = packet.Date + ","
                 + packet.Time + ","
                 + ((packet.Parser != null) ? packet.Parser.SourceRtu.ToString() : "") + ","
                 + ((packet.Parser != null) ? packet.Parser.TargetRtu.ToString() : "") + ","
                 + packet.Direction + ","
                 + packet.Protocol + ","
-                + packet.Remarks + ",\""
-                + packet.Message + "\",\""
-                + packet.Offsets + "\",\""
-                + packet.HexLines + "\",\""
-                + packet.AlphaLines + "\"\r\n";
+                + CsvIfNeeded(packet.Remarks) + ","
+                + Csv(packet.Message) + ","
+                + Csv(packet.Offsets) + ","
+                + Csv(packet.HexLines) + ","
+                + Csv(packet.AlphaLines) + "\r\n";
 
             // ASCII encoding turns any non-ASCII character into '?'.
             byte[] buf = _encoder.GetBytes(data);
@@ -30,6 +31,17 @@ namespace RtuAdmin.App.Capture
 
             // Always true; a failed write throws instead.
             return result;
+        }
+
+        private static string Csv(object value)
+        {
+            string text = (value == null) ? "" : value.ToString();
+            return "\"" + text.Replace("\"", "\"\"") + "\"";
+        }
+
+        private static string CsvIfNeeded(string text)
+        {
+            return (text != null && text.IndexOfAny(new[] {',', '"', '\r', '\n'}) >= 0) ? Csv(text) : text;
         }
     }
 }
