@@ -237,6 +237,10 @@ namespace RtuAdmin.App.Capture
                         DoStopMessages();
                     }
                 }
+                else
+                {
+                    DoStopMessages();
+                }
             }
             catch (Exception ex)
             {
