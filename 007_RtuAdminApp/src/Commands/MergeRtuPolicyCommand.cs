@@ -97,7 +97,7 @@ namespace RtuAdmin.App.Commands
         {
             // A null _activity means this completion was already handled, so repeat notifications
             // are ignored.
-            if (_activity == null)
+            if (_activity == null || activity != _activity)
             {
                 return;
             }
