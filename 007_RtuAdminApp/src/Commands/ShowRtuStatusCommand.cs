@@ -140,7 +140,9 @@ namespace RtuAdmin.App.Commands
             }
             else
             {
-                var thread = new Thread(Run)
+                // Run logs the exception and clears the flags before rethrowing; nothing above
+                // this thread can handle it.
+                var thread = new Thread(p => { try { Run(p); } catch (Exception) { } })
                              {
                                  Priority = ThreadPriority.AboveNormal,
                                  Name = "RTU status"
