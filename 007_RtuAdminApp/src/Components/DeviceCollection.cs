@@ -78,9 +78,9 @@ namespace RtuAdmin.App.Components
 
         public string UniqueName(string rawPrefix, int maxLength, Framework.IProject project)
         {
-            // Directory.GetDirectories throws if this folder does not exist.
+            // A project without this folder yet has no folder names to avoid.
             string isaPath = project.ProjectPath + @"\ISaGRAF";
-            var isaDirectories = Directory.GetDirectories(isaPath);
+            var isaDirectories = Directory.Exists(isaPath) ? Directory.GetDirectories(isaPath) : new string[0];
             int i;
             for (i = 0; i < isaDirectories.Length; i++)
             {
