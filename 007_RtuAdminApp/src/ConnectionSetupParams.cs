@@ -78,7 +78,7 @@ namespace RtuAdmin.App
                 ret.PhoneNumber = DBParams.Get(_table, "modem_phonenumber", 0);
                 if (ret.PhoneNumber == null)
                     ret.PhoneNumber = "";
-                ret.Speed = DBParams.GetInt(_table, "modem_speed", 0, 52600);
+                ret.Speed = DBParams.GetInt(_table, "modem_speed", 0, 57600);
                 ret.Port = DBParams.Get(_table, "modem_port", 0, "COM1");
                 ret.DataBits = DBParams.GetInt(_table, "modem_databits", 0, 8);
                 // Parity, stop bits and handshake are stored as the integer values of the
