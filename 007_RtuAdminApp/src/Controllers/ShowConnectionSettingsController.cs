@@ -98,8 +98,12 @@ namespace RtuAdmin.App.Controllers
         {
             // Throws if there is not exactly one relay server or no single configuration for the
             // unit, because GetFtaRtuConfig dereferences the server and uses Single.
-            var ftaRtuConfigurationModel = GetFtaRtuConfig(_mainFormPresenter.GetCurrentRtu());
-            ftaRtuConfigurationModel.ConnectViaFta = false;
+            var currentRtu = _mainFormPresenter.GetCurrentRtu();
+            if (currentRtu != null)
+            {
+                var ftaRtuConfigurationModel = GetFtaRtuConfig(currentRtu);
+                ftaRtuConfigurationModel.ConnectViaFta = false;
+            }
             // Update must run before Execute, because Execute reads the via-relay check mark that
             // Update sets.
             Update();
