@@ -120,13 +120,13 @@ namespace RtuAdmin.App.DiagControls
 			// This is four characters, one per group of four channels, with channels 13-16 first.
 			// Each character is a combo index from 0 to 7. CustomInitialize reads them back by
 			// fixed position, so each entry must stay exactly one character wide.
-			string text3 = cmbDb4.SelectedIndex.ToString() + cmbDb3.SelectedIndex + cmbDb2.SelectedIndex + cmbDb1.SelectedIndex;
+			string text3 = Math.Max(cmbDb4.SelectedIndex, 0).ToString() + Math.Max(cmbDb3.SelectedIndex, 0) + Math.Max(cmbDb2.SelectedIndex, 0) + Math.Max(cmbDb1.SelectedIndex, 0);
 			settingsDictionary.Add("DebounceFilters", text3);
 			// Each channel is written as a type index plus one hex digit for its channel minus 1,
 			// and channels are separated by commas. Because the channel is limited to 1-16, the
 			// hex digit is 0-F and every entry is three characters. For example, Pulse Count on
 			// channel 12 becomes "2B".
-			string value3 = cmbCntType1.SelectedIndex.ToString() + Convert.ToString((long)countCh1Numeric.Value - 1L, 16) + "," + cmbCntType2.SelectedIndex + Convert.ToString((long)countCh2Numeric.Value - 1L, 16) + "," + cmbCntType3.SelectedIndex + Convert.ToString((long)countCh3Numeric.Value - 1L, 16) + "," + cmbCntType4.SelectedIndex + Convert.ToString((long)countCh4Numeric.Value - 1L, 16) + "," + cmbCntType5.SelectedIndex + Convert.ToString((long)countCh5Numeric.Value - 1L, 16) + "," + cmbCntType6.SelectedIndex + Convert.ToString((long)countCh6Numeric.Value - 1L, 16) + "," + cmbCntType7.SelectedIndex + Convert.ToString((long)countCh7Numeric.Value - 1L, 16);
+			string value3 = Math.Max(cmbCntType1.SelectedIndex, 0).ToString() + Convert.ToString((long)countCh1Numeric.Value - 1L, 16) + "," + Math.Max(cmbCntType2.SelectedIndex, 0) + Convert.ToString((long)countCh2Numeric.Value - 1L, 16) + "," + Math.Max(cmbCntType3.SelectedIndex, 0) + Convert.ToString((long)countCh3Numeric.Value - 1L, 16) + "," + Math.Max(cmbCntType4.SelectedIndex, 0) + Convert.ToString((long)countCh4Numeric.Value - 1L, 16) + "," + Math.Max(cmbCntType5.SelectedIndex, 0) + Convert.ToString((long)countCh5Numeric.Value - 1L, 16) + "," + Math.Max(cmbCntType6.SelectedIndex, 0) + Convert.ToString((long)countCh6Numeric.Value - 1L, 16) + "," + Math.Max(cmbCntType7.SelectedIndex, 0) + Convert.ToString((long)countCh7Numeric.Value - 1L, 16);
 			settingsDictionary.Add("CounterChannels", value3);
 			settingsDictionary.Add("UserType", usertypeNumeric.Value.ToString());
 			settingsDictionary.Add("Priority", priorityNumeric.Value.ToString());
