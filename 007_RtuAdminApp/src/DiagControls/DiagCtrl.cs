@@ -171,13 +171,12 @@ namespace RtuAdmin.App.DiagControls
             }
 
             var refreshLcd = new ReqIOValuesDelegate(SendIOValuesRefresh);
-            if (IsHandleCreated == false)
+            if (IsHandleCreated)
             {
-                // BeginInvoke throws if no handle exists, so a handle is forced first for controls
-                // that have not been shown yet.
-                CreateHandle();
+                // BeginInvoke throws if no handle exists, so controls that have not been shown yet
+                // skip the refresh.
+                BeginInvoke(refreshLcd, new object[] { ex });
             }
-            BeginInvoke(refreshLcd, new object[] { ex });
 
             return true;
         }
