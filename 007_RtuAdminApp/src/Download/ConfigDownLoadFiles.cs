@@ -165,8 +165,8 @@ namespace RtuAdmin.App.Download
                         {
                             result[3] = CreateZippedProject(_rtu, zipPath);
                         }
-                        //we need a file no matter what
-                        if (!result[3])
+                        //we need a file no matter what, unless the project zip itself failed
+                        if (!result[3] && _mode != ConfigDownloadMode.Project)
                         {
                             if (File.Exists(zipPath)) File.Delete(zipPath);
                             var fs = File.Create(zipPath);
