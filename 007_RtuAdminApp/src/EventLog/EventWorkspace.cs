@@ -781,6 +781,9 @@ namespace RtuAdmin.App.EventLog
                 }
             }
 
+            // Detaches any handlers from the status request before connecting again for the
+            // download.
+            StopOnlineMode();
             if (StartOnlineMode())
             {
                 _requestedRetrieval = true;
