@@ -60,6 +60,7 @@ namespace RtuAdmin.App.EventLog
             _numberOfEventsUserAskedForOrZeroForAll = 0;
             // MaxValue means no stop limit until a real range is calculated.
             _numberOfEventsToGoBeforeStopping = long.MaxValue;
+            _oneBeforeOldestLogIdToRequestOrZeroForAll = 0;
         }
     }
 }
