@@ -178,7 +178,7 @@ namespace RtuAdmin.App.Excel
                             // Real values are formatted explicitly so the initial value keeps up
                             // to 16 decimals and always shows a decimal point, e.g. 2 becomes
                             // "2.0". This assumes column 2 holds the symbol type.
-                            if (i == InitialValueColumnIndex && vals[2].Equals("IOPOINT_R"))
+                            if (i == InitialValueColumnIndex && vals[2].Equals("IOPOINT_R") && !(vals[i] is DBNull))
                             {
                                 var realValue = Convert.ToDouble(vals[i]);
                                 valStrs[i] = realValue.ToString("0.0###############");
