@@ -57,11 +57,17 @@ namespace RtuAdmin.App.Excel
                 // to return to even if opening fails.
                 Backup();
                 Open();
-                errs = _dictionary.Read(mode);
-                // Any symbol error counts as failure, even without an exception, so the data set
-                // is restored and nothing partial is kept.
-                finished = errs.Count == 0;
-                Close();
+                try
+                {
+                    errs = _dictionary.Read(mode);
+                    // Any symbol error counts as failure, even without an exception, so the data set
+                    // is restored and nothing partial is kept.
+                    finished = errs.Count == 0;
+                }
+                finally
+                {
+                    Close();
+                }
             }
             catch (Exception)
             {
@@ -115,8 +121,14 @@ namespace RtuAdmin.App.Excel
             try
             {
                 Open();
-                _dictionary.Write();
-                Close();
+                try
+                {
+                    _dictionary.Write();
+                }
+                finally
+                {
+                    Close();
+                }
             }
             catch (Exception e)
             {
