@@ -120,8 +120,22 @@ namespace RtuAdmin.App.G30SA.DiagControlsG30
                 Lines[i].Failsafe = bFailsafe;
                 Lines[i].FailsafeValue = bFailsafeValue;
                 Lines[i].OutputMode = outputModeChar;
-                Lines[i].PulseOn = pulseOnNum;
-                Lines[i].PulseOff = pulseOffNum;
+                try
+                {
+                    Lines[i].PulseOn = pulseOnNum;
+                }
+                catch (Exception)
+                {
+                    Lines[i].PulseOn = 0;
+                }
+                try
+                {
+                    Lines[i].PulseOff = pulseOffNum;
+                }
+                catch (Exception)
+                {
+                    Lines[i].PulseOff = 0;
+                }
                 // This is the bit for channel i+1. For example, failsafe on channels 1 and 3 gives
                 // mask 0x5.
                 bitMask *= 2;
