@@ -214,8 +214,8 @@ namespace RtuAdmin.App.Isagraf
         }
 
         /// <summary>
-        /// In trip/close mode the single mapping is reset to "No Mapping", so a point never keeps
-        /// both kinds of mapping.
+        /// In trip/close mode the single mapping is reset to "No Mapping", and in single mode the
+        /// trip and close mappings are, so a point never keeps both kinds of mapping.
         /// </summary>
         public void MapIoModeChanged(bool tripClose)
         {
@@ -225,6 +225,17 @@ namespace RtuAdmin.App.Isagraf
             if (!ioMapCombo.Enabled)
             {
                 ioMapCombo.SelectedIndex = (0);
+            }
+            if (!tripClose)
+            {
+                if (ioMapTripCombo.Items.Count > 0)
+                {
+                    ioMapTripCombo.SelectedIndex = (0);
+                }
+                if (ioMapCloseCombo.Items.Count > 0)
+                {
+                    ioMapCloseCombo.SelectedIndex = (0);
+                }
             }
         }
 
