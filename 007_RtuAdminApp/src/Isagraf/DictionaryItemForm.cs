@@ -289,7 +289,7 @@ namespace RtuAdmin.App.Isagraf
                 {
                     result = decimal.TryParse(highLimoverText, out highLim);
                 }
-                hadError = !result || !(lowLim < highLim);
+                hadError = hadError || !result || !(lowLim < highLim);
             }
 
             // An unchanged empty name passes NameIsUnique, so emptiness is checked separately.
