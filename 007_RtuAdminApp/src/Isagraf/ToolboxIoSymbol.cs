@@ -208,13 +208,9 @@ namespace RtuAdmin.App.Isagraf
 
         public override int GetHashCode()
         {
-            // The hash mixes the logger, module, rtu and cached slot with the usual 397
-            // multiplier, while Equals compares only Name, so two symbols that are equal may still
-            // hash differently.
-            int hashCode = (_logger != null ? _logger.GetHashCode() : 0);
-            hashCode = (hashCode*397) ^ (_module != null ? _module.GetHashCode() : 0);
-            hashCode = (hashCode*397) ^ (_rtu != null ? _rtu.GetHashCode() : 0);
-            hashCode = (hashCode*397) ^ _slot;
+            // The hash is taken from Name under the invariant culture, the same basis Equals
+            // compares on, so two symbols that are equal always hash alike.
+            int hashCode = (Name != null ? System.StringComparer.InvariantCulture.GetHashCode(Name) : 0);
             return hashCode;
         }
 
