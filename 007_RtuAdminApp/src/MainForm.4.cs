@@ -572,8 +572,8 @@ namespace RtuAdmin.App
                 config.AddTarget("UIErrorMonitor", target);
                 var rule = new NLog.Config.LoggingRule("*", LogLevel.Error, target);
                 config.LoggingRules.Add(rule);
-                // Reload applies the added target and rule to the loggers already created.
-                config.Reload();
+                // Reconfiguring applies the added target and rule to the loggers already created.
+                NLog.LogManager.ReconfigExistingLoggers();
             }
         }
 
