@@ -603,10 +603,9 @@ namespace RtuAdmin.App
                             }
                             if (currentNode.Data.NodeType == NavTreeNodeType.Group)
                             {
-                                // This reads the CurrentNode property again instead of the local
-                                // currentNode captured before queuing, so it uses whatever node is
-                                // selected when the queued work runs.
-                                parentNodeId = CurrentNode.Id;
+                                // This uses the local currentNode captured before queuing, so the
+                                // parent id matches the node the RTU is added under in the tree.
+                                parentNodeId = currentNode.Id;
                             }
                             else
                             {
