@@ -173,10 +173,13 @@ namespace RtuAdmin.App.Maps
 
             // Each install rebuilds the overlay. The shared find marker is put back hidden, and
             // the group colour list restarts.
-            _rtuOverlay.Markers.Clear();
-            _rtuOverlay.Markers.Add(_findMarker);
-            _findMarker.Visible = false;
-            _groups.Clear();
+            lock (this)
+            {
+                _rtuOverlay.Markers.Clear();
+                _rtuOverlay.Markers.Add(_findMarker);
+                _findMarker.Visible = false;
+                _groups.Clear();
+            }
 
             if (obj != null)
             {
