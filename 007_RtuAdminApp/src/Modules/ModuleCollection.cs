@@ -325,8 +325,8 @@ namespace RtuAdmin.App.Modules
                 }
             }
 
-            // The memo is not cleared by IncEditCount, so after a module is deleted or moved a hit
-            // here can return the old module.
+            // The memo is cleared by IncEditCount, so after a module is deleted or moved the
+            // lookup is searched again.
             _prevRtuId = rtuId;
             _prevSlotNum = slotNum;
             _prevModuleType = moduleType;
@@ -541,6 +541,7 @@ namespace RtuAdmin.App.Modules
         public void IncEditCount()
         {
             _cache.Clear();
+            _prevModule = null;
             EditCount++;
         }
 
