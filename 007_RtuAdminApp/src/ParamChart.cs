@@ -192,6 +192,13 @@ namespace RtuAdmin.App
         {
             // Inverse of the percentage scaling, truncated toward zero: 50 percent of 32767 gives
             // 16383.
+            if (alg == ParAlgorithm.CalcPercentage && _scaling != null)
+            {
+                IoScalingItem scale = _scaling[_enteredChannelNum];
+                double diff = scale.MaxValueInt - scale.MinValueInt;
+                return (int) (percent/100.0*diff + scale.MinValueInt);
+            }
+
             return (int) (percent * (PeakRaw(alg)/100.0));
         }
 
@@ -362,7 +369,7 @@ namespace RtuAdmin.App
             }
 
             // The first character must be a digit, so values such as ".5" are rejected.
-            Regex reDigits = new Regex(@"^[0-9][0-9.]*$");
+            Regex reDigits = new Regex(@"^[0-9][0-9]*(\.[0-9]*)?$");
             if (!reDigits.IsMatch(parValue))
             {
                 return false;
