@@ -32,15 +32,15 @@ namespace RtuAdmin.App
         }
 
         /// <summary>
-        /// A failed cast leaves defaults: the numbers already read stay set and the rest stay null.
+        /// A database null gives address 0 or a null number; the other fields are still read.
         /// </summary>
         public PhoneItem(DataRow row)
         {
             try
             {
-                Rtu = (int) row["RTUAddress"];
-                Primary = (string) row["PrimaryPhone"];
-                Secondary = (string) row["SecondaryPhone"];
+                Rtu = row["RTUAddress"] as int? ?? 0;
+                Primary = row["PrimaryPhone"] as string;
+                Secondary = row["SecondaryPhone"] as string;
             }
             catch (Exception)
             {
