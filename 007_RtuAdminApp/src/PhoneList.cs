@@ -16,8 +16,8 @@ namespace RtuAdmin.App
         public DataTable Table => Project.Database.TblPhoneList;
 
         /// <summary>
-        /// Any failure, such as a duplicate key or a type mismatch, is swallowed; a row built
-        /// before the failure is still returned even though it was not added.
+        /// Any failure, such as a duplicate key or a type mismatch, is swallowed; null is
+        /// returned when the row could not be added.
         /// </summary>
         public DataRow Add(int rtuAddress, string primary, string secondary)
         {
@@ -32,6 +32,7 @@ namespace RtuAdmin.App
             }
             catch
             {
+                newRow = null;
             }
 
             return newRow;
