@@ -134,6 +134,7 @@ namespace RtuAdmin.App
                         // Because updating name rebuilds manifest..
                         using (_project.GetUpdateScope())
                         {
+                            bool moved = false;
                             try
                             {
                                 _project.ProjectDisplayName = FileUtil.GetFilename(projectFolder);
@@ -159,6 +160,7 @@ namespace RtuAdmin.App
                                         bool copySucceeded = FileUtil.CopyDirectory(_project.ProjectPath, projectFolder);
                                         if (copySucceeded)
                                         {
+                                            moved = true;
                                             int count = 0;
                                             // Retries up to 11 attempts with 250 ms pauses, about
                                             // 2.5 s, before the last IOException is rethrown.
@@ -190,9 +192,12 @@ namespace RtuAdmin.App
                             {
                                 _logger.ErrorException("Exception while moving project.", e);
                             }
-                            _project.SetProjectFolderPath(projectFolder);
+                            if (moved)
+                            {
+                                _project.SetProjectFolderPath(projectFolder);
+                            }
                         }
-                        _buildSecurityManifest(projectFolder);
+                        _buildSecurityManifest(_project.ProjectPath);
                         SavingFormInstance.Close();
                     }
                 }, this, "Move");
