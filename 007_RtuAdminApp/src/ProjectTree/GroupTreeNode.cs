@@ -104,7 +104,7 @@ namespace RtuAdmin.App.ProjectTree
             if (select)
                 {
                 // Clearing the selection first makes the assignment below a real change even when
-                // this group was already selected. The group stays selected, not the new RTU.
+                // this group was already selected. The new RTU ends up selected.
                 TreeView.SelectedNode = null; //just in case...
                 }
 
@@ -131,7 +131,7 @@ namespace RtuAdmin.App.ProjectTree
             //If the boolean we were sent is true, then give it the focus
             if (select)
                 {
-                TreeView.SelectedNode = this;
+                TreeView.SelectedNode = newNode;
                 }
 
             Expand();               //Expand the tree to show it

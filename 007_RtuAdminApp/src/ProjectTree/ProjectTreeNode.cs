@@ -259,7 +259,7 @@ namespace RtuAdmin.App.ProjectTree
 
             if (select)
             {
-                TreeView.SelectedNode = this;
+                TreeView.SelectedNode = node;
             }
 
             return node;
