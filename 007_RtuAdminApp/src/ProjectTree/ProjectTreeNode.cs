@@ -289,7 +289,7 @@ namespace RtuAdmin.App.ProjectTree
             // The context menu exists only after MakeContextMenuStrip has run.
             if (ContextMenuStrip != null)
                 {
-                    ContextMenuStrip.Items["Paste"].Enabled = ToolboxApplication.RootForm.Presenter.CopyCutItem != null;
+                    ContextMenuStrip.Items["Paste"].Enabled = this.AccessControl.HasPermission(PermissionID.EditConfiguration) && ToolboxApplication.RootForm.Presenter.CopyCutItem != null;
                 }
 
             // Focus listeners are told about the project, not the node.
