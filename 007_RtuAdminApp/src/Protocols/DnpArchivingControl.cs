@@ -151,7 +151,7 @@ namespace RtuAdmin.App.Protocols
             }
             set
             {
-                DoArchiving = value.On;
+                ArchivingEnabled = value.On;
                 // A null Names keeps the current rows. ActiveItems and CalcOptionItems must be at
                 // least as long as Names. If Days throws, On and the rows are already applied.
                 if (value.Names != null)
@@ -188,6 +188,8 @@ namespace RtuAdmin.App.Protocols
         {
             _items.Clear();
             _items.AddRange(items);
+            dataGridView.DataSource = null;
+            dataGridView.DataSource = _items;
         }
 
         private void enableCheck_CheckedChanged(object sender, EventArgs e)
