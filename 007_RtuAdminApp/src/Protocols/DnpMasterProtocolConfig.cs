@@ -94,7 +94,8 @@ namespace RtuAdmin.App.Protocols
 				}
 				if (settings.ContainsKey("synchISaGRAF"))
 				{
-					SynchISaGRAF = Boolean.Parse(settings["synchISaGRAF"]);
+					var sync = settings["synchISaGRAF"].Trim();
+					SynchISaGRAF = sync == "1" || (sync != "0" && Boolean.Parse(sync));
 				}
 			}
 			catch (Exception)
@@ -110,9 +111,12 @@ namespace RtuAdmin.App.Protocols
 			// alongside other protocols' sections.
 			var protocolLine = "protocol["+(int) DataSource.ProtocolCategory.Dnp3Master+"].";
 			text.Append("#DNP Master Configuration\n");
-			// Only the transmit sizes are written; the receive fragment and frame sizes appear
-			// nowhere in this text.
-			string line = protocolLine + "max_tx_frag = " + MaxTxFragment + "\n";
+			// The receive and transmit fragment and frame sizes are all written.
+			string line = protocolLine + "max_rx_frag = " + MaxRxFragment + "\n";
+			text.Append(line);
+			line = protocolLine + "max_tx_frag = " + MaxTxFragment + "\n";
+			text.Append(line);
+			line = protocolLine + "max_rx_frame = " + MaxRxFrameSize + "\n";
 			text.Append(line);
 			line = protocolLine + "max_tx_frame = " + MaxTxFrameSize + "\n";
 			text.Append(line);
@@ -122,8 +126,8 @@ namespace RtuAdmin.App.Protocols
 			text.Append(line);
 			line = protocolLine + "max_retries = " + MaxRetries + "\n";
 			text.Append(line);
-			// The flag is written as 1 or 0, while the settings constructor reads it with
-			// Boolean.Parse.
+			// The flag is written as 1 or 0, which the settings constructor accepts along with
+			// true or false.
 			line = protocolLine + "synchISaGRAF = " + (SynchISaGRAF ? "1" : "0") + "\n";
 			text.Append(line);
 			// The trailing blank line separates this section from the next.
