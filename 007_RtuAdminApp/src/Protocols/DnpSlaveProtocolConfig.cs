@@ -258,9 +258,9 @@ namespace RtuAdmin.App.Protocols
 			sb.Append(s);
 			s = defSec + "max_tx_frame = " + MaxTxFrameSize + "\n";
 			sb.Append(s);
-			s = defSec + "max_rx_frag = " + MaxTxFragment + "\n";
+			s = defSec + "max_rx_frag = " + MaxRxFragment + "\n";
 			sb.Append(s);
-			s = defSec + "max_rx_frame = " + MaxTxFrameSize + "\n";
+			s = defSec + "max_rx_frame = " + MaxRxFrameSize + "\n";
 			sb.Append(s);
 			s = defSec + "link_confirm_mode = " + LinkConfigConfirmMode + "\n";
 			sb.Append(s);
