@@ -141,9 +141,8 @@ namespace RtuAdmin.App.Protocols
          _logger.Trace("Updating DNP3 variable counts.");
          try
          {
-            // This counts on the RTU's own ProcessorId, not the processor id passed to the
-            // constructor.
-            int numVars = _dnpInfo.CountVariables(varInfo, _rtu, _rtu.ProcessorId);
+            // This counts on the processor id passed to the constructor.
+            int numVars = _dnpInfo.CountVariables(varInfo, _rtu, _processorId);
             _config.NumVars[index] = numVars;
             Protocol protocol = _project.Protocols.GetProtocol(_protocolId);
             // The whole config is stored after each single count change, so a full update stores
