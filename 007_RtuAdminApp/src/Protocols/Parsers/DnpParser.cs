@@ -227,15 +227,15 @@ namespace RtuAdmin.App.Protocols.Parsers
 
         
         /// <summary>
-        /// The length check is fixed at more than 14 while callers pass 13 or 15, so with index 15
-        /// a 15-byte packet would read past the end. Unknown object numbers yield "object: "
+        /// The length check requires both bytes at startIndex and startIndex + 1 to be present.
+        /// Unknown object numbers yield "object: "
         /// followed by null, which concatenates as empty.
         /// </summary>
         private string GetObjectVariation(int startIndex)
         {
             string details = null;
 
-            if (_packet != null  &&  _packet.Length > 14)
+            if (_packet != null  &&  _packet.Length > startIndex + 1)
             {
                 byte obj = _packet[startIndex];
                 byte variation = _packet[startIndex + 1];
