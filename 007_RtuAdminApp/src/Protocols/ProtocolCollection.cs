@@ -79,7 +79,10 @@ namespace RtuAdmin.App.Protocols
                 DeviceTable.Rows.Add(row);
             }
             else
+            {
                 prot.DeviceRow = rows[0];
+                model.PersistenceId = (int) rows[0]["ProtocolID"];
+            }
 
             return prot;
         }
