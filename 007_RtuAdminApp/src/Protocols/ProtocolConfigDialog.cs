@@ -217,7 +217,7 @@ namespace RtuAdmin.App.Protocols
         {
             // A RowIndex of -1 means the click hit a header or empty grid area, so the
             // double-click is ignored there.
-            if (((ProtocolTypeView.SelectedRows.Count > 0))
+            if (okButton.Enabled && ((ProtocolTypeView.SelectedRows.Count > 0))
                 && ProtocolTypeView.HitTest(e.X, e.Y).RowIndex != -1)
             {
                 DataGridViewSelectedRowCollection rows = ProtocolTypeView.SelectedRows;
