@@ -113,8 +113,8 @@ namespace RtuAdmin.App.Protocols
                         _numVarNumeric[i].Name = "numeric" + i;
                         _numVarNumeric[i].Size = new Size(70, 20);
                         _numVarNumeric[i].TabIndex = 30 + i;
-                        // Setting Value outside 0..65000 throws ArgumentOutOfRangeException. The
-                        // catch below then logs it and the remaining types get no numeric.
+                        // Setting Value outside 0..65000 throws ArgumentOutOfRangeException, so
+                        // the shown count is kept within that range.
                         _numVarNumeric[i].Maximum = 65000;
                         // When NumVarsUsed is set, the stored count is overwritten with the count
                         // taken from the project before it is shown.
@@ -122,7 +122,7 @@ namespace RtuAdmin.App.Protocols
                         {
                             _conf.NumVars[i] = dnpInfo.CountVariables(dnpInfo.Types[i], _rtu, _rtu.ProcessorId);
                         }
-                        _numVarNumeric[i].Value = (decimal)_conf.NumVars[i];
+                        _numVarNumeric[i].Value = Math.Max(_numVarNumeric[i].Minimum, Math.Min(_numVarNumeric[i].Maximum, (decimal)_conf.NumVars[i]));
                         Controls.Add(_numVarNumeric[i]);
                     }
                 }
