@@ -210,11 +210,14 @@ namespace RtuAdmin.App.Protocols
 					var protTypeId = Convert.ToInt32(desc.Value);
 					if (protTypeId == value)
 						dgvr.Cells["Use"].Value = true;
-
-					//SCALE RTU DNP3 MASTER/SLAVE can only be used on the Ethernet port
-					var isScaleRtuDnp3 = (protTypeId == 1 || protTypeId == 26);
-					dgvr.Cells["Use"].ReadOnly = isScaleRtuDnp3;
 				}
+			}
+			foreach (DataGridViewRow dgvr in Rows) {
+				var protTypeId = Convert.ToInt32(dgvr.Cells["ProtocolType"].Value);
+
+				//SCALE RTU DNP3 MASTER/SLAVE can only be used on the Ethernet port
+				var isScaleRtuDnp3 = (protTypeId == 1 || protTypeId == 26);
+				dgvr.Cells["Use"].ReadOnly = isScaleRtuDnp3;
 			}
 		}
 	}
