@@ -255,7 +255,7 @@ namespace RtuAdmin.App.Protocols
       int[] types = this.GetRefDefTypes(varInfo, isaDataSet);
 
       string prefix = this.Prefix; 
-      int num = rtu.IsaGraf.MultiSym.Count(prefix, plcIndex, varInfo, types, rtu.ProcessorId);
+      int num = rtu.IsaGraf.MultiSym.Count(prefix, plcIndex, varInfo, types, processorid);
 
       return num;
     }
