@@ -13,8 +13,8 @@ namespace RtuAdmin.App
             if (raw >= -32736 &&
                 raw <= -16384)
             {
-                // At raw -16384 this gives 4 + 49120*8/32736 ≈ 16.0.
-                d = 4 + (32736 - raw) * 8 / 32736.0;
+                // At raw -16384 this gives 4 + 16352*8/32736 ≈ 8.0.
+                d = 4 + (32736 + raw) * 8 / 32736.0;
             }
             else
             {
