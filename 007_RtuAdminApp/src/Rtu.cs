@@ -1060,8 +1060,8 @@ namespace RtuAdmin.App
         }
 
         /// <summary>
-        /// The LIKE filter matches any Port containing oldSlotId followed by ':'. For example, slot
-        /// 1 also matches "11:2". Only the slot part is replaced.
+        /// The LIKE filter matches this RTU's Ports that start with oldSlotId followed by ':'. For
+        /// example, slot 1 matches "1:2" but not "11:2". Only the slot part is replaced.
         /// </summary>
         public void UpdateRoutesFromSlot(int oldSlotId, int newSlotId)
         {
@@ -1070,7 +1070,7 @@ namespace RtuAdmin.App
                 //update routes
                 new RouteList((ToolboxProject) Project, this, _logger);
 
-                var sub = "Port like '%" + oldSlotId + ":%'";
+                var sub = "RTUID = " + Id + " AND Port like '" + oldSlotId + ":%'";
                 var rows = Project.Database.TblNetworkList.Select(sub);
                 for (var i = rows.Length - 1; i >= 0; i--)
                 {
@@ -1827,9 +1827,9 @@ namespace RtuAdmin.App
         {
             new RouteList((ToolboxProject) Project, this, _logger);
 
-            // The same substring match as in UpdateRoutesFromSlot, so slot 1 also deletes routes
+            // The same prefix match as in UpdateRoutesFromSlot, so slot 1 does not delete routes
             // on slot 11.
-            var sub = "Port like '%" + slotId + ":%'";
+            var sub = "RTUID = " + Id + " AND Port like '" + slotId + ":%'";
             var rows = Project.Database.TblNetworkList.Select(sub);
             for (var i = rows.Length - 1; i >= 0; i--)
             {
