@@ -168,10 +168,10 @@ namespace RtuAdmin.App
         {
             Pair compids = new Pair();
 
-            // These casts throw InvalidCastException outside the try block when DupeSlot found no
-            // slots and left the Pair empty.
-            int[] srcSlotIds = (int[]) (slotids.Src);
-            int[] destSlotIds = (int[]) (slotids.Dest);
+            // When DupeSlot found no slots and left the Pair empty, empty arrays are used so that
+            // no components are copied.
+            int[] srcSlotIds = (int[]) (slotids.Src) ?? new int[0];
+            int[] destSlotIds = (int[]) (slotids.Dest) ?? new int[0];
 
             // Sized on the assumption of at most four components per slot. A fifth component in a
             // slot would overrun the array, which is caught below and leaves the copy incomplete.
