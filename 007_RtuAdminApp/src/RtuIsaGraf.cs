@@ -177,8 +177,8 @@ namespace RtuAdmin.App
             get
             {
                 var isaDataSet1 = FindIsaDataSet(RedundancyLevel.Primary);
-                // Unlike the other properties, the primary data set is not null-checked here.
-                if (isaDataSet1.IsDirty())
+                // As in the other properties, the primary data set is null-checked here.
+                if ((isaDataSet1 != null) && isaDataSet1.IsDirty())
                 {
                     return true;
                 }
