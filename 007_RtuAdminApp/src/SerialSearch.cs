@@ -164,6 +164,7 @@ namespace RtuAdmin.App
         {
             _com = com;
             _startbps = startBps;
+            _cancel = false;
             new Thread(SearchThread) {Name = "SerialSearch.SearchTread"}.Start();
         }
 
@@ -179,9 +180,6 @@ namespace RtuAdmin.App
             var bps = _startbps;
             var found = Test(com, bps);
 
-            // The flag is reset after the first test, so a Cancel that arrives during that test
-            // only closes the port and does not stop the later rates.
-            _cancel = false;
             for (var i = 0; i < _bps.Length && !found && !_cancel; ++i)
             {
                 bps = _bps[i];
