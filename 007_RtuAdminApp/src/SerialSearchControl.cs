@@ -61,8 +61,10 @@ namespace RtuAdmin.App
 				serialPortCombo.SelectedItem = _com;
 			}
 
-			rtuStatusTable1.CellContentDoubleClick += (sender, e) => ShowStatus();
-			rtuStatusTable1.CellContentClick += (sender, e) => SetButtonState();
+			rtuStatusTable1.CellContentDoubleClick -= rtuStatusTable1_CellContentDoubleClick;
+			rtuStatusTable1.CellContentDoubleClick += rtuStatusTable1_CellContentDoubleClick;
+			rtuStatusTable1.CellContentClick -= rtuStatusTable1_CellContentClick;
+			rtuStatusTable1.CellContentClick += rtuStatusTable1_CellContentClick;
 			SetButtonState();
 		}
 
