@@ -59,8 +59,17 @@ namespace RtuAdmin.App.Upload
 
             var currentRtu = parameter as Rtu;
             // The activity is built on the calling thread because the IP address controller may
-            // show UI owned by _parentWindow.
-            var activity = Create(currentRtu);
+            // show UI owned by _parentWindow. IsBusy is cleared here if Create throws.
+            IActivity<WorkflowResult> activity;
+            try
+            {
+                activity = Create(currentRtu);
+            }
+            catch
+            {
+                IsBusy = false;
+                throw;
+            }
             if (!_parentWindow.InvokeRequired)
             {
                 var thread = new System.Threading.Thread(() =>

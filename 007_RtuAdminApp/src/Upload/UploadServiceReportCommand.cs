@@ -64,14 +64,23 @@ namespace RtuAdmin.App.Upload
         public override void Execute(object parameter)
         {
             _logger.Info("Execute");
-            // IsBusy is cleared only in OnCompleted, so it stays set if Begin throws or the
-            // activity never reports completion.
+            // IsBusy is cleared in OnCompleted, or here if Create throws; it stays set if Begin
+            // throws or the activity never reports completion.
             IsBusy = true;
 
             // A parameter that is not an Rtu becomes null, which gives an upload with no RTU: no
             // connection checks, plus a NullRtu and NullProject.
             Rtu currentRtu = parameter as Rtu;
-            IActivity<WorkflowResult> activity = Create(currentRtu);
+            IActivity<WorkflowResult> activity;
+            try
+            {
+                activity = Create(currentRtu);
+            }
+            catch
+            {
+                IsBusy = false;
+                throw;
+            }
 
             // Off the UI thread the workflow runs inline on the calling thread. On the UI thread
             // it runs on a new STA thread so the window keeps pumping messages during the upload;
