@@ -54,7 +54,7 @@ namespace RtuAdmin.App.Views
             Icon = System.Drawing.Icon.ExtractAssociatedIcon(Application.ExecutablePath);
             // Without the EditRtuProperties permission the dialog opens read-only and its title
             // says so.
-            ReadOnlyMode = !(_accessController.HasPermission(PermissionID.EditRtuProperties));
+            ReadOnlyMode = _accessController == null || !(_accessController.HasPermission(PermissionID.EditRtuProperties));
             if (ReadOnlyMode)
             {
                 Text += " (Read Only)";
