@@ -92,6 +92,7 @@ namespace RtuAdmin.App.Views
             {
                 var newRow = _statisticTable.NewRow();
                 newRow["RTUID"] = dr["RTUID"];
+                _statisticTable.Rows.Add(newRow);
             }
         }
 
@@ -351,6 +352,7 @@ namespace RtuAdmin.App.Views
             this.okButton.Size = new Size(75, 23);
             this.okButton.TabIndex = 8;
             this.okButton.Text = "OK";
+            this.okButton.DialogResult = DialogResult.OK;
             this.okButton.UseVisualStyleBackColor = true;
             // 
             // label11
@@ -398,7 +400,7 @@ namespace RtuAdmin.App.Views
             // 
             // failureColumn
             // 
-            this.failureColumn.DataPropertyName = "Failure";
+            this.failureColumn.DataPropertyName = "Errors";
             this.failureColumn.HeaderText = "Failure";
             this.failureColumn.Name = "failureColumn";
             this.failureColumn.ReadOnly = true;
@@ -407,6 +409,7 @@ namespace RtuAdmin.App.Views
             // Percent
             // 
             this.Percent.AutoSizeMode = DataGridViewAutoSizeColumnMode.Fill;
+            this.Percent.DataPropertyName = "Percent";
             this.Percent.HeaderText = "%";
             this.Percent.Name = "Percent";
             this.Percent.ReadOnly = true;
