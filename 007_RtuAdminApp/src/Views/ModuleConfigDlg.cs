@@ -647,7 +647,7 @@ namespace RtuAdmin.App.Views
                 portData.ComponentType = Module.Type;
                 portData.ModuleName = Module.Name;
                 int sel = moduleSlotCombo.SelectedIndex;
-                if (sel > 0)
+                if (sel >= 0)
                 {
                     portData.SlotNumber = Convert.ToInt32(moduleSlotCombo.Items[sel]) - 1;
                 }
