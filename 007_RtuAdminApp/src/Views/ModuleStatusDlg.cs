@@ -293,7 +293,7 @@ namespace RtuAdmin.App.Views
                     {
                         // A _moduleId of 0 skips the parameter table lookup, and the result stays
                         // null.
-                        if(_moduleId != 0)
+                        if(_moduleId != 0 && _project != null)
                         {
                             string filter = "ID = " + _moduleId + " AND Name = 'S_OutputMode'";
                             // Only the first matching row is used. Its Val is passed on as text.
@@ -385,7 +385,7 @@ namespace RtuAdmin.App.Views
         private void SubscribeEvents()
         {
             // Request module info
-            if (_kfInit.KFInitialized)
+            if (_kfInit != null && _kfInit.KFInitialized)
             {
                 _kfInit.KFProt.KFReqModuleInfoResponse += ReqModInfoProc;
             }
@@ -393,7 +393,7 @@ namespace RtuAdmin.App.Views
 
         private void UnsubscribeEvents()
         {
-            if (_kfInit.KFInitialized)
+            if (_kfInit != null && _kfInit.KFInitialized)
             {
                 _kfInit.KFProt.KFReqModuleInfoResponse -= ReqModInfoProc;
                 // The panel is disposed only while the protocol reports itself initialized.
