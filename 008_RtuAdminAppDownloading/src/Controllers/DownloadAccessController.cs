@@ -91,7 +91,7 @@ namespace RtuAdmin.App.Downloading.Controllers
 
         private void Update()
         {
-            bool hasPermission = HasPermission;
+            bool hasPermission = _authentication != null && HasPermission;
             // Firmware stays available with no open project, since no project permissions apply
             // then; it does not require an RTU.
             _downloadFirmwareCommand.CanExecute = hasPermission || !_hasOpenProject;

@@ -43,8 +43,7 @@ namespace RtuAdmin.App.IsaGrafCs.Controllers
         public IWinformCommand BuildAndExportCommand { get; private set; }
 
         /// <summary>
-        /// Reads _authentication without a null check, so Update must not run before a non-null
-        /// access control has been supplied.
+        /// Reads _authentication without a null check; Update checks it first.
         /// </summary>
         private bool HasPermissionToDownload
         {
@@ -103,7 +102,7 @@ namespace RtuAdmin.App.IsaGrafCs.Controllers
         {
             // All three conditions must hold. Any one of them false disables all three commands at
             // once.
-            bool canDownload = HasPermissionToDownload && _isGrafInstalled && _hasLoadedRtu;
+            bool canDownload = _authentication != null && HasPermissionToDownload && _isGrafInstalled && _hasLoadedRtu;
 
             _openIsaGRAFCommand.CanExecute = canDownload;
             _buildCommand.CanExecute = canDownload;
