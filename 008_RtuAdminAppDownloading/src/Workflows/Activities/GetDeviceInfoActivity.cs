@@ -30,7 +30,7 @@ namespace RtuAdmin.App.Downloading.Workflows.Activities
         {
             var outcome = base.End();
             // Merges only on success, so a failed read leaves the earlier info as it was.
-            if (outcome == Outcome.Succeeded)
+            if (outcome == Outcome.Success)
             {
                 _deviceInfo.Merge(Value);
             }
