@@ -70,7 +70,7 @@ namespace RtuAdmin.App.Downloading.Workflows
                     step.OnEntry.InvokeFunction(ValidateAllFilesAreAvailable);
                     // Step names come from file descriptions, so this transition has to build the
                     // same name that AddFileDownloadAndUpdateSteps gives the first file.
-                    step.OnResult(Outcome.Success).TransitionTo(GetStepName(_downloadJobDescriptor.Files[0]));
+                    step.OnResult(Outcome.Success).TransitionTo(_downloadJobDescriptor.Files.Count > 0 ? GetStepName(_downloadJobDescriptor.Files[0]) : "No files to download");
                     step.OnResult(Outcome.Failure).TransitionTo("No files to download");
                     step.OnResult(Outcome.InProgress).Exit(Outcome.Failure);
 
@@ -103,6 +103,11 @@ namespace RtuAdmin.App.Downloading.Workflows
             /// </summary>
             private void AddFileDownloadAndUpdateSteps<T>() where T : WorkflowRules<Outcome>
             {
+                if (_downloadJobDescriptor.Files.Count == 0)
+                {
+                    return;
+                }
+
                 using (Progress.Sequence)
                 {
                     // The loop starts at 1 and builds the step for file i - 1, so it builds the
