@@ -38,9 +38,8 @@ namespace RtuAdmin.App.Downloading.Workflows
                 step.OnEntry.StartActivity<GetDeviceInfoActivity>();
 
                 step.OnResult(Outcome.HardwareFailed).Exit(WorkflowResult.CommunicationFailed);
-                // Every result other than HardwareFailed goes straight to downloading, so the
-                // target check and confirmation steps are never entered from here.
-                step.OnAnyUnhandledResult.TransitionTo("_Downloading");
+                // Every result other than HardwareFailed goes on to the target check.
+                step.OnAnyUnhandledResult.TransitionTo("_TestRtuMatch");
 
                 step.Duration.IsExpectedToBe(3.0);
             }
@@ -50,6 +49,8 @@ namespace RtuAdmin.App.Downloading.Workflows
                 step.OnEntry.StartActivity<TestTargetRtuMatchActivity>();
                 step.OnResult(RtuAddressMatchOutcome.Matches).TransitionTo("_Downloading");
                 step.OnResult(RtuAddressMatchOutcome.Different).TransitionTo("_DifferentRtuNumbers");
+                // The device info read above carries no RTU number, so Unknown is the usual result
+                // and goes on without asking.
                 step.OnAnyUnhandledResult.TransitionTo("_Downloading");
                 step.Duration.IsExpectedToBe(0.0);
             }
