@@ -92,7 +92,7 @@ namespace RtuAdmin.App.IsaGrafCs
         public void Delete(int refGroup)
         {
             // General and IEC Group are protected
-            if (refGroup < 0 || refGroup > GeneralGroup)
+            if (refGroup < 0 || refGroup > IecGroup)
             {
                 DataRow row = Find("RefGroup", refGroup);
                 if (row != null)
@@ -290,9 +290,9 @@ namespace RtuAdmin.App.IsaGrafCs
                 DataRow row = GetRow(refGroup);
                 if (row != null)
                 {
-                    // The cast throws if SingleTextLine is DBNull, unlike GetSingleTextLine, which
+                    // A DBNull SingleTextLine reads as null, as GetSingleTextLine also
                     // handles it.
-                    var refName = (string)row["SingleTextLine"];
+                    var refName = row["SingleTextLine"] as string;
                     if (refName != newName)
                     {
                         row["SingleTextLine"] = newName;
