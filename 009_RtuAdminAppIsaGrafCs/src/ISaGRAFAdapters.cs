@@ -139,9 +139,9 @@ namespace RtuAdmin.App.IsaGrafCs
       Programs = NewAdapter(SELECTPROGRAMS, DELETEPROGRAMS, "RefPOUs", OleDbType.Integer, conn);
       FunctionBlocks = NewAdapter(SELECTFUNCTIONBLOCKS, DELETEFUNCTIONBLOCKS, "RefPOUs", OleDbType.Integer, conn);
       Functions = NewAdapter(SELECTFUNCTIONS, DELETEFUNCTIONS, "RefPOUs", OleDbType.Integer, conn);
-      // The parameter is bound to source column RefPOUs, while the statement filters on
-      // RefParameter, so the value sent comes from the row's RefPOUs column.
-      FunctionsAndFbParams = NewAdapter(SELECTFUNCTIONSANDFBPARAMS, DELETEFUNCTIONSANDFBPARAMS, "RefPOUs", OleDbType.Integer, conn);
+      // The parameter is bound to source column RefParameter, which the statement filters on,
+      // so the value sent comes from the row's RefParameter column.
+      FunctionsAndFbParams = NewAdapter(SELECTFUNCTIONSANDFBPARAMS, DELETEFUNCTIONSANDFBPARAMS, "RefParameter", OleDbType.Integer, conn);
       // Must run after InstOfOemParams is created, and it becomes the second positional parameter
       // of its delete statement.
       InstOfOemParams.DeleteCommand.Parameters.Add(new OleDbParameter("@RefOemParameter", OleDbType.Integer, 0, "RefOemParameter"));
