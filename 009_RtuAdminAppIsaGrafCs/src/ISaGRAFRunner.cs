@@ -85,6 +85,11 @@ namespace RtuAdmin.App.IsaGrafCs
             {
                 _logger.Info("Opening ISaGRAGF");
                 IsaGrafProcess = Process.Start(info);
+                if (IsaGrafProcess == null)
+                {
+                    _whitelistScope.Leave();
+                    return false;
+                }
 
                 //Workaround for loading issues with the PRO (newly compiled) file
                 IsaGrafPropi.Proload();
@@ -131,6 +136,11 @@ namespace RtuAdmin.App.IsaGrafCs
                 var message = ex.Message;
 
                 return false;
+            }
+            catch (Exception)
+            {
+                _whitelistScope.Leave();
+                throw;
             }
         }
 
