@@ -563,9 +563,9 @@ WHERE [RefResource]=";
             {
                 var timestamp = (DateTime) row["UtcDateTime"];
                 var description = (string) row["Description"];
-                var user = (string) row["UserName"];
-                var domain = (string) row["UserDomainName"];
-                var machine = (string) row["MachineName"];
+                var user = row["UserName"] as string;
+                var domain = row["UserDomainName"] as string;
+                var machine = row["MachineName"] as string;
 
                 writer.WriteLine("\t{0}, {1}, {2}, {3}, {4}",timestamp, description, user, domain, machine);
             }
@@ -698,6 +698,7 @@ WHERE [RefResource]=";
             catch (Exception e)
             {
                 _logger.ErrorException("Exception while filling database from dataset.", e);
+                LoadState = LoadState.fillError;
             }
 
             // DoLoadEvents should only be called on the main thread, because it updates GUI components.
@@ -725,6 +726,11 @@ WHERE [RefResource]=";
                 {
                     _prevCrc = (int) row["CRC"];
                     _prevRefDef = refDefType;
+                }
+                else
+                {
+                    _prevCrc = 0;
+                    _prevRefDef = 0;
                 }
             }
             catch (Exception)
@@ -928,7 +934,7 @@ WHERE [RefResource]=";
             var command = new SynchronisedCommand<IIsaGrafDataSet>(
                 this,
                 () => Open((IsaGrafSystem) isaSys),
-                () => LoadState == LoadState.beganLoading,
+                () => LoadState == LoadState.neverInitialised || LoadState == LoadState.beganLoading,
                 listener,
                 CommandQueuePriority.High,
                 string.Format("Sync ISaGRAF load for RTU '{0}'.", isaSys.RtuName)
