@@ -67,6 +67,11 @@ namespace RtuAdmin.App.IsaGrafCs
         {
             // Recorded before the lookup so a later GetRefDefType cache hit reports the same
             // instance kind.
+            if (_previousRefVarInstance != refVarInstance)
+            {
+                _previousRefLibrary = -1;
+            }
+
             _previousRefVarInstance = refVarInstance;
             // Any value other than 1 is treated as a program unit number.
             if (refVarInstance == 1)
@@ -114,6 +119,7 @@ namespace RtuAdmin.App.IsaGrafCs
                     _previousRefLibrary = refLibrary;
                     _previousRefDefType = refDefType;
                     _previousRefDefName = refDefName;
+                    _previousRefVarInstance = refVarInstance;
                 }
 
                 return refDefType;
@@ -163,8 +169,8 @@ namespace RtuAdmin.App.IsaGrafCs
 
         private string GetRefDefNameFromDefType(int refDefType, int refLibrary)
         {
-            // The cache key does not include the instance kind, so a definition type and a program
-            // unit with the same number in one library share an entry.
+            // The cache key does not include the instance kind; GetRefDefName clears the entry when
+            // the kind changes, so a definition type and a program unit do not share an entry.
             if (_previousRefLibrary == refLibrary && _previousRefDefType == refDefType)
             {
                 return _previousRefDefName;
