@@ -127,6 +127,10 @@ namespace RtuAdmin.App.IsaGrafCs
                         newRow["Num"] = num;
                         newRow["Val"] = val;
                         _table.Rows.Add(newRow);
+                        if (_maximum != 0 && num > _maximum)
+                        {
+                            _maximum = num;
+                        }
                     }
                 }
             }
@@ -160,6 +164,7 @@ namespace RtuAdmin.App.IsaGrafCs
             catch (Exception)
             {
                 // Don't pass along exceptions.
+                num = 0;
             }
 
             return num;
@@ -172,8 +177,8 @@ namespace RtuAdmin.App.IsaGrafCs
         private int NextNum()
         {
             // On first use scans the table: a highest Num of 7 gives 8. Afterwards only
-            // increments, so numbers freed by Delete are not reused and rows added through Set
-            // with a higher number are not seen.
+            // increments, so numbers freed by Delete are not reused; rows added through Set
+            // with a higher number raise the cached maximum.
             if (_maximum == 0)
             {
                 _maximum = Math.Max(_maximum, this.Max("Num")) + 1;
