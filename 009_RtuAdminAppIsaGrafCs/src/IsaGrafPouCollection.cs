@@ -147,7 +147,7 @@ namespace RtuAdmin.App.IsaGrafCs
 				
 					// When the companion already sits in the RES folder, it is left alone, so the
 					// file is never deleted and then copied onto itself.
-					if ( !companionFiles[i].Equals( destPath ) )
+					if ( !companionFiles[i].Equals( destPath, StringComparison.OrdinalIgnoreCase ) )
 					{
 						if ( System.IO.File.Exists( destPath ) )
 							System.IO.File.Delete( destPath );
