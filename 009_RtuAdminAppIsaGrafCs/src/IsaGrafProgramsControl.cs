@@ -205,7 +205,7 @@ namespace RtuAdmin.App.IsaGrafCs
             // the selection when the callback runs, not when it was queued.
             _parentView.Dispatcher.BeginInvoke(new Action(() =>
                                                               {
-                                                                  bool enabled = pouGrid.SelectedRows.Count > 0;
+                                                                  bool enabled = pouGrid.Enabled && pouGrid.SelectedRows.Count > 0;
                                                                   editButton.Enabled = enabled;
                                                                   deleteButton.Enabled = enabled;
                                                               }));
