@@ -650,13 +650,12 @@ namespace RtuAdmin.App.IsaGrafCs
         }
 
         /// <summary>
-        /// The copy is always attached to the project's resource, not to this symbol's
-        /// RefResourcePOU, and gets a fresh row. Hook is copied, but alias, wiring, dimensions and
-        /// group text are not.
+        /// The copy is attached to this symbol's RefResourcePOU and gets a fresh row. Hook is
+        /// copied, but alias, wiring, dimensions and group text are not.
         /// </summary>
         public IsaGrafSymbol Clone()
         {
-            return new IsaGrafSymbol(Name, _isaDataSet.RefResource, RefDefType, RefGroup, _isaDataSet, RefScope, RefAttribute, RefDirection, IsRetain, Value, _logger)
+            return new IsaGrafSymbol(Name, RefResourcePOU, RefDefType, RefGroup, _isaDataSet, RefScope, RefAttribute, RefDirection, IsRetain, Value, _logger)
             {
                 Hook = Hook,
             };
@@ -790,8 +789,8 @@ namespace RtuAdmin.App.IsaGrafCs
         {
             try
             {
-                // A zero type makes the throw below fire; the catch swallows it, so the row is
-                // never created and _row is left unchanged.
+                // A zero type makes the throw below fire; the catch passes it on to the caller,
+                // so no half-built symbol is returned.
                 if (newRefDefType == 0)
                 {
                     throw new InvalidOperationException("0 symbold data type");
@@ -833,6 +832,7 @@ namespace RtuAdmin.App.IsaGrafCs
             {
                 string message = ex.Message;
                 string trace = ex.StackTrace;
+                throw;
             }
         }
 
