@@ -7,7 +7,7 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.App.IsaGrafCs
 {
     /// <summary>
-    /// Keyed by processor id. Find and NewIsaDataSet lock on this instance, but Remove and the
+    /// Keyed by processor id. Find, NewIsaDataSet and Remove lock on this instance, but the
     /// inherited Dictionary members do not take that lock.
     /// </summary>
     public class IsaGrafHash : Dictionary<int, IIsaGrafDataSet>
@@ -92,17 +92,20 @@ namespace RtuAdmin.App.IsaGrafCs
         public new bool Remove(int processorId)
         {
             var isRemoved = false;
-            if (ContainsKey(processorId))
+            lock (this)
             {
-                var dataSet = this[processorId];
-                if (dataSet != null)
+                if (ContainsKey(processorId))
                 {
-                    // The set is taken off the load queue before the key is dropped, so no queued
-                    // load keeps running against a set the lookup has forgotten.
-                    _loadQueue.Remove(dataSet);
-                }
+                    var dataSet = this[processorId];
+                    if (dataSet != null)
+                    {
+                        // The set is taken off the load queue before the key is dropped, so no queued
+                        // load keeps running against a set the lookup has forgotten.
+                        _loadQueue.Remove(dataSet);
+                    }
 
-                isRemoved = base.Remove(processorId);
+                    isRemoved = base.Remove(processorId);
+                }
             }
 
             return isRemoved;
