@@ -216,7 +216,7 @@ namespace RtuAdmin.App.IsaGrafCs
 				if( _symbol != null && _isaDataSet.Symbols != null )
                     _isaDataSet.Symbols.Delete(_symbol);
                 else
-                    _logger.Trace( "_symbol=" + _symbol + "   _isadataSet.Symbols=" + _isaDataSet.Symbols);
+                    _logger?.Trace( "_symbol=" + _symbol + "   _isadataSet.Symbols=" + _isaDataSet.Symbols);
                 if (_ioSymbolsRow != null)
                     _ioSymbolsRow.Delete();
                 else
