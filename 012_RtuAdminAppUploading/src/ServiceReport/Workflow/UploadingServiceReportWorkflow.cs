@@ -27,7 +27,7 @@ namespace RtuAdmin.App.Uploading.ServiceReport.Workflow
         {
             base.BuildWorkflow();
 
-            OnBegin.EnterStep("Connect");
+            OnBegin.EnterStep("_ReadFile");
 
             using (var connect = AddStep<FileReadResult>("Connect"))
             {
