@@ -239,7 +239,7 @@ namespace RtuAdmin.App.Utilities.Backups
             foreach (var f in folders)
             {
                 var folder1 = f;
-                if (_restorePoints.All(x => x.BackupFolder.Name != folder1.Name))
+                if (_restorePoints.All(x => !x.Category.Equals(category) || x.BackupFolder.Name != folder1.Name))
                     _restorePoints.Add(new RestorePointCollection(this, folder1, folder1.CreationTime, category));
             }
         }
