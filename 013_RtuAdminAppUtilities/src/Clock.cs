@@ -41,8 +41,8 @@ namespace RtuAdmin.App.Utilities
 			{
 				get
 				{
-					// No separate UTC base is kept, so UtcNow equals Now in this state.
-					return this.Now;
+					// No separate UTC base is kept, so UtcNow is derived from Now in this state.
+					return this.Now.ToUniversalTime();
 				}
 			}
 
@@ -50,9 +50,9 @@ namespace RtuAdmin.App.Utilities
 			{
 				this._now = now;
 				this._timeRate = timeRate;
-				// The scaled time itself is used as the first reference point, not DateTime.Now,
-				// so the first elapsed span is measured against it.
-				this._lastUpdated = this._now;
+				// Real local time is used as the first reference point, so the first elapsed span
+				// covers only real time that passes after construction.
+				this._lastUpdated = DateTime.Now;
 			}
 
 			public void Set(DateTime frozenNow)
@@ -168,12 +168,12 @@ namespace RtuAdmin.App.Utilities
 			// no drift accumulates from scaling.
 			if (timeRate > 0.99 && timeRate < 1.01)
 			{
-				// The current reading, including the outer offset, seeds the new state, so the
-				// outer offset ends up counted twice after a rate change unless it is zero.
-				this._inner = new Clock.RealTimeClockState(this.Now);
+				// The current inner reading, without the outer offset, seeds the new state, so the
+				// outer offset is still added only once on each read.
+				this._inner = new Clock.RealTimeClockState(this._inner.Now);
 				return;
 			}
-			this._inner = new Clock.FrozenClockState(this.Now, timeRate);
+			this._inner = new Clock.FrozenClockState(this._inner.Now, timeRate);
 		}
 
 		public void Sleep(TimeSpan period)
