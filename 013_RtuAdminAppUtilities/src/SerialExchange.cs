@@ -128,6 +128,8 @@ namespace RtuAdmin.App.Utilities
                 lock (this)
                 {
                     _keyReceived = false;
+                    _timedOut = false;
+                    _errCode = SerialExchangeError.ERROR;
                     // Replaces any caller-set KeyFound so that matches set the flags this loop
                     // watches.
                     _keyFound = KeyReceiver;
