@@ -62,9 +62,9 @@ namespace RtuAdmin.App.Framework.Config
         /// <returns>Server configuration element</returns>
         public new SeFtaServerConfigElement this[string id] { get { return (SeFtaServerConfigElement)BaseGet(id); } }
         /// <summary>
-        /// Looks up by the Guid's ToString form, which is lowercase with hyphens.
+        /// Looks up by the Guid itself, the same key that GetElementKey returns.
         /// </summary>
-        public SeFtaServerConfigElement this[Guid id] { get { return (SeFtaServerConfigElement)BaseGet(id.ToString()); } }
+        public SeFtaServerConfigElement this[Guid id] { get { return (SeFtaServerConfigElement)BaseGet((object)id); } }
 
         /// <summary>
         /// Add a server to the collection

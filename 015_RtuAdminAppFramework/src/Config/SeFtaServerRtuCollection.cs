@@ -61,9 +61,9 @@ namespace RtuAdmin.App.Framework.Config
         /// <returns>RTU configuration element</returns>
         public new SeFtaServerRtuConfigElement this[string id] { get { return (SeFtaServerRtuConfigElement)BaseGet(id); } }
         /// <summary>
-        /// The Guid is matched through its ToString form, which is lowercase and hyphenated.
+        /// Looks up by the Guid itself, the same key that GetElementKey returns.
         /// </summary>
-        public SeFtaServerRtuConfigElement this[Guid id] { get { return (SeFtaServerRtuConfigElement)BaseGet(id.ToString()); } }
+        public SeFtaServerRtuConfigElement this[Guid id] { get { return (SeFtaServerRtuConfigElement)BaseGet((object)id); } }
 
         /// <summary>
         /// Add an RTU to the collection
