@@ -68,8 +68,14 @@ namespace RtuAdmin.App.Framework.Context
 					throw new InvalidOperationException();
 				}
 				_isBusy = true;
-				OnGainedFocus(objectsWithFocus);
-				_isBusy = false;
+				try
+				{
+					OnGainedFocus(objectsWithFocus);
+				}
+				finally
+				{
+					_isBusy = false;
+				}
 			}
 		}
 
