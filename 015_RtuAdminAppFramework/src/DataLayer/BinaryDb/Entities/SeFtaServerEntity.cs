@@ -157,7 +157,7 @@ namespace RtuAdmin.App.Framework.DataLayer.BinaryDb.Entities
                 throw new RtuAdminException();
             }
             Id = id;
-            Name = image.Name;
+            Name = image.Name ?? Name;
             IpAddress = image.IpAddress;
             PortNumber = image.PortNumber;
             WaitForReplyTime = image.WaitForReplyTime;
@@ -238,8 +238,8 @@ namespace RtuAdmin.App.Framework.DataLayer.BinaryDb.Entities
             }
 
             /// <summary>
-            /// Name is not read here and GetObjectData does not write it, so a restored server has
-            /// a null Name.
+            /// Name is not read here and GetObjectData does not write it, so a restored server keeps
+            /// the Name it had.
             /// </summary>
             protected SerializableImage(SerializationInfo info, StreamingContext context)
                 : base(info, context)
