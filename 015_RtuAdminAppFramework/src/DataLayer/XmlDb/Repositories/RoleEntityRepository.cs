@@ -76,9 +76,10 @@ namespace RtuAdmin.App.Framework.DataLayer.XmlDb.Repositories
             else if (change == XObjectChange.Remove)
             {
                 // Elements without an id map to "" via GetIdAttribute; two such elements, or
-                // duplicate ids, make ToDictionary throw.
+                // duplicate ids, are grouped under one key.
                 var xElementsById = xElement.Elements(_elementName)
-                                            .ToDictionary(GetIdAttribute, v => v);
+                                            .GroupBy(GetIdAttribute)
+                                            .ToDictionary(g => g.Key, g => g.First());
 
                 // A snapshot array lets entities be deleted while iterating.
                 foreach (var entity in _repository.GetAll().ToArray())
