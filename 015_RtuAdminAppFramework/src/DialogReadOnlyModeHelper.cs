@@ -11,6 +11,7 @@ namespace RtuAdmin.App.Framework {
     public class DialogReadOnlyModeHelper {
         private readonly Form _dialog;
         private readonly List<Control> _disabledControls = new List<Control>();
+        private readonly List<Button> _renamedButtons = new List<Button>();
 
         public DialogReadOnlyModeHelper(Form dialog) {
             _dialog = dialog;
@@ -25,6 +26,10 @@ namespace RtuAdmin.App.Framework {
                 control.Enabled = true;
             }
             _disabledControls.Clear();
+            foreach (Button button in _renamedButtons) {
+                button.Text = "Edit...";
+            }
+            _renamedButtons.Clear();
         }
 
         public void SetControlsToReadOnlyMode() {
@@ -43,8 +48,12 @@ namespace RtuAdmin.App.Framework {
                     // reads "View...", and "Cancel" stays usable so the dialog can close.
                     if (button.Text.Equals("Edit...", StringComparison.InvariantCulture)) {
                         button.Text = "View...";
+                        _renamedButtons.Add(button);
                     }
                     else if (!button.Text.Equals("Cancel", StringComparison.InvariantCulture)) {
+                        if (button.Enabled) {
+                            _disabledControls.Add(button);
+                        }
                         button.Enabled = false;
                     }
                 }
@@ -58,8 +67,7 @@ namespace RtuAdmin.App.Framework {
                     if (control == null || !control.Enabled) {
                         continue;
                     }
-                    // Buttons are never recorded here, so ClearReadOnlyMode does not re-enable
-                    // them or restore their text.
+                    // Recorded so ClearReadOnlyMode re-enables only controls disabled here.
                     _disabledControls.Add(control);
                     control.Enabled = false;
                 }
