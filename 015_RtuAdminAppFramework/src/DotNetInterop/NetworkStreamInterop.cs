@@ -2,6 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.IO;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Remoting;
 using System.Threading;
 using System.Threading.Tasks;
@@ -124,6 +125,9 @@ namespace RtuAdmin.App.Framework.DotNetInterop {
                                               if (cancellationToken.IsCancellationRequested) {
                                                   return -1;
                                               }
+                                              if (RemoteClosed()) {
+                                                  return 0;
+                                              }
                                           }
                                           return _inner.Read(buffer, offset, count);
                                       }
@@ -141,6 +145,14 @@ namespace RtuAdmin.App.Framework.DotNetInterop {
 
         public async Task<int> ReadAsync(byte[] buffer, int offset, int count) {
             return await _inner.ReadAsync(buffer, offset, count);
+        }
+
+        private static readonly PropertyInfo SocketProperty =
+            typeof(NetworkStream).GetProperty("Socket", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+        private bool RemoteClosed() {
+            var socket = SocketProperty == null ? null : SocketProperty.GetValue(_inner, null) as Socket;
+            return socket != null && socket.Poll(0, SelectMode.SelectRead) && socket.Available == 0;
         }
 
         public int ReadByte() {
