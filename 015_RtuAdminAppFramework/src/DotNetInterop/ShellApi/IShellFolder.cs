@@ -37,7 +37,7 @@ namespace RtuAdmin.App.Framework.DotNetInterop.ShellApi
         int BindToObject(
             [In] IntPtr pidl,
             [In] IntPtr pbc,
-            [In] Guid riid,
+            [In] [MarshalAs(UnmanagedType.LPStruct)] Guid riid,
             out IntPtr ppv);
 
         //Requests a pointer to an object's storage interface. 
@@ -46,7 +46,7 @@ namespace RtuAdmin.App.Framework.DotNetInterop.ShellApi
         int BindToStorage(
             [In] IntPtr pidl,
             [In] IntPtr pbc,
-            [In] Guid riid,
+            [In] [MarshalAs(UnmanagedType.LPStruct)] Guid riid,
             out IntPtr ppv);
 
         //Determines the relative order of two file objects or folders, given their item identifier lists.
@@ -67,7 +67,7 @@ namespace RtuAdmin.App.Framework.DotNetInterop.ShellApi
         [MethodImpl(MethodImplOptions.PreserveSig)]
         int CreateViewObject(
             [In] IntPtr hwndOwner,
-            [In] Guid riid,
+            [In] [MarshalAs(UnmanagedType.LPStruct)] Guid riid,
             out IntPtr ppv);
 
         //Retrieves the attributes of one or more file objects or subfolders. 
@@ -94,8 +94,8 @@ namespace RtuAdmin.App.Framework.DotNetInterop.ShellApi
         int GetUIObjectOf(
             [In] IntPtr hwndOwner,
             uint cidl,
-            [In] IntPtr[] apidl,
-            [In] Guid riid,
+            [In] [MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] IntPtr[] apidl,
+            [In] [MarshalAs(UnmanagedType.LPStruct)] Guid riid,
             [In] [Out] ref uint rgfReserved,
             out IntPtr ppv);
 
