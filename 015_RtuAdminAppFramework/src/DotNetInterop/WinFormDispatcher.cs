@@ -31,10 +31,13 @@ namespace RtuAdmin.App.Framework.DotNetInterop
             }
             // Once anything is queued, later actions also queue behind it, so they keep their
             // order.
-            if (!_control.IsHandleCreated || _pendingActions.Count > 0)
+            lock (_pendingActions)
             {
-                _pendingActions.Enqueue(action);
-                return;
+                if (!_control.IsHandleCreated || _pendingActions.Count > 0)
+                {
+                    _pendingActions.Enqueue(action);
+                    return;
+                }
             }
             if (_control.InvokeRequired)
             {
@@ -53,10 +56,13 @@ namespace RtuAdmin.App.Framework.DotNetInterop
         {
             // BeginInvoke queues only while the handle is missing, so it can run ahead of actions
             // still waiting in the queue.
-            if (!_control.IsHandleCreated)
+            lock (_pendingActions)
             {
-                _pendingActions.Enqueue(action);
-                return;
+                if (!_control.IsHandleCreated)
+                {
+                    _pendingActions.Enqueue(action);
+                    return;
+                }
             }
             _control.BeginInvoke(action);
         }
@@ -72,9 +78,18 @@ namespace RtuAdmin.App.Framework.DotNetInterop
         /// </summary>
         private void OnLoaded(object sender, EventArgs e)
         {
-            while (_pendingActions.Count > 0)
+            while (true)
             {
-                _pendingActions.Dequeue().Invoke();
+                Action next;
+                lock (_pendingActions)
+                {
+                    if (_pendingActions.Count == 0)
+                    {
+                        return;
+                    }
+                    next = _pendingActions.Dequeue();
+                }
+                next.Invoke();
             }
         }
 
@@ -92,15 +107,26 @@ namespace RtuAdmin.App.Framework.DotNetInterop
         private void CrossThreadInvoke(Action action)
         {
             var tid = Thread.CurrentThread.ManagedThreadId;
-            if (_crossThreadInvokeIds.ContainsKey(tid))
+            lock (_crossThreadInvokeIds)
             {
-                throw new RtuAdminException("Double cross thread invoke.");
+                if (_crossThreadInvokeIds.ContainsKey(tid))
+                {
+                    throw new RtuAdminException("Double cross thread invoke.");
+                }
+                _crossThreadInvokeIds.Add(tid, true);
             }
-            _crossThreadInvokeIds.Add(tid, true);
-            _control.Invoke(action);
-            // If the action throws, this line is skipped and the thread's id stays in the
-            // dictionary, so that thread's next cross-thread invoke fails.
-            _crossThreadInvokeIds.Remove(tid);
+            try
+            {
+                _control.Invoke(action);
+            }
+            finally
+            {
+                // The thread's id is removed even if the action throws.
+                lock (_crossThreadInvokeIds)
+                {
+                    _crossThreadInvokeIds.Remove(tid);
+                }
+            }
         }
     }
 }
