@@ -128,9 +128,13 @@ namespace RtuAdmin.App.Framework.Files
         {
             unchecked
             {
-                // The hash of a new stream varies per call and per instance, so equal files can
-                // give different hash codes.
-                return ((new MemoryStream(_data)?.GetHashCode() ?? 0)*397) ^ ((Description != null) ? Description.GetHashCode() : 0);
+                // Built from the contents only, matching Equals, which ignores Description.
+                var hash = 17;
+                foreach (var b in _data)
+                {
+                    hash = hash * 31 + b;
+                }
+                return hash;
             }
         }
 
