@@ -57,7 +57,7 @@ namespace RtuAdmin.App.Framework.LegacyInterop
         public void OnNew(IRtu legacyRtu, IModule module, IPortData legacyPort)
         {
             _logger.Debug("On new port.");
-            IPortModel portModel = legacyPort.Model;
+            IPortModel portModel = legacyPort.Model ?? GetNew(legacyRtu.Model);
             // The model is brought into line with the legacy RTU, module and port values before it
             // is written back to the legacy port.
             portModel.UpdateFrom(legacyRtu.Model, module.Model, legacyPort);
@@ -73,7 +73,7 @@ namespace RtuAdmin.App.Framework.LegacyInterop
             model.UpdateFrom(rtu?.Model, legacyModule?.Model, legacyPortData);
             if (rtu != null)
             {
-                _contextService.RefreshIfSelected(rtu);
+                _contextService.RefreshIfSelected(rtu.Model);
             }
         }
 
