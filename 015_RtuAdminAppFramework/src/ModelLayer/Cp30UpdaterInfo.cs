@@ -124,10 +124,13 @@ namespace RtuAdmin.App.Framework.ModelLayer
         }
 
         /// <summary>
-        /// Stored separately here; GetProtocolTime uses the protocol's own efficiency instead of
-        /// this value.
+        /// Forwarded to the protocol; GetProtocolTime uses the protocol's efficiency.
         /// </summary>
-        public double FileDownloadEfficiency { get; set; }
+        public double FileDownloadEfficiency
+        {
+            get { return _protocol.FileDownloadEfficiency; }
+            set { _protocol.FileDownloadEfficiency = value; }
+        }
 
         public string UpdaterAuditFilePath
         {
