@@ -34,7 +34,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
         /// <summary>
         /// The message says 60000 ms, but the range allows up to 3600000.
         /// </summary>
-        [Range(0, 3600000, ErrorMessage = "Must be 0 to 60000 ms.")]
+        [Range(typeof(TimeSpan), "00:00:00", "01:00:00", ErrorMessage = "Must be 0 to 60000 ms.")]
         [UsedImplicitly(ImplicitUseTargetFlags.WithMembers)]
         TimeSpan BufferTime { get; set; }
 
