@@ -128,7 +128,7 @@ public class PortModel : ModelBase<IPortModel, PortModel>, IPortModel, IChangeLi
   {
     get
     {
-      if (Module == null)
+      if ((Module == null) || (Module.Slot == null))
       {
         return "";
       }
