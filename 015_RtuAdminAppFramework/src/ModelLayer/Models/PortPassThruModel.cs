@@ -345,18 +345,15 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
         }
 
         /// <summary>
-        /// Subscribes only once per side; after a protocol is found, later calls leave it unchanged
-        /// even if the port's protocols change.
+        /// Looks up the port's protocol on every call and moves the subscription when it differs
+        /// from the one held for this side.
         /// </summary>
         private void SubscribeToProtocol(IPortModel port, ref IPortProtocolModel portProtocol)
         {
-            if (portProtocol == null)
+            var protocol = GetProtocol(port);
+            if (!Equals(protocol, portProtocol))
             {
-                portProtocol = GetProtocol(port);
-                if (portProtocol != null)
-                {
-                    Subscription.StartListeningTo(portProtocol);
-                }
+                ChangeSubscription(ref portProtocol, protocol);
             }
         }
 
@@ -412,7 +409,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
                 // the same; the same number on a different Ethernet port is allowed.
                 if (
                     _repositories.PortPassThrus.SearchFor(x => x.Token != Token)
-                                 .Any(x => (x.EthernetPort.Token == EthernetPort.Token) && (x.PortNumber == PortNumber)))
+                                 .Any(x => (EthernetPort != null) && (x.EthernetPort != null) && (x.EthernetPort.Token == EthernetPort.Token) && (x.PortNumber == PortNumber)))
                 {
                     error = "Port already used.";
                 }
