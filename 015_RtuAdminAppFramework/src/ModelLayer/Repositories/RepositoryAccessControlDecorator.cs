@@ -41,8 +41,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Repositories
         public T InsertNew(object param = null)
         {
             AssertUserHasPermission();
-            // The param argument is dropped here; the inner InsertNew is always called without it.
-            return _inner.InsertNew();
+            return _inner.InsertNew(param);
         }
 
         public void Delete(T entity)
@@ -136,9 +135,9 @@ namespace RtuAdmin.App.Framework.ModelLayer.Repositories
 
         public T GetByToken(EntityToken token)
         {
-            // Not filtered: a token lookup returns the entity even when the predicate would reject
-            // it.
-            return _inner.GetByToken(token);
+            var entity = _inner.GetByToken(token);
+            AssertCanAccess(entity);
+            return entity;
         }
 
         public bool IsDirty
