@@ -60,8 +60,8 @@ namespace RtuAdmin.App.Framework
         }
 
         /// <summary>
-        /// Main blocks in AI, AO, DI, DO order with counters included, followed by the ranges of
-        /// every group.
+        /// Main blocks in AI, AO, DI, DO order with counters included, each followed by the first
+        /// group of its type, then the ranges of every other group.
         /// </summary>
         public List<int> AllOffsets
         {
@@ -74,8 +74,11 @@ namespace RtuAdmin.App.Framework
                 AddSomeOffsets(all, IoType.DigitalOutput, true);
 
                 foreach (var g in _groups)
+                {
+                    if (g == GetGroupFromIoType(g.IoType)) continue;
                     for (var i = 0; i < g.Num; i++)
                         all.Add(g.Index + i + CardStartIndex);
+                }
 
                 return all;
             }
