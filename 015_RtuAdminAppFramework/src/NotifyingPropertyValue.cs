@@ -23,7 +23,7 @@ namespace RtuAdmin.App.Framework
          get { return _value; }
          set
          {
-            if (!Equals(value) && !_invoker)
+            if (!EqualityComparer<T>.Default.Equals(_value, value) && !_invoker)
             {
                _value = value;
                // The flag is set before notifying, so a set made from inside OnChange is dropped
