@@ -28,7 +28,7 @@ namespace RtuAdmin.App.Framework.Presenters
                 if (!string.IsNullOrEmpty(progress.Message))
                 {
                     // Messages starting with "_" are left out.
-                    if (!progress.Message.StartsWith("_"))
+                    if (!progress.Message.StartsWith("_") && !progress.Message.StartsWith("~"))
                     {
                         if (stringBuilder.Length > 0)
                         {
@@ -45,7 +45,7 @@ namespace RtuAdmin.App.Framework.Presenters
                     else if (progress.Message.StartsWith("~"))
                     {
                         stringBuilder.Clear();
-                        stringBuilder.AppendFormat("{0}.", progress.Message.TrimEnd(new[] {'.', '~'}));
+                        stringBuilder.AppendFormat("{0}.", progress.Message.Trim(new[] {'.', '~'}));
                     }
                 }
                 FormatEventMessage(progress.Inner, stringBuilder);
