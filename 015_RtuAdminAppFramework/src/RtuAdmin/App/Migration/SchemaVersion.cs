@@ -44,12 +44,13 @@ namespace RtuAdmin.App.Migration
         }
 
         /// <summary>
-        /// Passes the argument straight to Version.CompareTo. A SchemaVersion argument is not a
-        /// Version, so it throws ArgumentException.
+        /// Passes the argument to Version.CompareTo. A SchemaVersion argument is compared through
+        /// its wrapped Version.
         /// </summary>
         public int CompareTo(object version)
         {
-            return _inner.CompareTo(version);
+            var other = version as SchemaVersion;
+            return _inner.CompareTo(other != null ? other._inner : version);
         }
 
         public int CompareTo(Version value)
@@ -63,12 +64,12 @@ namespace RtuAdmin.App.Migration
         }
 
         /// <summary>
-        /// Always three fields, for example 1.2.3. The fourth field is never set by the three-part
-        /// constructor.
+        /// Three fields, for example 1.2.3, or two when the build is not set. The fourth field is
+        /// never set by the three-part constructor.
         /// </summary>
         public override string ToString()
         {
-            return ToString(3);
+            return _inner.Build < 0 ? ToString(2) : ToString(3);
         }
 
         public string ToString(int fieldCount)
