@@ -85,8 +85,8 @@ namespace RtuAdmin.App.Framework.Security
 					foreach (XElement fileSignature in document.Root.Descendants("signature"))
 					{
 					    var filePath = fileSignature.Attribute("name").Value;
-					    // Whitelist matching is a case-insensitive prefix test, so 'Data' also
-					    // covers 'Database\x'.
+					    // Whitelist matching is a case-insensitive folder prefix test, so 'Data'
+					    // covers 'Data\x' but not 'Database\x'.
 					    if (IsWhiteListed(whitelist, filePath))
 					    {
 					        continue; // skip file
@@ -231,7 +231,7 @@ namespace RtuAdmin.App.Framework.Security
                 {
                     return;
                 }
-                paths = paths.Select(x => _manifest.NormalisePath(x)).ToArray();
+                paths = paths.Select(x => _manifest.NormalisePath(Path.Combine(_manifest._basePath, x))).ToArray();
 
                 // Whitelisting the project root would exclude every file from checking, so it is
                 // refused.
@@ -240,7 +240,7 @@ namespace RtuAdmin.App.Framework.Security
                     throw new SecurityException();
                 }
                 // Every folder must lie under the project base path; anything outside throws.
-                if (!paths.All(x => x.StartsWith(_manifest._basePath, StringComparison.InvariantCultureIgnoreCase)))
+                if (!paths.All(x => x.StartsWith(_manifest._basePath + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)))
                 {
                     throw new SecurityException();
                 }
@@ -254,7 +254,7 @@ namespace RtuAdmin.App.Framework.Security
                 {
 					// A folder already covered by a different, shorter entry that is its prefix is
 					// skipped; e.g. with 'Data' listed, 'Data\Logs' adds nothing.
-					if (whitelist.Any(x => !x.Equals(relativePath, StringComparison.InvariantCulture) && relativePath.StartsWith(x, StringComparison.InvariantCulture)))
+					if (whitelist.Any(x => !x.Equals(relativePath, StringComparison.InvariantCulture) && relativePath.StartsWith(x + Path.DirectorySeparatorChar, StringComparison.InvariantCulture)))
                     {
                         continue; // handled by parent folder entry
                     }
@@ -315,7 +315,7 @@ namespace RtuAdmin.App.Framework.Security
                 }
                 // Paths are not normalised or bounds-checked here; GetRelativePath throws for
                 // paths outside the base.
-                var relativePaths = paths.Select(x => _manifest.GetRelativePath(x)).ToArray();
+                var relativePaths = paths.Select(x => _manifest.GetRelativePath(Path.Combine(_manifest._basePath, x))).ToArray();
                 var requiresSave = false;
 
                 var document = _manifest.ReadDocument();
@@ -396,7 +396,7 @@ namespace RtuAdmin.App.Framework.Security
 			lock (_syncRoot)
 			{
 				// The whole manifest is regenerated; whitelist entries are copied from the current
-				// file, their count attributes are not.
+				// file together with their count attributes.
 				using (new ScopeTimeLogger(_logger.Debug, "Building manifest"))
 				{
 					var builder = new StringBuilder();
@@ -511,7 +511,7 @@ namespace RtuAdmin.App.Framework.Security
         private bool IsWhiteListed(IEnumerable<string> whitelist, string path)
         {
             // file is in whitelisted folder or in a subversion folder
-            return whitelist.Any(x => path.StartsWith(x, StringComparison.InvariantCultureIgnoreCase)) || (path.Contains(".svn"));
+            return whitelist.Any(x => path.StartsWith(x + Path.DirectorySeparatorChar, StringComparison.InvariantCultureIgnoreCase)) || (path.Contains(".svn"));
         }
 
         private string[] GetWhitelist(XDocument document)
@@ -541,10 +541,13 @@ namespace RtuAdmin.App.Framework.Security
         private IEnumerable<string> CopyWhiteList(StringBuilder stringBuilder)
         {
             var whitelist2 = ReadWhitelist();
+            var folderElements = _documentSource.Exists ? ReadDocument().Root.Descendants("folder").ToArray() : new XElement[0];
             stringBuilder.AppendLine("  <whitelist>");
-            foreach (var folder in whitelist2)
+            foreach (var folderElement in folderElements)
             {
-                stringBuilder.AppendFormat("    <folder name='{0}'/>", SecurityElement.Escape(folder));
+                var count = folderElement.Attribute("count");
+                stringBuilder.AppendFormat("    <folder name='{0}'{1}/>", SecurityElement.Escape(folderElement.Attribute("name").Value),
+                    count == null ? string.Empty : " count='" + SecurityElement.Escape(count.Value) + "'");
                 stringBuilder.AppendLine();
             }
             stringBuilder.AppendLine("  </whitelist>");
