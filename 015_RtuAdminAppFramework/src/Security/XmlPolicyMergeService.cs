@@ -41,15 +41,15 @@ namespace RtuAdmin.App.Framework.Security
         {
 			this._strategy.Reset(document);
             SaveAll(document);
-           LoadAndMerge();
-            SaveAll(document);
+           var merged = LoadAndMerge();
+            SaveAll(merged);
 
             if (_accessControl != null)
             {
 				// Policy is reloaded only when access control is given.
 				_accessControl.Policy.Reload(); // this might be a problem if two services are serving up policy.  code above is assumeing only one authoritative source for each type. service 1 might def A and service 2 might define B
             }
-            return document;
+            return merged;
         }
 
         public XDocument Read()
