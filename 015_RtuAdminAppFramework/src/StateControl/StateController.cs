@@ -30,9 +30,9 @@ namespace RtuAdmin.App.Framework.StateControl
             {
                 var currentStateName = currentState != null ? currentState.GetType().Name : "null";
                 Logger.Debug("Transitioning from {0} state to {1} state.", currentStateName, newStateName);
-                // Callers pass the state they believe is current, and its Instance must be the
+                // Callers pass the state they believe is current, and it must be the
                 // same object as CurrentState.
-                var expectedState = (currentState == null) ? null : currentState.Instance;
+                var expectedState = currentState;
                 if (!ReferenceEquals(expectedState, CurrentState))
                 {
                     throw new RtuAdminInvalidStateTransitionException(Logger, $"Attempt to change state from old state {expectedState}.");
