@@ -29,11 +29,11 @@ namespace RtuAdmin.App.Framework.Synchronisation
 
         /// <summary>
         /// Polls every 10 ms until each listener from GetListener has completed once; the count is
-        /// not synchronised across threads.
+        /// updated atomically across threads.
         /// </summary>
         public void WaitUntilAllDone()
         {
-            while (_waitingCount > 0)
+            while (Volatile.Read(ref _waitingCount) > 0)
             {
                 Thread.Sleep(10);
             }
@@ -41,13 +41,13 @@ namespace RtuAdmin.App.Framework.Synchronisation
 
         public ICompletedListener<T> GetListener()
         {
-            ++_waitingCount;
+            Interlocked.Increment(ref _waitingCount);
             return _inner;
         }
 
         void OnCompleted(T result)
         {
-            --_waitingCount;
+            Interlocked.Decrement(ref _waitingCount);
             _outer.OnCompleted(result);
         }
 
