@@ -8,7 +8,7 @@ using RtuAdmin.App.Utilities;
 namespace RtuAdmin.App.Framework.Workflows.Activities
 {
     /// <summary>
-    /// Shows a message box and maps the button pressed to Allowed or Denied.
+    /// Shows a message box and maps the button pressed to Granted or Denied.
     /// </summary>
     public class PromptUserActivity : IActivity<PermissionOutcome>
     {
@@ -46,7 +46,7 @@ namespace RtuAdmin.App.Framework.Workflows.Activities
             // Only OK, Retry and Yes count as permission. No, Cancel, Abort, Ignore and a closed
             // box all give Denied.
             var goodResults = new Dictionary<DialogResult, bool> {{DialogResult.OK, true}, {DialogResult.Retry, true}, {DialogResult.Yes, true}};
-            _outcome = goodResults.ContainsKey(result) ? PermissionOutcome.Allowed : PermissionOutcome.Denied;
+            _outcome = goodResults.ContainsKey(result) ? PermissionOutcome.Granted : PermissionOutcome.Denied;
             _logger.Info("Permission {0}.", _outcome);
             // Completion is reported synchronously, before Begin returns.
             listener.OnCompleted(this);
