@@ -55,7 +55,7 @@ namespace RtuAdmin.App.Framework.DataChannels.ProtocolDrivers
             {
                 // Unknown means Start has not been called yet. Closing ignores outcomes so that
                 // the disconnect transaction cannot flip the state back to open.
-                return _state != ConnectionState.Unknown && _state != ConnectionState.Closing;
+                return _state != ConnectionState.Unknown && _state != ConnectionState.Closing && _state != ConnectionState.Stopped;
             }
         }
 
@@ -119,8 +119,8 @@ namespace RtuAdmin.App.Framework.DataChannels.ProtocolDrivers
             _logger.Debug("Stop.");
             lock (SyncRoot)
             {
-                _state = ConnectionState.Stopped;
                 Close(new NullCompletedListenerSimple());
+                _state = ConnectionState.Stopped;
                 _idleTimer.Stop();
                 _idleTimerDispatcher.Close();
                 _transactionsController.Stop();
@@ -131,7 +131,10 @@ namespace RtuAdmin.App.Framework.DataChannels.ProtocolDrivers
 
         private void OnClosed()
         {
-            _state = ConnectionState.Started;
+            if (_state != ConnectionState.Stopped)
+            {
+                _state = ConnectionState.Started;
+            }
             _idleTimer.Stop();
         }
 
