@@ -221,6 +221,7 @@ namespace RtuAdmin.Framework.Protocol.DCP.TransportAdapter
                 var commandText = new StringBuilder(0, maxPathLength);
                 commandText.Append(dcpPrefix);
                 _commandBuilder.TextFormatter.AppendFormat(fields, commandText);
+                _commandBuilder.TextFormatter.AppendDelimiter(commandText);
                 // The adapter's state is replaced so later callbacks come through the read state,
                 // which completes the task.
                 _readAdapter._state = new DcpTransportReadState(_readAdapter, _lowerLayerFileTransfers, _commandBuilder, _logger);
