@@ -97,13 +97,13 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
                         "The RTU will be secured", MessageBoxButtons.YesNo, MessageBoxIcon.Warning);
                     if (result == DialogResult.Yes)
                     {
-                        // The outcome is set before the write. If the write throws, the exception
-                        // is logged and Success stands.
-                        _result = Outcome.Success;
-
+                        // The outcome is set only after the write. If the write throws, the exception
+                        // is logged and the outcome is Warning.
                         var policies = _policyController.GetCurrentPolicyDocument();
                         var rtuPersistence = new EncryptedRtuPolicyXmlFileSource(_rtuConfiguration.PolicyCipherFile, _logger);
                         rtuPersistence.Write(policies);
+
+                        _result = Outcome.Success;
                     }
                     else
                     {
@@ -118,6 +118,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
             catch (Exception exception)
             {
                 _logger.WarnException("Exception checking if RTU is secured.", exception);
+                _result = Outcome.Warning;
             }
         }
 
