@@ -66,14 +66,15 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework
             if (!_rtuConfiguration.RtuHasDataFolder || reportedCapabilities.OptionCards.Available.Length == 0)
             {
                 _logger.Debug("RTU has not supplied capability information. Capabilities check skipped.");
-                // Preset only on this path; on the comparison path it stays at its default until a
-                // message box answer sets it.
+                // Preset here; on the comparison path it starts as Success and a message box answer
+                // may change it.
                 _result = Outcome.Success;
                 listener.OnCompleted(this);
                 return;
             }
 
             var projectPortTypes = _rtu.Ports.Select(x => x.PortType).ToArray();
+            _result = Outcome.Success;
             // Lazily cast from the reported option card values, so the sequence is re-evaluated on
             // every Contains call in the loop below.
             var reportedPortTypes = reportedCapabilities.OptionCards.Available.Select(x => (RTUPortType)x);
