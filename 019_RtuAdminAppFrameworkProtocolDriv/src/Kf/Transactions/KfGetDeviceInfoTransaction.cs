@@ -18,8 +18,8 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf.Transactions
 
 
         /// <summary>
-        /// Returns the status request's device info and outcome unchanged. The placeholder outcome
-        /// is returned only when there is no initialiser.
+        /// Returns the status request's device info and outcome unchanged. Without an initialiser
+        /// it fails, with a placeholder device info.
         /// </summary>
         protected override BlockingMethodOutcome<IDeviceInfo> Execute()
         {
@@ -31,7 +31,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf.Transactions
 
             if (_initialiser == null)
             {
-                outcome.Outcome = (Outcome) TransactionOutcome.Succeeded;
+                outcome.Outcome = (Outcome) TransactionOutcome.Failed;
                 outcome.Message = "Unable to read device info.";
                 return outcome;
             }
