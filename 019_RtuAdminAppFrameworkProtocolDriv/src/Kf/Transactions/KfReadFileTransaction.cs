@@ -14,7 +14,8 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf.Transactions
 {
     /// <summary>
     /// Reads a file from the unit through KfReqFile callbacks. Execute blocks until the read
-    /// finishes, a completed progress state arrives, or Stop is called.
+    /// finishes, a completed progress state arrives, or Stop is called; a request that does not
+    /// start fails at once.
     /// </summary>
     public class KfReadFileTransaction : BlockingOperationTransaction<IFile>
     {
@@ -56,6 +57,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf.Transactions
             if (!kfFileRequester.Request(_path))
             {
                 outcome.Outcome = (Outcome) TransactionOutcome.Failed;
+                return outcome;
             }
 
             // The handle is set by OnReadFinished, by OnProgress with a completed state, or by
