@@ -70,6 +70,9 @@ namespace RtuAdmin.Framework.Protocols.SSH.Transactions
                     Thread.Sleep(1);
                 }
 
+                // Drained before EndExecute, which would otherwise take the rest of the output
+                // into the command's own Result.
+                receivedText.Append(streamReader.ReadToEnd());
                 sshCommand.EndExecute(asyncResult);
             }
             // ReSharper disable once CatchAllClause
