@@ -83,7 +83,7 @@ namespace RtuAdmin.Tests
         }
 
         [Fact]
-        public void LostConnectionDuringSshReadFailsUnlessToleranceIsForbidden()
+        public void LostConnectionDuringSshReadFailsUnlessToleranceIsTolerant()
         {
             // The session's link is down, as after the RTU drops it mid-job.
             var session = new SshNetSessionWrapper(new SshSession(new ConnectionInfo("127.0.0.1", "root",
@@ -91,10 +91,12 @@ namespace RtuAdmin.Tests
 
             var unexpected = ReadOverSsh(session, ConnectionLostTolerance.Unexpected);
             var forbidden = ReadOverSsh(session, ConnectionLostTolerance.Forbidden);
+            var tolerant = ReadOverSsh(session, ConnectionLostTolerance.Tolerant);
 
             Assert.Equal(Outcome.Failure, unexpected.Outcome);
-            Assert.Equal(Outcome.Success, forbidden.Outcome);
-            Assert.Equal(0, forbidden.Value.Length);
+            Assert.Equal(Outcome.Failure, forbidden.Outcome);
+            Assert.Equal(Outcome.Success, tolerant.Outcome);
+            Assert.Equal(0, tolerant.Value.Length);
         }
 
         private TransactionResult<IFile> ReadOverSsh(ISshNetSessionWrapper session, ConnectionLostTolerance tolerance)

@@ -109,14 +109,14 @@ namespace RtuAdmin.Framework.Protocols.SSH.Transactions
 
         /// <summary>
         /// Returns true when the lost connection should count as a failure, that is for every
-        /// tolerance except Forbidden.
+        /// tolerance except Tolerant.
         /// </summary>
         private bool OnConnectionException(Exception exception)
         {
             Logger.DebugException(
                 "Exception while reading file from RTU. The RTU may be rebooting while status is being read.",
                 exception);
-            return _connectionLostTolerance != ConnectionLostTolerance.Forbidden;
+            return _connectionLostTolerance != ConnectionLostTolerance.Tolerant;
         }
     }
 }
