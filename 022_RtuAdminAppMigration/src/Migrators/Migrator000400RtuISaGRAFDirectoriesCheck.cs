@@ -112,7 +112,7 @@ namespace RtuAdmin.App.Migration.Migrators
 			// sides formatted.
 			matched |= new RegexMatchStrategy(unmatchedFolders, unmatchedRtuFolders, formatter, new NullFormatter(), onLhsMatchAction, _report, _logger).Run();
 			matched |= new RegexMatchStrategy(unmatchedRtuFolders, unmatchedFolders, formatter, new NullFormatter(), onRhsMatchAction, _report, _logger).Run();
-			matched |= new RegexMatchStrategy(unmatchedRtuFolders, unmatchedFolders, formatter, formatter, onLhsMatchAction, _report, _logger).Run();
+			matched |= new RegexMatchStrategy(unmatchedRtuFolders, unmatchedFolders, formatter, formatter, onRhsMatchAction, _report, _logger).Run();
 			return matched;
 		}
 
