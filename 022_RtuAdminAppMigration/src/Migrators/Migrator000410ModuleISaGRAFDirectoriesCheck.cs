@@ -103,7 +103,7 @@ namespace RtuAdmin.App.Migration.Migrators
         }
 
         /// <summary>
-        /// Directory.GetDirectories throws if an RTU's folder does not exist on disk.
+        /// An RTU whose folder does not exist on disk is skipped.
         /// </summary>
         private static IDictionary<string, int> GetAllExistingISaGRAFFolders(string isaGraphFolder, MigratingProjectConnection conn)
         {
@@ -114,6 +114,11 @@ namespace RtuAdmin.App.Migration.Migrators
                 int currentRtuId = (int)row["RTUID"];
 
                 string rtuFolder = Path.Combine(isaGraphFolder, conn.GetRtuIsaGrafName(currentRtuId));
+
+                if (!System.IO.Directory.Exists(rtuFolder))
+                {
+                    continue;
+                }
 
                 foreach (var moduleFolder in System.IO.Directory.GetDirectories(rtuFolder))
                 {
