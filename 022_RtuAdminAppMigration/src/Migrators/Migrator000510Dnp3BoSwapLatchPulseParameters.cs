@@ -79,9 +79,9 @@ namespace RtuAdmin.App.Migration.Migrators
 		protected override bool ModuleRequiresMigration(string moduleIsaGrafFolderName, MigratingProjectConnection conn)
 		{
 			var version = conn.GetSavedByVersion();
-			// The cast to object compares references, so this clause is true for any new instance.
+			// This clause excludes modules saved by 3.8.8, whatever the build number.
 			// Modules saved before 3.8.9, or matched by IsUnmigrated031001, get migrated.
-			return  (object)version != (object)new AppVersion(3, 8, 8) && version < new AppVersion(3,8,9)	|| IsUnmigrated031001(moduleIsaGrafFolderName, version);
+			return  !version.Equals(new AppVersion(3, 8, 8)) && version < new AppVersion(3,8,9)	|| IsUnmigrated031001(moduleIsaGrafFolderName, version);
 		}
 	}
 }
