@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using RtuAdmin.App.Utilities;
 
 namespace RtuAdmin.App.Migration.Repositories
@@ -6,8 +7,8 @@ namespace RtuAdmin.App.Migration.Repositories
 	public class ModuleProjectMigrationRespository
 	{
 		/// <summary>
-		/// Fixed invariant-culture-free layout, e.g. 2024-03-05 14:07:09; the colon separator still
-		/// follows the current culture.
+		/// Fixed layout, e.g. 2024-03-05 14:07:09; it is formatted with the invariant culture, so
+		/// separators and calendar do not follow the current culture.
 		/// </summary>
 		public const string UtcDateTimeFormat = "yyyy-MM-dd HH:mm:ss";
 		private readonly IDatabaseSession _session;
@@ -17,7 +18,7 @@ namespace RtuAdmin.App.Migration.Repositories
 		}
 		public void Add(string format, params object[] args)
 		{
-			string utcDateTime = DateTime.UtcNow.ToString(UtcDateTimeFormat);
+			string utcDateTime = DateTime.UtcNow.ToString(UtcDateTimeFormat, CultureInfo.InvariantCulture);
 			// The text is built before escaping, so quotes coming from args are doubled too.
 			string description = string.Format(format, args);
 			string userName = "n/a";
