@@ -101,7 +101,7 @@ namespace RtuAdmin.PortPassThrus.Runners
 
         void RtuAdmin.App.Utilities.IChangeListener<RunStatus>.OnChange(RunStatus state)
         {
-            if (state.State == RunningState.Stopped)
+            if (state.State == RunningState.Stopped && _model != null)
             {
                 // Close and Invalid both count as cancel, so the new route is removed.
                 if (state.Result != RunResult.Apply)
