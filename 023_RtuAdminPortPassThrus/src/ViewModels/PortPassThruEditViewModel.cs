@@ -39,10 +39,11 @@ namespace RtuAdmin.PortPassThrus.ViewModels
             // for the same focused item.
             _contextService.OnFocusChanged(contextService.FocusedItems);
             _portsService = new TerminalServerPortsContextService(_contextService, _logger);
-            // Copies of the available ports at construction; UpdateAvailablePorts later syncs them
-            // when the private context changes.
+            // Copies of the available ports at construction; UpdateAvailablePorts syncs them now
+            // and again when the private context changes.
             AvailableEthernetPorts = new SynchronisableBindingList<IPortModel>(_portsService.GetAvailableEthernetPorts().ToList());
             AvailableSerialPorts = new SynchronisableBindingList<IPortModel>(_portsService.GetAvailableSerialPorts().ToList());
+            UpdateAvailablePorts();
             EthernetDataLayerTypes = new ObservableCollection<EthernetDataLayerType>
                                           {
                                               EthernetDataLayerType.Tcp,
