@@ -175,6 +175,7 @@ namespace RtuAdmin.PortPassThrus.ViewModels
         {
             _logger.Trace("Closing");
             _repositories.PortPassThrus.RemoveListener(this);
+            _rtu.PortPassThrus.ListChanged -= OnPortPassThrusListChanged;
             _contextService.Close();
             _editCommand.Close();
             _addCommand.Close();
