@@ -69,6 +69,15 @@ namespace RtuAdmin.Tests
             Assert.Equal(Outcome.Cancelled, Run(new PreconnectRules(new ScriptedActivity(Outcome.Aborted)), new TestTimerFactory()));
         }
 
+        [Fact]
+        public void RulesRunAgainAsASecondWorkflow()
+        {
+            var rules = new ReadWriteRules(new ScriptedActivity(Outcome.Success), new ScriptedActivity(Outcome.Success));
+
+            Assert.Equal(Outcome.Succeeded, Run(rules, new TestTimerFactory()));
+            Assert.Equal(Outcome.Succeeded, Run(rules, new TestTimerFactory()));
+        }
+
         private static Outcome Run(WorkflowRules<Outcome> rules, ITimerFactory timers)
         {
             var listener = new CompletionListener();
