@@ -90,6 +90,20 @@ namespace RtuAdmin.Tests
         }
 
         [Fact]
+        public void TextThatStartsAnotherTextSortsBeforeItInTheGroup()
+        {
+            var ds = EventLog(
+                new object[] {"x", "Today", 1, "7A"},
+                new object[] {"x", "Today", 2, "7"});
+            var grid = Grouped(ds, "Date", ListSortDirection.Ascending);
+
+            grid.SortInGroupColumn = grid.Columns["RTU"].Index;
+            grid.Sort();
+
+            Assert.Equal(new[] {"[Today:2]", "2", "1"}, grid.Rows.Cast<OutlookGridRow>().Select(Describe));
+        }
+
+        [Fact]
         public void DateGroupsOfTheEventLogRunFromOldestToToday()
         {
             var ds = EventLog(
