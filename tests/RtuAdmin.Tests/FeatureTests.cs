@@ -159,6 +159,24 @@ namespace RtuAdmin.Tests
             File.Delete(path);
         }
 
+        // Export with Newest left at the dialog's 100000 on a shorter capture writes every packet.
+        [Fact]
+        public void CaptureExportOfMoreNewestThanCapturedWritesEveryPacket()
+        {
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            var cache = new CaptureCache(logger);
+            var path = Path.GetTempFileName();
+            using (new CommsAnalyzerWorkspace(Mock.Of<IOwningWindow>(), cache, Mock.Of<IAccessControl>(), logger))
+            {
+                cache.AddInfoText("Start capturing\nCOM1");
+                cache.AddInfoText("Stop");
+
+                Assert.True(new CaptureExporter(logger).Export(path, cache, CaptureRangeMode.NEWEST, 100000, new int[0]));
+                Assert.Equal(3, File.ReadAllText(path).Split(new[] {"\r\n"}, StringSplitOptions.None).Length);
+            }
+            File.Delete(path);
+        }
+
         // Event log exported as CSV: the workspace's Export writes the header and one line per
         // event of the RTU's log to the file the user names in the save dialog (answered here as a
         // user would: the path typed into its file-name box, then Save).
