@@ -520,6 +520,22 @@ namespace RtuAdmin.Tests
             Assert.Equal("0xC", settings.Get("H_QuadCntMask"));
         }
 
+        [Fact]
+        public void MxDigitalOutputPageOpensWithAPulseTimeOutOfRangeAndReadsItAsZero()
+        {
+            var settings = new SettingsDictionary(2);
+            settings.Add("S_Pulse_On", "100,20000");
+            settings.Add("S_Pulse_Off", "50,60");
+
+            using (var page = new ConfigCtrl_MXDO(settings, 2, 2))
+            {
+                page.WriteSettings();
+            }
+
+            Assert.Equal("100,0", settings.Get("S_Pulse_On"));
+            Assert.Equal("50,60", settings.Get("S_Pulse_Off"));
+        }
+
         private class TimeZoneStore : ITimeZoneStore
         {
             public string TimeZoneId { get; set; }
