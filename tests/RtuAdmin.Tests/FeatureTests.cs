@@ -445,6 +445,28 @@ namespace RtuAdmin.Tests
             Directory.Delete(root, true);
         }
 
+        // Download of a new RTU's DNP3 slave: protocols.txt carries the slave's own receive
+        // fragment size (default 1024), not its transmit one (default 2048).
+        [Fact]
+        public void DnpSlaveReceiveFragmentSizeReachesProtocolsTxt()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "dnprx-" + Guid.NewGuid().ToString("N"));
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            ToolboxProject project = OpenProject(NewProjectFolder(root), NewCommandQueue(logger), logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+            project.Protocols.AddDevice(rtu.Id, RtuProtocolType.DnpSlave, rtu.ProcessorId);
+            rtu.IsaGraf.Setup(true);
+            IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath);
+            IsaGrafTests.LoadOnCommandThread(project, rtu.IsaGraf.FindIsaDataSet(rtu.ProcessorId));
+
+            string text = project.Protocols.MakeProtocolsConfigText(rtu, rtu.ProcessorId);
+            Assert.Contains("protocol[8].max_tx_frag = 2048\n", text);
+            Assert.Contains("protocol[8].max_rx_frag = 1024\n", text);
+            project.Close();
+            Directory.Delete(root, true);
+        }
+
         // New RTU, then Module Properties of its processor: the pre-installed power supply and
         // processor are listed with their slots, and a port edited there (Ports > Edit > OK, then
         // OK, which hands the dialog's ports to UpdateModulePorts) keeps its timeout into the project file.
