@@ -13,6 +13,7 @@ using RtuAdmin.App.Download;
 using RtuAdmin.App.Downloading;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.DataChannels.ProtocolDrivers;
+using RtuAdmin.App.Framework.DataChannels.TransactionChannels.SystemOperations;
 using RtuAdmin.App.Framework.DataChannels.Workflows;
 using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
@@ -20,11 +21,14 @@ using RtuAdmin.App.Framework.Models;
 using RtuAdmin.App.Framework.ProtocolDrivers.Framework;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
+using RtuAdmin.App.Framework.Transactions;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Framework.Workflows.Activities;
 using RtuAdmin.App.Protocols;
 using RtuAdmin.App.Uploading.ServiceReport.Views;
 using RtuAdmin.App.Views;
+using RtuAdmin.Framework.Protocols.SSH;
+using RtuAdmin.Framework.Protocols.SSH.Transactions;
 using Xunit;
 using Zalnemex.Utilities;
 using Zalnemex.Utilities.Logging;
@@ -143,6 +147,28 @@ namespace RtuAdmin.Tests
                 Click(progress, "OK");
                 Click(WaitForForm(x => x is ProjectInfoForm), "OK");
             });
+        }
+
+        // Upload > Service Report keeps the standard output of the RTU's diag.sh as the report: a
+        // long output that the RTU ends at once is read to its last line.
+        [Fact]
+        public void LongCommandOutputIsReadToItsLastLine()
+        {
+            var device = new Cp30DeviceInfo();
+            var session = new SshSession(new Renci.SshNet.ConnectionInfo("127.0.0.1", device.UserName,
+                new Renci.SshNet.PasswordAuthenticationMethod(device.UserName, device.Password)));
+            session.Connect();
+            try
+            {
+                var runner = new SshNetCommandRunner<ExecuteCommandResult>(new SshNetSessionWrapper(session), TimeSpan.FromMinutes(1),
+                    new NullTransactionListener<ExecuteCommandResult>(), _logger);
+                runner.Run("seq 1 200000");
+                Assert.EndsWith("\n200000\n", runner.Response.StandardOutput);
+            }
+            finally
+            {
+                session.Disconnect();
+            }
         }
 
         /// <summary>
