@@ -278,5 +278,18 @@ namespace RtuAdmin.Tests
             Assert.True(manifest.Validate(new App.Migration.SchemaVersion(4, 9, 0)));
             Assert.False(manifest.Validate(new App.Migration.SchemaVersion(5, 0, 0)));
         }
+
+        [Fact]
+        public void WhitelistingAFolderStillChecksAFolderWhoseNameStartsTheSame()
+        {
+            var manifest = BuildManifest();
+
+            using (var scope = manifest.GetWhitelistScope(Path.Combine(_projectFolder, "rtu")))
+            {
+                scope.Enter();
+                File.WriteAllText(Path.Combine(_projectFolder, "rtunet", "appli.x"), "changed logic");
+                Assert.False(manifest.Validate());
+            }
+        }
     }
 }
