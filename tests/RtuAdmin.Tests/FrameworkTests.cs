@@ -3,12 +3,14 @@ using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
+using IxvoRio.NWorkflow.ProgressMonitoring;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.DataLayer.XmlDb.Entities;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Factories;
 using RtuAdmin.App.Framework.ModelLayer.Models.Security;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
+using RtuAdmin.App.Framework.Presenters;
 using RtuAdmin.App.Framework.Security;
 using RtuAdmin.App.Framework.Security.Persistence;
 using RtuAdmin.App.Framework.Security.Policy;
@@ -290,6 +292,14 @@ namespace RtuAdmin.Tests
                 File.WriteAllText(Path.Combine(_projectFolder, "rtunet", "appli.x"), "changed logic");
                 Assert.False(manifest.Validate());
             }
+        }
+
+        [Fact]
+        public void ProgressMessageStartingWithATildeReplacesTheEarlierMessages()
+        {
+            var progress = new ProgressInfo {Message = "Connecting", Inner = new ProgressInfo {Message = "~Download cancelled."}};
+
+            Assert.Equal("Download cancelled.", ProgressEventMessageFormatter.Format(progress));
         }
     }
 }
