@@ -23,8 +23,8 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.Tests
 {
     /// <summary>
-    /// The ISaGRAF commands after use, and the slips of issue 23: the RTU dialog's name check, the key
-    /// generator's missing manifest, grid icons and the mail hand-off.
+    /// The ISaGRAF commands after use, the RTU dialog's name check, the key generator's request on a
+    /// folder without a manifest, and the icons of the group RTU list and the port list.
     /// </summary>
     [Collection("Console")]
     public class SecuringTests
