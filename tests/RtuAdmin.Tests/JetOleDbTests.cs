@@ -187,7 +187,6 @@ namespace RtuAdmin.Tests
             Assert.False(File.Exists(dbPath));
         }
 
-        /// <summary>
         // File > New > Project, New > RTU, Save, Open: a project made from the default project
         // keeps an added RTU through a save of its database and a fresh load of its folder.
         [Fact]
