@@ -20,13 +20,12 @@ namespace RtuAdmin.Tests
     public class StartTests
     {
         private static readonly TimeSpan StartTimeout = TimeSpan.FromSeconds(120);
+        private Thread _ui;
+        private Exception _failure;
 
         // Start as the README runs it (RtuAdmin.exe -t): single-copy guard, options, WPF host and
         // the real main window with its presenter and the temporary project of the load. The window
         // is shown with no message box in front of it, and closing it ends Run.
-        private Thread _ui;
-        private Exception _failure;
-
         [Fact]
         public void StartShowsTheMainWindowWithoutAMessageBoxAndEndsWhenItCloses()
         {
