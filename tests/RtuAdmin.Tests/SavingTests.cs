@@ -24,7 +24,6 @@ using RtuAdmin.App.Isagraf;
 using RtuAdmin.App.Framework.Views;
 using RtuAdmin.App.Framework.Controllers;
 using RtuAdmin.App.ProjectTree;
-using RtuAdmin.App.Framework.ModelLayer;
 using RtuAdmin.App.Ports;
 using Xunit;
 using Zalnemex.Utilities.Logging;
