@@ -306,8 +306,8 @@ namespace RtuAdmin.Tests
                         {
                         }
                     }
-                    var deadline2 = DateTime.UtcNow + Patience;
-                    while (Form.Presenter.CurrentProject?.Rtus.FindRtu("Pump Station") == null && DateTime.UtcNow < deadline2)
+                    var projectDeadline = DateTime.UtcNow + Patience;
+                    while (Form.Presenter.CurrentProject?.Rtus.FindRtu("Pump Station") == null && DateTime.UtcNow < projectDeadline)
                     {
                         Thread.Sleep(200);
                     }
