@@ -45,7 +45,7 @@ using Zalnemex.Utilities.Logging;
 namespace RtuAdmin.Tests
 {
     /// <summary>
-    /// 007's feature folders: the capture analyser's protocol parsers, protocol settings in the
+    /// The app's feature folders: the capture analyser's protocol parsers, protocol settings in the
     /// parameter store and their configuration text, time zones, and the module parameter store.
     /// </summary>
     public class FeatureTests
