@@ -15,7 +15,7 @@ namespace RtuAdmin.App.Downloading.Controllers
     public class DownloadAccessController : IChangeListener<IAccessControl>
     {
         private readonly DelegatingWinFormsCommand _downloadConfigAndLogicCommand;
-        private readonly DelegatingWinFormsCommand _downloadConfigLogicAnProjectCommand;
+        private readonly DelegatingWinFormsCommand _downloadConfigLogicAndProjectCommand;
         private readonly DelegatingWinFormsCommand _downloadConfigurationCommand;
         private readonly DelegatingWinFormsCommand _downloadFirmwareCommand;
         private readonly DelegatingWinFormsCommand _downloadLogicCommand;
@@ -31,12 +31,12 @@ namespace RtuAdmin.App.Downloading.Controllers
             _downloadConfigurationCommand = new DelegatingWinFormsCommand(downloadConfiguration);
             _downloadLogicCommand = new DelegatingWinFormsCommand(downloadLogic);
             _downloadConfigAndLogicCommand = new DelegatingWinFormsCommand(downloadConfigAndLogic);
-            _downloadConfigLogicAnProjectCommand = new DelegatingWinFormsCommand(downloadConfigLogicAndProject);
+            _downloadConfigLogicAndProjectCommand = new DelegatingWinFormsCommand(downloadConfigLogicAndProject);
             DownloadFirmwareCommand = _downloadFirmwareCommand;
             DownloadConfigurationCommand = _downloadConfigurationCommand;
             DownloadLogicCommand = _downloadLogicCommand;
             DownloadConfigAndLogicCommand = _downloadConfigAndLogicCommand;
-            DownloadConfigLogicAndProjectCommand = _downloadConfigLogicAnProjectCommand;
+            DownloadConfigLogicAndProjectCommand = _downloadConfigLogicAndProjectCommand;
         }
 
 
@@ -99,7 +99,7 @@ namespace RtuAdmin.App.Downloading.Controllers
             _downloadConfigurationCommand.CanExecute = hasPermission && _hasRtu;
             _downloadLogicCommand.CanExecute = hasPermission && _hasRtu;
             _downloadConfigAndLogicCommand.CanExecute = hasPermission && _hasRtu;
-            _downloadConfigLogicAnProjectCommand.CanExecute = hasPermission && _hasRtu;
+            _downloadConfigLogicAndProjectCommand.CanExecute = hasPermission && _hasRtu;
         }
     }
 }

@@ -7,13 +7,13 @@ namespace RtuAdmin.App.Migration.Migrators
 {
     public class Migrator000100SupportedVersionCheck : IDatabaseMigrator
     {
-        readonly Func< AppVersion, bool > _supportedVersionPredictate;
+        readonly Func< AppVersion, bool > _supportedVersionPredicate;
 
         public Migrator000100SupportedVersionCheck( 
-            Func< AppVersion, bool > supportedVersionPredictate, 
+            Func< AppVersion, bool > supportedVersionPredicate, 
             ILogger logger )
         {
-            _supportedVersionPredictate = supportedVersionPredictate;
+            _supportedVersionPredicate = supportedVersionPredicate;
         }
 
         public string Description
@@ -35,7 +35,7 @@ namespace RtuAdmin.App.Migration.Migrators
             if (fromVersion.Equals(zero))
             {
                 AppVersion version = conn.GetSavedByVersion();
-                if (!_supportedVersionPredictate( version ))
+                if (!_supportedVersionPredicate( version ))
                 {
                     throw new RaMigrationNotSupportedException( string.Format( "Cannot open a version {0} project.", version.ToString( 4 ) ) );
                 }

@@ -15,7 +15,7 @@ namespace RtuAdmin.App.Migration.Migrators
 	public class Migrator000510Dnp3BoSwapLatchPulseParameters : MigrateDnp3ParamatersStringsBase, IDatabaseMigrator
 	{
 		const int ControlActionsParamFieldIndex = 4;
-		const int NomralSlotCardAddressFiledIndex = 3;
+		const int NormalSlotCardAddressFieldIndex = 3;
 
 		public Migrator000510Dnp3BoSwapLatchPulseParameters(string projectPath, IReport report, ILogger logger)
 			:base(projectPath, report, logger.GetChild("000510"))
@@ -52,10 +52,10 @@ namespace RtuAdmin.App.Migration.Migrators
 				// Throws if the field is missing or not an integer, so every BO parameter list
 				// must have at least five fields.
 				var fullOnOffModel = new Dnp3BoControlActionsModel(int.Parse(values[ControlActionsParamFieldIndex]));
-				string cardAddress = values[NomralSlotCardAddressFiledIndex];
-				bool normalCommsUint = cardAddress.Split(':').Length == 2;
+				string cardAddress = values[NormalSlotCardAddressFieldIndex];
+				bool normalCommsUnit = cardAddress.Split(':').Length == 2;
 
-				if (normalCommsUint)
+				if (normalCommsUnit)
 				{
 					// The copy keeps the original bits so the two assignments below swap them
 					// instead of overwriting one with the other.

@@ -152,13 +152,13 @@ namespace RtuAdmin.App.Migration.Migrators
         /// previous one's output. The last two characters of the name (for example "BI") are passed
         /// as deriv.
         /// </summary>
-        private string MigrateParametersString(string name, string paramaters, DataType defaultDataType)
+        private string MigrateParametersString(string name, string parameters, DataType defaultDataType)
         {
             var deriv = name.Substring(name.Length - 2);
             foreach (MigrateDnp3ParamatersStringsBase m in _defaultsMigrators)
-                paramaters = m.MigrateParametersString(name, paramaters.Split(','), false, defaultDataType, deriv,
+                parameters = m.MigrateParametersString(name, parameters.Split(','), false, defaultDataType, deriv,
                     DataDirection.Input, -1, null, null);
-            return paramaters;
+            return parameters;
         }
     }
 }
