@@ -20,7 +20,7 @@ namespace RtuAdmin.App.Downloading
     /// </summary>
     public class UserDownloadAndUpdateWorkflowFactory
     {
-        private readonly string _downloadType;
+        private readonly string _title;
         private readonly IDispatcher _dispatcher;
         private readonly HostInfo _hostInfo;
         private readonly ILogger _logger;
@@ -40,7 +40,7 @@ namespace RtuAdmin.App.Downloading
             _cp30DeviceInfo = cp30DeviceInfo;
             _postconnectActivity = postconnectActivity;
             // The presenter title is "Download " followed by the given type.
-            _downloadType = $"Download {downloadType}";
+            _title = $"Download {downloadType}";
             _system = system;
             _downloadJobDescriptor = downloadJobDescriptor;
         }
@@ -51,7 +51,7 @@ namespace RtuAdmin.App.Downloading
             var workflowFactory = new DownloadAndUpdateWorkflowFactory(_dispatcher, _protocolDriverChannelFactory, _hostInfo, _logger, _cp30DeviceInfo, _postconnectActivity, _system, _downloadJobDescriptor, null);
             var workflow = workflowFactory.Create();
             var progressPresenterFactory = new TransactionProgressPresenterFactory<UserAlwaysClosesProgressPresenterStrategy>(_system, _logger);
-            return progressPresenterFactory.Create(workflow, _downloadType, _protocolDriverChannelFactory.Name);
+            return progressPresenterFactory.Create(workflow, _title, _protocolDriverChannelFactory.Name);
         }
     }
 }

@@ -68,12 +68,12 @@ insert into NetworkList
         /// </summary>
         public void EnableProtocolOnPort( RtuProtocolType rtuProtocolType, int processorId, int portId )
         {
-            string processorIdString = "Protocols." + processorId;
-            string protocolsOnPort = GetParameter( "PortParam", processorIdString, portId );
+            string protocolsParamName = "Protocols." + processorId;
+            string protocolsOnPort = GetParameter( "PortParam", protocolsParamName, portId );
             SetOfInt protocolsOnPortSet = SetOfInt.FromCommaSeparated( protocolsOnPort );
             protocolsOnPortSet.Add( (int)rtuProtocolType );
             string newProtocolsOnPort = protocolsOnPortSet.ToCommaSeparated();
-            SetParameter( "PortParam", processorIdString, newProtocolsOnPort, portId );
+            SetParameter( "PortParam", protocolsParamName, newProtocolsOnPort, portId );
         }
 
         public void ExecuteSql( string sql )

@@ -55,13 +55,13 @@ namespace RtuAdmin.App.Migration.Migrators
         /// there and index 3 is cleared. Trip runs first, so if both bits are set and both slots
         /// are unused, only trip gets the mapping and close stays "-1:-1:-1".
         /// </summary>
-        void FixTripCloseMapping(IList<string> values, int controlActions, int MASK, int tripCloseMapping)
+        void FixTripCloseMapping(IList<string> values, int controlActions, int mask, int tripCloseParamIndex)
         {
-            if ((controlActions & MASK) > 0)
+            if ((controlActions & mask) > 0)
             {
-                if (values[tripCloseMapping] == NoMapping)
+                if (values[tripCloseParamIndex] == NoMapping)
                 { // The Trip/Close mapping hasn't been used.
-                    values[tripCloseMapping] = values[NormalParamIndex];
+                    values[tripCloseParamIndex] = values[NormalParamIndex];
                     values[NormalParamIndex] = NoMapping;
                 }
             }

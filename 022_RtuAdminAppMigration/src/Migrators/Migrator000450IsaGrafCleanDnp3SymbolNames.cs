@@ -39,9 +39,9 @@ namespace RtuAdmin.App.Migration.Migrators
             // way through.
             using (var moduleProjectConnection = new MigratingIsaGrafDatabseConnection(moduleProjectConnectionString, rtuName, Logger))
             {
-                DataRowCollection paramRows = moduleProjectConnection.GetDnp3SymbolsRows();
+                DataRowCollection symbolRows = moduleProjectConnection.GetDnp3SymbolsRows();
 
-                foreach (DataRow symbolRow in paramRows)
+                foreach (DataRow symbolRow in symbolRows)
                 {
                     CorrectName(symbolRow, moduleProjectConnection);
                 }

@@ -150,13 +150,13 @@ namespace RtuAdmin.App.Migration.Migrators
         /// <summary>
         /// Passes the string through each defaults migrator in order, and each one gets the
         /// previous one's output. The last two characters of the name (for example "BI") are passed
-        /// as deriv.
+        /// as pointType.
         /// </summary>
         private string MigrateParametersString(string name, string parameters, DataType defaultDataType)
         {
-            var deriv = name.Substring(name.Length - 2);
+            var pointType = name.Substring(name.Length - 2);
             foreach (MigrateDnp3ParamatersStringsBase m in _defaultsMigrators)
-                parameters = m.MigrateParametersString(name, parameters.Split(','), false, defaultDataType, deriv,
+                parameters = m.MigrateParametersString(name, parameters.Split(','), false, defaultDataType, pointType,
                     DataDirection.Input, -1, null, null);
             return parameters;
         }

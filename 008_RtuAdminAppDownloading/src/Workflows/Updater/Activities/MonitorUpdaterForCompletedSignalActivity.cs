@@ -148,7 +148,7 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater.Activities
 
             // Entries must stay in ascending key order, because the loop relies on it to
             // interpolate.
-            var lastProgress = new Dictionary<int, double>
+            var progressByPrefix = new Dictionary<int, double>
             {
                 {100, 0.02},
                 {101, 0.04},
@@ -162,9 +162,9 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater.Activities
                 {200, 1.0}
             };
 
-            var lastMessage = 0.0;
+            var lastProgress = 0.0;
             var lastPrefix = 0;
-            foreach (var message in lastProgress)
+            foreach (var message in progressByPrefix)
             {
                 if (prefix == message.Key)
                 {
@@ -176,12 +176,12 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater.Activities
                 // 0 at prefix 0.
                 if (prefix < message.Key)
                 {
-                    var scale = message.Value - lastMessage;
+                    var scale = message.Value - lastProgress;
                     var progressBetween = (double) (prefix - lastPrefix)/(message.Key - lastPrefix);
-                    return lastMessage + progressBetween*scale;
+                    return lastProgress + progressBetween*scale;
                 }
 
-                lastMessage = message.Value;
+                lastProgress = message.Value;
                 lastPrefix = message.Key;
             }
 

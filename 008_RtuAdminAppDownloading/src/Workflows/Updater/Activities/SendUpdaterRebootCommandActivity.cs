@@ -38,9 +38,9 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater.Activities
         {
             // The flag file is written into the brand's config folder, and only once. After that
             // the existing file is reused with its contents as they stand.
-            var tempFolder = new DynamicSettings((string)_brandName).GetConfigFolder();
+            var configFolder = new DynamicSettings((string)_brandName).GetConfigFolder();
 
-            var filepath = Path.Combine(tempFolder, "rebootCommand.tmp");
+            var filepath = Path.Combine(configFolder, "rebootCommand.tmp");
             if (!File.Exists(filepath))
             {
                 // The "2" prefix makes the monitor treat this status as completion.
