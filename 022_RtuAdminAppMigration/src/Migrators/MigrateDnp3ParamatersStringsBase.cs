@@ -105,9 +105,9 @@ namespace RtuAdmin.App.Migration.Migrators
                         // is written as empty.
                         string escapedString = (updatedString ?? string.Empty).Replace("'", "''");
 
-                        string sql2 = "UPDATE Param SET Val = '" + escapedString + "' WHERE Num = " + (int) paramRow["Num"];
+                        string sql = "UPDATE Param SET Val = '" + escapedString + "' WHERE Num = " + (int) paramRow["Num"];
 
-                        updated |= DbUtil.DoCommand(sql2, isagrafDatabaseConnection.OleDbConnection) > 0;
+                        updated |= DbUtil.DoCommand(sql, isagrafDatabaseConnection.OleDbConnection) > 0;
                     }
                 }
             }

@@ -133,9 +133,9 @@ namespace RtuAdmin.App.Migration.Migrators
             return conn.MapFields<RtuTypes>("RTUID", "RTUType", "RTU");
         }
 
-        protected DataRowCollection GetRows(string sql1, MigratingProjectConnection conn)
+        protected DataRowCollection GetRows(string sql, MigratingProjectConnection conn)
         {
-            return DbUtil.GetRows(sql1, conn.OleDbConnection);
+            return DbUtil.GetRows(sql, conn.OleDbConnection);
         }
 
         private Dictionary<int, Dictionary<int, RTUModuleType>> GetSlotAndComponentNumToComponentType(

@@ -53,8 +53,8 @@ namespace RtuAdmin.App.Migration.Migrators
 
 			// Captures the name without a trailing ".<digits>" suffix, so "Rtu.2" and "Rtu" can be
 			// paired.
-			var wSRegEx = new RegexFormatter(@"^(?<result>.*)(?:\.\d+)$");
-			bool matched = RunStrategies(unmatchedFolders, unmatchedRtuFolders, wSRegEx, OnFolderMatchesRtu, changeRtuISaGRAFFolderAction.OnRtuMatchesFolder);
+			var duplicateCapture = new RegexFormatter(@"^(?<result>.*)(?:\.\d+)$");
+			bool matched = RunStrategies(unmatchedFolders, unmatchedRtuFolders, duplicateCapture, OnFolderMatchesRtu, changeRtuISaGRAFFolderAction.OnRtuMatchesFolder);
 
 			if (unmatchedRtuFolders.Count > 0)
 			{

@@ -82,8 +82,8 @@ and Port.PortNumber = " + OnBoardEthernetPortNumber);
                     var protocol = "" + (int)RtuProtocolType.NTP;
                     var slot = conn.GetSlotNumberOneBased(processorId);
                     // The route address is "slot:port". For example, one-based slot 2 gives "2:1".
-                    var address2 = slot + ":" + OnBoardEthernetPortNumber;
-                    conn.AddRoute(rtuId, RtuAddressForRouteToNtpServer, address2, address, protocol, processorId);
+                    var slotColonPort = slot + ":" + OnBoardEthernetPortNumber;
+                    conn.AddRoute(rtuId, RtuAddressForRouteToNtpServer, slotColonPort, address, protocol, processorId);
                     _logger.Debug(
                         "ProcessorId " + processorId +
                         " had NTP. Its old style 'address' parameter was deleted." +
