@@ -167,13 +167,12 @@ namespace RtuAdmin.App.Migration.Migrators
 
         protected void SetEventVariation(string[] values, string varNumber)
         {
-            // Literal 2 is the same position as EventVarIndex.
-            values[2] = varNumber;
+            values[EventVarIndex] = varNumber;
         }
 
         protected void SetStaticVariation(string[] values, string varNumber)
         {
-            values[1] = varNumber;
+            values[StaticVarIndex] = varNumber;
         }
 
         protected int GetFrozClass(string[] values)
@@ -193,13 +192,12 @@ namespace RtuAdmin.App.Migration.Migrators
 
         protected void SetFrozEventVariation(string[] values, string varNumber)
         {
-            // Literals 5 and 4 below match FrozEventVarIndex and FrozStaticVarIndex.
-            values[5] = varNumber;
+            values[FrozEventVarIndex] = varNumber;
         }
 
         protected void SetFrozStaticVariation(string[] values, string varNumber)
         {
-            values[4] = varNumber;
+            values[FrozStaticVarIndex] = varNumber;
         }
     }
 }
