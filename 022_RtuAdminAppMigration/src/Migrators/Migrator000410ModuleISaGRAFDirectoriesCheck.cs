@@ -159,7 +159,7 @@ namespace RtuAdmin.App.Migration.Migrators
                     // message does not use.
                     _logger.Warn("Expected module folder '{1}' does not exist.", componentId, rtuModuleFolderFullPath);
 
-                    missingFolders.Add((string)rtuModuleFolderFullPath, componentId);
+                    missingFolders.Add(rtuModuleFolderFullPath, componentId);
                 }
             }
 

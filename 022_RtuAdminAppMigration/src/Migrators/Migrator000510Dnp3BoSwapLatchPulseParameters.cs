@@ -59,7 +59,7 @@ namespace RtuAdmin.App.Migration.Migrators
 				{
 					// The copy keeps the original bits so the two assignments below swap them
 					// instead of overwriting one with the other.
-					Dnp3BoControlActionsModel tempOnOffModel = new Dnp3BoControlActionsModel((int)fullOnOffModel);
+					Dnp3BoControlActionsModel tempOnOffModel = new Dnp3BoControlActionsModel(fullOnOffModel);
 					fullOnOffModel.LatchOnOffBits = tempOnOffModel.PulseOnOffBits;
 					fullOnOffModel.PulseOnOffBits = tempOnOffModel.LatchOnOffBits;
 				}
