@@ -47,9 +47,7 @@ namespace RtuAdmin.App.Migration
                 ids.Add(((int)ioPointRow["RefDefType"]).ToString());
             }
 
-            string idList = string.Join(",", ids.ToArray());
-
-            return idList;
+            return string.Join(",", ids.ToArray());
         }
 
         /// <summary>
@@ -60,10 +58,8 @@ namespace RtuAdmin.App.Migration
         {
             string idList = GetIoDataTypeList();
 
-            DataRowCollection paramRows = DbUtil.GetRows(string.Format(@"SELECT Symbols.RefSymbols, Symbols.Name FROM Symbols 
+            return DbUtil.GetRows(string.Format(@"SELECT Symbols.RefSymbols, Symbols.Name FROM Symbols 
                                               WHERE Symbols.Name LIKE 'DNP%' AND Symbols.RefDefType IN ({0})", idList), OleDbConnection);
-
-            return paramRows;
         }
 
         public OleDbConnection OleDbConnection { get; private set; }

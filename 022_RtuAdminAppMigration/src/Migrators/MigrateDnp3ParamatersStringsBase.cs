@@ -54,9 +54,7 @@ namespace RtuAdmin.App.Migration.Migrators
                 paramLists.Add(paramValues);
             }
 
-            bool channelOffsetFormat = DnpObjectParameterFormating.IsChannelOffsetFormat(paramLists);
-
-            return channelOffsetFormat;
+            return DnpObjectParameterFormating.IsChannelOffsetFormat(paramLists);
         }
 
         private bool MigrateDnp3Symbols(MigratingIsaGrafDatabseConnection isagrafDatabaseConnection, int moduleSlotId, MigratingProjectConnection projectDatabaseConnection)
@@ -126,9 +124,7 @@ namespace RtuAdmin.App.Migration.Migrators
                 ids.Add(((int)ioPointRow["RefDefType"]).ToString());
             }
 
-            string idList = string.Join(",", ids.ToArray());
-
-            return idList;
+            return string.Join(",", ids.ToArray());
         }
 
         protected override bool MigrateModule(string rtuName, string rtuIsaGrafName, string moduleIsaGrafFolderName, int moduleSlotId, MigratingProjectConnection conn)

@@ -180,11 +180,10 @@ namespace RtuAdmin.App.Migration.Migrators
         {
             // OLE DB Services=-4 turns off connection pooling in the OLE DB service components, so
             // the Jet file is not held open after the connection closes.
-            string connectionString =
+            return
                 string.Format(
                     @"Provider=Microsoft.Jet.OLEDB.4.0; OLE DB Services=-4; Data Source={0}\ISaGRAF\{1}\{2}\PRJLIBRARY.MDB",
                     _projectPath, rtuIsaGrafName, moduleIsaGrafFolderName);
-            return connectionString;
         }
     }
 }

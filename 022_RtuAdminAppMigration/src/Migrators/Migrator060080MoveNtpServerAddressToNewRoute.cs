@@ -52,8 +52,7 @@ where
 and Port.PortNumber = " + OnBoardEthernetPortNumber);
             for (var i = 0; i < rows.Count; i++)
             {
-                var row = rows[i];
-                MigrateProcessorWithNtp(conn, row);
+                MigrateProcessorWithNtp(conn, rows[i]);
             }
         }
 
@@ -131,8 +130,7 @@ select RTUAddress, Name
             for (var i = 0; i < rows.Count; i++)
             {
                 var row = rows[i];
-                var id = " " + row["RTUAddress"] + ":" + row["Name"];
-                sb.Append(id);
+                sb.Append(" " + row["RTUAddress"] + ":" + row["Name"]);
             }
             return sb.ToString();
         }
