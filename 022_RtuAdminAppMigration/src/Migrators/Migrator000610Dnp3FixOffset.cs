@@ -76,9 +76,9 @@ namespace RtuAdmin.App.Migration.Migrators
                         direction = FixDirection(name, isagrafDatabaseConnection);
                     }
 
-                    var channelAndOffset = noReferenceValue.Split(':');
-                    var oldSlot = int.Parse(channelAndOffset[0]);
-                    var oldChannel = int.Parse(channelAndOffset[1]);
+                    var slotChannelOffset = noReferenceValue.Split(':');
+                    var oldSlot = int.Parse(slotChannelOffset[0]);
+                    var oldChannel = int.Parse(slotChannelOffset[1]);
 
                     var rtuId = GetRtuId(processorSlotId);
                     var rtuType = GetRtuType(rtuId);
