@@ -81,7 +81,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Kf
         public void StartUpdater(ITransactionListener<VoidType> listener)
         {
             // Sends a single protocol command through the queue.
-            _transactionsController.Enqueue(new KfSendCommandTransaction((KFFuncCodes)242, _kfInitialiser, listener, _logger));
+            _transactionsController.Enqueue(new KfSendCommandTransaction(KFFuncCodes.ActivateConfig, _kfInitialiser, listener, _logger));
         }
 
         public object SyncRoot { get; private set; }
