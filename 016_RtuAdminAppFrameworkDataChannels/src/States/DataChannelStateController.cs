@@ -71,7 +71,7 @@ namespace RtuAdmin.App.Framework.DataChannels.States
         /// </summary>
         void IStateListener<ChannelState>.OnStateChange(ChannelState value)
         {
-            ((IStateListener<ChannelState>) CurrentState).OnStateChange(value);
+            CurrentState.OnStateChange(value);
         }
     }
 }

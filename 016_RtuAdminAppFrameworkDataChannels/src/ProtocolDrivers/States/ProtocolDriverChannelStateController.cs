@@ -70,12 +70,12 @@ namespace RtuAdmin.App.Framework.DataChannels.ProtocolDrivers.States
         }
 
         /// <summary>
-        /// Lower channel notifications are forwarded to whatever state is current, which must
-        /// implement IStateListener&lt;ChannelState&gt; or the cast throws.
+        /// Lower channel notifications are forwarded to whatever state is current; every
+        /// IDataChannelState is an IStateListener&lt;ChannelState&gt;.
         /// </summary>
         void IStateListener<ChannelState>.OnStateChange(ChannelState value)
         {
-            ((IStateListener<ChannelState>) CurrentState).OnStateChange(value);
+            CurrentState.OnStateChange(value);
         }
     }
 }

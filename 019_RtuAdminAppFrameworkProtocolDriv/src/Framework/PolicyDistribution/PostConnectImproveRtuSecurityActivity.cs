@@ -85,7 +85,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
 
         void IStepProgressListener.OnProgress(string stepName, IProgress progress)
         {
-            ((IStepProgressListener)_listenerPassedToBegin).OnProgress(stepName, progress);
+            _listenerPassedToBegin.OnProgress(stepName, progress);
         }
     }
 }

@@ -41,7 +41,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
 
         void IStepProgressListener.OnProgress(string stepName, IProgress progress)
         {
-            ((IStepProgressListener)_listener).OnProgress(stepName, progress);
+            _listener.OnProgress(stepName, progress);
         }
 
         void IActivityListener<RtuFile>.OnCompleted(IActivity<RtuFile> activity)
