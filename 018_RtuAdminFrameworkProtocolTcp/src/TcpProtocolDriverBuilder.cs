@@ -27,14 +27,14 @@ namespace RtuAdmin.Framework.Protocol.Tcp
             // The queue type and data-link type are chosen here, and the transaction channels come
             // from the nested builder.
             new ProtocolDriverComponentsBuilder<OneAtATimeTransactionsQueue, MasterSlavePollingDataLinkController>(
-                new KfProtocolTransactionChannelsBuilder(_parameters)).Build(system);
+                new TcpProtocolTransactionChannelsBuilder(_parameters)).Build(system);
         }
 
-        private class KfProtocolTransactionChannelsBuilder : ISubsystemBuilder
+        private class TcpProtocolTransactionChannelsBuilder : ISubsystemBuilder
         {
             private readonly TcpConnectionParameters _parameters;
 
-            public KfProtocolTransactionChannelsBuilder(TcpConnectionParameters parameters)
+            public TcpProtocolTransactionChannelsBuilder(TcpConnectionParameters parameters)
             {
                 _parameters = parameters;
             }
