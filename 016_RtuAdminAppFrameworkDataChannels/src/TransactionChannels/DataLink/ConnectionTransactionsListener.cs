@@ -38,9 +38,9 @@ namespace RtuAdmin.App.Framework.DataChannels.TransactionChannels.DataLink
         /// <summary>
         /// A new adapter is made per call, so each transaction's result is reported separately.
         /// </summary>
-        private ITransactionListener<T> GetListener<T>(ITransactionListener<T> transitionListener)
+        private ITransactionListener<T> GetListener<T>(ITransactionListener<T> transactionListener)
         {
-            return new TransactionOutcomeAdapter<T>(_transactionOutcomeListener, transitionListener);
+            return new TransactionOutcomeAdapter<T>(_transactionOutcomeListener, transactionListener);
         }
     }
 }

@@ -54,11 +54,11 @@ namespace RtuAdmin.App.Framework.DataChannels.TransactionChannels.FileTransfers
             get { return _inner.SyncRoot; }
         }
 
-        private ITransactionListener<T> GetListener<T>(ITransactionListener<T> transitionListener)
+        private ITransactionListener<T> GetListener<T>(ITransactionListener<T> transactionListener)
         {
             // A new adapter is made per call, so each transaction reports its own outcome exactly
             // as its inner listener receives it.
-            return new TransactionOutcomeAdapter<T>(_transactionOutcomeListener, transitionListener);
+            return new TransactionOutcomeAdapter<T>(_transactionOutcomeListener, transactionListener);
         }
     }
 }

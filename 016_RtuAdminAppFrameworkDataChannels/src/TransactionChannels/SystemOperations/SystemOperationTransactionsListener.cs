@@ -64,9 +64,9 @@ namespace RtuAdmin.App.Framework.DataChannels.TransactionChannels.SystemOperatio
         /// <summary>
         /// A new adapter is made for each call; the caller's listener is still notified through it.
         /// </summary>
-        private ITransactionListener<T> GetListener<T>(ITransactionListener<T> transitionListener)
+        private ITransactionListener<T> GetListener<T>(ITransactionListener<T> transactionListener)
         {
-            return new TransactionOutcomeAdapter<T>(_transactionOutcomeListener, transitionListener);
+            return new TransactionOutcomeAdapter<T>(_transactionOutcomeListener, transactionListener);
         }
     }
 }
