@@ -12,6 +12,6 @@ namespace RtuAdmin.Framework.Protocol.DCP
         /// Returns a count of fields appended to dest.
         /// </summary>
         int AppendFormat(IEnumerable<object> fields, List<byte> dest);
-        void AppendDelimiter(IList<byte> fields);
+        void AppendDelimiter(IList<byte> dest);
     }
 }

@@ -38,6 +38,6 @@ namespace RtuAdmin.Framework.Protocol.DCP
         /// <summary>
         /// Sets the transaction number the next command will use; defaults to zero.
         /// </summary>
-        void Reset(int nextTransactiopnNumber = 0);
+        void Reset(int nextTransactionNumber = 0);
     }
 }
