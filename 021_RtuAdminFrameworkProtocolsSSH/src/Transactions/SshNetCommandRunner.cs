@@ -60,11 +60,11 @@ namespace RtuAdmin.Framework.Protocols.SSH.Transactions
                 // Read blocks until data or end of stream.
                 while (!asyncResult.IsCompleted)
                 {
-                    var byteBuffer = new char[4096];
-                    var receivedByteCount = streamReader.Read(byteBuffer, 0, byteBuffer.Length);
-                    if (receivedByteCount > 0)
+                    var charBuffer = new char[4096];
+                    var receivedCharCount = streamReader.Read(charBuffer, 0, charBuffer.Length);
+                    if (receivedCharCount > 0)
                     {
-                        receivedText.Append(byteBuffer, 0, receivedByteCount);
+                        receivedText.Append(charBuffer, 0, receivedCharCount);
                         Listener.OnProgressUpdate(new TransactionProgress {Message = "Received", Progress = receivedText.Length, State = TransactionState.Transferring});
                     }
                     Thread.Sleep(1);
