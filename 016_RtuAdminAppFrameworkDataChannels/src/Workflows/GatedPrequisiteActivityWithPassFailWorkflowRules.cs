@@ -22,32 +22,32 @@ namespace RtuAdmin.App.Framework.DataChannels.Workflows
             // The workflow always enters the gate step first.
             OnBegin.EnterStep("_StartGateActivity");
 
-            using (var matchingVersionFlow = AddStep<WorkflowResult>("_StartGateActivity"))
+            using (var startGateStep = AddStep<WorkflowResult>("_StartGateActivity"))
             {
                 // The gate must finish Completed for the main step to run; Inconclusive ends the
                 // workflow as Inconclusive, and any other result ends it as Aborted.
-                matchingVersionFlow.OnEntry.StartActivity<TStartGateActivity>();
-                matchingVersionFlow
+                startGateStep.OnEntry.StartActivity<TStartGateActivity>();
+                startGateStep
                     .OnResult(WorkflowResult.Completed).TransitionTo("_MainActivity");
-                matchingVersionFlow
+                startGateStep
                     .OnResult(WorkflowResult.Inconclusive).Exit(WorkflowResult.Inconclusive);
-                matchingVersionFlow
+                startGateStep
                     .OnAnyUnhandledResult.Exit(WorkflowResult.Aborted);
             }
 
             using (
-                var services =
+                var mainStep =
                     AddCompositeStep<TMainActivity, WorkflowResult>("_MainActivity"))
             {
                 // Completed leads to the success step and Aborted to the failure step;
                 // Inconclusive ends the workflow with no follow-up step.
-                services
+                mainStep
                     .OnResult(WorkflowResult.Completed).TransitionTo("_SucceededActivity");
-                services
+                mainStep
                     .OnResult(WorkflowResult.Aborted).TransitionTo("_FailedActivity");
-                services
+                mainStep
                     .OnResult(WorkflowResult.Inconclusive).Exit(WorkflowResult.Inconclusive);
-                services
+                mainStep
                     .OnAnyUnhandledResult.Exit(WorkflowResult.Aborted);
             }
 
