@@ -93,14 +93,12 @@ namespace RtuAdmin.Framework.Protocols.SSH
 
         private PasswordAuthenticationMethod GetTraditionalAuthenticationMethod()
         {
-            var authenticationMethod = new PasswordAuthenticationMethod(_cp30DeviceInfo.UserName, _cp30DeviceInfo.Password);
-            return authenticationMethod;
+            return new PasswordAuthenticationMethod(_cp30DeviceInfo.UserName, _cp30DeviceInfo.Password);
         }
 
         private PasswordAuthenticationMethod GetSecuredAuthenticationMethod()
         {
-            var authenticationMethod = new PasswordAuthenticationMethod(Username, Password);
-            return authenticationMethod;
+            return new PasswordAuthenticationMethod(Username, Password);
         }
 
         /// <summary>

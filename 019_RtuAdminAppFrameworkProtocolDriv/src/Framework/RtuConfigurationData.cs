@@ -36,8 +36,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework
                     return new RtuConfiguration();
                 }
 
-                var deserializer = new RtuConfigurationDeserializer();
-                return deserializer.Deserialize(ConfigurationFile.ReadAllText());
+                return new RtuConfigurationDeserializer().Deserialize(ConfigurationFile.ReadAllText());
             }
         }
     }

@@ -42,8 +42,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
         public void Begin(IActivityListener<Outcome> listener)
         {
             _listenerBeginCalledWith = listener;
-            var dataChannelSystemOperations = DataChannel.SystemOperations;
-            dataChannelSystemOperations.ImproveSecurityOnRtu(this);
+            DataChannel.SystemOperations.ImproveSecurityOnRtu(this);
         }
 
         public Outcome Value { get; private set; }

@@ -150,8 +150,7 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework.PolicyDistribution
             {
                 _listener = listener;
                 Outcome = Outcome.Undefined;
-                var policyPath = cp30DeviceInfo.SecurityPolicyPath;
-                _readActivity = new ReadRtuDataFileActivity(policyPath, reportListener, dataChannel,
+                _readActivity = new ReadRtuDataFileActivity(cp30DeviceInfo.SecurityPolicyPath, reportListener, dataChannel,
                     ReadFileMode.ReadOnly, logger);
             }
 
