@@ -42,9 +42,9 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework
             system.HasInstance(_logger).Provides<ILogger>();
             system.HasSingleton<EnvironmentInterop>().Provides<IEnvironment>();
             system.HasInstance(_completionText).Provides<ICompletionText>();
-            // The required permission is int.MaxValue cast to PermissionID, passed into the policy
-            // activity builder.
-            system.HasSubsystem(new DataChannelPostConnectPolicyActivityBuilder((PermissionID)int.MaxValue)).Provides<IPostconnectActivity[]>();
+            // No particular permission is required for the dependent workflow, so NoneRequired is
+            // passed into the policy activity builder.
+            system.HasSubsystem(new DataChannelPostConnectPolicyActivityBuilder(PermissionID.NoneRequired)).Provides<IPostconnectActivity[]>();
             // Resolving the array here creates the activities in the order the policy builder
             // registered them, and that order is the order they run.
             var postconnectActivities = new List<IActivity<Outcome>>(system.Get<IPostconnectActivity[]>().Cast<IActivity<Outcome>>());
