@@ -63,10 +63,10 @@ namespace RtuAdmin.App.Framework.ProtocolDrivers.Framework
             // activities leave the queue.
             foreach (var activity in _queue)
             {
-                var @interface = activity as IPostconnectActivity;
-                if (@interface != null)
+                var postconnectActivity = activity as IPostconnectActivity;
+                if (postconnectActivity != null)
                 {
-                    @interface.SetContext(dataChannel);
+                    postconnectActivity.SetContext(dataChannel);
                 }
             }
             return Outcome.Succeeded;
