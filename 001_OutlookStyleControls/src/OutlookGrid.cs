@@ -27,7 +27,7 @@ namespace OutlookStyleControls
         private static readonly Bitmap IOModuleBitmap = new Icon(Resources.MultiIO, new Size(16, 16)).ToBitmap();
         private static readonly Bitmap KingfisherBitmap = new Icon(Resources.Kingfisher, new Size(16, 16)).ToBitmap();
         private static readonly Bitmap MCModuleBitmap = new Icon(Resources.MC30, new Size(16, 16)).ToBitmap();
-        private static readonly Bitmap OuputModuleBitmap = new Icon(Resources.OutputModule, new Size(16, 16)).ToBitmap();
+        private static readonly Bitmap OutputModuleBitmap = new Icon(Resources.OutputModule, new Size(16, 16)).ToBitmap();
         private static readonly Bitmap PsModuleBitmap = new Icon(Resources.PS11, new Size(16, 16)).ToBitmap(); 
         protected readonly Dictionary<string, bool> CollapseState;
         public ContextMenuStrip ClearAreaContextMenu;
@@ -476,7 +476,7 @@ namespace OutlookStyleControls
                 case OutlookGridImages.InputModule:
                     return InputModuleBitmap;
                 case OutlookGridImages.OutputModule:
-                    return OuputModuleBitmap;
+                    return OutputModuleBitmap;
                 case OutlookGridImages.IOModule:
                     return IOModuleBitmap;
                 case OutlookGridImages.PSModule:
@@ -541,11 +541,11 @@ namespace OutlookStyleControls
                 // repeats. Duplicate titles then map onto the first such column.
                 DataGridViewColumn column = Columns[columnTitle];
                 if (column == null) {
-                    var newClumn = new DataGridViewTextBoxColumn();
-                    newClumn.Name = columnTitle;
-                    newClumn.HeaderText = columnTitle;
+                    var newColumn = new DataGridViewTextBoxColumn();
+                    newColumn.Name = columnTitle;
+                    newColumn.HeaderText = columnTitle;
 
-                    columnIndex = Columns.Add(newClumn);
+                    columnIndex = Columns.Add(newColumn);
                 }
                 else {
                     columnIndex = column.Index;

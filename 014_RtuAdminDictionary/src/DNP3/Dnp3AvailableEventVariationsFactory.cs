@@ -24,7 +24,7 @@ namespace RtuAdmin.Dictionary.DNP3
             // contents shows up under both "BC" and "FC".
             var frozCounterType = binaryInType;                       
             
-            var analogInerVariationsByReftype = new Dictionary<DataType, int[]>
+            var analogInVariationsByReftype = new Dictionary<DataType, int[]>
             {
                 {DataType.IOPointD, analogInDType},
                 {DataType.IOPointR, analogInRType}            
@@ -38,7 +38,7 @@ namespace RtuAdmin.Dictionary.DNP3
 
             AvailableEventVariationsByType = new Dictionary<string, IDictionary<DataType, int[]>>
             {
-                {"AI", analogInerVariationsByReftype },
+                {"AI", analogInVariationsByReftype },
                 {"AO", analogOutVariationsByReftype},
                 { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryOutType}}},
                 { "BO",  new Dictionary<DataType, int[]> {{DataType.IOPointB, counterType}}},

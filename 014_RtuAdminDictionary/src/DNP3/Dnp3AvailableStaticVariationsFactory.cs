@@ -22,7 +22,7 @@ namespace RtuAdmin.Dictionary.DNP3
             // This shares one array instance with binaryInType, so "BC" and "FC" change together.
             var frozCounterType = binaryInType;                       
             
-            var analogInerVariationsByReftype = new Dictionary<DataType, int[]>
+            var analogInVariationsByReftype = new Dictionary<DataType, int[]>
             {
                 {DataType.IOPointD, analogInDType},
                 {DataType.IOPointR, analogInRType}            
@@ -36,7 +36,7 @@ namespace RtuAdmin.Dictionary.DNP3
 
             AvailableStaticVariationsByType = new Dictionary<string, IDictionary<DataType, int[]>>
             {
-                {"AI", analogInerVariationsByReftype },
+                {"AI", analogInVariationsByReftype },
                 {"AO", analogOutVariationsByReftype},
                 { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, counterType}}},
                 { "BO",  new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryOutType}}},

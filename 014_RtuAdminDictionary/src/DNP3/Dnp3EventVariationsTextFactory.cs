@@ -9,7 +9,7 @@ namespace RtuAdmin.Dictionary.DNP3
     /// </summary>
     public class Dnp3EventVariationsTextFactory    
     {
-        private static readonly Dictionary<string, IDictionary<int, string>> EventVarariationsByType;
+        private static readonly Dictionary<string, IDictionary<int, string>> EventVariationsByType;
 
         static Dnp3EventVariationsTextFactory()
         {
@@ -59,7 +59,7 @@ namespace RtuAdmin.Dictionary.DNP3
             // through the other.
             var frozCounter = counter;
 
-            EventVarariationsByType = new Dictionary<string, IDictionary<int, string>>
+            EventVariationsByType = new Dictionary<string, IDictionary<int, string>>
                            {
                                {"AI", analogIn},
                                {"AO", analogOut},
@@ -76,7 +76,7 @@ namespace RtuAdmin.Dictionary.DNP3
         /// </summary>
         public IDictionary<int, string> Create(string varType)
         {
-            return EventVarariationsByType[varType];
+            return EventVariationsByType[varType];
         }
     }
 
@@ -102,7 +102,7 @@ namespace RtuAdmin.Dictionary.DNP3
             // event variations.
             var frozCounterType = counterType;
 
-            var analogInerVariationsByReftype = new Dictionary<DataType, int[]>
+            var analogInVariationsByReftype = new Dictionary<DataType, int[]>
             {
                 {DataType.IOPointD, analogInDType},
                 {DataType.IOPointR, analogInRType}            
@@ -116,7 +116,7 @@ namespace RtuAdmin.Dictionary.DNP3
 
             AvailableEventVariationsByType = new Dictionary<string, IDictionary<DataType, int[]>>
             {
-                {"AI", analogInerVariationsByReftype },
+                {"AI", analogInVariationsByReftype },
                 {"AO", analogOutVariationsByReftype},
                 { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryInType}}},
                 { "BO",  new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryOutType}}},
@@ -157,7 +157,7 @@ namespace RtuAdmin.Dictionary.DNP3
             var counterType = new[] { 1, 2, 5, 6, 9, 10};
             var frozCounterType = counterType;
 
-            var analogInerVariationsByReftype = new Dictionary<DataType, int[]>
+            var analogInVariationsByReftype = new Dictionary<DataType, int[]>
             {
                 {DataType.IOPointD, analogInDType},
                 {DataType.IOPointR, analogInRType}            
@@ -171,7 +171,7 @@ namespace RtuAdmin.Dictionary.DNP3
 
             AvailableEventVariationsByType = new Dictionary<string, IDictionary<DataType, int[]>>
             {
-                {"AI", analogInerVariationsByReftype },
+                {"AI", analogInVariationsByReftype },
                 {"AO", analogOutVariationsByReftype},
                 { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryInType}}},
                 { "BO",  new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryOutType}}},

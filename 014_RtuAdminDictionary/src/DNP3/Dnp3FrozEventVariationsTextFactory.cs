@@ -8,7 +8,7 @@ namespace RtuAdmin.Dictionary.DNP3
     /// </summary>
     public class Dnp3FrozEventVariationsTextFactory
     {
-        private static readonly Dictionary<string, IDictionary<int, string>> EventVarariationsByType;
+        private static readonly Dictionary<string, IDictionary<int, string>> EventVariationsByType;
 
         static Dnp3FrozEventVariationsTextFactory()
         {
@@ -24,7 +24,7 @@ namespace RtuAdmin.Dictionary.DNP3
                       {6, "16-bit frozen counter change event with time (variation 6)"}
                                                        };
 
-            EventVarariationsByType = new Dictionary<string, IDictionary<int, string>>
+            EventVariationsByType = new Dictionary<string, IDictionary<int, string>>
                            {
                                {"AI", analogIn},
                                {"AO", analogOut},
@@ -37,7 +37,7 @@ namespace RtuAdmin.Dictionary.DNP3
 
         public IDictionary<int, string> Create(string varType)
         {
-            return EventVarariationsByType[varType];
+            return EventVariationsByType[varType];
         }
     }
 
