@@ -17,12 +17,12 @@ namespace RtuAdmin.Dictionary.DNP3
             var analogInRType = new[] { 5, 7 };
             var analogOutDType = new[] { 1, 2, 3, 4 };
             var analogOutRType = new[] { 5, 7 };
-            var binaryInType = new[] { 1, 2, 5, 6 };
-            var binaryOutType = new[] { 1, 2, 3 };
-            var counterType = new[] { 1, 2 };
-            // This shares one array instance with binaryInType, so a change to either array's
+            var counterType = new[] { 1, 2, 5, 6 };
+            var binaryInType = new[] { 1, 2, 3 };
+            var binaryOutType = new[] { 1, 2 };
+            // This shares one array instance with counterType, so a change to either array's
             // contents shows up under both "BC" and "FC".
-            var frozCounterType = binaryInType;                       
+            var frozCounterType = counterType;                       
             
             var analogInVariationsByReftype = new Dictionary<DataType, int[]>
             {
@@ -40,9 +40,9 @@ namespace RtuAdmin.Dictionary.DNP3
             {
                 {"AI", analogInVariationsByReftype },
                 {"AO", analogOutVariationsByReftype},
-                { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryOutType}}},
-                { "BO",  new Dictionary<DataType, int[]> {{DataType.IOPointB, counterType}}},
-                { "BC",  new Dictionary<DataType, int[]> {{DataType.IOPointD, binaryInType}}},
+                { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryInType}}},
+                { "BO",  new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryOutType}}},
+                { "BC",  new Dictionary<DataType, int[]> {{DataType.IOPointD, counterType}}},
                 { "FC",  new Dictionary<DataType, int[]> {{DataType.IOPointD, frozCounterType}}}
             };
         }

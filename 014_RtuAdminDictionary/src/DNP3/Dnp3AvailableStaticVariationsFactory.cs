@@ -16,11 +16,11 @@ namespace RtuAdmin.Dictionary.DNP3
             var analogInRType = new[] { 5 };
             var analogOutDType = new[] {1, 2};
             var analogOutRType = new[] {3};
-            var binaryInType = new[] { 1, 2, 5, 6 };
+            var counterType = new[] { 1, 2, 5, 6 };
             var binaryOutType = new[] { 1, 2 };
-            var counterType = new[] { 1, 2 };
-            // This shares one array instance with binaryInType, so "BC" and "FC" change together.
-            var frozCounterType = binaryInType;                       
+            var binaryInType = new[] { 1, 2 };
+            // This shares one array instance with counterType, so "BC" and "FC" change together.
+            var frozCounterType = counterType;                       
             
             var analogInVariationsByReftype = new Dictionary<DataType, int[]>
             {
@@ -38,9 +38,9 @@ namespace RtuAdmin.Dictionary.DNP3
             {
                 {"AI", analogInVariationsByReftype },
                 {"AO", analogOutVariationsByReftype},
-                { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, counterType}}},
+                { "BI", new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryInType}}},
                 { "BO",  new Dictionary<DataType, int[]> {{DataType.IOPointB, binaryOutType}}},
-                { "BC",  new Dictionary<DataType, int[]> {{DataType.IOPointD, binaryInType}}},
+                { "BC",  new Dictionary<DataType, int[]> {{DataType.IOPointD, counterType}}},
                 { "FC",  new Dictionary<DataType, int[]> {{DataType.IOPointD, frozCounterType}}}
             };
         }

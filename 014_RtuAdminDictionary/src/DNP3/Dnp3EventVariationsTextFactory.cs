@@ -141,10 +141,7 @@ namespace RtuAdmin.Dictionary.DNP3
     /// </summary>
     public class Dnp3AvailableFrozStaticVariationsFactory
     {
-        /// <summary>
-        /// This field holds static variations despite its name.
-        /// </summary>
-        private static readonly IDictionary<string, IDictionary<DataType, int[]>> AvailableEventVariationsByType;
+        private static readonly IDictionary<string, IDictionary<DataType, int[]>> AvailableStaticVariationsByType;
        
         static Dnp3AvailableFrozStaticVariationsFactory()
         {
@@ -169,7 +166,7 @@ namespace RtuAdmin.Dictionary.DNP3
                 { DataType.IOPointR, analogOutRType}
             };
 
-            AvailableEventVariationsByType = new Dictionary<string, IDictionary<DataType, int[]>>
+            AvailableStaticVariationsByType = new Dictionary<string, IDictionary<DataType, int[]>>
             {
                 {"AI", analogInVariationsByReftype },
                 {"AO", analogOutVariationsByReftype},
@@ -182,7 +179,7 @@ namespace RtuAdmin.Dictionary.DNP3
 
         public int[] Create(string varType, DataType dataType)
         {
-            return AvailableEventVariationsByType[varType][dataType];
+            return AvailableStaticVariationsByType[varType][dataType];
         }
     }
 }

@@ -47,7 +47,7 @@ namespace RtuAdmin.Dictionary.DNP3
     /// </summary>
     public class Dnp3FrozStaticVariationsTextFactory
     {
-        private static readonly Dictionary<string, IDictionary<int, string>> EventVarariationsByType;
+        private static readonly Dictionary<string, IDictionary<int, string>> StaticVariationsByType;
 
         static Dnp3FrozStaticVariationsTextFactory()
         {
@@ -69,7 +69,7 @@ namespace RtuAdmin.Dictionary.DNP3
                                   {10, "16-bit frozen counter without flag (variation 10)"}
                               };
 
-            EventVarariationsByType = new Dictionary<string, IDictionary<int, string>>
+            StaticVariationsByType = new Dictionary<string, IDictionary<int, string>>
                            {
                                {"AI", analogIn},
                                {"AO", analogOut},
@@ -82,7 +82,7 @@ namespace RtuAdmin.Dictionary.DNP3
 
         public IDictionary<int, string> Create(string varType)
         {
-            return EventVarariationsByType[varType];
+            return StaticVariationsByType[varType];
         }
     }
 }
