@@ -822,11 +822,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
 		    return false;
 		}
 
-        /// <summary>
-        /// This overload is picked by argument type; despite the name, it raises
-        /// KFGetMultiDataResponse.
-        /// </summary>
-        protected virtual void OnKFReqRTUStatusResponse(KFSendMultiDataArgs e)
+        protected virtual void OnKFGetMultiDataResponse(KFSendMultiDataArgs e)
         {
             EventHandler<KFSendMultiDataArgs> handler = KFGetMultiDataResponse;
             if (handler != null) 
@@ -861,7 +857,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                 ea.KFProtocolResult = KFResult.KF_RESULT_OK;
 			}
 
-            OnKFReqRTUStatusResponse(ea);
+            OnKFGetMultiDataResponse(ea);
 		}
 		#endregion
 
