@@ -60,17 +60,17 @@ namespace IxvoRio.NWorkflow
             private set { _workflow = value; }
         }
 
-        public IStepRules this[string workflowName]
+        public IStepRules this[string stepName]
         {
             get
             {
                 try
                 {
-                    return _stepsByName[workflowName];
+                    return _stepsByName[stepName];
                 }
                 catch (Exception e)
                 {
-                    var message = string.Format("Exception while resolving step '{0}'.", workflowName);
+                    var message = string.Format("Exception while resolving step '{0}'.", stepName);
                     throw new WorkflowConfigurationException(message, e);
                 }
             }

@@ -7,16 +7,16 @@ namespace IxvoRio.NWorkflow.Validation
     /// </summary>
     public class HasStepsValidationRule : IValidationRule
     {
-        private readonly Dictionary<string, IStepRules> _workflowRulesByStep;
+        private readonly Dictionary<string, IStepRules> _stepsByName;
 
-        public HasStepsValidationRule(Dictionary<string, IStepRules> workflowRulesByStep)
+        public HasStepsValidationRule(Dictionary<string, IStepRules> stepsByName)
         {
-            _workflowRulesByStep = workflowRulesByStep;
+            _stepsByName = stepsByName;
         }
 
         public bool Validate<TResult>(WorkflowRules<TResult> rules)
         {
-            return _workflowRulesByStep.Count > 0;
+            return _stepsByName.Count > 0;
         }
     }
 }

@@ -11,15 +11,15 @@ namespace IxvoRio.NWorkflow.Steps.Gates
             _func = func;
         }
 
-        public void Invoke(IWorkflowRunner<TResult> workflowRules)
+        public void Invoke(IWorkflowRunner<TResult> workflowRunner)
         {
             // The step is captured before calling the function, so a transition during the call
             // discards the result.
-            var step = workflowRules.CurrentStep;
+            var step = workflowRunner.CurrentStep;
             var result = _func();
-            lock (workflowRules.SyncRoot)
+            lock (workflowRunner.SyncRoot)
             {
-                if (ReferenceEquals(step, workflowRules.CurrentStep))
+                if (ReferenceEquals(step, workflowRunner.CurrentStep))
                 {
                     step.SetResult(result);
                 }
