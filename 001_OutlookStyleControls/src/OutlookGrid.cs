@@ -222,9 +222,9 @@ namespace OutlookStyleControls
             // A sizing cursor (its name contains "Size") means the press is on a column border, so
             // it goes to the base handler to allow resizing instead of being treated as a sort
             // click.
-            string slask = cur.ToString();
+            string cursorName = cur.ToString();
 
-            if (slask.Contains("Size"))
+            if (cursorName.Contains("Size"))
             {
                 BaseOnCellMouseDown(e);
                 return;
@@ -551,13 +551,13 @@ namespace OutlookStyleControls
                     columnIndex = column.Index;
                 }
 
-                var withImageColumn = new DataGridViewImageColumnHeaderCell();
-                Columns[columnIndex].DefaultHeaderCellType = withImageColumn.GetType();
+                var headerCell = new DataGridViewImageColumnHeaderCell();
+                Columns[columnIndex].DefaultHeaderCellType = headerCell.GetType();
                 // Every column gets an image-capable header cell. OnCellMouseDown casts header
                 // cells to this type when it sets the sort arrow.
-                Columns[columnIndex].HeaderCell = withImageColumn;
-                withImageColumn.ImageBeforeValue = false;
-                withImageColumn.ImagePadding = new Padding(0, 0, 10, 0);
+                Columns[columnIndex].HeaderCell = headerCell;
+                headerCell.ImageBeforeValue = false;
+                headerCell.ImagePadding = new Padding(0, 0, 10, 0);
                 // With Programmatic mode the grid never sorts on its own, and header clicks reach
                 // OnCellMouseDown instead.
                 Columns[columnIndex].SortMode = DataGridViewColumnSortMode.Programmatic;
