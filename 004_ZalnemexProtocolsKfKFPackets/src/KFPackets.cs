@@ -263,8 +263,8 @@ namespace Zalnemex.Protocols.Kf.KFPackets
         public int UserFlashFree;
 
         /// <summary>
-        /// The 16-bit fields are big-endian (high byte first), but the clock at offset 2 is read
-        /// little-endian. Keep each field's byte order as it is. HasEnoughBytes must pass before
+        /// The 16-bit fields are big-endian (high byte first), and so is the clock at offset 2
+        /// (ToLittleEndUInt32 reads the high byte first). HasEnoughBytes must pass before
         /// this runs.
         /// </summary>
         public override void FromBytes(byte[] b)
@@ -366,7 +366,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
     }
 
     /// <summary>
-    /// The payload is a 4-byte little-endian file id.
+    /// The payload is a 4-byte big-endian file id.
     /// </summary>
     public class AckReqFileStartArgs : KFResponseEventArgs
     {
@@ -397,7 +397,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
         public ushort SequenceNumber = 0;
 
         /// <summary>
-        /// Layout: file id (4 bytes LE), sequence (2 bytes LE), declared length (1 byte), then
+        /// Layout: file id (4 bytes BE), sequence (2 bytes BE), declared length (1 byte), then
         /// chunk data from offset 7.
         /// </summary>
         public override void FromBytes(byte[] b)
@@ -496,8 +496,8 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 	#endregion
 	#region KFSendMultiDataArgs
 	/// <summary>
-	/// Layout: point count (1 byte), then 4 bytes per point, made up of an ID (Int16 LE) and a
-	/// value (Int16 LE).
+	/// Layout: point count (1 byte), then 4 bytes per point, made up of an ID (Int16 BE) and a
+	/// value (Int16 BE).
 	/// </summary>
 	public class KFSendMultiDataArgs : KFResponseEventArgs
 	{
