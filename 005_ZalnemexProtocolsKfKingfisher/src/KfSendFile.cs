@@ -141,7 +141,8 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                         }
 
                         bytesToSend = 220u;
-                        // The comparison is done in 64 bits so that offset plus 220 cannot wrap.
+                        // The sum is made in 32 bits before it is widened; it cannot wrap, as
+                        // offset is below the file length.
                         // The last chunk is cut down to the bytes that remain; for a 1000-byte
                         // file, the chunk at offset 880 carries 120 bytes.
                         if ((UInt64)(offset + bytesToSend) > (UInt64)_fileBytes.Length)

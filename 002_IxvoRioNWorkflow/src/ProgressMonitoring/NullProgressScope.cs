@@ -40,7 +40,7 @@ namespace IxvoRio.NWorkflow.ProgressMonitoring
         }
 
         /// <summary>
-        /// Contributes no weight, so the running total passes through unchanged as zero.
+        /// Contributes no weight, and returns 0 rather than the starting weight it is given.
         /// </summary>
         public double UpdateWeights(double startingWeight)
         {
