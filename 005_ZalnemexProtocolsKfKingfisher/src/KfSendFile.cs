@@ -121,7 +121,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                     }
                     // The chunk size is fixed at 220 bytes. For example, sequence 3 gives offset
                     // 660.
-                    offset = (uint)(sequenceNumber * 220u);
+                    offset = (uint)(sequenceNumber * CHUNKSIZE);
 
                     // update the percentage
                     totalbytes = (((double)offset) * 100) / _fileBytes.Length;
@@ -140,7 +140,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                             break;
                         }
 
-                        bytesToSend = 220u;
+                        bytesToSend = CHUNKSIZE;
                         // The sum is made in 32 bits before it is widened; it cannot wrap, as
                         // offset is below the file length.
                         // The last chunk is cut down to the bytes that remain; for a 1000-byte
