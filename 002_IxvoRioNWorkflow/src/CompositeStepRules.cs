@@ -25,7 +25,7 @@ namespace IxvoRio.NWorkflow
             // one built on the inner workflow's progress.
             Progress = new StepProgressMonitor(StepRuleProgress, workflowRunner, this, StepRuleProgress.ProgressAvailable, _logger);
 
-            OnEntry.Start((IActivity<TStepResult>)_innerWorkflow);
+            OnEntry.Start(_innerWorkflow);
         }
     }
 }

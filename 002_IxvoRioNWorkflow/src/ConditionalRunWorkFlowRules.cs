@@ -41,7 +41,7 @@ namespace IxvoRio.NWorkflow
             // Run step
             using (var stepRules = AddStep<T>("Run"))
             {
-                stepRules.OnEntry.Start((IActivity<T>)_innerWorkflow);
+                stepRules.OnEntry.Start(_innerWorkflow);
                 // The inner workflow's result becomes this workflow's result, which requires T to
                 // be an enum.
                 stepRules.ExitWithAnyResult<T>();

@@ -407,7 +407,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
             this.NumBytes = b[6];
             // The chunk is clamped to the bytes actually present. For example, NumBytes 50 in a
             // 40-byte buffer yields 33 bytes. Chunk.Length can therefore be smaller than NumBytes.
-            int len = Math.Min((int)this.NumBytes, (int)(b.Length - 7));
+            int len = Math.Min(this.NumBytes, b.Length - 7);
             this.Chunk = new byte[len];
             Array.Copy(b, 7, this.Chunk, 0, len);
         }

@@ -121,7 +121,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                     }
                     // The chunk size is fixed at 220 bytes. For example, sequence 3 gives offset
                     // 660.
-                    offset = (uint)(sequenceNumber * CHUNKSIZE);
+                    offset = sequenceNumber * CHUNKSIZE;
 
                     // update the percentage
                     totalbytes = (((double)offset) * 100) / _fileBytes.Length;
