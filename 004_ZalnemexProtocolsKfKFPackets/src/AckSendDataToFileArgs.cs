@@ -30,8 +30,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool rtn = (b.Length > 3);
-			return rtn;
+			return b.Length > 3;
 		}
 
 		public override byte[] ToBytes()

@@ -198,8 +198,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 		{
 			get
 			{
-				string rtn = _logEvent.Time.ToString("dd'/'MM'/'yyyy") + " " + _logEvent.Time.ToString("HH':'mm':'ss'.'fff");
-				return rtn;
+				return _logEvent.Time.ToString("dd'/'MM'/'yyyy") + " " + _logEvent.Time.ToString("HH':'mm':'ss'.'fff");
 			}
 		}
 

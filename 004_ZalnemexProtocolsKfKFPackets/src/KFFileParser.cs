@@ -40,8 +40,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 			var m = new MemoryStream();
 			var w = new BinaryWriter(m);
 			Write(w);
-			var rv = m.ToArray();
-			return rv;
+			return m.ToArray();
 		}
 
 		public virtual void Read(BinaryReader r)

@@ -38,8 +38,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 		{
 			// Requires 1 + 2 per ID, e.g. a count of 3 needs 7 bytes; a zero count still needs two
 			// bytes.
-			var rtn = b.Length > 1 && !(b.Length < ((((int)b[0]) * 2) + 1));
-			return rtn;
+			return b.Length > 1 && !(b.Length < ((((int)b[0]) * 2) + 1));
 		}
 
 		/// <summary>

@@ -289,8 +289,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
                     this.TimeZone = (short) (this.TimeZone * -1);
                 }
             }
-            byte temp = b[9];
-            this.Flags = temp;
+            this.Flags = b[9];
             this.RAMSize = (b[10] * 256) + b[11];
             this.FlashSize = (b[12] * 256) + b[13];
             this.UserFlashFree = (b[14] * 256) + b[15];
@@ -357,10 +356,9 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
         public override string ToString()
         {
-            string Retval = "ID:" + this.Id + " Timestamp:" + this.Timestamp +
+            return "ID:" + this.Id + " Timestamp:" + this.Timestamp +
                  " msec:" + this.TimestampMsec + " rtu:" + this.RTUNumber + " " +
                  this.VariableName + "=" + this.Value;
-            return Retval;
         }
 
     }
@@ -379,8 +377,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
         public override bool HasEnoughBytes(byte[] b)
         {
-            bool Retval = (b.Length >= 4);
-            return Retval;
+            return b.Length >= 4;
         }
 
         public override byte[] ToBytes()
@@ -484,8 +481,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 	{
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool Retval = true;
-			return Retval;
+			return true;
 		}
 
 		public override byte[] ToBytes()
@@ -526,8 +522,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 		{
 			// The packet needs 1 + 4×count bytes, so two points need 9. It also needs at least 2
 			// bytes, so a zero-point packet of a single byte is refused.
-			bool Retval = (b.Length > 1) && (b.Length >= ((b[0] * 4) + 1));
-			return Retval;
+			return (b.Length > 1) && (b.Length >= ((b[0] * 4) + 1));
 		}
 
 		public override byte[] ToBytes()
@@ -565,8 +560,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool Retval = b.Length >= 3;
-			return Retval;
+			return b.Length >= 3;
 		}
 
 		public override byte[] ToBytes()
@@ -599,8 +593,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 		/// </summary>
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool Retval = (b.Length > 1);
-			return Retval;
+			return b.Length > 1;
 		}
 
 		public override byte[] ToBytes()
@@ -631,8 +624,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool Retval = (b.Length >= 6);
-			return Retval;
+			return b.Length >= 6;
 		}
 
 		/// <summary>
@@ -664,8 +656,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool Retval = (b.Length > 1);
-			return Retval;
+			return b.Length > 1;
 		}
 
 		/// <summary>
@@ -692,8 +683,7 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 
 		public override bool HasEnoughBytes(byte[] b)
 		{
-			bool Retval = b.Length >= 4;
-			return Retval;
+			return b.Length >= 4;
 		}
 
 		/// <summary>

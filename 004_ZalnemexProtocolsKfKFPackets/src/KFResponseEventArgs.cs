@@ -73,29 +73,25 @@ namespace Zalnemex.Protocols.Kf.KFPackets
 		public short ToLittleEndInt16(byte[] b, int offset)
 		{
 			var littleEnd = new[]{b[offset+1],b[offset]};
-			var ret = BitConverter.ToInt16(littleEnd,0);
-			return ret;
+			return BitConverter.ToInt16(littleEnd,0);
 		}
 
 		public int ToLittleEndInt32(byte[] b, int offset)
 		{
 			var littleEnd = new[] { b[offset + 3], b[offset + 2], b[offset + 1], b[offset + 0] };
-			var ret = BitConverter.ToInt32(littleEnd, 0);
-			return ret;
+			return BitConverter.ToInt32(littleEnd, 0);
 		}
 
 		public ushort ToLittleEndUInt16(byte[] b, int offset)
 		{
 			var littleEnd = new[] { b[offset + 1], b[offset + 0] };
-			var ret = BitConverter.ToUInt16(littleEnd, 0);
-			return ret;
+			return BitConverter.ToUInt16(littleEnd, 0);
 		}
 
 		public uint ToLittleEndUInt32(byte[] b, int offset)
 		{
 			var littleEnd = new[] {b[offset + 3], b[offset + 2], b[offset + 1], b[offset + 0]};
-			var ret = BitConverter.ToUInt32(littleEnd, 0);
-			return ret;
+			return BitConverter.ToUInt32(littleEnd, 0);
 		}
 
 		/// <summary>
