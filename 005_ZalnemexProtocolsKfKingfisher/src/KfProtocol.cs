@@ -1211,9 +1211,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
 					    }
 				    }
 
-				    var asciiEncoding = Encoding.ASCII;
-
-				    rtuEvent.VariableName = asciiEncoding.GetString(variableName);               
+				    rtuEvent.VariableName = Encoding.ASCII.GetString(variableName);               
 				    rtuEvent.DataType = data[offset + (evln * i) + 37];
 				    rtuEvent.Flags = data[offset + (evln*i) + 38];
 				    // One byte packs both fields: the low 5 bits are the type and the top 3 bits
@@ -1286,8 +1284,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
 							    }
 						    }
 
-						    Encoding stAscEncoding = Encoding.ASCII;
-						    val = stAscEncoding.GetString(stVariableName);
+						    val = Encoding.ASCII.GetString(stVariableName);
 						    break;
                 
 					    // An unknown data type yields the text "error" rather than dropping the

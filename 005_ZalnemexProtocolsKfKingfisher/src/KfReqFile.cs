@@ -171,8 +171,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                             SetState(100, ProgressState.OKAY, "Retrieved: " + amt);
                             // _isBusy follows the result of RequestChunk, so a failed send ends
                             // the transfer.
-                            var sent = RequestChunk(_fileId, seqNum);
-                            _isBusy = sent;
+                            _isBusy = RequestChunk(_fileId, seqNum);
                             break;
                         }
                     case KFResult.FINISHED:

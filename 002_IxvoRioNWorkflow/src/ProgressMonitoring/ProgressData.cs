@@ -28,8 +28,7 @@ namespace IxvoRio.NWorkflow.ProgressMonitoring
         {
             get
             {
-                var sequentialScope = AddSequentialChildScope();
-                return sequentialScope;
+                return AddSequentialChildScope();
             }
         }
 

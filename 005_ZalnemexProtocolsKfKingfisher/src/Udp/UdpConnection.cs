@@ -131,8 +131,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher.Udp {
                         if (index < 0) {
                             index = 0;
                         }
-                        var ipEndPt = new IPEndPoint(ipad[0], UdpManager.PortNums[index]);
-                        _remoteEndPoint = ipEndPt;
+                        _remoteEndPoint = new IPEndPoint(ipad[0], UdpManager.PortNums[index]);
                         _logger.Trace("UdpConnection- set RemoteIPEndPoint: ");
                         Write();
                         Result = true;
