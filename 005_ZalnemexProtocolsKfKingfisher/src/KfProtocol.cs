@@ -1111,13 +1111,13 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
         private void FillInKFSendEventLogNewArgs(KFSendEventLogNewEventArgs e, byte[] msgData, int evln)
         {
             #region Pointer Start Index
-            byte[] tempDateData = new byte[4];
-		    tempDateData[3] = msgData[0];
-		    tempDateData[2] = msgData[1];
-		    tempDateData[1] = msgData[2];
-		    tempDateData[0] = msgData[3];
+            byte[] pointerStartIndexData = new byte[4];
+		    pointerStartIndexData[3] = msgData[0];
+		    pointerStartIndexData[2] = msgData[1];
+		    pointerStartIndexData[1] = msgData[2];
+		    pointerStartIndexData[0] = msgData[3];
             // The pointer start index is big-endian in bytes 0-3.
-            e.PointerStartIndex = BitConverter.ToUInt32(tempDateData, 0);
+            e.PointerStartIndex = BitConverter.ToUInt32(pointerStartIndexData, 0);
             #endregion
 
             #region Number of Events
@@ -1273,18 +1273,18 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
 						    break;
                 
 					    case KFData.KF_DATA_TYPE_KF_STRING :
-						    byte[] stVariableName = new byte[8];
-						    Array.Copy(value, stVariableName, 8);
+						    byte[] stValue = new byte[8];
+						    Array.Copy(value, stValue, 8);
 
-						    for (int x = 0; x < stVariableName.Length; x++)
+						    for (int x = 0; x < stValue.Length; x++)
 						    {
-							    if (stVariableName[x] < ' '  ||  stVariableName[x] > '~')
+							    if (stValue[x] < ' '  ||  stValue[x] > '~')
 							    {
-								    stVariableName[x] = 32;
+								    stValue[x] = 32;
 							    }
 						    }
 
-						    val = Encoding.ASCII.GetString(stVariableName);
+						    val = Encoding.ASCII.GetString(stValue);
 						    break;
                 
 					    // An unknown data type yields the text "error" rather than dropping the

@@ -44,39 +44,39 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
             {
                 // Bytes are reversed so BitConverter reads the big-endian fields on a
                 // little-endian host, e.g. 00 01 gives address 1.
-                var wkshorttemp = new byte[2];
-                wkshorttemp[0] = bytes[1];
-                wkshorttemp[1] = bytes[0];
+                var addressBytes = new byte[2];
+                addressBytes[0] = bytes[1];
+                addressBytes[1] = bytes[0];
 
-                var wkintegertemp = new byte[4];
-                wkintegertemp[0] = bytes[5];
-                wkintegertemp[1] = bytes[4];
-                wkintegertemp[2] = bytes[3];
-                wkintegertemp[3] = bytes[2];
+                var txSucceededBytes = new byte[4];
+                txSucceededBytes[0] = bytes[5];
+                txSucceededBytes[1] = bytes[4];
+                txSucceededBytes[2] = bytes[3];
+                txSucceededBytes[3] = bytes[2];
 
-                var dwtemp = new byte[4];
-                dwtemp[0] = bytes[9];
-                dwtemp[1] = bytes[8];
-                dwtemp[2] = bytes[7];
-                dwtemp[3] = bytes[6];
+                var txFailedBytes = new byte[4];
+                txFailedBytes[0] = bytes[9];
+                txFailedBytes[1] = bytes[8];
+                txFailedBytes[2] = bytes[7];
+                txFailedBytes[3] = bytes[6];
 
-                var dwrtemp = new byte[4];
-                dwrtemp[0] = bytes[13];
-                dwrtemp[1] = bytes[12];
-                dwrtemp[2] = bytes[11];
-                dwrtemp[3] = bytes[10];
+                var rxSucceededBytes = new byte[4];
+                rxSucceededBytes[0] = bytes[13];
+                rxSucceededBytes[1] = bytes[12];
+                rxSucceededBytes[2] = bytes[11];
+                rxSucceededBytes[3] = bytes[10];
 
-                var dwr3Temp = new byte[4];
-                dwr3Temp[0] = bytes[17];
-                dwr3Temp[1] = bytes[16];
-                dwr3Temp[2] = bytes[15];
-                dwr3Temp[3] = bytes[14];
+                var rxFailedBytes = new byte[4];
+                rxFailedBytes[0] = bytes[17];
+                rxFailedBytes[1] = bytes[16];
+                rxFailedBytes[2] = bytes[15];
+                rxFailedBytes[3] = bytes[14];
 
-                args.CommStatsRtuAddress = BitConverter.ToUInt16(wkshorttemp, 0);
-                args.TxSucceeded = BitConverter.ToUInt32(wkintegertemp, 0);
-                args.TxFailed = BitConverter.ToUInt32(dwtemp, 0);
-                args.RxSucceeded = BitConverter.ToUInt32(dwrtemp, 0);
-                args.RxFailed = BitConverter.ToUInt32(dwr3Temp, 0);
+                args.CommStatsRtuAddress = BitConverter.ToUInt16(addressBytes, 0);
+                args.TxSucceeded = BitConverter.ToUInt32(txSucceededBytes, 0);
+                args.TxFailed = BitConverter.ToUInt32(txFailedBytes, 0);
+                args.RxSucceeded = BitConverter.ToUInt32(rxSucceededBytes, 0);
+                args.RxFailed = BitConverter.ToUInt32(rxFailedBytes, 0);
                 args.KFProtocolResult = KFResult.OK;
             }
             OnResponse(args);
