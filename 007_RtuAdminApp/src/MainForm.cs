@@ -249,7 +249,7 @@ namespace RtuAdmin.App
                 // The setter may be called from any thread; the field, menus, event and connection
                 // state are all updated later on the UI thread, so a read straight after a set can
                 // still return the old value.
-                Dispatcher.BeginInvoke((Action)(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
                     _communicatingToRTU = value;
                     SetMenus();
@@ -261,7 +261,7 @@ namespace RtuAdmin.App
                     // after this callback has finished: true shows Connecting, false shows
                     // Disconnected.
                     RtuCommState = value ? CommState.Connecting : CommState.Disconnected;
-                }));
+                });
             }
         }
 
@@ -294,7 +294,7 @@ namespace RtuAdmin.App
             {
                 // Like CommunicatingToRTU, the new state is stored only when the queued callback
                 // runs on the UI thread, so the getter can lag behind the last set.
-                Dispatcher.BeginInvoke((Action)(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
                     AssertRunningInUiThread();
                     if (value == CommState.Connected)
@@ -332,7 +332,7 @@ namespace RtuAdmin.App
                     // The field is written last because the branch above compares the new value
                     // with the previous state.
                     _rtucommstate = value;
-                }));
+                });
             }
         }
 
@@ -402,7 +402,7 @@ namespace RtuAdmin.App
 
         public void OnChange(IProject state)
         {
-            Dispatcher.BeginInvoke((Action)SetMenus);
+            Dispatcher.BeginInvoke(SetMenus);
         }
 
         /// <summary>
@@ -470,11 +470,11 @@ namespace RtuAdmin.App
         /// </summary>
         public void LoadRtu(string path, IReentrantScope whitelistScope)
         {
-            Presenter.CommandInvoke((Action)(()=>
+            Presenter.CommandInvoke(()=>
             {
                 whitelistScope.Enter();
                 InvokeLoadRtu(path, whitelistScope);
-            }));
+            });
         }
 
         public void NewModule()
@@ -514,8 +514,8 @@ namespace RtuAdmin.App
             ClearStatusText();
 
             var project = ProjectCollection.CreateNewTempProject(Presenter.PortConfigDialogFactory, Presenter.ContextService, Presenter.BackupService,
-                this, Presenter.Navigation, Presenter.GetSystemDefinition, Presenter.SelectByDiscoveryController, this, (IChangeListener<IProject>) this,
-                (IProjectStateListener) this);
+                this, Presenter.Navigation, Presenter.GetSystemDefinition, Presenter.SelectByDiscoveryController, this, this,
+                this);
             // A null result means creation failed; the error box is raised through the dispatcher
             // so it is shown on the UI thread.
             if (project != null)
@@ -524,11 +524,11 @@ namespace RtuAdmin.App
             }
             else
             {
-                Dispatcher.BeginInvoke((Action)(() =>
+                Dispatcher.BeginInvoke(() =>
                 {
                     ShowMessageBox("Error while creating a new project.", ToolboxApplication.PROGRAMNAME, MessageBoxButtons.OK,
                         MessageBoxIcon.Exclamation);
-                }));
+                });
             }
         }
 
@@ -552,7 +552,7 @@ namespace RtuAdmin.App
 
             // The load-state check runs inside the project's queued work, so it sees the state at
             // the time of execution, not at the time of the click.
-            currentProject.Invoke((Action)(() =>
+            currentProject.Invoke(() =>
             {
                 if ((currentProject.LoadState != LoadState.Loaded) && (currentProject.SavingState != SavingState.Saving))
                 {
@@ -563,11 +563,11 @@ namespace RtuAdmin.App
                 {
                     currentProject.Repositories.SeFTAs.InsertNew(null);
 
-                    Dispatcher.BeginInvoke((Action)(() => {}));
+                    Dispatcher.BeginInvoke(() => {});
 
                     SetStatusText("FTA created");
                 }
-            }), CommandQueuePriority.UserAction);
+            }, CommandQueuePriority.UserAction);
         }
 
         public void NewRtu()
@@ -591,7 +591,7 @@ namespace RtuAdmin.App
                     // int.MinValue marks "no parent found"; it stays that value when the current
                     // node is not a group and there is no project or project node.
                     int parentNodeId = int.MinValue;
-                    Dispatcher.Invoke((Action) (() =>
+                    Dispatcher.Invoke(() =>
                         {
                             AssertRunningInUiThread();
                             // Any node other than a project, group or RTU is replaced by the
@@ -614,7 +614,7 @@ namespace RtuAdmin.App
                                     parentNodeId = currentProject.DefaultGroupId;
                                 }
                             }
-                        }));
+                        });
 
                     // The add goes ahead when the project is fully loaded or is being saved; any
                     // other load state stops it.
@@ -630,7 +630,7 @@ namespace RtuAdmin.App
                         return;
                     }
 
-                    Dispatcher.BeginInvoke((Action) (() =>
+                    Dispatcher.BeginInvoke(() =>
                         {
                             var rtu = (Rtu) currentProject.Rtus.AddDefaultDevice(parentNodeId, Presenter.CurrentProjectAccessControlService, Presenter);
                             if (rtu != null)
@@ -642,7 +642,7 @@ namespace RtuAdmin.App
                             {
                                 SetStatusText("Canceled");
                             }
-                        }));
+                        });
                 }, CommandQueuePriority.UserAction);
         }
 
@@ -653,11 +653,11 @@ namespace RtuAdmin.App
         [UsedImplicitly]
         public static void NotifyErrorLogged(string level, string message)
         {
-            ToolboxApplication.RootForm.Dispatcher.BeginInvoke((Action)(() => {
+            ToolboxApplication.RootForm.Dispatcher.BeginInvoke(() => {
                 ErrorLabel.Text = "!";
                 ErrorLabel.ToolTipText = "There has been an error recorded.\r\nThe log files can be viewed from the help menu.";
                 ErrorLabel.Visible = true;
-            }));
+            });
         }
 
         public void OpenHelp()

@@ -28,10 +28,10 @@ namespace RtuAdmin.App
 
             BackupProjectCommand = new BackupProjectCommand(backupService, contextService, parentView, project, Navigation, _logger);
             AddUserCommand = new AddUserCommand(contextService, parentView, project, authenticationService, Navigation, _logger);
-            DeleteUsersCommand = new DeleteUsersCommand(contextService, parentView, project, (IAuthenticationService)authenticationService, Navigation, _logger);
-            AddNewRoleCommand = new AddRoleCommand(contextService, parentView, project, (IAuthenticationService)authenticationService, Navigation, _logger);
-            DeleteRolesCommand = new DeleteRolesCommand(contextService, parentView, (IAuthenticationService)authenticationService, Navigation, _logger);
-            DeleteFTAsCommand = new DeleteFtasCommand(contextService, parentView, project, (IAuthenticationService)authenticationService, _logger);
+            DeleteUsersCommand = new DeleteUsersCommand(contextService, parentView, project, authenticationService, Navigation, _logger);
+            AddNewRoleCommand = new AddRoleCommand(contextService, parentView, project, authenticationService, Navigation, _logger);
+            DeleteRolesCommand = new DeleteRolesCommand(contextService, parentView, authenticationService, Navigation, _logger);
+            DeleteFTAsCommand = new DeleteFtasCommand(contextService, parentView, project, authenticationService, _logger);
         }
 
         public ICommand BackupProjectCommand { get; private set; }
