@@ -70,17 +70,17 @@ namespace RtuAdmin.App
         {
             exportMenuItem.DropDownItems.Add(new ToolStripSeparator());
 
-            var backupMenuItem = new ToolStripMenuItem("Log Files");
-            exportMenuItem.DropDownItems.Add(backupMenuItem);
-            new ToolStripMenuItemCommandBinding(backupMenuItem, Presenter.Operations.ExportLogFilesCommand,
+            var logFilesMenuItem = new ToolStripMenuItem("Log Files");
+            exportMenuItem.DropDownItems.Add(logFilesMenuItem);
+            new ToolStripMenuItemCommandBinding(logFilesMenuItem, Presenter.Operations.ExportLogFilesCommand,
                 () => null, Dispatcher, _logger);
 
-            var backupLoginMenuItem = new ToolStripMenuItem("Backup Project");
+            var backupProjectMenuItem = new ToolStripMenuItem("Backup Project");
             // "Backup Project" goes into the File menu just above Export; the Log Files item goes
             // at the end of Export, after a separator.
             fileToolStripMenuItem.DropDownItems
-                .Insert(fileToolStripMenuItem.DropDownItems.IndexOf(exportMenuItem), backupLoginMenuItem);
-            new ToolStripMenuItemCommandBinding(backupLoginMenuItem, Presenter.Operations.BackupProjectWinFormCommand,
+                .Insert(fileToolStripMenuItem.DropDownItems.IndexOf(exportMenuItem), backupProjectMenuItem);
+            new ToolStripMenuItemCommandBinding(backupProjectMenuItem, Presenter.Operations.BackupProjectWinFormCommand,
                 () => null, Dispatcher, _logger);
         }
 
