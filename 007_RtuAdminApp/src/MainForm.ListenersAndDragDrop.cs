@@ -43,8 +43,8 @@ namespace RtuAdmin.App
 		/// <summary>Event fires when current RTU is communicating.</summary>
 		public event EventHandler<CommunicatingToRTUEventArgs> CommToRTUChanged
 		{
-			add { jb += value; }
-			remove { jb -= value; }
+			add { _commToRtuChanged += value; }
+			remove { _commToRtuChanged -= value; }
 		}
 
 		#region Private
@@ -229,7 +229,7 @@ namespace RtuAdmin.App
 		{
 			// The local copy keeps the handler from turning null if the last subscriber leaves
 			// between the check and the call.
-			var handler = jb;
+			var handler = _commToRtuChanged;
 			if (handler != null) handler(this, e);
 		}
 

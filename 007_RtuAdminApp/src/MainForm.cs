@@ -77,7 +77,7 @@ namespace RtuAdmin.App
         private UserControl _workspace;
         private bool _updateMenusQueued;
         private readonly object _syncRoot = new object();
-        private EventHandler<CommunicatingToRTUEventArgs> jb;
+        private EventHandler<CommunicatingToRTUEventArgs> _commToRtuChanged;
         private ShowConnectionSettingsController _showConnectionSettingsController;
 
         private System.ComponentModel.IContainer components;
