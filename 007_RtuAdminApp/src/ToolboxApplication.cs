@@ -143,8 +143,8 @@ namespace RtuAdmin.App
 
                 SimulateMaintenanceMode = Parser.Has('m');
                 _showDev = Parser.Has('d');
-                var showDnpArchive = Parser.Has('t');
-                NotifyUserIfNoIsagraf = !showDnpArchive;
+                var testMode = Parser.Has('t');
+                NotifyUserIfNoIsagraf = !testMode;
 
                 var clock = new Clock();
                 var clockParam = Parser.Value('c');
@@ -171,7 +171,7 @@ namespace RtuAdmin.App
                         new RtuModel_None_PortPassThruModel_Relationship()
                     });
 
-                RootForm = new MainForm(showDnpArchive, selectionMgr, _lifecycleBroadcaster, clock);
+                RootForm = new MainForm(testMode, selectionMgr, _lifecycleBroadcaster, clock);
                 Brand.DefaultApplicationVersion = PROGRAMNAMEVERSION;
                 // The static form reference is set before Application.Run, because handlers look
                 // the form up through it.

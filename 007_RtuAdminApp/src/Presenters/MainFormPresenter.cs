@@ -1723,16 +1723,16 @@ namespace RtuAdmin.App.Presenters
                 developer = " (Developer Mode)";
             }
 
-            string isagrafInstalled = "";
+            string maintenanceMode = "";
             if (!ToolboxApplication.IsaGrafInstalled)
             {
-                isagrafInstalled = " (Maintenance Mode)";
+                maintenanceMode = " (Maintenance Mode)";
             }
 
             string name = ToolboxApplication.DisplayVersion && ToolboxApplication.Brand.ShowVersionInTitle
                               ? ToolboxApplication.PROGRAMNAMEVERSION
                               : ToolboxApplication.PROGRAMNAME;
-            string initialText = name + developer + isagrafInstalled;
+            string initialText = name + developer + maintenanceMode;
             return initialText;
         }
 
