@@ -173,12 +173,12 @@ namespace RtuAdmin.App.Ports
             {
                 filter += " and PortType <> " + (int) RTUPortType.RTUExpansion;
             }
-            var sourceModule = _legacyInterop.Modules.GetById(destModuleId);
+            var destModuleModel = _legacyInterop.Modules.GetById(destModuleId);
             var rows = DeviceTable.Select(filter, "", DataViewRowState.CurrentRows);
             foreach (var row in rows)
             {
                 var srcPortModel = _legacyInterop.Ports.GetNew(rtuModel);
-                var newPort = new Port(Project, row, srcPortModel, _logger, sourceModule, rtuModel);
+                var newPort = new Port(Project, row, srcPortModel, _logger, destModuleModel, rtuModel);
                 // The copy's slot is derived as one less than the major location, e.g. location 2
                 // gives slot 1.
                 newPort.CardSlotNumber = newPort.MajorLocationOnModule - 1;
@@ -435,10 +435,10 @@ namespace RtuAdmin.App.Ports
         /// </summary>
         public void UpdateModulePorts(int componentId, List<IPortData> ports, int processorId)
         {
-            var rtu = Project.Modules.GetModule(componentId);
+            var module = Project.Modules.GetModule(componentId);
             // Ports of a module that is not a processor are always kept under processor id 0,
             // whatever the caller passes.
-            if (!rtu.IsProcessor())
+            if (!module.IsProcessor())
                 processorId = 0;
 
             DeletePortRowsThatShouldNotBeKept(ports, componentId, processorId);
@@ -449,7 +449,7 @@ namespace RtuAdmin.App.Ports
                 // rather than looked up.
                 if (pd.PortId == -10000)
                 {
-                    var newPort = AddDevice(pd.PortType, pd.PortNumber, pd.CardSlotNumber, pd.Timeout, pd.Retries, componentId, processorId, rtu, pd.Model);
+                    var newPort = AddDevice(pd.PortType, pd.PortNumber, pd.CardSlotNumber, pd.Timeout, pd.Retries, componentId, processorId, module, pd.Model);
                     SetPortSettings(newPort.Id, pd.PortConfig, ports, pd.Category, pd.Model);
                 }
                 else
@@ -688,11 +688,11 @@ namespace RtuAdmin.App.Ports
         /// This method knows about special structural constraints as it deletes port models. For example where
         /// main port can not be deleted.
         /// </summary>
-        private void DeletePortModels(int processorId, bool exceptMainPort, IModule sourceModule)
+        private void DeletePortModels(int processorId, bool exceptMainPort, IModule module)
         {
             // Matches port models by processor id and by the module's model equality, not by
             // module id.
-            var allPortModelsToDelete = _legacyInterop.Ports.SearchFor(x => x.ProcessorId == processorId && sourceModule.Model.Equals(x.Module));
+            var allPortModelsToDelete = _legacyInterop.Ports.SearchFor(x => x.ProcessorId == processorId && module.Model.Equals(x.Module));
             if (exceptMainPort)
             {
                 allPortModelsToDelete = allPortModelsToDelete.Where(x => x.PortType != RTUPortType.RTUExpansion);
