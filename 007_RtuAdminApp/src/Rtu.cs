@@ -1740,10 +1740,10 @@ namespace RtuAdmin.App
             {
                 // cytiming is written only when trigcycles is on. With no ISaGRAF data set, both
                 // lines are left out.
-                var trigCyles = iGrafSys.TrigCycles ? 1 : 0;
-                info = "trigcycles = " + trigCyles;
+                var trigCycles = iGrafSys.TrigCycles ? 1 : 0;
+                info = "trigcycles = " + trigCycles;
                 sb.Append(info + "\n");
-                if (trigCyles == 1)
+                if (trigCycles == 1)
                 {
                     info = "cytiming = " + iGrafSys.CycleTiming;
                     sb.Append(info + "\n");

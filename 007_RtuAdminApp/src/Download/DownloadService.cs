@@ -80,8 +80,8 @@ namespace RtuAdmin.App.Download
 
             system.HasInstance(deviceInfo).Provides<Cp30DeviceInfo>().Provides<IDeviceInfo>().Provides<ICp30DeviceInfo>();
 
-            var firmwareDownloaderCreateor = new FirmwareDownloaderFactory(system, _accessControl, _operations,_logger);
-            firmwareDownloaderCreateor.Create(_currentRtu).Begin();
+            var firmwareDownloaderFactory = new FirmwareDownloaderFactory(system, _accessControl, _operations,_logger);
+            firmwareDownloaderFactory.Create(_currentRtu).Begin();
         }
 
         public void DownloadLogic()

@@ -1532,7 +1532,7 @@ namespace RtuAdmin.App.Presenters
             if (!string.IsNullOrWhiteSpace(newPath))
             {
                 string tx = newPath;
-                SaveAsychronous(project, tx);
+                SaveAsynchronous(project, tx);
             }
             else
             {
@@ -1759,7 +1759,7 @@ namespace RtuAdmin.App.Presenters
             _view.SetMenus();
         }
 
-        private void SaveAsychronous(ToolboxProject project, string newPath)
+        private void SaveAsynchronous(ToolboxProject project, string newPath)
         {
             _logger.Debug("Saving project to '{0}'.", newPath);
 
