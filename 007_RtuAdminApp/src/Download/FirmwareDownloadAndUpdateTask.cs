@@ -11,14 +11,14 @@ namespace RtuAdmin.App.Download
     public class FirmwareDownloadAndUpdateTask : IActivityListener<Outcome>, IStepProgressListener
     {
         private readonly BuildFilesActivity _buildFilesActivity;
-        private readonly DownloadAndUpdateTask _createPostBuildFilesTask;
+        private readonly DownloadAndUpdateTask _postBuildFilesTask;
         private readonly ILogger _logger;
 
-        public FirmwareDownloadAndUpdateTask(BuildFilesActivity buildFilesActivity, DownloadAndUpdateTask createPostBuildFilesTask, ILogger logger)
+        public FirmwareDownloadAndUpdateTask(BuildFilesActivity buildFilesActivity, DownloadAndUpdateTask postBuildFilesTask, ILogger logger)
         {
             _logger = logger;
             _buildFilesActivity = buildFilesActivity;
-            _createPostBuildFilesTask = createPostBuildFilesTask;
+            _postBuildFilesTask = postBuildFilesTask;
         }
 
         public void Begin()
@@ -31,7 +31,7 @@ namespace RtuAdmin.App.Download
             var buildFilesOutcome = _buildFilesActivity.End();
             if (buildFilesOutcome == Outcome.Success)
             {
-                _createPostBuildFilesTask.Begin();
+                _postBuildFilesTask.Begin();
             }
             else if (buildFilesOutcome != Outcome.Cancelled)
             {
