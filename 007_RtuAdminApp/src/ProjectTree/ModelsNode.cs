@@ -35,7 +35,7 @@ namespace RtuAdmin.App.ProjectTree
             Data = new TreeNodeData(nodeType, 1, text, project);
 
             ImageIndex = 17;
-            UpdateChildRoleNodes();
+            UpdateChildNodes();
 
             _repository.AddListener(this);
         }
@@ -68,14 +68,14 @@ namespace RtuAdmin.App.ProjectTree
         {
             // Synchronous Invoke, so the repository notifier waits until the tree has been brought
             // up to date.
-            Dispatcher.Invoke(UpdateChildRoleNodes);
+            Dispatcher.Invoke(UpdateChildNodes);
         }
 
         /// <summary>
         /// Reconciles children with the repository: new models get nodes, existing ones are kept,
         /// and nodes whose model is gone or flagged deleted are closed and removed.
         /// </summary>
-        private void UpdateChildRoleNodes()
+        private void UpdateChildNodes()
         {
             // ToDictionary throws if two children share an equal Model.
             var children = Nodes.Cast<T>().ToDictionary(x => x.Model, y => y);
