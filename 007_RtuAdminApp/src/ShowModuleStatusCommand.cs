@@ -76,7 +76,7 @@ namespace RtuAdmin.App
         private void Run()
         {
             IsBusy = true;
-            var processor = _module.SlotCard;
+            var slotCard = _module.SlotCard;
             var kfInitialiser = ConnectionSetupParams.InitKFProtocol(_project, _rtu, _processorId, _rtuNumber, _logger, true);
 
             // The access check uses its own KF connection, which is closed before a second
@@ -94,7 +94,7 @@ namespace RtuAdmin.App
             }
 
             kfInitialiser = ConnectionSetupParams.InitKFProtocol(_project, _rtu, _processorId, _rtuNumber, _logger, true);
-			var dlg = new ModuleStatusDlg(_project, _rtu.RtuType, _module.Type, processor, kfInitialiser,
+			var dlg = new ModuleStatusDlg(_project, _rtu.RtuType, _module.Type, slotCard, kfInitialiser,
 				_module.Id, _module);
 
             if (kfInitialiser.KFInitialized)

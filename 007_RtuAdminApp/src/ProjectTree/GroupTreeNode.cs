@@ -178,13 +178,13 @@ namespace RtuAdmin.App.ProjectTree
                 {
                 // The current name and the project's used group names are passed to the rename
                 // form.
-                var newGroup = new RenameForm((Convert.ToString(rows[0]["Name"])), 50, Data.Project.GetUsedGroupNames());
-                if (newGroup.ShowDialog() == DialogResult.OK)
+                var renameForm = new RenameForm((Convert.ToString(rows[0]["Name"])), 50, Data.Project.GetUsedGroupNames());
+                if (renameForm.ShowDialog() == DialogResult.OK)
                     {
-                    rows[0]["Name"] = newGroup.NewName;
-                    Data.NodeName = newGroup.NewName;
+                    rows[0]["Name"] = renameForm.NewName;
+                    Data.NodeName = renameForm.NewName;
 
-                    Text = newGroup.NewName;
+                    Text = renameForm.NewName;
                     // Name must be set before UpdateToolTip, which reads Name.
                     Name = Text;
                     UpdateToolTip();

@@ -205,9 +205,9 @@ namespace RtuAdmin.App.Workspaces
         private ContextMenuStrip MakeClearAreaMenu()
         {
             var menu = new ContextMenuStrip();
-            var file = new ToolStripMenuItem("&New RTU", Properties.Resources.rack, NewRtu) { Name = "newRtu" };
-            menu.Items.Add(file);
-            file.Enabled = ToolboxApplication.IsaGrafInstalled;
+            var newRtuItem = new ToolStripMenuItem("&New RTU", Properties.Resources.rack, NewRtu) { Name = "newRtu" };
+            menu.Items.Add(newRtuItem);
+            newRtuItem.Enabled = ToolboxApplication.IsaGrafInstalled;
             return menu;
         }
 
