@@ -404,7 +404,7 @@ namespace RtuAdmin.App
 
 		/// <summary>Gets the event file.</summary>
 		/// <param name="e">The event.</param>
-		/// <returns>Returns the path of the project.rtuproj file in the drag folder.</returns>
+		/// <returns>Returns the first dropped path, or null when it is not a project that can be opened.</returns>
 		private string GetDragFile(DragEventArgs e)
 		{
 			string path = null;

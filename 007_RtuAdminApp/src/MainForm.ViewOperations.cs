@@ -520,8 +520,8 @@ namespace RtuAdmin.App
             {
                 if (Presenter.CurrentProject != null)
                 {
-                    // The project's redundancy level is stored even when no project is open, so
-                    // the status label is still updated in that case.
+                    // The redundancy level is stored only when a project is open; the status
+                    // label below is updated either way.
                     Presenter.CurrentProject.RedundLevel = redund;
                 }
 

@@ -50,7 +50,7 @@ namespace RtuAdmin.App
 			}
 			catch (Exception e)
 			{
-				// Logger is still null if the failure happened before line 31, so this call then
+				// Logger is still null if the failure happened before it was set, so this call then
 				// throws in its place.
 				Logger.ErrorException("Exception thrown.", e);
 				// Flush so buffered entries are written before the rethrow ends the process.
