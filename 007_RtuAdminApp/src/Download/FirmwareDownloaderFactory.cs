@@ -49,9 +49,8 @@ namespace RtuAdmin.App.Download
             var updaterBuilder = new FirmwareDownLoadFiles(_logger, "Firmware",
                 new ApplicationFolders().VersionedProductDataFolder, _system.Get<IOwningWindow>());
 
-            var buildFilesActivity = new BuildFilesActivity(updaterBuilder, _system.Get<HostInfo>(), _logger,
+            return new BuildFilesActivity(updaterBuilder, _system.Get<HostInfo>(), _logger,
                 _system.Get<IWorkflowReportListener>(), jobDescriptor, _system.Get<IOwningWindow>());
-            return buildFilesActivity;
         }
 
         /// <summary>

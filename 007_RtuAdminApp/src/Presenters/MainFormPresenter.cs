@@ -1531,8 +1531,7 @@ namespace RtuAdmin.App.Presenters
             // An empty or whitespace path means the dialog was cancelled, and the save is Cancelled.
             if (!string.IsNullOrWhiteSpace(newPath))
             {
-                string tx = newPath;
-                SaveAsynchronous(project, tx);
+                SaveAsynchronous(project, newPath);
             }
             else
             {
@@ -1732,8 +1731,7 @@ namespace RtuAdmin.App.Presenters
             string name = ToolboxApplication.DisplayVersion && ToolboxApplication.Brand.ShowVersionInTitle
                               ? ToolboxApplication.PROGRAMNAMEVERSION
                               : ToolboxApplication.PROGRAMNAME;
-            string initialText = name + developer + maintenanceMode;
-            return initialText;
+            return name + developer + maintenanceMode;
         }
 
         private bool AreYouSure(string txt)

@@ -33,8 +33,7 @@ namespace RtuAdmin.App.ProjectTree
 
         public string ConstructNodeText()
         {
-            string nodeText = $"{Rtu.Number} : {Rtu.Name}";
-            return nodeText;
+            return $"{Rtu.Number} : {Rtu.Name}";
         }
 
         // return null if name is invalid

@@ -157,8 +157,7 @@ namespace RtuAdmin.App.Upload
                     project = currentRtu.Project;
                 }
 
-                IActivity<WorkflowResult> activity = BuildActivity(project, rtu, protocolDriverChannelFactory);
-                return activity;
+                return BuildActivity(project, rtu, protocolDriverChannelFactory);
 
             }
             catch (Exception ex)
@@ -224,8 +223,7 @@ namespace RtuAdmin.App.Upload
             systemDefinition.HasSubsystem(new UploadServiceReportWorkflowRulesBuilder(protocolDriverChannelFactory, _logger)).Provides<IWorkflowRules<WorkflowResult>>();
 
             IWorkflowRules<WorkflowResult> workflowRules = systemDefinition.Get<IWorkflowRules<WorkflowResult>>();
-            IActivity<WorkflowResult> activity = workflowRules.CreateWorkflow("ServiceReportUpload");
-            return activity;
+            return workflowRules.CreateWorkflow("ServiceReportUpload");
         }
     }
 }
