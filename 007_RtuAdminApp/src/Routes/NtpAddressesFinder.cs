@@ -1,4 +1,5 @@
 using System.Linq;
+using RtuAdmin.App.Framework.ModelLayer;
 
 namespace RtuAdmin.App.Routes
 {
@@ -22,7 +23,7 @@ namespace RtuAdmin.App.Routes
             foreach (var route in routes)
             {
                 var protocols = route.SelectedProtocols;
-                if (protocols.Any(protocol => protocol == 254))
+                if (protocols.Any(protocol => protocol == (int) RtuProtocolType.NTP))
                 {
                     ntpAddresses.Address = route.Address;
                     // Invariant culture keeps the target digits free of culture-specific
