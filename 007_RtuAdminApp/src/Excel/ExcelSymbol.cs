@@ -611,18 +611,18 @@ namespace RtuAdmin.App.Excel
 
             int refScope;
             int refResourcePOU;
-            // 1 marks a resource-global symbol and 2 a program-local one; the scope reference is
+            // 1 marks a resource-global symbol and 2 a program-local one; the resource/POU reference is
             // the resource or the program to match.
             if (pou == null)
             {
                 // Global or '_GBLRES_'
-                refScope = _isa.RefResource;
-                refResourcePOU = 1;
+                refResourcePOU = _isa.RefResource;
+                refScope = 1;
             }
             else
             {
-                refScope = pou.RefPOUs;
-                refResourcePOU = 2;
+                refResourcePOU = pou.RefPOUs;
+                refScope = 2;
             }
 
             // Get the library reference
@@ -640,9 +640,9 @@ namespace RtuAdmin.App.Excel
             // In update mode the name is checked with itself as the current name, so an existing
             // symbol of that name is not reported as a clash.
             if (mode == ImportMode.Update)
-                err = _symbols.IsValidName(newName, newName, refResourcePOU, refScope);
+                err = _symbols.IsValidName(newName, newName, refScope, refResourcePOU);
             else
-                err = _symbols.IsValidName(newName, "", refResourcePOU, refScope);
+                err = _symbols.IsValidName(newName, "", refScope, refResourcePOU);
             if (err != null)
                 return GetError(values, ExcelCol.OldName, err);
 
@@ -705,7 +705,7 @@ namespace RtuAdmin.App.Excel
             // A blank cell gives a mask of 15.
             int controlActionsMask = GetInt(values, ExcelCol.ControlActionsMask, 15);
 
-            symbol = new ToolboxSymbol(_rtu, newName, refDefName, refScope, refGroup, _isa, refResourcePOU, refAttribute, refDirection, retain, defaultVal, _logger);
+            symbol = new ToolboxSymbol(_rtu, newName, refDefName, refResourcePOU, refGroup, _isa, refScope, refAttribute, refDirection, retain, defaultVal, _logger);
             symbol.SingleTextLine = name;
             symbol.RefVarInstance = refVarInstance;
             symbol.StringSize = stringSize;
