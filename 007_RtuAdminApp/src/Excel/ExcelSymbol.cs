@@ -617,12 +617,12 @@ namespace RtuAdmin.App.Excel
             {
                 // Global or '_GBLRES_'
                 refResourcePOU = _isa.RefResource;
-                refScope = 1;
+                refScope = IsaGrafSymbol.GLOBALSCOPE;
             }
             else
             {
                 refResourcePOU = pou.RefPOUs;
-                refScope = 2;
+                refScope = IsaGrafSymbol.LOCALSCOPE;
             }
 
             // Get the library reference
