@@ -285,7 +285,7 @@ namespace RtuAdmin.App.Excel
                 return err;
 
             // Protocol 2 is handled as DNP and protocol 3 as IEC.
-            if (ProtocolVarInfos.IsProtocol(sym, 2))
+            if (ProtocolVarInfos.IsProtocol(sym, ProtocolVarInfos.DNP))
             {
                 // Use the DNP address
                 int rtuAdd = sym.GetAddress("DNP");
@@ -296,7 +296,7 @@ namespace RtuAdmin.App.Excel
                 sym.DnpParams.SetMappedSymbol();
                 err = MakeDnp(values, sym);
             }
-            else if (ProtocolVarInfos.IsProtocol(sym, 3))
+            else if (ProtocolVarInfos.IsProtocol(sym, ProtocolVarInfos.IEC))
             {
                 // Use the IEC address
                 int rtuAdd = sym.GetAddress("IEC");
