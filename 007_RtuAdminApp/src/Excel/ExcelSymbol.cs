@@ -230,11 +230,11 @@ namespace RtuAdmin.App.Excel
             excel[33] = dnpOrNull == null ? 0 : dnpOrNull.UseAbsoluteValue;
             excel[34] = dnpOrNull == null ? 0 : dnpOrNull.DefaultOnline;
             excel[31] = dnpOrNull == null ? -1 :
-                (decimal)((decimal)dnpOrNull.UseAbsoluteValue == 1 ? dnpOrNull.HighLimitNumeric : dnpOrNull.HighLimitPercent);
+                (decimal)(dnpOrNull.UseAbsoluteValue == 1 ? dnpOrNull.HighLimitNumeric : dnpOrNull.HighLimitPercent);
             excel[32] = dnpOrNull == null ? -1 :
-                (decimal)((decimal)dnpOrNull.UseAbsoluteValue == 1 ? dnpOrNull.LowLimitNumeric : dnpOrNull.LowLimitPercent);
+                (decimal)(dnpOrNull.UseAbsoluteValue == 1 ? dnpOrNull.LowLimitNumeric : dnpOrNull.LowLimitPercent);
             excel[30] = dnpOrNull == null ? -1 :
-                (decimal)((decimal)dnpOrNull.UseAbsoluteValue == 1 ? dnpOrNull.DeadbandNumeric : dnpOrNull.DeadbandPercent);
+                (decimal)(dnpOrNull.UseAbsoluteValue == 1 ? dnpOrNull.DeadbandNumeric : dnpOrNull.DeadbandPercent);
         }
 
         /// <summary>
