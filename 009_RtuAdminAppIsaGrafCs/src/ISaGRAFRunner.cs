@@ -70,9 +70,8 @@ namespace RtuAdmin.App.IsaGrafCs
         public bool Start()
         {
             ProcessStartInfo info = new ProcessStartInfo();
-            string getIsaGrafDirectory = _getIsaGrafDirectory;
 
-            info.WorkingDirectory = getIsaGrafDirectory;
+            info.WorkingDirectory = _getIsaGrafDirectory;
             info.FileName = "DPM.exe";
             info.WindowStyle = ProcessWindowStyle.Normal;
             info.Arguments =  string.Format("\"{0}\"",_databasePath);

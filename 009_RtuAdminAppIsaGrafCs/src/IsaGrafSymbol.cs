@@ -739,7 +739,6 @@ namespace RtuAdmin.App.IsaGrafCs
             int newRefLibrary = 0;
             bool newHasDimension = false;
             int newCRCInitValueDim = 1;
-            int group1 = group;
             string newSingleTextLine = "";
             string newAlias = "";
             string newUserAddress = "";
@@ -754,7 +753,7 @@ namespace RtuAdmin.App.IsaGrafCs
             }
 
             Init(newName, newRefVarInstance, newRefResourcePOU, newRefScope, newSingleTextLine,
-                newAlias, newRefDefType, newStringSize, newRefAttribute, newRefDirection, group1,
+                newAlias, newRefDefType, newStringSize, newRefAttribute, newRefDirection, group,
                 newUserAddress, newWiring, newIsRetain, newHasDimension, newCRCInitValueDim,
                 newHook, newRefLibrary, newInitialValue, newStartDimension, newStopDimension, newDimensionOrder);
         }

@@ -57,8 +57,7 @@ namespace RtuAdmin.App.Utilities
 
 			public void Set(DateTime frozenNow)
 			{
-				object syncRoot = this._syncRoot;
-				lock (syncRoot)
+				lock (this._syncRoot)
 				{
 					this._now = frozenNow;
 					// The reference is reset to real local time so the next read scales only real
@@ -69,8 +68,7 @@ namespace RtuAdmin.App.Utilities
 
 			private void UpdateNow()
 			{
-				object syncRoot = this._syncRoot;
-				lock (syncRoot)
+				lock (this._syncRoot)
 				{
 					DateTime now = DateTime.Now;
 					TimeSpan timeSpan = now - this._lastUpdated;

@@ -188,8 +188,7 @@ namespace RtuAdmin.App.Utilities
 						if (this.IsTriple(args[num]) && num + 2 < args.Length)
 						{
 							pair.Src = args[num][1];
-							Pair<string, string> dest = new Pair<string, string>(args[num + 1], args[num + 2]);
-							pair.Dest = dest;
+							pair.Dest = new Pair<string, string>(args[num + 1], args[num + 2]);
 							num += 3;
 						}
 						else
@@ -198,13 +197,12 @@ namespace RtuAdmin.App.Utilities
 							if (this.IsQuad(args[num]) && num + 3 < args.Length)
 							{
 								pair.Src = args[num][1];
-								string[] dest2 = new string[]
+								pair.Dest = new string[]
 								{
 									args[num + 1],
 									args[num + 2],
 									args[num + 3]
 								};
-								pair.Dest = dest2;
 								num += 4;
 							}
 							else

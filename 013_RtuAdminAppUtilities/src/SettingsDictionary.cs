@@ -42,8 +42,7 @@ namespace RtuAdmin.App.Utilities
 
 		public bool ContainsExactKey(string key)
 		{
-			var result = base.ContainsKey(key);
-			return result;
+			return base.ContainsKey(key);
 		}
 
 		public new bool ContainsKey(string key)
@@ -197,8 +196,7 @@ namespace RtuAdmin.App.Utilities
 		public override string ToString()
 		{
 			// A value of abc shared across redundancy gives 'abc' Same.
-			string result = string.Format("'{0}' {1}", this.Value, this.SameAcrossRedundancy ? "Same" : "Independent");
-			return result;
+			return string.Format("'{0}' {1}", this.Value, this.SameAcrossRedundancy ? "Same" : "Independent");
 		}
 
 		#endregion

@@ -210,8 +210,7 @@ namespace RtuAdmin.App.Excel
 
         public static object[] NewExcelArray()
         {
-            object[] rowNum = new object[36];
-            return rowNum;
+            return new object[36];
         }
 
         /// <summary>

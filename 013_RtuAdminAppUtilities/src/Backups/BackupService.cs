@@ -280,8 +280,7 @@ namespace RtuAdmin.App.Utilities.Backups
         static DirectoryInfo GetBackupFolder(DirectoryInfo categoryFolder, int id)
         {
             // Backup folders are zero-padded to three digits, e.g. id 7 gives "B.007".
-            var path = Directory.CreateDirectory(Path.Combine(categoryFolder.FullName, string.Format("B.{0:000}", id)));
-            return path;
+            return Directory.CreateDirectory(Path.Combine(categoryFolder.FullName, string.Format("B.{0:000}", id)));
         }
 
         static int GetBackupId(DirectoryInfo directory)
