@@ -77,17 +77,17 @@ namespace RtuAdmin.PortPassThrus.Runners
 
         private IViewModel NewRouteViewModelFactory()
         {
-            var rTu = _contextService.SelectedItems.GetSingle<IRtuModel>();
+            var rtu = _contextService.SelectedItems.GetSingle<IRtuModel>();
             var ports = new TerminalServerPortsContextService(_contextService, _logger);
             // First() throws when no Ethernet or serial port is free, so the dialog never opens
             // and no model is inserted.
             var firstEthernetPort = ports.GetAvailableEthernetPorts().First();
             var firstSerialPort = ports.GetAvailableSerialPorts().First();
-            var portNumber = GetFreePortNumber(rTu);
+            var portNumber = GetFreePortNumber(rtu);
             // Inserted before the dialog opens so the edit view binds to a live model; OnChange
             // deletes it on any result other than Apply.
             _model = _repositories.PortPassThrus.InsertNew();
-            _model.Rtu = rTu;
+            _model.Rtu = rtu;
             _model.EthernetPort = firstEthernetPort;
             _model.SerialPort = firstSerialPort;
             _model.PortNumber = portNumber;

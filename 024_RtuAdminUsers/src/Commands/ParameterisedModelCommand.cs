@@ -70,11 +70,11 @@ namespace RtuAdmin.Users.Commands
                 return new[] {single};
             }
 
-            var multipe = parameter as IEnumerable;
+            var multiple = parameter as IEnumerable;
 
-            if (multipe != null)
+            if (multiple != null)
             {
-                return multipe.OfType<T>().ToArray();
+                return multiple.OfType<T>().ToArray();
             }
 
             return null;
