@@ -70,10 +70,10 @@ namespace RtuAdmin.Users.Commands
         /// </summary>
         public void OnChange(SelectedContextChangedEvent state)
         {
-            bool canExecuteChanged = CanExecute(null);
-            if (_priorCanExecute != canExecuteChanged)
+            bool canExecute = CanExecute(null);
+            if (_priorCanExecute != canExecute)
             {
-                _priorCanExecute = canExecuteChanged;
+                _priorCanExecute = canExecute;
                 EventHandler handler = CanExecuteChanged;
                 if (handler != null)
                 {

@@ -174,10 +174,10 @@ namespace RtuAdmin.Users.Commands
         /// </summary>
         private void DetectCanExecuteChanged()
         {
-            bool canExecuteChanged = CanExecute(null);
-            if (_priorCanExecute != canExecuteChanged)
+            bool canExecute = CanExecute(null);
+            if (_priorCanExecute != canExecute)
             {
-                _priorCanExecute = canExecuteChanged;
+                _priorCanExecute = canExecute;
                 EventHandler handler = CanExecuteChanged;
                 if (handler != null)
                 {
