@@ -1433,9 +1433,9 @@ WHERE [RefResource]=";
 
                         {
                             // Must verify edited values
-                            DataRow[] modifiedRows = TblIOSymbols.Select("", "Order", DataViewRowState.Added);
+                            DataRow[] addedRows = TblIOSymbols.Select("", "Order", DataViewRowState.Added);
                             var singleRow = new DataRow[1];
-                            foreach (DataRow row in modifiedRows)
+                            foreach (DataRow row in addedRows)
                             {
                                 singleRow[0] = row;
                                 dbAdapters.IOSymbols.Update(singleRow);
@@ -1501,10 +1501,10 @@ WHERE [RefResource]=";
                             dbAdapters.Symbols.Update(TblSymbols.Select("", "", DataViewRowState.Deleted));
                             {
                                 // Projects without a dimension table throw an exception here 
-                                DataRow[] modifiedDims = TblDimension.Select("", "", DataViewRowState.Deleted);
-                                if (modifiedDims != null && modifiedDims.Length > 0)
+                                DataRow[] deletedDims = TblDimension.Select("", "", DataViewRowState.Deleted);
+                                if (deletedDims != null && deletedDims.Length > 0)
                                 {
-                                    dbAdapters.Dimension.Update(modifiedDims);
+                                    dbAdapters.Dimension.Update(deletedDims);
                                 }
                             }
 
