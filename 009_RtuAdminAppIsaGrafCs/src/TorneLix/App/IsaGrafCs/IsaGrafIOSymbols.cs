@@ -38,15 +38,15 @@ namespace RtuAdmin.App.IsaGrafCs
         {
             // Each card spans 64 offsets. For example, card 2 covers Offset 128 through 191
             // inclusive.
-            int best = cardNum * 64;
-            int worst = best + 63;
+            int firstOffset = cardNum * 64;
+            int lastOffset = firstOffset + 63;
 
             IsaGrafIoSymbol[] ios = GetIoSymbols();
             if (ios != null)
             {
                 foreach (IsaGrafIoSymbol io in ios)
                 {
-                    if ((io.Offset >= best) && (io.Offset <= worst))
+                    if ((io.Offset >= firstOffset) && (io.Offset <= lastOffset))
                     {
                         io.Delete();
                     }
@@ -110,8 +110,8 @@ namespace RtuAdmin.App.IsaGrafCs
                 int instIndex = (int)(row["Index"]);
                 // chanNum is 1-based while the wiring suffix is 0-based. For example, an input
                 // device at instance index 2, channel 1, gives "IU2.0".
-                int card = chanNum - 1;
-                wiringName = string.Format("{0}{1}.{2}", dirLetter, instIndex, card);
+                int channelIndex = chanNum - 1;
+                wiringName = string.Format("{0}{1}.{2}", dirLetter, instIndex, channelIndex);
             }
             else
             {
