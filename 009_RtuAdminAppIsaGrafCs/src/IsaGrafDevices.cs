@@ -170,14 +170,14 @@ namespace RtuAdmin.App.IsaGrafCs
         /// </summary>
         public int GetRefDevice(string deviceName)
         {
-            var refSymb = 0;
+            var refDevice = 0;
             var row = DbTable.Find(IsaDataSet.TblIODevice, "Name", deviceName);
             if (row != null)
             {
-                refSymb = (int)row["RefDevice"];
+                refDevice = (int)row["RefDevice"];
             }
 
-            return refSymb;
+            return refDevice;
         }
 
         /// <summary>

@@ -269,8 +269,8 @@ namespace RtuAdmin.App.IsaGrafCs
         /// </summary>
         public virtual void Setup()
         {
-            int refDefType03 = 4;
-            RemoveRowsInRefVarInstance(refDefType03);
+            int refVarInstance = 4;
+            RemoveRowsInRefVarInstance(refVarInstance);
         }
     }
 }
