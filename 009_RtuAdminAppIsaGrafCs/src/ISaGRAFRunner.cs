@@ -19,7 +19,7 @@ namespace RtuAdmin.App.IsaGrafCs
         private readonly IRtuLoader _rtuLoader;
 
         private readonly ILogger _logger;
-        private readonly string _getIsaGrafDirectory;
+        private readonly string _isaGrafDirectory;
         /// <summary>
         /// Static, so HasExited and the monitor see the most recently started process across all
         /// runner instances.
@@ -56,7 +56,7 @@ namespace RtuAdmin.App.IsaGrafCs
 
             _whitelistScope = whitelistScope;
 
-            _getIsaGrafDirectory = IsaGrafPropi.GetIsaGrafDirectory();
+            _isaGrafDirectory = IsaGrafPropi.GetIsaGrafDirectory();
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace RtuAdmin.App.IsaGrafCs
         {
             ProcessStartInfo info = new ProcessStartInfo();
 
-            info.WorkingDirectory = _getIsaGrafDirectory;
+            info.WorkingDirectory = _isaGrafDirectory;
             info.FileName = "DPM.exe";
             info.WindowStyle = ProcessWindowStyle.Normal;
             info.Arguments =  string.Format("\"{0}\"",_databasePath);

@@ -20,7 +20,7 @@ namespace RtuAdmin.App.IsaGrafCs.Controllers
         private readonly DelegatingWinFormsCommand _openIsaGRAFCommand;
         private IAccessControl _authentication;
         private bool _hasLoadedRtu;
-        private bool _isGrafInstalled;
+        private bool _isaGrafInstalled;
 
         public ISaGRAFAccessController(Action<object> openISaGRAF, Action build, Action buildAndExport, global::Zalnemex.Utilities.Logging.ILogger logger)
         {
@@ -90,7 +90,7 @@ namespace RtuAdmin.App.IsaGrafCs.Controllers
         public void Update(bool hasLoadedRtu, bool isaGrafInstalled, IAccessControl authentication)
         {
             _hasLoadedRtu = hasLoadedRtu;
-            _isGrafInstalled = isaGrafInstalled;
+            _isaGrafInstalled = isaGrafInstalled;
 
             OnContextChanged(authentication);
             Update();
@@ -102,7 +102,7 @@ namespace RtuAdmin.App.IsaGrafCs.Controllers
         {
             // All three conditions must hold. Any one of them false disables all three commands at
             // once.
-            bool canDownload = _authentication != null && HasPermissionToDownload && _isGrafInstalled && _hasLoadedRtu;
+            bool canDownload = _authentication != null && HasPermissionToDownload && _isaGrafInstalled && _hasLoadedRtu;
 
             _openIsaGRAFCommand.CanExecute = canDownload;
             _buildCommand.CanExecute = canDownload;
