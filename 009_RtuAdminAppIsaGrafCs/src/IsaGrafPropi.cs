@@ -287,10 +287,10 @@ namespace RtuAdmin.App.IsaGrafCs
 
             strPath += "\\DPM.exe";
             int tmpVer = 0;
-            string strPath2 = GetIsaGrafDirectory() + "\\PROPI.dll";
-            if (File.Exists(strPath2))
+            string propiPath = GetIsaGrafDirectory() + "\\PROPI.dll";
+            if (File.Exists(propiPath))
             {
-                IntPtr hmod = LoadLibrary(strPath2);
+                IntPtr hmod = LoadLibrary(propiPath);
                 // ToInt32 throws on a 64-bit handle that does not fit, so this check assumes a
                 // 32-bit process.
                 if (hmod.ToInt32() != 0)
@@ -566,8 +566,8 @@ namespace RtuAdmin.App.IsaGrafCs
         /// </summary>
         internal static int Proload()
         {
-            string strPath1 = GetIsaGrafDirectory() + "\\PROPI.dll";
-            LoadLibrary(strPath1);
+            string propiPath = GetIsaGrafDirectory() + "\\PROPI.dll";
+            LoadLibrary(propiPath);
 
             int retVal = -1;
             string strPath = GetIsaGrafInstallationDirectory();
@@ -577,8 +577,8 @@ namespace RtuAdmin.App.IsaGrafCs
                 return -1;
             }
 
-            string strPath2 = strPath + "\\Diamond.ini";
-            retVal = ProLoadIniSettings(strPath2);
+            string iniPath = strPath + "\\Diamond.ini";
+            retVal = ProLoadIniSettings(iniPath);
 
             if (retVal != 1)
                 MessageBox.Show("Failed to initialise the system");
