@@ -216,12 +216,12 @@ namespace RtuAdmin.App.Utilities.Backups
 
             // Age pruning runs first, then the oldest remaining backups go until _maxBackups are
             // left.
-            var extraById = _restorePoints.Where(x => x.Category.Equals(category)).OrderBy(x => x.TimeStamp).ToList();
-            while (extraById.Count > _maxBackups)
+            var oldestFirst = _restorePoints.Where(x => x.Category.Equals(category)).OrderBy(x => x.TimeStamp).ToList();
+            while (oldestFirst.Count > _maxBackups)
             {
                 savedChanges = true;
-                var backup = extraById.First();
-                extraById.Remove(backup);
+                var backup = oldestFirst.First();
+                oldestFirst.Remove(backup);
                 backup.Discard();
                 manifestDocument.Delete(backup.BackupFolder.Name);
             }
@@ -263,10 +263,10 @@ namespace RtuAdmin.App.Utilities.Backups
             }
         }
 
-        Delimon.Win32.IO.DirectoryInfo GetArtifactFolder(DirectoryInfo categoryFolder)
+        Delimon.Win32.IO.DirectoryInfo GetArtifactFolder(DirectoryInfo backupFolder)
         {
-            var id = GetNextId(categoryFolder);
-            var path = Path.Combine(categoryFolder.FullName, string.Format("A.{0}", id));
+            var id = GetNextId(backupFolder);
+            var path = Path.Combine(backupFolder.FullName, string.Format("A.{0}", id));
             Delimon.Win32.IO.Directory.CreateDirectory(path);
             return new Delimon.Win32.IO.DirectoryInfo(path);
         }
