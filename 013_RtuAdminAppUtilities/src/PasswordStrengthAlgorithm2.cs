@@ -114,9 +114,9 @@ namespace RtuAdmin.App.Utilities
             int consecutivelower = 0;
             int consecutiveupper = 0;
             int consecutivenumber = 0;
-            int consecutiveletter = 0;
-            int consecutivenumbers = 0;
-            int consecutivesymbol = 0;
+            int sequentialletter = 0;
+            int sequentialnumber = 0;
+            int sequentialsymbol = 0;
             // Compares each adjacent pair; a string of n characters gives n-1 pairs, and none for
             // length 0 or 1.
             for (int index = 1; index < password.Length; index++)
@@ -128,9 +128,9 @@ namespace RtuAdmin.App.Utilities
                 if (IsConsecutive(previous, current, char.IsLower)) { consecutivelower++; }
                 if (IsConsecutive(previous, current, char.IsNumber)) { consecutivenumber++; }
 
-                if (IsSequential(previous, current, char.IsLetter)) { consecutiveletter++; }
-                if (IsSequential(previous, current, char.IsNumber)) { consecutivenumbers++; }
-                if (IsSequential(previous, current, char.IsSymbol)) { consecutivesymbol++; }
+                if (IsSequential(previous, current, char.IsLetter)) { sequentialletter++; }
+                if (IsSequential(previous, current, char.IsNumber)) { sequentialnumber++; }
+                if (IsSequential(previous, current, char.IsSymbol)) { sequentialsymbol++; }
             }
             score -= consecutivelower * 2;
             score -= consecutiveupper * 2;
@@ -138,17 +138,17 @@ namespace RtuAdmin.App.Utilities
 
             // Sequence penalties apply only past three pairs, e.g. "abcde" has four letter pairs
             // and loses 12.
-            if (consecutiveletter > 3)
+            if (sequentialletter > 3)
             {
-                score -= consecutiveletter * 3;
+                score -= sequentialletter * 3;
             }
-            if (consecutivenumbers > 3)
+            if (sequentialnumber > 3)
             {
-                score -= consecutivenumbers * 2;
+                score -= sequentialnumber * 2;
             }
-            if (consecutivesymbol > 3)
+            if (sequentialsymbol > 3)
             {
-                score -= consecutivesymbol * 2;
+                score -= sequentialsymbol * 2;
             }
 
             // Deductions can push the score negative; the result is divided by ten and floored at
