@@ -249,8 +249,8 @@ namespace RtuAdmin.App.IsaGrafCs {
         }
  
         public void SetNewButtonEnabling() {
-            bool y = CheckProgramName();
-            if (y) {
+            bool nameGood = CheckProgramName();
+            if (nameGood) {
                 newProgramBox.ForeColor = Color.Black;
                 okButton.Enabled = true;
             } else
