@@ -544,14 +544,14 @@ namespace RtuAdmin.App.Utilities
 				b2 = (byte)(num ^ (modbusframe[i] & 255));
 				// The new num takes the previous b combined with the first table, so the two
 				// halves trade places each step.
-				num = ((int)b ^ (int)(this.crc_table[(int)b2] & 255));
-				b = (byte)(this.crc_table[(int)(b2 + 256)] & 255);
+				num = (b ^ (this.crc_table[b2] & 255));
+				b = (byte)(this.crc_table[b2 + 256] & 255);
 			}
 			int num2 = num;
 			// num ends up as the high byte of the returned int and b as the low byte. Modbus
 			// frames send the low CRC byte first, so a caller must order the bytes to match.
 			num2 *= 256;
-			return num2 + (int)b;
+			return num2 + b;
 		}
 	}
 }

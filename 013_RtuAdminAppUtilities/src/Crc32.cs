@@ -53,8 +53,8 @@ namespace RtuAdmin.App.Utilities
 			uint num = uint.MaxValue;
 			for (int i = 0; i < bytes.Length; i++)
 			{
-				byte b = (byte)(num & 255u ^ (uint)bytes[i]);
-				num = (num >> 8 ^ this.table[(int)b]);
+				byte b = (byte)(num & 255u ^ bytes[i]);
+				num = (num >> 8 ^ this.table[b]);
 			}
 			return ~num;
 		}
