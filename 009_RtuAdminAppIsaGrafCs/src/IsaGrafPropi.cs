@@ -139,7 +139,7 @@ namespace RtuAdmin.App.IsaGrafCs
             bool ok = false;
             parentView.Dispatcher.Invoke(
                 new Action(() => {
-                    DialogResult result = MessageBox.Show((IWin32Window)parentView, body, title,
+                    DialogResult result = MessageBox.Show(parentView, body, title,
                                                           MessageBoxButtons.OKCancel,
                                                           MessageBoxIcon.Question);
                     ok = result == DialogResult.OK;
