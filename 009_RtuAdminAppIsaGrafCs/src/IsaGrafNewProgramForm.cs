@@ -81,7 +81,7 @@ namespace RtuAdmin.App.IsaGrafCs {
                 System.Drawing.Icon.ExtractAssociatedIcon(
                     System.Windows.Forms.Application.ExecutablePath);
             // Selects index 3 ("Ladder Diagram") as the default language.
-            NewLanguage = 4;
+            NewLanguage = IsaGrafPouBase.LDLANG;
             SetButtonEnabling();
         }
         #endregion
@@ -116,7 +116,7 @@ namespace RtuAdmin.App.IsaGrafCs {
             set {
                 // Any negative value falls back to language 4.
                 if (value < 0)
-                    value = 4;
+                    value = IsaGrafPouBase.LDLANG;
                 SetLanguageNumber(newLanguageCombo, value);
             }
         }
@@ -224,8 +224,8 @@ namespace RtuAdmin.App.IsaGrafCs {
             // && binds tighter than ||, so POU type 1 needs no database and every other type needs
             // one.
             bool dbAvail =
-                (PouType != 1) && IsDatabaseAvailable ||
-                 (PouType == 1);
+                (PouType != IsaGrafPouBase.PROGRAM) && IsDatabaseAvailable ||
+                 (PouType == IsaGrafPouBase.PROGRAM);
             // okButton returns DialogResult.OK, so this flag is the only gate on accepting an
             // import.
             okButton.Enabled = pathGood && languageGood && pouTypeGood && dbAvail;
