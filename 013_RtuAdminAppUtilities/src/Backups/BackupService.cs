@@ -203,13 +203,13 @@ namespace RtuAdmin.App.Utilities.Backups
                 return;
             }
 
-            var savedChanges = false;
+            var manifestChanged = false;
             // ToArray is needed because Discard removes entries from _restorePoints through
             // OnDiscarded while this loop runs.
             var obsoleteByAge = backupsForCategory.Where(x => x.TimeStamp < oldestKept).ToArray();
             foreach (var backup in obsoleteByAge)
             {
-                savedChanges = true;
+                manifestChanged = true;
                 backup.Discard();
                 manifestDocument.Delete(backup.BackupFolder.Name);
             }
@@ -219,14 +219,14 @@ namespace RtuAdmin.App.Utilities.Backups
             var oldestFirst = _restorePoints.Where(x => x.Category.Equals(category)).OrderBy(x => x.TimeStamp).ToList();
             while (oldestFirst.Count > _maxBackups)
             {
-                savedChanges = true;
+                manifestChanged = true;
                 var backup = oldestFirst.First();
                 oldestFirst.Remove(backup);
                 backup.Discard();
                 manifestDocument.Delete(backup.BackupFolder.Name);
             }
 
-            if (savedChanges)
+            if (manifestChanged)
                 manifestDocument.Save();
         }
 
