@@ -148,10 +148,10 @@ namespace RtuAdmin.App.IsaGrafCs
     {
       if (e.Row.RowState == DataRowState.Added)
       {
-        using (var refInstancecmd = new OleDbCommand("SELECT Max (RefDevice) FROM [I/O device]", e.Command.Connection))
+        using (var refDevicecmd = new OleDbCommand("SELECT Max (RefDevice) FROM [I/O device]", e.Command.Connection))
         {
-          var newRefInstance = (int)refInstancecmd.ExecuteScalar();
-          e.Row["RefDevice"] = newRefInstance;
+          var newRefDevice = (int)refDevicecmd.ExecuteScalar();
+          e.Row["RefDevice"] = newRefDevice;
         }
       }
     }
