@@ -73,7 +73,7 @@ namespace RtuAdmin.App.Components
         public override bool IsPrimaryProcessor()
 		{
 			bool primary = true;
-			// For a redundant RTU, Slots 0,2,4.. are primary
+			// For a redundant RTU, Slots 1,3,5.. are primary
 			if (RTU.NumProcessors > 1)
 			{
 				// Slot numbers start at zero, so slot 0 becomes 1 (odd, not primary) here; e.g.
@@ -89,7 +89,7 @@ namespace RtuAdmin.App.Components
 		public override bool IsSecondaryProcessor()
 		{
 			bool secondary = false;
-			// For a redundant RTU, Slots 1,3,5.. are secondary
+			// For a redundant RTU, Slots 0,2,4.. are secondary
 			if (RTU.NumProcessors > 1)
 			{
 				// Same +1 shift as IsPrimaryProcessor, so for a redundant RTU exactly one of the
