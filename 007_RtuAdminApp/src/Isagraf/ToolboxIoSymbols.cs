@@ -411,23 +411,23 @@ namespace RtuAdmin.App.Isagraf
                 DataRow[] rows = IsaDataSet.TblIOSymbols.Select(filter, "PhysicalOrder", DataViewRowState.CurrentRows);
                 if (rows.Length > 0)
                 {
-                    // isNeed ends false when a gap is found, so the reorder below runs only when
-                    // !isNeed.
-                    bool isNeed = true;
+                    // inOrder ends false when a gap is found, so the reorder below runs only when
+                    // !inOrder.
+                    bool inOrder = true;
                     int pivotOrder = 0;
                     for (int index = 0; index < rows.Length; index++)
                     {
                         int nextOrder = (int) rows[index]["Order"];
                         if ((index > 0) && (nextOrder != (pivotOrder + 1)))
                         {
-                            isNeed = false;
+                            inOrder = false;
                             break;
                         }
                         pivotOrder = nextOrder;
                     }
 
                     // Do reorder if need
-                    if (!isNeed)
+                    if (!inOrder)
                     {
                         // Get next order number
                         int nextOrder = DbTable.MaxOrder(IsaDataSet.TblIOSymbols) + 1;
