@@ -884,16 +884,16 @@ namespace RtuAdmin.App.Isagraf
 
             // True when the params are not real. The percent fields and their "=" and "%" labels
             // are hidden for real points, leaving only the absolute fields.
-            bool real = !_params.IsReal;
-            lowLimitPercentNumeric.Visible = (real);
-            highLimitPercentNumeric.Visible = (real);
-            deadbandPercentNumeric.Visible = (real);
-            percentLabel1.Visible = (real);
-            percentLabel2.Visible = (real);
-            percentLabel3.Visible = (real);
-            percentLabel4.Visible = (real);
-            percentLabel5.Visible = (real);
-            percentLabel6.Visible = (real);
+            bool showPercent = !_params.IsReal;
+            lowLimitPercentNumeric.Visible = (showPercent);
+            highLimitPercentNumeric.Visible = (showPercent);
+            deadbandPercentNumeric.Visible = (showPercent);
+            percentLabel1.Visible = (showPercent);
+            percentLabel2.Visible = (showPercent);
+            percentLabel3.Visible = (showPercent);
+            percentLabel4.Visible = (showPercent);
+            percentLabel5.Visible = (showPercent);
+            percentLabel6.Visible = (showPercent);
 
             ResumeChangeNotifications();
         }
