@@ -258,8 +258,8 @@ namespace RtuAdmin.App.EventLog
 
             // First day of this month. Going back one day lands in the previous month, whose first
             // day becomes the oldest boundary.
-            var firstDayOfLastMonth = new DateTime(today.Year, today.Month, 1);
-            var lastMonth = firstDayOfLastMonth - new TimeSpan(1, 0, 0, 0);
+            var firstDayOfThisMonth = new DateTime(today.Year, today.Month, 1);
+            var lastMonth = firstDayOfThisMonth - new TimeSpan(1, 0, 0, 0);
             var lastMonthFirstDay = new DateTime(lastMonth.Year, lastMonth.Month, 1);
             days.Add(nameCount++, new DateNameTimestamp("Last Month", lastMonthFirstDay));
 
@@ -283,11 +283,11 @@ namespace RtuAdmin.App.EventLog
                 // older boundary of the first pair that brackets it.
                 for (var i = 0; i < days.Count; i++)
                 {
-                    var earlyBoundry = days[i];
-                    var lateBoundry = days[i + 1];
-                    if (currentDay < earlyBoundry.TS && currentDay >= lateBoundry.TS)
+                    var newerBoundary = days[i];
+                    var olderBoundary = days[i + 1];
+                    if (currentDay < newerBoundary.TS && currentDay >= olderBoundary.TS)
                     {
-                        currentDayName = lateBoundry.DayName;
+                        currentDayName = olderBoundary.DayName;
                         break;
                     }
                 }
