@@ -199,11 +199,11 @@ namespace RtuAdmin.App.Modules
 
             // The old id's digit count is what gets cut from each name, e.g. "X.12" with old id 12
             // and new id 7 keeps "X." and becomes "X.7".
-            int newIdLength = oldProcessorId.ToString().Length;
+            int oldIdLength = oldProcessorId.ToString().Length;
             foreach (DataRow row in rows)
             {
                 string name = (string) row["Name"];
-                string newName = name.Substring(0, name.Length - newIdLength) + newProcessorId;
+                string newName = name.Substring(0, name.Length - oldIdLength) + newProcessorId;
 
                 DataRow newRow = ParamTable.NewRow();
                 newRow["ID"] = row["ID"];
