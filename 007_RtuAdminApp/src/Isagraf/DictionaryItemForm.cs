@@ -379,9 +379,9 @@ namespace RtuAdmin.App.Isagraf
                 state.Symbol = _symbol;
                 _dnpControl = new DictionaryDnpItemControl(_rtu, _isaDataSet, _symbol, _currentDataTable, _logger, state, _validationController);
                 changeBroadcaster.AddListener(_dnpControl);
-                var modbusPage = new TabPage("DNP3") {Name = "dnpTab"};
-                modbusPage.Controls.Add(_dnpControl);
-                tabControl.Controls.Add(modbusPage);
+                var dnpPage = new TabPage("DNP3") {Name = "dnpTab"};
+                dnpPage.Controls.Add(_dnpControl);
+                tabControl.Controls.Add(dnpPage);
                 changeBroadcaster.AddListener(this);
                 _dnpControl.OnChange(state);
                 OnChange(state);
@@ -411,9 +411,9 @@ namespace RtuAdmin.App.Isagraf
                     if (varRtu == _rtu.Number)
                     {
                         _iecControl = new DictionaryIecItemControl(_rtu, _isaDataSet, _symbol, _logger);
-                        var modbusPage = new TabPage("IEC");
-                        modbusPage.Controls.Add(_iecControl);
-                        tabControl.Controls.Add(modbusPage);
+                        var iecPage = new TabPage("IEC");
+                        iecPage.Controls.Add(_iecControl);
+                        tabControl.Controls.Add(iecPage);
                     }
                 }
             }
