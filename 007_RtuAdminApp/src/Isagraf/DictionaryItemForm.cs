@@ -195,8 +195,8 @@ namespace RtuAdmin.App.Isagraf
         public bool RefDefTypeEditable()
         {
             var protocol = ProtocolVarInfos.GetProtocol(_symbol);
-            var protocolEditable = protocol != -1;
-            var editable = !protocolEditable && !_symbol.IsIoSymbol;
+            var hasProtocol = protocol != -1;
+            var editable = !hasProtocol && !_symbol.IsIoSymbol;
             return editable;
         }
 
