@@ -123,13 +123,13 @@ namespace RtuAdmin.App.Isagraf
 
                 // A point counts as a counter if its channel namer mentions "counter" in any case,
                 // or if its device is one of the G30 counter, frequency or quadrature inputs.
-                var flag1 = desc != null && (desc.ToLower().Contains("counter"));
+                var mentionsCounter = desc != null && (desc.ToLower().Contains("counter"));
 
-                var flag2 = IsaDevice.RefDevice == _isaDataSet.IsaDevices.RefDeviceDI_G30_Counter ||
+                var isCounterDevice = IsaDevice.RefDevice == _isaDataSet.IsaDevices.RefDeviceDI_G30_Counter ||
                             IsaDevice.RefDevice == _isaDataSet.IsaDevices.RefDeviceDI_G30_Freq ||
                             IsaDevice.RefDevice == _isaDataSet.IsaDevices.RefDeviceDI_G30_Quad;
 
-                bool flag = flag1 || flag2;
+                bool flag = mentionsCounter || isCounterDevice;
                 return flag;
             }
         }
