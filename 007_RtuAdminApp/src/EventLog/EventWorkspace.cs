@@ -422,8 +422,8 @@ namespace RtuAdmin.App.EventLog
 
         private void btnFilter_Click_1(Object sender, EventArgs e)
         {
-            var kparam = new EventLogFilterDlg(_parentView, Info.Elfilter);
-            kparam.ShowDialog();
+            var filterDlg = new EventLogFilterDlg(_parentView, Info.Elfilter);
+            filterDlg.ShowDialog();
         }
 
         private ContextMenuStrip MakeContextMenuStrip()
