@@ -95,10 +95,10 @@ namespace RtuAdmin.App.Isagraf
             // Copy project and tdb to new folder
             //
             prjLibraryFile = folder + "\\" + PRJLIBRARY;
-            string sourceProjebt = projectPath + "\\" + PRJLIBRARY;
+            string sourcePrjLibraryFile = projectPath + "\\" + PRJLIBRARY;
 
-            if (File.Exists(sourceProjebt)) {
-              File.Copy(sourceProjebt, prjLibraryFile, true);
+            if (File.Exists(sourcePrjLibraryFile)) {
+              File.Copy(sourcePrjLibraryFile, prjLibraryFile, true);
               if (File.Exists(tdbPath)) {
                 // The updater reads its tdb from a fixed name in the program directory, so
                 // concurrent updates would overwrite each other's input.
@@ -117,7 +117,7 @@ namespace RtuAdmin.App.Isagraf
               }
             }
             else {
-              Error = "\"" + sourceProjebt + "\" not found.";
+              Error = "\"" + sourcePrjLibraryFile + "\" not found.";
             }
           }
           catch (Exception exc) {
