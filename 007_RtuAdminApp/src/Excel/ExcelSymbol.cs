@@ -396,7 +396,7 @@ namespace RtuAdmin.App.Excel
             if (err != null)
                 return err;
 
-            err = ValidateVariation(values, sym.DnpParams.AvailableEventVarariations, "Event Variation",
+            err = ValidateVariation(values, sym.DnpParams.AvailableEventVariations, "Event Variation",
                 ExcelCol.DnpEventVariation, x => sym.DnpParams.EventVariation.Value = x);
             if (err != null)
                 return err;

@@ -581,9 +581,9 @@ namespace RtuAdmin.App.Isagraf
         {
             SuspendChangeNotifications();
             _staticVariationsPresenter.Load(_params.StaticVariation, _params.AvailableStaticVariations, _params.StaticVariations);
-            _eventVariationsPresenter.Load(_params.EventVariation.Value, _params.AvailableEventVarariations, _params.EventVariations);
+            _eventVariationsPresenter.Load(_params.EventVariation.Value, _params.AvailableEventVariations, _params.EventVariations);
             _frozenStaticVariationsPresenter.Load(_params.FrozenStaticVariation.Value, _params.AvailableFrozenStaticVariations, _params.FrozenStaticVariations);
-            _frozenEventVariationsPresenter.Load(_params.FrozenEventVariation.Value, _params.AvailableFrozenEventVariations, _params.FozenEventVariations);
+            _frozenEventVariationsPresenter.Load(_params.FrozenEventVariation.Value, _params.AvailableFrozenEventVariations, _params.FrozenEventVariations);
             ResumeChangeNotifications();
         }
 

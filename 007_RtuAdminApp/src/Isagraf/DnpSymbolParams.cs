@@ -315,7 +315,7 @@ namespace RtuAdmin.App.Isagraf
             get { return Available(() => new Dnp3AvailableStaticVariationsFactory().Create(VarType, DnpDataType)); }
         }
 
-        public int[] AvailableEventVarariations
+        public int[] AvailableEventVariations
         {
             get { return Available(() => new Dnp3AvailableEventVariationsFactory().Create(VarType, DnpDataType)); }
         }
@@ -345,7 +345,7 @@ namespace RtuAdmin.App.Isagraf
             get { return Texts(() => new Dnp3FrozStaticVariationsTextFactory().Create(VarType)); }
         }
 
-        public IDictionary<int, string> FozenEventVariations
+        public IDictionary<int, string> FrozenEventVariations
         {
             get { return Texts(() => new Dnp3FrozEventVariationsTextFactory().Create(VarType)); }
         }
@@ -487,7 +487,7 @@ namespace RtuAdmin.App.Isagraf
             StaticVariation = statics.Length > 0 ? statics[0] : 0;
             int[] frozenStatics = AvailableFrozenStaticVariations;
             FrozenStaticVariation.SilentUpdate(frozenStatics.Length > 0 ? frozenStatics[0] : 0);
-            int[] events = AvailableEventVarariations;
+            int[] events = AvailableEventVariations;
             EventVariation.SilentUpdate(events.Length > 0 ? events[0] : 0);
             int[] frozenEvents = AvailableFrozenEventVariations;
             FrozenEventVariation.SilentUpdate(frozenEvents.Length > 0 ? frozenEvents[0] : 0);
