@@ -195,7 +195,7 @@ namespace RtuAdmin.App.Isagraf
         public bool RefDefTypeEditable()
         {
             var protocol = ProtocolVarInfos.GetProtocol(_symbol);
-            var hasProtocol = protocol != -1;
+            var hasProtocol = protocol != ProtocolVarInfos.NOPROTOCOL;
             var editable = !hasProtocol && !_symbol.IsIoSymbol;
             return editable;
         }
@@ -212,7 +212,7 @@ namespace RtuAdmin.App.Isagraf
             {
                 filterEditable = @"RefDefType = " + _symbol.RefDefType;
             }
-            if (ProtocolVarInfos.IsProtocol(_symbol, 2))
+            if (ProtocolVarInfos.IsProtocol(_symbol, ProtocolVarInfos.DNP))
             {
                 var dnpGroup = _symbol.GetVarType("DNP");
                 if (dnpGroup.Equals("AI") || dnpGroup.Equals("AO"))
@@ -348,15 +348,15 @@ namespace RtuAdmin.App.Isagraf
             // 3 to IEC.
             if (_symbol.IsLocal())
             {
-                if (ProtocolVarInfos.IsProtocol(_symbol, 2))
+                if (ProtocolVarInfos.IsProtocol(_symbol, ProtocolVarInfos.DNP))
                 {
                     AddDnpTab();
                 }
-                if (ProtocolVarInfos.IsProtocol(_symbol, 1))
+                if (ProtocolVarInfos.IsProtocol(_symbol, ProtocolVarInfos.MODBUS))
                 {
                     AddModbusTab();
                 }
-                if (ProtocolVarInfos.IsProtocol(_symbol, 3))
+                if (ProtocolVarInfos.IsProtocol(_symbol, ProtocolVarInfos.IEC))
                 {
                     AddIecTab();
                 }
@@ -405,7 +405,7 @@ namespace RtuAdmin.App.Isagraf
             {
                 _logger.Debug("Adding IEC tab.");
                 var varRtu = _symbol.GetAddress(ProtocolVarInfos.IecInfo.Prefix);
-                var proto = ProtocolVarInfos.IsProtocol(_symbol, 3);
+                var proto = ProtocolVarInfos.IsProtocol(_symbol, ProtocolVarInfos.IEC);
                 if (proto)
                 {
                     if (varRtu == _rtu.Number)
@@ -428,7 +428,7 @@ namespace RtuAdmin.App.Isagraf
             {
                 _logger.Debug("Adding Modbus tab.");
                 var varRtu = _symbol.GetAddress("MOD");
-                var proto = ProtocolVarInfos.IsProtocol(_symbol, 1);
+                var proto = ProtocolVarInfos.IsProtocol(_symbol, ProtocolVarInfos.MODBUS);
                 if (proto)
                 {
                     if (varRtu == _rtu.Number)

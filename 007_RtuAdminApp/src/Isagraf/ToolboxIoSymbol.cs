@@ -350,7 +350,7 @@ namespace RtuAdmin.App.Isagraf
                             ProtocolVariableInfo info = ProtocolVarInfos.Infos[protocol];
                             newSym.RefGroup = info.GetGroupId(newSym);
                             newSym.SingleTextLine = (string) aSymbol.SingleTextLine.Clone();
-                            if (protocol == 1)
+                            if (protocol == ProtocolVarInfos.MODBUS)
                             {
                                 var prefix = symbol.GetVarType(ProtocolVarInfos.ModbusInfo.Prefix);
                                 if (prefix.Equals("H") || prefix.Equals("I"))
