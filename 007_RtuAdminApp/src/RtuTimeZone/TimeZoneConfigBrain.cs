@@ -37,7 +37,7 @@ namespace RtuAdmin.App.RtuTimeZone
                 return false;
 
             // This placeholder id counts the same as null.
-            if (id == "unspecified time zone")
+            if (id == TimeZoneIdioms.UnspecifiedTimeZoneId)
                 return false;
 
             return true;

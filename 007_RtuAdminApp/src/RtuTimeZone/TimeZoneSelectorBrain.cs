@@ -25,7 +25,7 @@ namespace RtuAdmin.App.RtuTimeZone
         {
             // The zero-offset custom "unspecified" zone is selected now; the system zones are
             // appended after it without changing the selection.
-            CreateTimezoneAndAppendToComboBoxAndSelectIt("unspecified time zone", TimeSpan.Zero, "unspecified time zone");
+            CreateTimezoneAndAppendToComboBoxAndSelectIt(TimeZoneIdioms.UnspecifiedTimeZoneId, TimeSpan.Zero, "unspecified time zone");
 
             var items = _comboBox.Items;
 
