@@ -75,8 +75,7 @@ namespace RtuAdmin.App.Components
 		{
 			get
 			{
-				var has = (Latitude != 0.0) || (Longitude != 0.0);
-				return has;
+				return (Latitude != 0.0) || (Longitude != 0.0);
 			}
 		}
 
@@ -433,8 +432,7 @@ namespace RtuAdmin.App.Components
 		public static int GetProcessorId(DataRow row)
 		{
 			var key = (string) row["Name"];
-			var id = KeyProcessorId(key);
-			return id;
+			return KeyProcessorId(key);
 		}
 
 		public double GetRealParam(string paramName, double defaultVal)

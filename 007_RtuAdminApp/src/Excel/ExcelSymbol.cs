@@ -127,8 +127,7 @@ namespace RtuAdmin.App.Excel
             rowNum[6] = sym.DirectionName;
             rowNum[7] = sym.Group;
             rowNum[8] = sym.IsRetain ? 1 : 0;
-            string defaultVal = sym.Value;
-            rowNum[9] = defaultVal;
+            rowNum[9] = sym.Value;
             rowNum[10] = sym.GetDimensions();
             rowNum[11] = sym.Alias;
             rowNum[12] = sym.RefLibrary;

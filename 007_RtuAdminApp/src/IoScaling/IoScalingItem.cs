@@ -73,8 +73,7 @@ namespace RtuAdmin.App.IoScaling
             {
                 var number = _module.ModPoints.GetChannelNum(Offset);
                 var ioName = _module.ModPoints.GetIoName(_offset);
-                var satus = ioName + " " + number;
-                return satus;
+                return ioName + " " + number;
             }
         }
 

@@ -196,8 +196,7 @@ namespace RtuAdmin.App.Isagraf
         {
             var protocol = ProtocolVarInfos.GetProtocol(_symbol);
             var hasProtocol = protocol != ProtocolVarInfos.NOPROTOCOL;
-            var editable = !hasProtocol && !_symbol.IsIoSymbol;
-            return editable;
+            return !hasProtocol && !_symbol.IsIoSymbol;
         }
 
         /// <summary>

@@ -129,8 +129,7 @@ namespace RtuAdmin.App.Isagraf
                             IsaDevice.RefDevice == _isaDataSet.IsaDevices.RefDeviceDI_G30_Freq ||
                             IsaDevice.RefDevice == _isaDataSet.IsaDevices.RefDeviceDI_G30_Quad;
 
-                bool flag = mentionsCounter || isCounterDevice;
-                return flag;
+                return mentionsCounter || isCounterDevice;
             }
         }
 

@@ -332,11 +332,10 @@ namespace RtuAdmin.App.Isagraf
             string symbolNameFormat = "";
             string[] headersNames = CreateNameHeaders(prefix, rtuAddress, varType);
             int? rtuNum = rtu.Number;
-            int tempRtuAddres = rtuAddress;
             // The local RTU number or address 0 leaves the address out of the name, so prefix
             // "DNP", type "AI", register 7 gives "DNPAI7". Other addresses give, for example,
             // "DNP3AI7".
-            if (((rtuNum == tempRtuAddres) && (rtuNum != null)) || (rtuAddress == 0))
+            if (((rtuNum == rtuAddress) && (rtuNum != null)) || (rtuAddress == 0))
             {
                 // Name starts with either prefix or prefix and varType.
                 symbolNameFormat = headersNames[1] + "{0}";

@@ -24,16 +24,14 @@ namespace RtuAdmin.App.RtuTimeZone
             var signString = (timeSpan >= TimeSpan.Zero) ? "+" : "-";
             // The "hh" format drops the sign and any days, so the sign is added separately: -5:30
             // gives "-05:30".
-            var t2 = signString + timeSpan.ToString(@"hh\:mm");
-            return t2;
+            return signString + timeSpan.ToString(@"hh\:mm");
         }
 
         public static string TimeZoneTag(TimeSpan minutesTimeZoneIsAfterUtc)
         {
             // A zero offset shows as "(UTC)" with no "+00:00".
             var offsetHhMm = (minutesTimeZoneIsAfterUtc == TimeSpan.Zero) ? "" : PlusMinusHhMm(minutesTimeZoneIsAfterUtc);
-            var t2 = "(UTC" + offsetHhMm + ")";
-            return t2;
+            return "(UTC" + offsetHhMm + ")";
         }
     }
 }
