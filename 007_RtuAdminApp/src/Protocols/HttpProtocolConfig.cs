@@ -62,7 +62,7 @@ namespace RtuAdmin.App.Protocols
 
         public override void Store(IProtocol prot)
         {
-            ((IDevice)prot).SetParam(ProtParams[0].ParamName, (object)HttpListenPort);
+            ((IDevice)prot).SetParam(ProtParams[0].ParamName, HttpListenPort);
         }
     }
 }
