@@ -186,13 +186,13 @@ namespace RtuAdmin.App.Protocols
                 // on other processors are left as they are.
                 if (procId == rtu.ProcessorId)
                 {
-                    bool getOut = false;
+                    bool stillListed = false;
                     foreach (ProtocolData pd in ProtocolList)
                     {
                         if (pd.ProtocolId == Convert.ToInt32(row["ProtocolId"]))
-                            getOut = true;
+                            stillListed = true;
                     }
-                    if (!getOut)
+                    if (!stillListed)
                     {
                         // Delete marks the row for removal rather than removing it from the table,
                         // so the loop over the array taken by Select is unaffected.
@@ -209,8 +209,8 @@ namespace RtuAdmin.App.Protocols
                 // then its settings are stored under the new id.
                 if (proto.ProtocolId == -10000)
                 {
-                    var protId = (Protocol) AddDevice(rtu.Id, proto.ProtocolType, rtu.ProcessorId);
-                    SetProtSettings(protId.Id, proto.ProtocolType, proto.ProtConfig);
+                    var newProtocol = (Protocol) AddDevice(rtu.Id, proto.ProtocolType, rtu.ProcessorId);
+                    SetProtSettings(newProtocol.Id, proto.ProtocolType, proto.ProtConfig);
                 }
                 else
                 {
@@ -320,11 +320,11 @@ namespace RtuAdmin.App.Protocols
                     // A second symbol wrapper is built over the IO symbol's underlying data set
                     // and row, because the protocol lookup takes a ToolboxSymbol.
                     var toolSym = new ToolboxSymbol(rtu, ioSym.Symbol.IsaDataSet, ioSym.Symbol.Row, _logger);
-                    int protId = ProtocolVarInfos.GetProtocol(toolSym);
+                    int protIndex = ProtocolVarInfos.GetProtocol(toolSym);
                     // ProtocolVarInfos.GetProtocol returns an index into ProtocolVarInfos.Infos
                     // (MakeMappingLine treats -1 as none); index 1 is the entry whose symbols get
                     // a Modbus mapping line here.
-                    if (protId == 1)
+                    if (protIndex == 1)
                     {
                         string data = MakeModbusMappingLine(rtu, ioSym);
                         sb.AppendLine(data);
