@@ -324,7 +324,7 @@ namespace RtuAdmin.App.Protocols
                     // ProtocolVarInfos.GetProtocol returns an index into ProtocolVarInfos.Infos
                     // (MakeMappingLine treats -1 as none); index 1 is the entry whose symbols get
                     // a Modbus mapping line here.
-                    if (protIndex == 1)
+                    if (protIndex == ProtocolVarInfos.MODBUS)
                     {
                         string data = MakeModbusMappingLine(rtu, ioSym);
                         sb.AppendLine(data);
@@ -346,7 +346,7 @@ namespace RtuAdmin.App.Protocols
                 {
                     int protIndex = ProtocolVarInfos.GetProtocol(sym);
                     // -1 means the symbol belongs to no known protocol, so no line is produced.
-                    if (protIndex != -1)
+                    if (protIndex != ProtocolVarInfos.NOPROTOCOL)
                     {
                         ProtocolVariableInfo protInfo = ProtocolVarInfos.Infos[protIndex];
                         string varType = sym.GetVarType(protInfo.Prefix).ToLower();
