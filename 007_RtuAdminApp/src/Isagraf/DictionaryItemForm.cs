@@ -559,7 +559,7 @@ namespace RtuAdmin.App.Isagraf
 
             var newProtocol = ProtocolVarInfos.GetProtocol(_symbol);
             ProtocolVariableInfo info = null;
-            if (newProtocol != -1)
+            if (newProtocol != ProtocolVarInfos.NOPROTOCOL)
             {
                 info = ProtocolVarInfos.Infos[newProtocol];
             }
@@ -567,32 +567,32 @@ namespace RtuAdmin.App.Isagraf
             // When the symbol enters DNP, its current IO symbol becomes the DNP mapping and the
             // group is reassigned before the parameters are saved. info is set here because
             // newProtocol is not -1.
-            if (currentProtocol != 2 && newProtocol == 2)
+            if (currentProtocol != ProtocolVarInfos.DNP && newProtocol == ProtocolVarInfos.DNP)
             {
                 _symbol.DnpParams.Mapping = _symbol.ToolboxIoSym;
                 _symbol.RefGroup = info.GetGroupId(_symbol);
                 newIoSym = _symbol.ToolboxIoSym;
                 _symbol.DnpParams.Save();
             }
-            if ((currentProtocol != 1 && newProtocol == 1)
-                || (currentProtocol != 3 && newProtocol == 3))
+            if ((currentProtocol != ProtocolVarInfos.MODBUS && newProtocol == ProtocolVarInfos.MODBUS)
+                || (currentProtocol != ProtocolVarInfos.IEC && newProtocol == ProtocolVarInfos.IEC))
             {
                 _symbol.RefGroup = info.GetGroupId(_symbol);
                 newIoSym = _symbol.ToolboxIoSym;
             }
             // These run after the block that handles entry into a protocol, so a protocol tab's
             // own selection overrides the default IO symbol picked above.
-            if (_dnpControl != null && newProtocol == 2)
+            if (_dnpControl != null && newProtocol == ProtocolVarInfos.DNP)
             {
                 var dnpPayload = _dnpControl.UpdateParamsFromControls();
                 _dnpControl.SaveParams();
                 newIoSym = dnpPayload.Mapping;
             }
-            if (_modbusControl != null && newProtocol == 1)
+            if (_modbusControl != null && newProtocol == ProtocolVarInfos.MODBUS)
             {
                 newIoSym = _modbusControl.SelectedIoSymbol;
             }
-            if (_iecControl != null && newProtocol == 3)
+            if (_iecControl != null && newProtocol == ProtocolVarInfos.IEC)
             {
                 newIoSym = _iecControl.SelectedIoSymbol;
                 _iecControl.SaveParams();
