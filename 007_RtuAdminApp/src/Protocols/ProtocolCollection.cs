@@ -202,9 +202,8 @@ namespace RtuAdmin.App.Protocols
                 }
             }
 
-            foreach (object pd1 in ProtocolList)
+            foreach (var proto in ProtocolList)
             {
-                var proto = (ProtocolData) pd1;
                 // -10000 in ProtocolId marks an entry not yet saved: a row is added for it first,
                 // then its settings are stored under the new id.
                 if (proto.ProtocolId == -10000)
