@@ -118,8 +118,8 @@ namespace RtuAdmin.App.Isagraf
 
                 foreach (var symbol in symbols)
                 {
-                    var addressStr = symbol.GetAddress(prefix);
-                    if (addressStr == oldAddress)
+                    var address = symbol.GetAddress(prefix);
+                    if (address == oldAddress)
                     {
                         symbol.SetAddress(prefix, newAddress);
                     }
@@ -209,13 +209,13 @@ namespace RtuAdmin.App.Isagraf
         /// </summary>
         private LinkedList<DataRow> Find(string fullPrefix, int[] refDefTypes, int processorId)
         {
-            var rows2 = GetSymbols(processorId).Table.Select("Name LIKE '" + EscapeLikeValue(fullPrefix) + "%'");
+            var rows = GetSymbols(processorId).Table.Select("Name LIKE '" + EscapeLikeValue(fullPrefix) + "%'");
 
-            var n = rows2.Length;
+            var n = rows.Length;
             var result = new LinkedList<DataRow>();
             for (var i = 0; i < n; i++)
             {
-                var row = rows2[i];
+                var row = rows[i];
                 if (row.RowState == DataRowState.Deleted)
                 {
                     continue;
