@@ -367,9 +367,9 @@ namespace RtuAdmin.App.Modules
                 }
 
                 var id = (int) dr["ComponentID"];
-                var slotId1 = (int) dr["SlotID"];
+                var rowSlotId = (int) dr["SlotID"];
 
-                if (slotId1 != slotId)
+                if (rowSlotId != slotId)
                 {
                     continue;
                 }
