@@ -206,8 +206,8 @@ namespace RtuAdmin.App.Protocols
 			// is ticked.
 			foreach (int value in linkedlist) {
 				foreach (DataGridViewRow dgvr in Rows) {
-					var desc = (DataGridViewTextBoxCell) dgvr.Cells["ProtocolType"];
-					var protTypeId = Convert.ToInt32(desc.Value);
+					var typeCell = (DataGridViewTextBoxCell) dgvr.Cells["ProtocolType"];
+					var protTypeId = Convert.ToInt32(typeCell.Value);
 					if (protTypeId == value)
 						dgvr.Cells["Use"].Value = true;
 				}
