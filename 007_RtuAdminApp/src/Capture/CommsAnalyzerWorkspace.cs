@@ -438,11 +438,11 @@ namespace RtuAdmin.App.Capture
 
         private void capturedButton_Click(object sender, EventArgs e)
         {
-            string file = Rules.BaseFilePath;
+            string folder = Rules.BaseFilePath;
             // Opens the folder in the shell only if it exists.
-            if (System.IO.Directory.Exists(file))
+            if (System.IO.Directory.Exists(folder))
             {
-                System.Diagnostics.Process.Start(file);
+                System.Diagnostics.Process.Start(folder);
             }
         }
 
