@@ -58,8 +58,8 @@ namespace RtuAdmin.App.Excel
                     var dlog = new SimpleFileTransferDlg(ToolboxApplication.RootForm, CG.Animation.CGAVIFileType.FileTypeSpreadsheet);
                     var errDlog = new ExcelErrorForm();
                     // Import errors are reported to the user through ExcelErrorForm.
-                    var errForm = new ToolboxExcelDatabase.ErrorDelegate(errDlog.ShowErrors);
-                    excel = new ToolboxExcelDatabase(path, rtu, dlog, dlog, errForm, StaticLogger);
+                    var showErrors = new ToolboxExcelDatabase.ErrorDelegate(errDlog.ShowErrors);
+                    excel = new ToolboxExcelDatabase(path, rtu, dlog, dlog, showErrors, StaticLogger);
                     dlog.Text = "Import to '" + rtu.Name + "' from spreadsheet '" + FileUtil.GetFilename(path) + "'";
                     dlog.Show(ToolboxApplication.RootForm);
                 }));
