@@ -67,7 +67,7 @@ namespace RtuAdmin.App.Capture
                 {
                     var index = 0;
                     var localByteArray = ProtocolData;
-                    var index1 = 0;
+                    var consumedLength = 0;
                     var length = 0;
 
                     // The loop ends when no protocol is found or the parser returns no further
@@ -92,7 +92,7 @@ namespace RtuAdmin.App.Capture
                                 // Adds up the bytes consumed before the last parsed message. For
                                 // example, 5 and then 3 consumed, with 10 bytes left, gives
                                 // DataLength 18.
-                                index1 += length;
+                                consumedLength += length;
                                 ProtocolData = localByteArray;
                             }
                         }
@@ -100,7 +100,7 @@ namespace RtuAdmin.App.Capture
 
                     if (Data != ProtocolData)
                     {
-                        DataLength = index1 + ProtocolData.Length;
+                        DataLength = consumedLength + ProtocolData.Length;
                     }
                 }
                 else
