@@ -156,7 +156,7 @@ namespace RtuAdmin.App.Downloading.Workflows
 
                 foreach (var file in _downloadJobDescriptor.Files)
                 {
-                    if (!file.Exits)
+                    if (!file.Exists)
                     {
                         throw new RtuAdminDownloaderException($"File '{file}' does not exist.");
                     }

@@ -99,7 +99,7 @@ namespace RtuAdmin.App.Downloading.Workflows
 
         private Outcome FileAvailable()
         {
-            if (!_system.Get<IFile>().Exits)
+            if (!_system.Get<IFile>().Exists)
             {
                 return Outcome.Aborted;
             }

@@ -54,9 +54,9 @@ namespace RtuAdmin.App.Framework.Files
 
         public string Description { get; private set; }
         /// <summary>
-        /// Exits and Length are never set here, so they stay false and 0.
+        /// Exists and Length are never set here, so they stay false and 0.
         /// </summary>
-        public bool Exits { get; private set; }
+        public bool Exists { get; private set; }
         public int Length { get; private set; }
 
         public string Md5Hash

@@ -42,7 +42,7 @@ namespace RtuAdmin.App.Framework.Files
 
         public string Description { get; private set; }
 
-        public bool Exits
+        public bool Exists
         {
             get
             {

@@ -76,7 +76,7 @@ namespace RtuAdmin.App.Framework.Files
         /// <summary>
         /// Always true, because the data exists as long as the object does.
         /// </summary>
-        public bool Exits => true;
+        public bool Exists => true;
 
         public int Length => _data.Length;
 

@@ -10,9 +10,9 @@ namespace RtuAdmin.App.Framework.Files
         string Description { get; }
 
         /// <summary>
-        /// The spelling "Exits" is part of the contract, so implementers must keep it.
+        /// True when the file is there to be read.
         /// </summary>
-        bool Exits { get; }
+        bool Exists { get; }
 
         int Length { get; }
 

@@ -26,7 +26,7 @@ namespace RtuAdmin.App.Framework.Files
 
         public string Description => "Null";
 
-        public bool Exits => false;
+        public bool Exists => false;
 
         public int Length => 0;
 

@@ -25,7 +25,7 @@ namespace RtuAdmin.App.Downloading.Workflows.Activities
             {
                 // A missing or empty flag file means the unit has not rebooted yet, so the read is
                 // repeated and the result stays InProgress.
-                if (file == null || !file.Exits || file.Length == 0)
+                if (file == null || !file.Exists || file.Length == 0)
                 {
                     RepeatTransaction();
                 }

@@ -46,7 +46,7 @@ namespace RtuAdmin.App.Downloading.Workflows.Updater.Activities
             // With no file, the audit content is a single NUL. Without the Md5 capability it is a
             // single space. Otherwise it is the file's MD5 hash.
             var content = "\0";
-            if (_file.Exits)
+            if (_file.Exists)
             {
                 // Capability is tested on _cp30Updater, while the file is sent to the path from
                 // _cp30UpdaterInfo.
