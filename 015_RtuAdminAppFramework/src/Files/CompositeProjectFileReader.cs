@@ -68,10 +68,10 @@ namespace RtuAdmin.App.Framework.Files
             return buffer[0] + (buffer[1] << 8) + (buffer[2] << 16) + (buffer[3] << 24);
         }
 
-        public T Read<T>(string name1)
+        public T Read<T>(string name)
         {
-            var name = string.Format("_e.{0}", name1);
-            var descriptor = FileDescriptors.SingleOrDefault(x => x.Path.Equals(name, StringComparison.InvariantCulture));
+            var path = string.Format("_e.{0}", name);
+            var descriptor = FileDescriptors.SingleOrDefault(x => x.Path.Equals(path, StringComparison.InvariantCulture));
             if (descriptor == null || descriptor.Length == 0)
             {
                 if (typeof (T).IsArray)
