@@ -46,12 +46,12 @@ namespace RtuAdmin.App.Framework.Files
             var binaryFormatter = new BinaryFormatter();
             var endOfStream = _inputStream.Length;
             _inputStream.Position = endOfStream - 3*sizeof (uint);
-            var pointerToFileDescriptors = new byte[4];
+            var formatVersionBytes = new byte[4];
             var startOfMetadataBytes = new byte[4];
             var startOfFileDescriptorBytes = new byte[4];
             _inputStream.Read(startOfMetadataBytes, 0, startOfMetadataBytes.Length);
             _inputStream.Read(startOfFileDescriptorBytes, 0, startOfFileDescriptorBytes.Length);
-            _inputStream.Read(pointerToFileDescriptors, 0, pointerToFileDescriptors.Length);
+            _inputStream.Read(formatVersionBytes, 0, formatVersionBytes.Length);
 
             _inputStream.Position = ConvertToInt(startOfMetadataBytes);
             Metadata = (CompositeProjectFileWriter.FileMetadata) binaryFormatter.Deserialize(_inputStream);
