@@ -83,20 +83,20 @@ namespace RtuAdmin.App.Framework.Converters
 		{
 			var text = (string) value;
 
-			double ticks;
+			double milliseconds;
 			// A bare number is taken as milliseconds; values outside TimeSpan's range are rejected
 			// instead of overflowing.
-			if (double.TryParse(text, out ticks))
+			if (double.TryParse(text, out milliseconds))
 			{
-				if (ticks < TimeSpan.MinValue.TotalMilliseconds)
+				if (milliseconds < TimeSpan.MinValue.TotalMilliseconds)
 				{
 					return DependencyProperty.UnsetValue;
 				}
-				if (ticks > TimeSpan.MaxValue.TotalMilliseconds)
+				if (milliseconds > TimeSpan.MaxValue.TotalMilliseconds)
 				{
 					return DependencyProperty.UnsetValue;
 				}
-				return TimeSpan.FromMilliseconds(ticks);
+				return TimeSpan.FromMilliseconds(milliseconds);
 			}
 
 			TimeSpan timespan;
