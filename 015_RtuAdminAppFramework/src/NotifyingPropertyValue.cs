@@ -8,7 +8,7 @@ namespace RtuAdmin.App.Framework
    {
       private readonly IChangeListener<NotifyingPropertyValue<T>> _listener;
       private readonly ILogger _logger;
-      private bool _invoker;
+      private bool _notifying;
       private T _value;
 
       public NotifyingPropertyValue(T value, IChangeListener<NotifyingPropertyValue<T>> listener, string name, ILogger logger)
@@ -23,14 +23,14 @@ namespace RtuAdmin.App.Framework
          get { return _value; }
          set
          {
-            if (!EqualityComparer<T>.Default.Equals(_value, value) && !_invoker)
+            if (!EqualityComparer<T>.Default.Equals(_value, value) && !_notifying)
             {
                _value = value;
                // The flag is set before notifying, so a set made from inside OnChange is dropped
                // entirely and the value is not stored.
-               _invoker = true;
+               _notifying = true;
                _listener.OnChange(this);
-               _invoker = false;
+               _notifying = false;
             }
          }
       }
