@@ -175,9 +175,9 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
             // A lookup tolerates the same username appearing more than once in the users passed
             // in.
             var names = users.ToLookup(x => x.UserName);
-            var remainingRoles = new List<string>(_entity.Users);
-            remainingRoles.RemoveAll(names.Contains);
-            _entity.Users = remainingRoles.Distinct().ToArray();
+            var remainingUsers = new List<string>(_entity.Users);
+            remainingUsers.RemoveAll(names.Contains);
+            _entity.Users = remainingUsers.Distinct().ToArray();
             SynchroniseUsersFromEntity();
             OnIsDirty();
         }
