@@ -104,10 +104,10 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
         /// </summary>
         public override void OnChange(object state)
         {
-            var serverConfigurationEntity = state as BackupPointEntity;
-            if (serverConfigurationEntity != null)
+            var entity = state as BackupPointEntity;
+            if (entity != null)
             {
-                UpdateFrom(serverConfigurationEntity);
+                UpdateFrom(entity);
             }
         }
 
