@@ -34,8 +34,8 @@ namespace RtuAdmin.App.Framework.ModelLayer.Repositories.Security
         {
             foreach (var roleEntity in _entityRepository.GetAll())
             {
-                var entity = GetByToken(roleEntity.Token);
-                entity.LoadFrom(roleEntity);
+                var role = GetByToken(roleEntity.Token);
+                role.LoadFrom(roleEntity);
             }
             IsDirty = false;
         }
