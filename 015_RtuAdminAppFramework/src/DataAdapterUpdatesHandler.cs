@@ -159,9 +159,9 @@ namespace RtuAdmin.App.Framework
                 return;
             }
 
-            var rtu = InteropSynchronise(e.Row, primaryKeyColumnName, entityRepository);
+            var entity = InteropSynchronise(e.Row, primaryKeyColumnName, entityRepository);
             OnRowUpdate(primaryKeyColumnName, e);
-            rtu.Reload();
+            entity.Reload();
         }
     }
 }
