@@ -249,10 +249,10 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
                 UpdateFrom(rtu);
             }
 
-            var ethernetPort = state as IPortModel;
-            if (ethernetPort != null)
+            var port = state as IPortModel;
+            if (port != null)
             {
-                UpdateFrom(ethernetPort);
+                UpdateFrom(port);
             }
 
             var portProtocol = state as IPortProtocolModel;
