@@ -16,15 +16,15 @@ namespace RtuAdmin.App.Framework.DotNetInterop.ShellApi {
         /// user can navigate.
         /// </summary>
         public int ShouldShow( object psf, IntPtr pidlFolder, IntPtr pidlItem ) {
-            var isBaseObject = (IShellFolder)psf;
+            var shellFolder = (IShellFolder)psf;
             ShellApi.STRRET result;
             uint _Attribute = (uint)(SFGAOF.SFGAO_FOLDER);
             // Parsing name gives the full path, so the extension test sees the real file name.
-            isBaseObject.GetDisplayNameOf( pidlItem, (uint)SHGNO.SHGDN_NORMAL | (uint)SHGNO.SHGDN_FORPARSING, out result );
+            shellFolder.GetDisplayNameOf( pidlItem, (uint)SHGNO.SHGDN_NORMAL | (uint)SHGNO.SHGDN_FORPARSING, out result );
             string fileName;
             ShellApi.StrRetToBSTR( ref result, IntPtr.Zero, out fileName );
             IntPtr[ ] Pidl = new[ ] { pidlItem };
-            isBaseObject.GetAttributesOf( 1, Pidl, ref _Attribute );
+            shellFolder.GetAttributesOf( 1, Pidl, ref _Attribute );
             if ( (_Attribute & (uint)(SFGAOF.SFGAO_FOLDER)) == (uint)(SFGAOF.SFGAO_FOLDER) ) {
                 return S_OK;
             }
