@@ -125,7 +125,7 @@ namespace RtuAdmin.App.Framework.DataLayer
             /// An image built by deserialisation starts with a null token, an ID of 0 and the
             /// Placeholder state.
             /// </summary>
-            protected SerializableImageBase(SerializationInfo entity, StreamingContext context)
+            protected SerializableImageBase(SerializationInfo info, StreamingContext context)
             {
                 Token = EntityToken.Null;
                 PersistenceId = 0;
