@@ -31,7 +31,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
         /// <summary>
         /// Looks a user up by user name rather than by model instance.
         /// </summary>
-        bool HasUser(string userModel);
+        bool HasUser(string username);
         void Add(IUserModel user);
         void Remove(IUserModel user);
         /// <summary>
