@@ -39,7 +39,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
         /// <summary>
         /// Adds protocol to SelectedProtocols for the given processor.
         /// </summary>
-        void SelectProtocol(RtuProtocolType protocol, int getProcessorId);
+        void SelectProtocol(RtuProtocolType protocol, int processorId);
 
         void SetParam(string paramName, object value);
 

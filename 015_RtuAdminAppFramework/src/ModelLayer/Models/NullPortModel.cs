@@ -117,7 +117,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
             get { return 0; }
         }
 
-        public void SelectProtocol(RtuProtocolType protocol, int getProcessorId)
+        public void SelectProtocol(RtuProtocolType protocol, int processorId)
         {
         }
 

@@ -353,9 +353,9 @@ public class PortModel : ModelBase<IPortModel, PortModel>, IPortModel, IChangeLi
   }
 
   /// <summary>
-  /// The protocol is added only if it is not already selected. getProcessorId is not used.
+  /// The protocol is added only if it is not already selected. processorId is not used.
   /// </summary>
-  public void SelectProtocol(RtuProtocolType protocol, int getProcessorId)
+  public void SelectProtocol(RtuProtocolType protocol, int processorId)
   {
     if (SelectedProtocols.All(x => x.ProtocolType != protocol))
     {
