@@ -75,9 +75,9 @@ namespace RtuAdmin.App.Framework.Context
 			_inner.Refresh();
 		}
 
-		public void RefreshIfSelected(object rtu)
+		public void RefreshIfSelected(object entity)
 		{
-			_inner.RefreshIfSelected(rtu);
+			_inner.RefreshIfSelected(entity);
 		}
 
 		public IEnumerable<T> GetFocusedItems<T>() where T : class
