@@ -540,7 +540,7 @@ namespace RtuAdmin.App.Framework.Security
 
         private IEnumerable<string> CopyWhiteList(StringBuilder stringBuilder)
         {
-            var whitelist2 = ReadWhitelist();
+            var whitelist = ReadWhitelist();
             var folderElements = _documentSource.Exists ? ReadDocument().Root.Descendants("folder").ToArray() : new XElement[0];
             stringBuilder.AppendLine("  <whitelist>");
             foreach (var folderElement in folderElements)
@@ -551,7 +551,7 @@ namespace RtuAdmin.App.Framework.Security
                 stringBuilder.AppendLine();
             }
             stringBuilder.AppendLine("  </whitelist>");
-            return whitelist2.ToArray();
+            return whitelist.ToArray();
         }
 
         private IEnumerable<string> ReadWhitelist()

@@ -17,9 +17,9 @@ namespace RtuAdmin.App.Framework.Workflows
             // The entry step name must match the step added below.
             OnBegin.EnterStep("_Exit");
 
-            using (var step1 = AddStep<WorkflowResult>("_Exit"))
+            using (var step = AddStep<WorkflowResult>("_Exit"))
             {
-                step1.OnEntry.Exit(WorkflowResult.Succeeded);
+                step.OnEntry.Exit(WorkflowResult.Succeeded);
             }
         }
 

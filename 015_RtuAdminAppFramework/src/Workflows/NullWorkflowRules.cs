@@ -20,10 +20,10 @@ namespace RtuAdmin.App.Framework.Workflows
 
             OnBegin.EnterStep("NullStep");
 
-            using (var null1 = AddStep<Outcome>("NullStep"))
+            using (var step = AddStep<Outcome>("NullStep"))
             {
-                null1.OnEntry.StartTimer(TimeSpan.FromMilliseconds(10.0));
-                null1.OnTimeout.Exit(WorkflowResult.Succeeded);
+                step.OnEntry.StartTimer(TimeSpan.FromMilliseconds(10.0));
+                step.OnTimeout.Exit(WorkflowResult.Succeeded);
             }
         }
     }
