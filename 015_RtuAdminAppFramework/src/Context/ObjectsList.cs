@@ -67,8 +67,7 @@ namespace RtuAdmin.App.Framework.Context
 		{
 			// An array held as a single item is unpacked; when no such single array is present, an
 			// empty array comes back.
-			var r = GetSingle<T[]>() ?? new T[] {};
-			return r;
+			return GetSingle<T[]>() ?? new T[] {};
 		}
 	}
 }

@@ -634,9 +634,7 @@ public class PortModel : ModelBase<IPortModel, PortModel>, IPortModel, IChangeLi
         someValues = new RtuProtocolType[0];
       }
 
-      var protocolIds = someValues;
-
-      SelectedProtocols.Synchronise(GetModels(protocolIds));
+      SelectedProtocols.Synchronise(GetModels(someValues));
     }
   }
 }

@@ -42,8 +42,7 @@ namespace RtuAdmin.App.Framework.DataLayer.XmlDb.Factories
             var element = param as XElement;
             if (element != null)
             {
-                var xElement = element;
-                policyRole = new PolicyRoleXml(xElement, _logger);
+                policyRole = new PolicyRoleXml(element, _logger);
             }
             else
             {
