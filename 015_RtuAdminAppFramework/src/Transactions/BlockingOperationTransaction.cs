@@ -59,8 +59,9 @@ namespace RtuAdmin.App.Framework.Transactions
                 }
                 if (_threadRunning)
                 {
-                    // Falls back to aborting the thread, which waits up to 3 more seconds. This is
-                    // the case caught as ThreadAbortException below.
+                    // Falls back to aborting the thread without waiting; the 3 seconds only go
+                    // along as the abort's state object. This is the case caught as
+                    // ThreadAbortException below.
                     _thread.Abort(System.TimeSpan.FromSeconds(3.0));
                 }
                 stopWatch.Stop();
