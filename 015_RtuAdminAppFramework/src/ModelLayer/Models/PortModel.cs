@@ -215,7 +215,7 @@ public class PortModel : ModelBase<IPortModel, PortModel>, IPortModel, IChangeLi
     set
     {
       // A zero port type is ignored and the current type is kept.
-      if ((value == _entity.PortType) || ((int) value == 0))
+      if ((value == _entity.PortType) || (value == RTUPortType.NOT_SPECIFIED))
       {
         return;
       }
