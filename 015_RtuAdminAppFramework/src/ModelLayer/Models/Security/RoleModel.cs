@@ -137,7 +137,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
         {
             // Adding an id already held leaves the ids as they were, but still marks the role
             // dirty and updates the edit time.
-            var ids = new List<int>((IEnumerable<int>) _entity.Permissions) {(int) permission.Id};
+            var ids = new List<int>(_entity.Permissions) {(int) permission.Id};
             _entity.Permissions = ids.Distinct().ToArray();
             LoadPermissions();
             OnIsDirty();
@@ -145,7 +145,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
 
         public void Remove(IPermissionModel permission)
         {
-            var ids = new List<int>((IEnumerable<int>) _entity.Permissions);
+            var ids = new List<int>(_entity.Permissions);
             ids.Remove((int) permission.Id);
             _entity.Permissions = ids.Distinct().ToArray();
             LoadPermissions();
@@ -159,7 +159,7 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models.Security
 
         public void Add(IUserModel user)
         {
-            var names = new List<string>((IEnumerable<string>) _entity.Users) {user.UserName};
+            var names = new List<string>(_entity.Users) {user.UserName};
             _entity.Users = names.Distinct().ToArray();
             SynchroniseUsersFromEntity();
             OnIsDirty();
