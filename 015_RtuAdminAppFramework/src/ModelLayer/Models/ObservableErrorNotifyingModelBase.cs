@@ -49,8 +49,8 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
                 do
                 {
                     desired = handler;
-                    var value2 = (EventHandler<DataErrorsChangedEventArgs>) Delegate.Combine(desired, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _errorsChanged, value2, desired);
+                    var newHandler = (EventHandler<DataErrorsChangedEventArgs>) Delegate.Combine(desired, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _errorsChanged, newHandler, desired);
                 }
                 while (handler != desired);
             }
@@ -63,8 +63,8 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
                 do
                 {
                     desired = handler;
-                    var value2 = (EventHandler<DataErrorsChangedEventArgs>) Delegate.Remove(desired, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref _errorsChanged, value2, desired);
+                    var newHandler = (EventHandler<DataErrorsChangedEventArgs>) Delegate.Remove(desired, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref _errorsChanged, newHandler, desired);
                 }
                 while (handler != desired);
             }
