@@ -40,9 +40,9 @@ namespace RtuAdmin.App.Framework.Security.Policy
         /// </summary>
         public void SetPolicyId(string policyId)
         {
-            var xPolicyId = new XElement("policy");
-            _policiesElement.Add(xPolicyId);
-            _policies.Add(new PolicyXml(xPolicyId, _clock, _logger)
+            var policyElement = new XElement("policy");
+            _policiesElement.Add(policyElement);
+            _policies.Add(new PolicyXml(policyElement, _clock, _logger)
             {
                 Id = policyId
             });
