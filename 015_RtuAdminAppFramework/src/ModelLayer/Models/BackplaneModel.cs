@@ -101,9 +101,9 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
         /// <summary>
         /// Reached through the RTU subscription: a deleted RTU takes its backplanes with it.
         /// </summary>
-        private void UpdateFrom(IRtuModel entity)
+        private void UpdateFrom(IRtuModel rtu)
         {
-            if (entity.EntityState == EntityState.Deleted)
+            if (rtu.EntityState == EntityState.Deleted)
             {
                 Delete();
             }
