@@ -11,9 +11,9 @@ namespace RtuAdmin.App.Framework.Context
 		/// Adds only items not already selected of type T and reports whether anything was added,
 		/// which is the signal the scan loop uses.
 		/// </summary>
-		protected static bool SelectDistinct(ContextSelection selection, IEnumerable<T> selectedRtus)
+		protected static bool SelectDistinct(ContextSelection selection, IEnumerable<T> candidates)
 		{
-			var newSelections = selectedRtus.Distinct().Except(selection.GetSelected<T>()).ToArray();
+			var newSelections = candidates.Distinct().Except(selection.GetSelected<T>()).ToArray();
 			if (newSelections.Length > 0)
 			{
 				selection.AddSelected(newSelections);
