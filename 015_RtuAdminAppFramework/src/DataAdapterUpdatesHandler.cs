@@ -42,7 +42,7 @@ namespace RtuAdmin.App.Framework
         /// column, so the in-memory row carries its real key. Rows in any other state are left
         /// untouched.
         /// </summary>
-        public static void OnRowUpdate(string rowname, OleDbRowUpdatedEventArgs e)
+        public static void OnRowUpdate(string keyColumnName, OleDbRowUpdatedEventArgs e)
         {
             if (e.Row.RowState == DataRowState.Added)
             {
@@ -50,7 +50,7 @@ namespace RtuAdmin.App.Framework
                 // last identity generated is tracked per connection.
                 using (var cmd = new OleDbCommand("SELECT @@IDENTITY", e.Command.Connection))
                 {
-                    e.Row[rowname] = cmd.ExecuteScalar();
+                    e.Row[keyColumnName] = cmd.ExecuteScalar();
                     // The row is accepted right after the key is written so that assigning the key
                     // does not leave it marked modified and saved again.
                     e.Row.AcceptChanges();
