@@ -15,9 +15,9 @@ namespace RtuAdmin.App.Framework.Models
     private readonly ILogger _logger;
     private readonly IProxy<T> _transactionActivity;
 
-    public TransactionModel(TransactionInfo downloadType, IProxy<T> transactionActivity, ILogger logger)
+    public TransactionModel(TransactionInfo downloadInfo, IProxy<T> transactionActivity, ILogger logger)
     {
-      DownloadInfo = downloadType;
+      DownloadInfo = downloadInfo;
       _logger = logger.GetChild("Model");
       _transactionActivity = transactionActivity;
     }
