@@ -540,8 +540,9 @@ namespace RtuAdmin.App.Framework.Security
 
         private IEnumerable<string> CopyWhiteList(StringBuilder stringBuilder)
         {
-            var whitelist = ReadWhitelist();
-            var folderElements = _documentSource.Exists ? ReadDocument().Root.Descendants("folder").ToArray() : new XElement[0];
+            // Without an existing document the new manifest starts with an empty whitelist.
+            var document = _documentSource.Exists ? ReadDocument() : null;
+            var folderElements = document == null ? new XElement[0] : document.Root.Descendants("folder").ToArray();
             stringBuilder.AppendLine("  <whitelist>");
             foreach (var folderElement in folderElements)
             {
@@ -551,22 +552,7 @@ namespace RtuAdmin.App.Framework.Security
                 stringBuilder.AppendLine();
             }
             stringBuilder.AppendLine("  </whitelist>");
-            return whitelist.ToArray();
-        }
-
-        private IEnumerable<string> ReadWhitelist()
-        {
-            IEnumerable<string> whitelist;
-            // Without an existing document the new manifest starts with an empty whitelist.
-            if (_documentSource.Exists)
-            {
-                whitelist = GetWhitelist(ReadDocument());
-            }
-            else
-            {
-                whitelist = new string[0];
-            }
-            return whitelist;
+            return document == null ? new string[0] : GetWhitelist(document);
         }
 
         private void DeletePriorManifest()
