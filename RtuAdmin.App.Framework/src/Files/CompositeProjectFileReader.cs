@@ -1,7 +1,9 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
+using RtuAdmin.App.Framework.DataLayer.BinaryDb.Entities;
 using RtuAdmin.App.Framework.Exceptions;
 
 namespace RtuAdmin.App.Framework.Files
@@ -43,7 +45,7 @@ namespace RtuAdmin.App.Framework.Files
                 FileDescriptors = new CompositeProjectFileWriter.FileDescriptor[0];
                 return;
             }
-            var binaryFormatter = new BinaryFormatter();
+            var binaryFormatter = new BinaryFormatter {Binder = new ProjectFileBinder()};
             var endOfStream = _inputStream.Length;
             _inputStream.Position = endOfStream - 3*sizeof (uint);
             var formatVersionBytes = new byte[4];
@@ -81,7 +83,7 @@ namespace RtuAdmin.App.Framework.Files
                 return default(T);
             }
             _inputStream.Position = descriptor.Position;
-            var binaryFormatter = new BinaryFormatter();
+            var binaryFormatter = new BinaryFormatter {Binder = new ProjectFileBinder()};
             return (T) binaryFormatter.Deserialize(_inputStream);
         }
 
@@ -91,6 +93,32 @@ namespace RtuAdmin.App.Framework.Files
             if (_inputStream.Read(buffer, 0, (int) descriptor.Length) != descriptor.Length)
             {
                 throw new RtuAdminException(string.Format("Unable to read {0}.", descriptor.Path));
+            }
+        }
+
+        /// <summary>
+        /// Admits only the types the writer puts in a project file (its metadata, file descriptors
+        /// and the field-access server images), so the formatter builds no other object.
+        /// </summary>
+        sealed class ProjectFileBinder : SerializationBinder
+        {
+            static readonly Type[] KnownTypes =
+            {
+                typeof (CompositeProjectFileWriter.FileMetadata),
+                typeof (CompositeProjectFileWriter.FileDescriptor),
+                typeof (SeFtaServerEntity.SerializableImage),
+                typeof (SeFtaServerEntity.SeFtaRtuConfigEntity.SerializableImage),
+                typeof (Guid)
+            };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                var type = KnownTypes.SingleOrDefault(x => x.FullName == typeName);
+                if (type == null)
+                {
+                    throw new RtuAdminException(string.Format("Unexpected type {0} in project file.", typeName));
+                }
+                return type;
             }
         }
     }
