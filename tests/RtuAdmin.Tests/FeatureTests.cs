@@ -499,6 +499,33 @@ namespace RtuAdmin.Tests
             Directory.Delete(root, true);
         }
 
+        // Module Properties of a new RTU's processor, Ports > Remove, then Cancel: the port comes
+        // back on its own row, so a save leaves one port per row, not a second Serial port.
+        [Fact]
+        public void PortRemovedInTheModuleDialogThenCancelledIsOnePortAfterASave()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "modules-" + Guid.NewGuid().ToString("N"));
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            ToolboxProject project = OpenProject(NewProjectFolder(root), NewCommandQueue(logger), logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            var processor = project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id)[0];
+
+            using (var dialog = new App.Views.ModuleConfigDlg(Mock.Of<IOwningWindow>(), false, processor, rtu, project, rtu.GetModuleDataTable(), false, null,
+                       rtu.LegacyInterop, project.Modules, logger, Mock.Of<IAccessControl>(x => x.HasPermission(It.IsAny<PermissionID>()))))
+            {
+                dialog.Show();
+                typeof(App.Views.ModuleConfigDlg).GetMethod("DeletePort", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .Invoke(dialog, new object[] {dialog.Ports.Single(x => x.PortNumber == 2)});
+                dialog.Close();
+            }
+            project.Database.Save(project.DbPath);
+
+            Assert.Equal(2, DbUtil.GetRows("SELECT PortID FROM Port", project.DbPath).Count);
+            Assert.Equal(2, project.Repositories.Ports.GetAll().Count());
+            project.Close();
+            Directory.Delete(root, true);
+        }
+
         internal static string NewProjectFolder(string root)
         {
             string folder = Path.Combine(root, "Pumps");

@@ -102,9 +102,10 @@ namespace RtuAdmin.App.Framework.DataLayer
             DeleteOrphans(restorePointItems);
             foreach (TImage image in restorePointItems.Values)
             {
-                // Entities deleted after the snapshot are not recreated, so GetByToken must find
-                // each snapshot token.
+                // An entity deleted after the snapshot comes back from GetByToken as a placeholder
+                // under its token; it takes the snapshot's persistence id so it finds its row again.
                 var entity = _repository.GetByToken(image.Token);
+                entity.PersistenceId = image.PersistenceId;
                 entity.RestoreFrom(image, new StreamingContext(StreamingContextStates.Persistence));
             }
             _notifier.NotifyCollectionChanged();
