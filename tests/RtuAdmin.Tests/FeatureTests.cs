@@ -526,6 +526,32 @@ namespace RtuAdmin.Tests
             Directory.Delete(root, true);
         }
 
+        // An RTU whose time zone is stored empty (NULL in the project file) is given a time zone,
+        // which it takes.
+        [Fact]
+        public void RtuSettingStoredAsNullTakesANewValue()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "nullparam-" + Guid.NewGuid().ToString("N"));
+            var logger = ZenmezoLogger.GetRootLogger("FeatureTests");
+            ICommandQueue queue = NewCommandQueue(logger);
+            ToolboxProject project = OpenProject(NewProjectFolder(root), queue, logger);
+            Rtu rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+            project.Database.Save(project.DbPath);
+            project.Close();
+            using (var session = DbUtil.GetConnection(project.DbPath))
+            {
+                session.DoCommand("INSERT INTO RTUParam (ID, Name, Val) VALUES (" + rtu.Id + ", 'TimeZoneId', NULL)");
+            }
+
+            ToolboxProject reopened = OpenProject(project.ProjectPath, queue, logger);
+            Rtu opened = reopened.Rtus.NewRtu(reopened.Database.TblRtu.Rows[0], false);
+            opened.TimeZoneId = "UTC";
+
+            Assert.Equal("UTC", opened.TimeZoneId);
+            reopened.Close();
+            Directory.Delete(root, true);
+        }
+
         internal static string NewProjectFolder(string root)
         {
             string folder = Path.Combine(root, "Pumps");

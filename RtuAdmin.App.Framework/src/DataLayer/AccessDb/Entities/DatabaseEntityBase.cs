@@ -186,7 +186,7 @@ namespace RtuAdmin.App.Framework.DataLayer.AccessDb.Entities
             param = _params[name];
             // A null value throws here, but only for a parameter that already exists.
             var newValue = value.ToString();
-            if (param.Value.Equals(newValue, StringComparison.InvariantCulture)) return param;
+            if (string.Equals(param.Value, newValue, StringComparison.InvariantCulture)) return param;
             param.Value = newValue;
             NotifyChanged();
             return param;
