@@ -5,6 +5,7 @@ using System.Linq;
 using System.Xml.Linq;
 using IxvoRio.NWorkflow.ProgressMonitoring;
 using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Config;
 using RtuAdmin.App.Framework.DataLayer.XmlDb.Entities;
 using RtuAdmin.App.Framework.LegacyInterop;
 using RtuAdmin.App.Framework.ModelLayer.Factories;
@@ -300,6 +301,18 @@ namespace RtuAdmin.Tests
             var progress = new ProgressInfo {Message = "Connecting", Inner = new ProgressInfo {Message = "~Download cancelled."}};
 
             Assert.Equal("Download cancelled.", ProgressEventMessageFormatter.Format(progress));
+        }
+
+        [Fact]
+        public void FtaSettingsOfAnRtuAreFoundAndRemovedByItsIdString()
+        {
+            var rtus = new SeFtaServerRtuCollection();
+            var id = Guid.NewGuid();
+            var settings = rtus.Get(id);
+
+            Assert.Same(settings, rtus[id.ToString()]);
+            rtus.Remove(id.ToString());
+            Assert.Equal(0, rtus.Count);
         }
     }
 }

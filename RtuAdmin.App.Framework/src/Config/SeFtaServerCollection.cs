@@ -60,7 +60,7 @@ namespace RtuAdmin.App.Framework.Config
         /// </summary>
         /// <param name="id">Server id</param>
         /// <returns>Server configuration element</returns>
-        public new SeFtaServerConfigElement this[string id] { get { return (SeFtaServerConfigElement)BaseGet(id); } }
+        public new SeFtaServerConfigElement this[string id] { get { return (SeFtaServerConfigElement)BaseGet(new Guid(id)); } }
         /// <summary>
         /// Looks up by the Guid itself, the same key that GetElementKey returns.
         /// </summary>
@@ -116,7 +116,7 @@ namespace RtuAdmin.App.Framework.Config
 
         public void Remove(string id)
         {
-            BaseRemove(id);
+            BaseRemove(new Guid(id));
         }
 
         public void Clear()

@@ -59,7 +59,7 @@ namespace RtuAdmin.App.Framework.Config
         /// </summary>
         /// <param name="id">RTU id</param>
         /// <returns>RTU configuration element</returns>
-        public new SeFtaServerRtuConfigElement this[string id] { get { return (SeFtaServerRtuConfigElement)BaseGet(id); } }
+        public new SeFtaServerRtuConfigElement this[string id] { get { return (SeFtaServerRtuConfigElement)BaseGet(new Guid(id)); } }
         /// <summary>
         /// Looks up by the Guid itself, the same key that GetElementKey returns.
         /// </summary>
@@ -114,7 +114,7 @@ namespace RtuAdmin.App.Framework.Config
 
         public void Remove(string id)
         {
-            BaseRemove(id);
+            BaseRemove(new Guid(id));
         }
 
         public void Clear()
