@@ -14,9 +14,9 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
     public interface ISeFtaModel : IEntity, IChangeListener<object>, IDataErrorInfo, INotifyPropertyChanged, IEditableObject
     {
         string Name { get; set; }
+        [Required(ErrorMessage = "You must enter an IP address.")]
         string IpAddress { get; set; }
         ReadOnlyObservableCollection<SeFtaRtuConfigurationModel> FtaRtuConfigurations { get; }
-        [Required(ErrorMessage = "You must enter an IP address.")]
         int PortNumber { get; set; }
         [Range(1, 65535, ErrorMessage = "The port number may be from 1 to 65535.")]
         TimeSpan WaitForReplyTime { get; set; }
