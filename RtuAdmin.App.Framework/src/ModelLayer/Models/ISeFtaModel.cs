@@ -17,8 +17,8 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
         [Required(ErrorMessage = "You must enter an IP address.")]
         string IpAddress { get; set; }
         ReadOnlyObservableCollection<SeFtaRtuConfigurationModel> FtaRtuConfigurations { get; }
-        int PortNumber { get; set; }
         [Range(1, 65535, ErrorMessage = "The port number may be from 1 to 65535.")]
+        int PortNumber { get; set; }
         TimeSpan WaitForReplyTime { get; set; }
         /// <summary>
         /// Reports whether the given RTU is set to be reached through this FTA rather than
