@@ -299,9 +299,8 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
             {
                 var name = (string) value;
                 var model = (SeFtaServerModel) validationContext.ObjectInstance;
-                // Reports an error only when exactly one other server has this name, so two or
-                // more duplicates are not reported.
-                if (model._repository.GetAll().Count(x => !ReferenceEquals(x, model) && x.Name.Equals(name)) == 1)
+                // Reports an error when any other server has this name.
+                if (model._repository.GetAll().Count(x => !ReferenceEquals(x, model) && x.Name.Equals(name)) > 0)
                 {
                     return new ValidationResult("The id must be unique.");
                 }
