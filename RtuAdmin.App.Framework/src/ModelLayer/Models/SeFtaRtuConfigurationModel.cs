@@ -154,9 +154,9 @@ namespace RtuAdmin.App.Framework.ModelLayer.Models
             {
                 var name = (string) value;
                 var model = (SeFtaRtuConfigurationModel) validationContext.ObjectInstance;
-                // Blank names are skipped so several unnamed RTUs do not clash; as above, only
-                // exactly one match is reported.
-                if (model._ftaModel.FtaRtuConfigurations.Count(x => !ReferenceEquals(x, model) && !string.IsNullOrWhiteSpace(x.FTARtuName) && x.FTARtuName.Equals(name)) == 1)
+                // Blank names are skipped so several unnamed RTUs do not clash; any other match is
+                // reported.
+                if (model._ftaModel.FtaRtuConfigurations.Count(x => !ReferenceEquals(x, model) && !string.IsNullOrWhiteSpace(x.FTARtuName) && x.FTARtuName.Equals(name)) > 0)
                 {
                     return new ValidationResult("The name must be unique.");
                 }
