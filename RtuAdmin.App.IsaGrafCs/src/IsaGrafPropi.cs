@@ -369,19 +369,26 @@ namespace RtuAdmin.App.IsaGrafCs
 
             //put isa in readonly mode so that no one can change settings
             SetReadOnly(true);
-            //actually do pre-download
-            int iResult = DoPreDownload(rtuLoader);
+            try
+            {
+                //actually do pre-download
+                int iResult = DoPreDownload(rtuLoader);
 
-            // The .err file is checked even if DoPreDownload failed. The message then comes from
-            // the error code, and a negative code always yields false.
-            bool bGoodBuild = GoodBuild(isa);
-            if (bGoodBuild)
-                resultStr = "Build Successful";
-            else
-                resultStr = PreDownloadErrs(iResult);
+                // The .err file is checked even if DoPreDownload failed. The message then comes from
+                // the error code, and a negative code always yields false.
+                bool bGoodBuild = GoodBuild(isa);
+                if (bGoodBuild)
+                    resultStr = "Build Successful";
+                else
+                    resultStr = PreDownloadErrs(iResult);
 
-            SetReadOnly(false);
-            return ((iResult < 0) ? false : bGoodBuild);
+                return ((iResult < 0) ? false : bGoodBuild);
+            }
+            finally
+            {
+                // Cleared on every way out, a throw included, so the UI is not left busy.
+                SetReadOnly(false);
+            }
         }
 
         /// <summary>

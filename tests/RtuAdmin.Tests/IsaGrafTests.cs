@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Windows.Forms;
 using RtuAdmin.App;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Security;
@@ -177,6 +178,31 @@ namespace RtuAdmin.Tests
 
             Assert.Equal(LoadState.LoadFailed, dataSet.LoadState);
             Assert.Equal(1, loadedEvents);
+        }
+
+        private class BusyForm : Form
+        {
+            public bool UiIsBusy { get; set; }
+        }
+
+        // The build marks the main window busy; one that throws, here with no project folder and
+        // no workbench, gives it back.
+        [Fact]
+        public void PreDownload_ThatThrows_LeavesTheUiNotBusy()
+        {
+            var form = new BusyForm();
+            IsaGrafPropi.RootForm = form;
+            try
+            {
+                var resultStr = "";
+                Assert.ThrowsAny<Exception>(() => IsaGrafPropi.PreDownload(2, Path.Combine(_folder, "download"), MakeIsaGrafSystem(), ref resultStr, new NullRtuLoader()));
+                Assert.False(form.UiIsBusy);
+            }
+            finally
+            {
+                IsaGrafPropi.RootForm = null;
+                form.Dispose();
+            }
         }
     }
 }
