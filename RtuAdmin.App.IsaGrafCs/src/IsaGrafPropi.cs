@@ -216,8 +216,8 @@ namespace RtuAdmin.App.IsaGrafCs
         public static string GetIsaGrafInstallationDirectory()
         {
             string strInstallPath = GetIsaGrafDirectory();
-            // This throws if GetIsaGrafDirectory returned null.
-            if (strInstallPath.EndsWith(@"ISaGRAF 5.2\Bin"))
+            // A null directory is returned as null, for Proload to report.
+            if ((strInstallPath != null) && strInstallPath.EndsWith(@"ISaGRAF 5.2\Bin"))
                 strInstallPath = strInstallPath.Replace(@"ISaGRAF 5.2\Bin", @"ISaGRAF 5.2\Simul");
             return strInstallPath;
         }

@@ -180,6 +180,21 @@ namespace RtuAdmin.Tests
             Assert.Equal(1, loadedEvents);
         }
 
+        [Fact]
+        public void InstallationDirectory_WithNoProductPathSet_IsNull()
+        {
+            var productPath = Environment.GetEnvironmentVariable("VMPRODUCTPATH");
+            Environment.SetEnvironmentVariable("VMPRODUCTPATH", null);
+            try
+            {
+                Assert.Null(IsaGrafPropi.GetIsaGrafInstallationDirectory());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("VMPRODUCTPATH", productPath);
+            }
+        }
+
         private class BusyForm : Form
         {
             public bool UiIsBusy { get; set; }
