@@ -374,10 +374,10 @@ namespace RtuAdmin.App.IsaGrafCs
                 //actually do pre-download
                 int iResult = DoPreDownload(rtuLoader);
 
-                // The .err file is checked even if DoPreDownload failed. The message then comes from
-                // the error code, and a negative code always yields false.
+                // The .err file is checked even if DoPreDownload failed. A negative code gives its own
+                // message and false, even after a clean compile.
                 bool bGoodBuild = GoodBuild(isa);
-                if (bGoodBuild)
+                if (bGoodBuild && (iResult >= 0))
                     resultStr = "Build Successful";
                 else
                     resultStr = PreDownloadErrs(iResult);
