@@ -450,6 +450,12 @@ namespace RtuAdmin.App.Presenters
                     string text = string.Format("Do you want to save changes to your '{0}' user settings?", project.ProjectDisplayName);
                     DialogResult result = ShowMessageBox(text, ToolboxApplication.PROGRAMNAME, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
 
+                    if (result == DialogResult.Cancel)
+                    {
+                        project.SavingState = SavingState.Cancelled;
+                        return;
+                    }
+
                     if (result == DialogResult.Yes)
                     {
                         SaveUserSettings(project);
