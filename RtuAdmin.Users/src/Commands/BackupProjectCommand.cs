@@ -95,7 +95,7 @@ namespace RtuAdmin.Users.Commands
                                                {
                                                    // With unsaved changes the backup goes ahead only
                                                    // after the user agrees to save. Choosing Cancel
-                                                   // there abandons the backup.
+                                                   // there, or a failed save, abandons the backup.
                                                    if (!SaveProject())
                                                    {
                                                        return;
@@ -134,13 +134,14 @@ namespace RtuAdmin.Users.Commands
                 return false;
             }
 
+            var saveResult = ProjectSaveResult.Unknown;
             using (new WaitCursorScope())
             {
-                // The completion callback does nothing. The wait cursor covers the call until it
-                // returns.
-                _project.SaveAndReopen(new OnCompletionAction<ProjectSaveResult>(x => { }));
+                // Run from the project's queue, the save is done and its result known when the
+                // call returns. The wait cursor covers the call until it returns.
+                _project.SaveAndReopen(new OnCompletionAction<ProjectSaveResult>(x => saveResult = x));
             }
-            return true;
+            return saveResult == ProjectSaveResult.Succeeded;
         }
 
         private void PromptUserForSaveConfirmation()
