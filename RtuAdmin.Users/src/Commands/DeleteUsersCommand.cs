@@ -60,8 +60,8 @@ namespace RtuAdmin.Users.Commands
             if (items == null)
                 return;
 
-            // Unlike role deletion, the dialogs run on the project's dispatcher, so each
-            // confirmation is shown from there.
+            // Unlike role deletion, the loop runs on the project's dispatcher; each confirmation
+            // is shown on the window's dispatcher, which owns the dialog.
             _project.Dispatcher.Invoke(() =>
             {
                 foreach (var model in items)
@@ -73,7 +73,8 @@ namespace RtuAdmin.Users.Commands
                                                                                      _parentView,
                                                                                      _navigationController
                             );
-                        var result = confirmDeleteUserWindow.ShowDialog();
+                        var result = false;
+                        _parentView.Dispatcher.Invoke(() => result = confirmDeleteUserWindow.ShowDialog());
 
                         if (result)
                         {
