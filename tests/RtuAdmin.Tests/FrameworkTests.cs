@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using IxvoRio.NWorkflow.ProgressMonitoring;
 using RtuAdmin.App.Framework;
@@ -18,6 +20,7 @@ using RtuAdmin.App.Framework.Security.Policy;
 using RtuAdmin.App.Framework.Security.Policy.Store;
 using RtuAdmin.App.Framework.Security.RBAC;
 using RtuAdmin.App.Framework.Subscriptions;
+using RtuAdmin.App.Framework.Synchronisation;
 using RtuAdmin.App.Utilities;
 using Xunit;
 using Zalnemex.Security;
@@ -313,6 +316,25 @@ namespace RtuAdmin.Tests
             Assert.Same(settings, rtus[id.ToString()]);
             rtus.Remove(id.ToString());
             Assert.Equal(0, rtus.Count);
+        }
+
+        // File > Exit with unsaved projects: Cancel at one project's prompt skips the projects after
+        // it, and the sequence still reports, once, that it was cancelled.
+        [Fact]
+        public void CommandsSequenceCancelledByACommandSkipsTheRestAndStillFinishes()
+        {
+            var queue = (CommandQueue) FeatureTests.NewCommandQueue(Logger);
+            var ran = new List<string>();
+            var finished = new TaskCompletionSource<bool>();
+            var sequence = new QueuedCommandsSequence(queue, cancelled => finished.SetResult(cancelled));
+            sequence.Enqueue("first", () => ran.Add("first"), x => true, "Save and close project");
+            sequence.Enqueue("second", () => ran.Add("second"), x => false, "Save and close project");
+            sequence.Start();
+
+            Assert.True(finished.Task.Wait(TimeSpan.FromSeconds(10)), "The sequence never finished.");
+            Assert.True(finished.Task.Result);
+            Assert.Equal(new[] {"first"}, ran);
+            queue.Close();
         }
     }
 }

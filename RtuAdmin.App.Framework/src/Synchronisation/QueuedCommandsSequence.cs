@@ -37,12 +37,12 @@ namespace RtuAdmin.App.Framework.Synchronisation
 
         public void Enqueue<T>(T token, Action action, Func<T, bool> cancelledFunc, string name)
         {
-            // Each command only runs while no earlier command has reported cancellation; skipped
-            // commands depend on the queue for completion.
+            // Each command's action only runs while no earlier command has reported cancellation;
+            // a skipped command still completes, so the sequence always finishes.
             _commands.Add(new SynchronisedCommand<IQueuedCommand>(
                 new QueuedCommand<T>(token, cancelledFunc),
-                action,
-                () => !_cancelled,
+                () => { if (!_cancelled) action(); },
+                () => true,
                 this, CommandQueuePriority.Normal, name));
         }
 
