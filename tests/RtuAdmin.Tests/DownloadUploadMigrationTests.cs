@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Windows.Forms;
 using ICSharpCode.SharpZipLib.GZip;
 using ICSharpCode.SharpZipLib.Semaphore;
 using ICSharpCode.SharpZipLib.Tar;
@@ -13,8 +14,10 @@ using RtuAdmin.App.Download;
 using RtuAdmin.App.Downloading;
 using RtuAdmin.App.Downloading.Controllers;
 using RtuAdmin.App.Framework;
+using RtuAdmin.App.Framework.Binding;
 using RtuAdmin.App.Framework.DotNetInterop;
 using RtuAdmin.App.Framework.Files;
+using RtuAdmin.App.Framework.Presenters;
 using RtuAdmin.App.Framework.ModelLayer.Models.Security;
 using RtuAdmin.App.Framework.ModelLayer.Repositories.Security;
 using RtuAdmin.App.Framework.Security.RBAC;
@@ -23,6 +26,8 @@ using RtuAdmin.App.Framework.Workflows.Activities;
 using RtuAdmin.App.Migration;
 using RtuAdmin.App.Migration.Migrators;
 using RtuAdmin.App.Uploading.ServiceReport;
+using RtuAdmin.App.Uploading.ServiceReport.Presenters;
+using RtuAdmin.App.Uploading.ServiceReport.Views;
 using RtuAdmin.App.Uploading.ServiceReport.Workflow;
 using RtuAdmin.App.Utilities;
 using Xunit;
@@ -270,6 +275,25 @@ namespace RtuAdmin.Tests
             Assert.Contains("Exit code:     127", text);
             Assert.Contains("The RTU did not provide a report.", text);
             Assert.DoesNotContain("Firmware data:", text);
+        }
+
+        // The service report's completion dialog: its buttons follow their commands.
+        [Fact]
+        public void ServiceReport_CompletedDialogsButtonsFollowTheirCommands()
+        {
+            var viewReport = new DelegatingWinFormsCommand(x => { });
+            var close = new DelegatingWinFormsCommand(x => { });
+            var presenter = Mock.Of<IUploadServiceReportCompletedPresenter>(p => p.ViewReportCommand == viewReport && p.CloseCommand == close);
+            using (var view = new UploadServiceReportCompletedView(presenter))
+            {
+                view.SetListeners(Mock.Of<IViewListener>());
+                view.Show();
+
+                viewReport.CanExecute = false;
+
+                Assert.False(FeatureTests.Descendants(view).OfType<Button>().Single(x => x.Text == "View Report").Enabled);
+                Assert.True(FeatureTests.Descendants(view).OfType<Button>().Single(x => x.Text == "OK").Enabled);
+            }
         }
 
         private static IAccessControl AccessControl(bool secured, bool mayDownload)

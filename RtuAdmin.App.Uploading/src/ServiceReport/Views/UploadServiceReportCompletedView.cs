@@ -84,14 +84,15 @@ namespace RtuAdmin.App.Uploading.ServiceReport.Views
         {
             Icon = Icon.ExtractAssociatedIcon(Application.ExecutablePath);
 
+            // Marshals calls onto this form's thread. Calls are skipped once the form is disposed,
+            // because Invoke on a disposed control throws.
+            Dispatcher = new DelegatingDispatcher(x => { if (!IsDisposed) { Invoke(x); } });
+
             new ButtonCommandBinding(okButton, _presenter.CloseCommand, Dispatcher);
             new ButtonCommandBinding(viewReportButton, _presenter.ViewReportCommand, Dispatcher);
 
             pictureBox.Image = SystemIcons.Information.ToBitmap();
 
-            // Marshals calls onto this form's thread. Calls are skipped once the form is disposed,
-            // because Invoke on a disposed control throws.
-            Dispatcher = new DelegatingDispatcher(x => { if (!IsDisposed) { Invoke(x); } });
             // SetListeners must have been called before the form loads; _listener is not
             // null-checked here or in the closing handlers.
             _listener.OnLoaded();
