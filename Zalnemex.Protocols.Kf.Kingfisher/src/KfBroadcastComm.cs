@@ -134,6 +134,7 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
           _sockets[portIndex].ReceiveTimeout = _timeout;
         }
         
+        _commThreadAlive = true;
         _commThread = new Thread(CommThread) { Name = "KfBroadcastComm.CommThread" };
         _commThread.Start();
 
@@ -157,7 +158,6 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
       try
       {
         _logger.Debug("Starting");
-        _commThreadAlive = true;
 
         while (_commThreadAlive)
         {

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
 using Xunit;
 using Zalnemex.Protocols.Kf.KFPackets;
 using Zalnemex.Protocols.Kf.Kingfisher;
@@ -360,6 +361,17 @@ namespace RtuAdmin.Tests
             Assert.Equal(RxResult.OK, io.CommResult);
             Assert.Equal(KFResult.KF_RESULT_REMOTE_ERROR, io.KFProtocolResult);
             Assert.Null(io.IOPoints);
+        }
+
+        [Fact]
+        public void BroadcastPortClosedRightAfterOpeningStopsItsThread()
+        {
+            var comm = new KfBroadcastComm("127.0.0.1", "255.255.255.0", 1000, KfSystemId, PcAddress, ZenmezoLogger.GetRootLogger("Tests.Kf"));
+            Assert.True(comm.OpenPort());
+
+            var closing = new Thread(() => comm.ClosePort()) {IsBackground = true};
+            closing.Start();
+            Assert.True(closing.Join(TimeSpan.FromSeconds(5)));
         }
     }
 }
