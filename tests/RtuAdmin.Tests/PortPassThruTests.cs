@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
+using RtuAdmin.App.Context;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.DataLayer;
@@ -104,6 +105,21 @@ namespace RtuAdmin.Tests
 
             Assert.Equal(new[] {ethernet}, ports.GetAvailableEthernetPorts());
             Assert.Equal(new[] {freeSerial}, ports.GetAvailableSerialPorts());
+        }
+
+        [Fact]
+        public void APortWithoutAUnitCanTakeFocusAndGiveItUp()
+        {
+            var context = new SelectedContextManager(new ChangeBroadcaster<SelectedContextChangedEvent>(), Logger,
+                new PortModel_RtuModel_None_Relationship(), new PortModel_PortPassThruModel_None_Relationships(),
+                new PortPassThruModel_RtuModel_PortModel_Relationship(), new RtuModel_LegacyRtu_PortModel_Relationship(),
+                new RtuModel_None_PortPassThruModel_Relationship());
+            IPortModel unattached = Port(false), other = Port(false);
+
+            context.OnFocusChanged(unattached);
+            Assert.Equal(new object[] {unattached}, context.SelectedItems);
+            context.OnFocusChanged(other);
+            Assert.Equal(new object[] {other}, context.SelectedItems);
         }
 
         [Fact]

@@ -38,13 +38,13 @@ namespace RtuAdmin.App.Context
 
         /// <summary>
         /// A pass-through matches a selected port when either its Ethernet or serial port has the
-        /// same token; each port's unit must be set.
+        /// same token; ports without a unit are skipped.
         /// </summary>
         public bool SelectIfChildSelected(ContextSelection selection)
         {
             var candidates = new List<IPortPassThruModel>();
             IPortModel[] selectedPorts = selection.GetSelected<IPortModel>();
-            foreach (IPortModel port in selectedPorts)
+            foreach (IPortModel port in selectedPorts.Where(x => x.Rtu != null))
             {
                 candidates.AddRange(
                     port.Rtu.PortPassThrus.Where(

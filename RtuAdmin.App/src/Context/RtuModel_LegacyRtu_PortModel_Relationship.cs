@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using RtuAdmin.App.Framework;
 using RtuAdmin.App.Framework.Context;
 using RtuAdmin.App.Framework.ModelLayer.Models;
@@ -30,8 +31,8 @@ namespace RtuAdmin.App.Context
         public bool SelectIfChildSelected(ContextSelection selection)
         {
             var matches = new List<IRtuModel>();
-            // Takes the owning RTU model of each selected port.
-            matches.AddRange(GetPropertyFromSelected<IPortModel>(selection, x => x.Rtu));
+            // Takes the owning RTU model of each selected port that has one.
+            matches.AddRange(GetPropertyFromSelected<IPortModel>(selection, x => x.Rtu).Where(x => x != null));
             return SelectDistinct(selection, matches);
         }
     }
