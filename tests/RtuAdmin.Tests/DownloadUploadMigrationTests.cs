@@ -360,6 +360,30 @@ namespace RtuAdmin.Tests
             Assert.True(migration.RequiresMigration());
         }
 
+        // A project older than 0.2.10 has neither EthProtocolTypes nor the protocols' Categories:
+        // the option card step fills the first and leaves the second to the 0.2.20 step.
+        [Fact]
+        public void ProjectWithoutProtocolCategories_MigratesItsOptionCards()
+        {
+            string folder = Path.Combine(_folder, "Old Project");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default Project.sql"), folder + ".sql");
+            DefaultProjectDatabase.EnsureCreated(folder, "tb3.mdb");
+            string dbPath = Path.Combine(folder, "tb3.mdb");
+            using (var session = DbUtil.GetConnection(dbPath))
+            {
+                session.DoCommand("ALTER TABLE ComponentClass DROP COLUMN EthProtocolTypes");
+                session.DoCommand("ALTER TABLE ProtocolClass DROP COLUMN Categories");
+            }
+
+            using (var conn = new MigratingProjectConnection(dbPath, _logger))
+            {
+                conn.Open();
+                new Migrator000210OptionCardsAndProtocols(_logger).Migrate(new SchemaVersion(0, 2, 0), conn);
+
+                Assert.Equal("1,8,10,11,12,16", DbUtil.GetRows("SELECT EthProtocolTypes FROM ComponentClass WHERE Name = 'CP-30'", conn.OleDbConnection)[0][0]);
+            }
+        }
+
         [Fact]
         public void Dnp3BoParameters_MoveTheNormalMappingToTripWhenTripIsAControlAction()
         {

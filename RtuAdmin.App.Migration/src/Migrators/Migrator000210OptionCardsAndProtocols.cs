@@ -55,7 +55,10 @@ namespace RtuAdmin.App.Migration.Migrators
                 command.ExecuteNonQuery();
             }
 
-            // Make the Slave flag of each protocol match its Any flag.
+            // Make the Slave flag of each protocol match its Any flag. An older project has no
+            // Categories column yet, so no flags to match; Migrator000220Schema adds the column.
+            schemaTable = conn.OleDbConnection.GetOleDbSchemaTable(OleDbSchemaGuid.Columns, new object[] { null, null, "ProtocolClass", "Categories" });
+            if (schemaTable.Rows.Count == 0) return;
 
             var rows = DbUtil.GetRows("SELECT [ProtocolType], [Categories] FROM [ProtocolClass]", conn.OleDbConnection);
             foreach (DataRow row in rows)
