@@ -137,5 +137,19 @@ namespace RtuAdmin.Tests
 
             Assert.Equal(new[] {"DiscardRestorePoint", "RestoreFromLastRestorePoint"}, repositories.Calls);
         }
+
+        [Fact]
+        public void ClearingTheFocusOfAUnitAlsoClearsTheSelection()
+        {
+            var context = new SelectedContextManager(new ChangeBroadcaster<SelectedContextChangedEvent>(), Logger,
+                new PortModel_RtuModel_None_Relationship(), new RtuModel_LegacyRtu_PortModel_Relationship());
+            var rtu = Rtu(new IPortModel[0]);
+
+            context.OnFocusChanged(rtu);
+            context.OnFocusChanged();
+
+            Assert.Empty(context.FocusedItems);
+            Assert.Empty(context.SelectedItems);
+        }
     }
 }

@@ -95,6 +95,7 @@ namespace RtuAdmin.App.Framework.Context
 				_logger.Info("No object with focus in context.");
 
 				_focusedObjects = new object[] {};
+				BuildSelectionTree();
 				_selectionBroadcaster.OnChange(GetCurrentState());
 				return;
 			}
