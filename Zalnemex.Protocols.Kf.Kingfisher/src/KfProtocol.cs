@@ -590,12 +590,12 @@ namespace Zalnemex.Protocols.Kf.Kingfisher
                                 break;
 
                             case 2: //Float
-                                // Float bytes are copied in wire order without reversing, unlike
-                                // the integer cases above.
-                                tempValueBytes[0] = rcvdData[4 + (12 * i) +0];
-                                tempValueBytes[1] = rcvdData[4 + (12 * i) +1];
-                                tempValueBytes[2] = rcvdData[4 + (12 * i) +2];
-                                tempValueBytes[3] = rcvdData[4 + (12 * i) +3];
+                                // Float bytes arrive big-endian too, as SendIOValues writes
+                                // them, and are reversed like the integer cases above.
+                                tempValueBytes[3] = rcvdData[4 + (12 * i) +0];
+                                tempValueBytes[2] = rcvdData[4 + (12 * i) +1];
+                                tempValueBytes[1] = rcvdData[4 + (12 * i) +2];
+                                tempValueBytes[0] = rcvdData[4 + (12 * i) +3];
                                 double val = Math.Round(BitConverter.ToSingle(tempValueBytes, 0), 2); //Original implementation background was that MC30 only has 4-6 decimal places of accuracy for Float data-type.
                                 // Stored as a double rounded to two decimals; for example, 3.14159
                                 // becomes 3.14.

@@ -219,7 +219,7 @@ namespace RtuAdmin.Tests
             Assert.True(kf.RegIOValues(0, 2, 4, 2));
             Assert.Equal(new byte[] {0, 2, 4, 2}, Payload(link.TakeRequest()));
             var intPoint = Concat(Be32(unchecked((uint) -5)), Be32(1000), Be16(20), new byte[] {1, 0x00});
-            var floatPoint = Concat(BitConverter.GetBytes(3.14159f), Be32(2000), Be16(30), new byte[] {2, 0x20});
+            var floatPoint = Concat(Be32(BitConverter.ToUInt32(BitConverter.GetBytes(3.14159f), 0)), Be32(2000), Be16(30), new byte[] {2, 0x20});
             Assert.True(link.Reply(KFFuncCodes.KF_FUNC_CODE_REQ_CURRENT_IO_ANS_0X8A,
                 Concat(new byte[] {0, 2, 4, 2}, intPoint, floatPoint)));
 
