@@ -273,8 +273,18 @@ namespace RtuAdmin.App
         private IQueuedOperation Invoke(Action action, ICompletedListener<ToolboxProject> listener, string name)
         {
             _queueCount++;
-            return _project.CommandQueue.Invoke(new SynchronisedCommand<ToolboxProject>(_project, action, () => true, listener,
-                CommandQueuePriority.Background, name));
+            try
+            {
+                return _project.CommandQueue.Invoke(new SynchronisedCommand<ToolboxProject>(_project, action, () => true, listener,
+                    CommandQueuePriority.Background, name));
+            }
+            catch
+            {
+                // On the command thread the command runs at once, and one that throws reports no
+                // completion; it is reported here, so nothing waits for it for good.
+                listener.OnCompleted(_project);
+                throw;
+            }
         }
 
         /// <summary>

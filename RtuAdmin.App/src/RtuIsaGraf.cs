@@ -815,6 +815,8 @@ namespace RtuAdmin.App
                 catch (Exception ex)
                 {
                     _logger.ErrorException("Exception while saving ISaGRAF database.", ex);
+                    isaDataSet.IsSaving = false;
+                    throw;
                 }
             }
         }

@@ -339,7 +339,10 @@ namespace RtuAdmin.Tests
                 rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
                 project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
                 rtu.IsaGraf.Setup(true);
-                IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath);
+                string dbPath = rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath;
+                IsaGrafTests.MakeProjectDatabase(dbPath);
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Default ISaGRAF", "ISaGRAF_Project", "NetworkConf.xtc"),
+                    Path.Combine(Path.GetDirectoryName(dbPath.Replace('\\', Path.DirectorySeparatorChar)), "NetworkConf.xtc"));
             });
             IsaGrafTests.LoadOnCommandThread(project, rtu.CurrentIsaDataSet);
             Presenter.SaveProject(project);
@@ -444,6 +447,29 @@ namespace RtuAdmin.Tests
             entity.Reload();
 
             Mock.Get(repositories.Object.Protocols).Verify(x => x.Delete(entity));
+        }
+
+        // File > Save of a project whose RTU's ISaGRAF data set can't be saved (its ISaGRAF project
+        // lacks NetworkConf.xtc): the save ends failed, with the data set no longer saving.
+        [Fact]
+        public void SaveWhoseIsaGrafDataSetCantBeSavedEndsFailed()
+        {
+            ToolboxProject project = _window.OpenNewProject("Unsaved");
+            Rtu rtu = null;
+            _window.OnCommandThread(() =>
+            {
+                rtu = project.Rtus.AddImportedRTU(project.DefaultGroupId, RtuTypes.Cp30, "Pump Station", 7, 174);
+                project.Modules.AddPreInstalledModules(RtuTypes.RTU, rtu.Id);
+                rtu.IsaGraf.Setup(true);
+                IsaGrafTests.MakeProjectDatabase(rtu.IsaGraf.GetIsaSystem(rtu.ProcessorId).DBConnectionPath);
+            });
+            IsaGrafTests.LoadOnCommandThread(project, rtu.CurrentIsaDataSet);
+
+            Presenter.SaveProject(project);
+            _window.OnCommandThread(() => { });
+
+            Assert.False(rtu.IsaGraf.IsSaving);
+            Assert.Equal("Saving failed", typeof(MainForm).GetField("_statusStr", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(_window.Form));
         }
     }
 }
